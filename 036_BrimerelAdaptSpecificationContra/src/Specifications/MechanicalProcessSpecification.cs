@@ -1,0 +1,16 @@
+using Newtonsoft.Json;
+using Brimerel.Adapt.Specification.Contracts.Specifications.Misc;
+using Brimerel.Adapt.Specification.Contracts.SerializationHelper;
+
+namespace Brimerel.Adapt.Specification.Contracts.Specifications
+{
+    public class MechanicalProcessSpecification: ActivityBase, ISpecification 
+    {
+        [JsonProperty("@id", Required = Required.Always)]
+        public string Id { get; set; }
+        [JsonProperty("@type", Required = Required.Always)]
+        public string Type => "adapt:MechanicalProcessSpecification";
+        [JsonIgnore]
+        public string TypeName => Misc.Utils.GetTypeName(Type);
+    }
+}

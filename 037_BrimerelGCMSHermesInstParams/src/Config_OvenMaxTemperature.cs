@@ -1,0 +1,31 @@
+using Brimerel.GCMS.GC;
+using Brimerel.GCMS.Data.PhysicalQuantity;
+
+namespace Brimerel.GCMS.Hermes.Inst.Params
+{
+   /// <summary>
+   /// Class that handles converting between the <see cref="Temperature"/> and its
+   /// byte representation for HMI communication.
+   /// </summary>
+   public class Config_OvenMaxTemperature : TemperatureParam
+   {
+      /// <summary>
+      /// Constructor.
+      /// </summary>
+      public Config_OvenMaxTemperature() : 
+         base(GroupID.Config, ParamID.Config_OvenMaxTemperature)
+      {}
+
+      /// <summary>
+      /// Constructor including initial value.
+      /// </summary>
+      /// <param name="value"></param>
+      public Config_OvenMaxTemperature( Temperature value ) : 
+         this() 
+      {
+         // Assigned after the chained constructor has bound the Config group, so the base
+         // temperature conversion produces the raw value.
+         Value = value;
+      }
+   }
+}

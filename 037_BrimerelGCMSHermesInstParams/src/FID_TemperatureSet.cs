@@ -1,0 +1,21 @@
+using Brimerel.GCMS.GC;
+
+namespace Brimerel.GCMS.Hermes.Inst.Params
+{
+	/// <summary>
+	///	Get/Set the flame ionisation detector temperature 
+	/// </summary>
+	public class FID_TemperatureSet : TemperatureParam
+	{
+		/// <summary>
+		/// Initializes a new flame ionisation detector temperature parameter.
+		/// </summary>
+		///<param name="loc">
+		/// The location.
+		/// </param>
+		public FID_TemperatureSet(Location loc)
+			: base(loc, GroupID.FID_Front, ParamID.FID_Temperature_SetPoint)
+		{
+		}
+	}
+}

@@ -1,0 +1,36 @@
+using Brimerel.GCMS.Data.PhysicalQuantity;
+using Brimerel.GCMS.GC;
+using Brimerel.GCMS.GC.Inst;
+
+namespace Brimerel.GCMS.Hermes.Inst.Params
+{
+	/// <summary>
+	/// The method's value of inlet purge flow in mL/min.
+	/// Property of InletMethod.
+	/// The valid range is 0 to 50 ml/min.
+	/// </summary>
+	public class InletMethod_PurgeFlowSet : FlowParam
+	{
+		/// <summary>
+		/// Constructor.
+		/// </summary>
+		/// <param name="loc">The inlet location.</param>
+		public InletMethod_PurgeFlowSet(Location loc) :
+			base( loc, GroupID.InletMethod_Front, ParamID.InletMethod_PurgeFlowSet)
+		{
+		}
+		/// <summary>
+		/// Constructor.
+		/// </summary>
+		/// <param name="value">
+		/// Flow value to initialize the parameter with.
+		/// </param>
+		public InletMethod_PurgeFlowSet(Location loc, VolumeFlow value) :
+			this( loc)
+		{
+			// The documented range of 0 to 50 mL/min is not checked in this constructor. Range
+			// handling rests with FlowParam or the instrument.
+			Value = value;
+		}
+    }
+}

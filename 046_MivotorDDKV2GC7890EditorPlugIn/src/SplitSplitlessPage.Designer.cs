@@ -1,0 +1,43 @@
+namespace Mivotor.DDK.V2.GC7890.EditorPlugIn
+{
+    partial class SplitSplitlessPage
+    {
+        private System.ComponentModel.IContainer components = null;
+
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing && (components != null))
+            {
+                components.Dispose();
+            }
+            base.Dispose(disposing);
+        }
+
+        #region Component Designer generated code
+
+        private void InitializeComponent()
+        {
+            System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(SplitSplitlessPage));
+            this.m_FlowLayoutPanel = new System.Windows.Forms.FlowLayoutPanel();
+            this.SuspendLayout();
+            // 
+            // m_FlowLayoutPanel
+            // 
+            resources.ApplyResources(this.m_FlowLayoutPanel, "m_FlowLayoutPanel");
+            this.m_FlowLayoutPanel.Name = "m_FlowLayoutPanel";
+            // 
+            // SplitSplitlessPage
+            // 
+            resources.ApplyResources(this, "$this");
+            this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
+            this.Controls.Add(this.m_FlowLayoutPanel);
+            this.Name = "SplitSplitlessPage";
+            this.ResumeLayout(false);
+            this.PerformLayout();
+        }
+
+        #endregion
+
+        private System.Windows.Forms.FlowLayoutPanel m_FlowLayoutPanel;
+    }
+}
