@@ -1,0 +1,1 @@
+CDF this file was cut short
