@@ -355,8 +355,8 @@ namespace Brimerel.TriPlusII.Services
             //Stop the check status timer firstly
             m_timerCheckStatus.Enabled = false;
 
-            // Connect restarts the status timer on success. That is why Initialize switches it off
-            // first instead of leaving it running.
+            // Connect restarts the status timer only when it really connects; on an existing
+            // connection the timer is switched on again after the instrument has initialized.
             if (!Connect())
             {
                 return false;
@@ -372,6 +372,7 @@ namespace Brimerel.TriPlusII.Services
                 return false;
             }
 
+            m_timerCheckStatus.Enabled = true;
             return true;
         }
 
