@@ -49,6 +49,14 @@ namespace Brimerel.Vanquish.VFLD.ModuleCommunication
 			m_messageId = messageId;
 		}
 
+		/// <summary>
+		/// Audit message form: level and text are stored as object[] { level, message }.
+		/// </summary>
+		public CommunicationEvent(Communication type, string name, AuditMessageLevel level, string message)
+			: this(type, name, new object[] { level, message })
+		{
+		}
+
 		public override string ToString()
 		{
 			return "CommunicationEvent: " + m_type + " name: " + m_name + " ID" + m_messageId;
