@@ -1,0 +1,445 @@
+// Stand-in for the Torrerix DDK (V1) and the instrument server's side of it: the driver creates
+// its symbols through IDDK; the server (the TorrerixHost "driver" verb, or a test) connects the
+// driver, writes properties, runs commands and methods, raises broadcasts and preflight events,
+// and reads the audit trail and the data the channels received.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using Mivotor.Torrerix.Symbols;
+
+namespace Mivotor.Torrerix.DDK.Implementation
+{
+    public class AuditEntry
+    {
+        public AuditEntry(Device device, AuditLevel level, string text)
+        {
+            Time = DateTime.Now;
+            Device = device;
+            Level = level;
+            Text = text;
+        }
+
+        public DateTime Time { get; }
+        public Device Device { get; }
+        public AuditLevel Level { get; }
+        public string Text { get; }
+
+        public override string ToString()
+        {
+            return "[" + Level + "] " + (Device != null ? Device.Name + ": " : "") + Text;
+        }
+    }
+
+    public class Ddk : IDDK
+    {
+        private readonly List<Device> m_devices = new List<Device>();
+        private readonly List<AuditEntry> m_audit = new List<AuditEntry>();
+        private readonly object m_connectLock = new object();
+        private bool m_connected;
+
+        public Ddk(IDriver driver)
+        {
+            Driver = driver;
+        }
+
+        public IDriver Driver { get; }
+
+        public bool IsConnected
+        {
+            get { lock (m_connectLock) { return m_connected; } }
+        }
+
+        /// <summary>Set when the driver asked to be disconnected (IDDK.Disconnect).</summary>
+        public bool DisconnectRequested { get; private set; }
+
+        public event Action<AuditEntry> AuditMessageAdded;
+        /// <summary>A property got a new value: the property and its old value text.</summary>
+        public event Action<PropertyBase, string> PropertyChanged;
+
+        #region IDDK
+
+        public IDevice CreateDevice(string name, string helpText)
+        {
+            return AddDevice(new Device(this, name, helpText));
+        }
+
+        public IChannel CreateChannel(string name, string helpText, ITypeDouble signalType)
+        {
+            return AddDevice(new Channel(this, name, helpText, (TypeDouble)signalType));
+        }
+
+        public ITypeInt CreateInt(int minimum, int maximum)
+        {
+            return new TypeInt(minimum, maximum);
+        }
+
+        public ITypeDouble CreateDouble(double minimum, double maximum, int precision)
+        {
+            return new TypeDouble(minimum, maximum, precision);
+        }
+
+        public ITypeString CreateString(int maxLength)
+        {
+            return new TypeString(maxLength);
+        }
+
+        public void Disconnect()
+        {
+            DisconnectRequested = true;
+            AddAuditMessage(null, AuditLevel.Warning, "The driver asked to be disconnected.");
+            // The server disconnects later, on its own thread: the driver may be asking from one
+            // of the threads its Disconnect waits for.
+            new Thread(DisconnectDriver) { IsBackground = true, Name = "Ddk.Disconnect" }.Start();
+        }
+
+        #endregion IDDK
+
+        #region Server side
+
+        public IList<Device> Devices
+        {
+            get { lock (m_devices) { return m_devices.ToList(); } }
+        }
+
+        public IList<AuditEntry> AuditTrail
+        {
+            get { lock (m_audit) { return m_audit.ToList(); } }
+        }
+
+        public void InitDriver(string configuration)
+        {
+            Driver.Configuration = configuration;
+            Driver.Init(this);
+        }
+
+        public void ConnectDriver()
+        {
+            lock (m_connectLock)
+            {
+                if (!m_connected)
+                {
+                    DisconnectRequested = false;
+                    Driver.Connect();
+                    m_connected = true;
+                }
+            }
+        }
+
+        public void DisconnectDriver()
+        {
+            lock (m_connectLock)
+            {
+                if (m_connected)
+                {
+                    m_connected = false;
+                    Driver.Disconnect();
+                }
+            }
+        }
+
+        public void ExitDriver()
+        {
+            DisconnectDriver();
+            Driver.Exit();
+        }
+
+        public Device FindDevice(string name)
+        {
+            return Devices.FirstOrDefault(d => string.Equals(d.Name, name, StringComparison.OrdinalIgnoreCase));
+        }
+
+        /// <summary>Finds "Device.Property".</summary>
+        public PropertyBase FindProperty(string path)
+        {
+            int dot = path.LastIndexOf('.');
+            Device device = dot > 0 ? FindDevice(path.Substring(0, dot)) : null;
+            return device?.FindProperty(path.Substring(dot + 1));
+        }
+
+        /// <summary>Finds "Device.Command".</summary>
+        public Command FindCommand(string path)
+        {
+            int dot = path.LastIndexOf('.');
+            Device device = dot > 0 ? FindDevice(path.Substring(0, dot)) : null;
+            return device?.FindCommand(path.Substring(dot + 1));
+        }
+
+        /// <summary>
+        /// Writes a property as the user or a method does: checks the value, calls the driver's
+        /// handler, then syncs. Returns an error text, or null when the value was accepted.
+        /// </summary>
+        public string WriteProperty(string path, string text)
+        {
+            return WriteProperties(new[] { path + "=" + text });
+        }
+
+        /// <summary>
+        /// Writes several "Device.Property=value" assignments as one step: each is checked and
+        /// handed to the driver, then one sync follows. Stops at the first error and returns it.
+        /// </summary>
+        public string WriteProperties(IEnumerable<string> assignments)
+        {
+            foreach (string assignment in assignments)
+            {
+                int eq = assignment.IndexOf('=');
+                string path = eq > 0 ? assignment.Substring(0, eq).Trim() : assignment.Trim();
+                PropertyBase property = FindProperty(path);
+                if (property == null || eq < 0)
+                {
+                    return "no property " + path;
+                }
+                if (!property.AcceptsWrites)
+                {
+                    return property.Path + " is read-only";
+                }
+                SetPropertyEventArgs args;
+                IPropertyValue value;
+                string error;
+                if (!property.TryParse(assignment.Substring(eq + 1).Trim(), null, out args, out value, out error))
+                {
+                    return property.Path + ": " + error;
+                }
+                try
+                {
+                    property.RaiseSet(args);
+                }
+                catch (Exception ex)
+                {
+                    return property.Path + ": " + ex.Message;
+                }
+            }
+            Sync();
+            return null;
+        }
+
+        /// <summary>
+        /// Runs a command with "Name=value" arguments. Returns an error text, or null.
+        /// </summary>
+        public string RunCommand(string path, IEnumerable<string> arguments)
+        {
+            Command command = FindCommand(path);
+            if (command == null)
+            {
+                return "no command " + path;
+            }
+            Dictionary<IParameter, IParameterValue> values;
+            string error;
+            if (!command.TryParseArguments(arguments, out values, out error))
+            {
+                return error;
+            }
+            try
+            {
+                command.Raise(new CommandEventArgs(command, null, new RetentionTime(0), values));
+            }
+            catch (Exception ex)
+            {
+                return command.Path + ": " + ex.Message;
+            }
+            Sync();
+            return null;
+        }
+
+        public void Broadcast(Broadcast broadcast)
+        {
+            BroadcastEventArgs args = new BroadcastEventArgs(broadcast);
+            foreach (Device device in Devices)
+            {
+                device.RaiseBroadcast(args);
+            }
+        }
+
+        /// <summary>The sync the server raises after the settings of a step are written.</summary>
+        public void Sync()
+        {
+            RuntimeEventArgs args = new RuntimeEventArgs(new RetentionTime(0));
+            foreach (Device device in Devices)
+            {
+                device.RaiseSync(args);
+            }
+        }
+
+        /// <summary>
+        /// Checks an instrument method given as steps ("Device.Property=value" or
+        /// "Device.Command [Name=value …]"): raises the preflight events of each step, then
+        /// preflight sync and preflight end on every device. Returns null (with the error) when a
+        /// step is not understood.
+        /// </summary>
+        public RunContext Preflight(bool readyCheck, IEnumerable<string> steps, out string error)
+        {
+            RunContext runContext = new RunContext(readyCheck, Devices);
+            foreach (string stepText in steps.Select(s => s.Trim()).Where(s => s.Length > 0))
+            {
+                string[] tokens = stepText.Split(new[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries);
+                int eq = tokens[0].IndexOf('=');
+                if (eq > 0)
+                {
+                    PropertyBase property = FindProperty(tokens[0].Substring(0, eq));
+                    if (property == null)
+                    {
+                        error = "no property " + tokens[0].Substring(0, eq);
+                        return null;
+                    }
+                    SetPropertyEventArgs args;
+                    IPropertyValue value;
+                    if (!property.TryParse(stepText.Substring(stepText.IndexOf('=') + 1), runContext, out args, out value, out error))
+                    {
+                        error = property.Path + ": " + error;
+                        return null;
+                    }
+                    runContext.ProgramSteps.Add(new PropertyAssignmentStep(property, value, args));
+                }
+                else
+                {
+                    Command command = FindCommand(tokens[0]);
+                    if (command == null)
+                    {
+                        error = "no command " + tokens[0];
+                        return null;
+                    }
+                    Dictionary<IParameter, IParameterValue> values;
+                    if (!command.TryParseArguments(tokens.Skip(1), out values, out error))
+                    {
+                        return null;
+                    }
+                    runContext.ProgramSteps.Add(new CommandStep(command, values));
+                }
+            }
+
+            foreach (IProgramStep step in runContext.ProgramSteps)
+            {
+                PropertyAssignmentStep assignment = step as PropertyAssignmentStep;
+                CommandStep commandStep = step as CommandStep;
+                if (assignment != null)
+                {
+                    ((PropertyBase)assignment.Property).RaisePreflightSet(assignment.Arguments);
+                }
+                else
+                {
+                    ((Command)commandStep.Command).RaisePreflight(
+                        new CommandEventArgs(commandStep.Command, runContext, commandStep.RetentionTime, commandStep.Values));
+                }
+            }
+            PreflightEventArgs preflightArgs = new PreflightEventArgs(runContext);
+            foreach (Device device in Devices)
+            {
+                device.RaisePreflightSync(preflightArgs);
+            }
+            foreach (Device device in Devices)
+            {
+                device.RaisePreflightEnd(preflightArgs);
+            }
+            error = null;
+            return runContext;
+        }
+
+        /// <summary>
+        /// Runs a method: preflight, hands the preflight to the run, then executes the steps in
+        /// order. Returns an error text, or null.
+        /// </summary>
+        public string Run(IEnumerable<string> steps)
+        {
+            string error;
+            RunContext runContext = Preflight(false, steps, out error);
+            if (runContext == null)
+            {
+                return error;
+            }
+            PreflightEventArgs args = new PreflightEventArgs(runContext);
+            foreach (Device device in Devices)
+            {
+                device.RaiseTransferPreflightToRun(args);
+            }
+            foreach (IProgramStep step in runContext.ProgramSteps)
+            {
+                PropertyAssignmentStep assignment = step as PropertyAssignmentStep;
+                CommandStep commandStep = step as CommandStep;
+                try
+                {
+                    if (assignment != null)
+                    {
+                        ((PropertyBase)assignment.Property).RaiseSet(
+                            assignment.Arguments);
+                    }
+                    else
+                    {
+                        ((Command)commandStep.Command).Raise(
+                            new CommandEventArgs(commandStep.Command, runContext, commandStep.RetentionTime, commandStep.Values));
+                    }
+                }
+                catch (Exception ex)
+                {
+                    return ex.Message;
+                }
+                Sync();
+            }
+            return null;
+        }
+
+        /// <summary>Raises batch preflight end on every device for the given samples' methods.</summary>
+        public void BatchPreflight(IList<IRunContext> runContexts)
+        {
+            BatchPreflightEventArgs args = new BatchPreflightEventArgs(runContexts);
+            foreach (Device device in Devices)
+            {
+                device.RaiseBatchPreflightEnd(args);
+            }
+        }
+
+        /// <summary>Writes the published symbol table: symbols excluded by the driver are left out.</summary>
+        public void WriteSymbolTable(TextWriter writer)
+        {
+            foreach (Device device in Devices)
+            {
+                Channel channel = device as Channel;
+                string kind = channel != null
+                    ? "Channel " + device.Name + " [" + channel.SignalType.Describe() + ", " + channel.PhysicalQuantity + "]"
+                    : "Device " + device.Name;
+                writer.WriteLine(kind + (device.Owner != null ? " (in " + device.Owner.Name + ")" : "") + ": " + device.HelpText);
+                foreach (PropertyBase property in device.Properties.Where(p => !p.ExcludeFromSymbolTable))
+                {
+                    writer.WriteLine("  " + property.Name + " : " + property.Type.Describe() + " = " + property.ValueText +
+                        (property.AcceptsWrites ? "" : " [read-only]"));
+                }
+                foreach (Command command in device.Commands)
+                {
+                    writer.WriteLine("  " + command.Name + "(" + string.Join(", ", command.Parameters.Select(
+                        p => p.Name + " : " + ((DataTypeBase)p.DataType).Describe() + (p.Required ? "" : " [optional]"))) + ")");
+                }
+            }
+        }
+
+        #endregion Server side
+
+        internal void AddAuditMessage(Device device, AuditLevel level, string text)
+        {
+            AuditEntry entry = new AuditEntry(device, level, text);
+            lock (m_audit)
+            {
+                m_audit.Add(entry);
+            }
+            AuditMessageAdded?.Invoke(entry);
+        }
+
+        internal void OnPropertyChanged(PropertyBase property, string oldText)
+        {
+            PropertyChanged?.Invoke(property, oldText);
+        }
+
+        private T AddDevice<T>(T device) where T : Device
+        {
+            lock (m_devices)
+            {
+                if (m_devices.Any(d => string.Equals(d.Name, device.Name, StringComparison.OrdinalIgnoreCase)))
+                {
+                    throw new ArgumentException(string.Format(CultureInfo.InvariantCulture, "a device {0} exists already", device.Name));
+                }
+                m_devices.Add(device);
+            }
+            return device;
+        }
+    }
+}

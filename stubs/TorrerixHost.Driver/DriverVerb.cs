@@ -1,0 +1,195 @@
+// Stand-in for the Torrerix instrument server ("driver" verb): loads a DDK driver, gives it its
+// configuration and the DDK, connects it, prints its symbol table and runs the commands given on
+// the command line (one per argument) or on standard input (one per line):
+//   set Device.Property=value[; …]  get Device.Property       cmd Device.Command [Name=value …]
+//   acqon Channel / acqoff Channel wait seconds              broadcast Name
+//   preflight [ready] step; step…  run step; step…           batchpreflight
+//   symbols   data   connect   disconnect                    (# starts a comment)
+// A step is "Device.Property=value" or "Device.Command [Name=value …]". Property changes, audit
+// messages and, at the end, the data points each channel received are printed.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using Mivotor.Torrerix.DDK;
+using Mivotor.Torrerix.DDK.Implementation;
+using Mivotor.Torrerix.Symbols;
+
+namespace TorrerixHost
+{
+    public static class DriverVerb
+    {
+        private static readonly object s_console = new object();
+
+        public static int Run(string[] args)
+        {
+            if (args.Length < 2)
+            {
+                Console.Error.WriteLine("usage: TorrerixHost driver <driver assembly> <configuration file> [command …]");
+                return 2;
+            }
+            Assembly assembly = Assembly.LoadFrom(Path.GetFullPath(args[0]));
+            Type driverType = assembly.GetTypes().FirstOrDefault(t => !t.IsAbstract && typeof(IDriver).IsAssignableFrom(t)
+                && t.GetCustomAttributes(typeof(DriverIDAttribute), false).Length > 0);
+            if (driverType == null)
+            {
+                Console.Error.WriteLine("No [DriverID] IDriver class in " + args[0]);
+                return 2;
+            }
+            string driverId = ((DriverIDAttribute)driverType.GetCustomAttributes(typeof(DriverIDAttribute), false)[0]).DriverID;
+
+            IDriver driver = (IDriver)Activator.CreateInstance(driverType);
+            Ddk ddk = new Ddk(driver);
+            ddk.AuditMessageAdded += entry => Print("audit " + entry);
+            Print("Driver " + driverId + " (" + driverType.FullName + ")");
+            ddk.InitDriver(File.ReadAllText(args[1]));
+            Print("Symbol table:");
+            lock (s_console)
+            {
+                ddk.WriteSymbolTable(Console.Out);
+            }
+            ddk.PropertyChanged += (property, oldText) => Print("  " + property.Path + " = " + property.ValueText);
+
+            Print("Connect");
+            ddk.ConnectDriver();
+            // the server gives the driver a moment to run its start-up sequence
+            Thread.Sleep(1500);
+
+            IEnumerable<string> commands = args.Length > 2 ? args.Skip(2) : ReadLines(Console.In);
+            int failures = 0;
+            foreach (string line in commands.Select(c => c.Trim()).Where(c => c.Length > 0 && !c.StartsWith("#")))
+            {
+                Print("> " + line);
+                string error;
+                try
+                {
+                    error = Execute(ddk, line);
+                }
+                catch (Exception ex)
+                {
+                    error = ex.Message;
+                }
+                if (error != null)
+                {
+                    Print("error: " + error);
+                    failures++;
+                }
+            }
+
+            PrintData(ddk);
+            Print("Disconnect");
+            ddk.ExitDriver();
+            return failures == 0 ? 0 : 1;
+        }
+
+        private static string Execute(Ddk ddk, string line)
+        {
+            int space = line.IndexOf(' ');
+            string verb = (space < 0 ? line : line.Substring(0, space)).ToLowerInvariant();
+            string rest = space < 0 ? "" : line.Substring(space + 1).Trim();
+            string[] words = rest.Split(new[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries);
+            switch (verb)
+            {
+                case "set":
+                    return ddk.WriteProperties(Steps(rest));
+                case "get":
+                {
+                    PropertyBase property = ddk.FindProperty(rest);
+                    if (property == null)
+                    {
+                        return "no property " + rest;
+                    }
+                    Print("  " + property.Path + " = " + property.ValueText);
+                    return null;
+                }
+                case "cmd":
+                    return words.Length == 0 ? "cmd needs Device.Command" : ddk.RunCommand(words[0], words.Skip(1));
+                case "acqon":
+                    return ddk.RunCommand(rest + ".AcqOn", new string[0]);
+                case "acqoff":
+                    return ddk.RunCommand(rest + ".AcqOff", new string[0]);
+                case "wait":
+                    Thread.Sleep((int)(double.Parse(rest, CultureInfo.InvariantCulture) * 1000));
+                    return null;
+                case "broadcast":
+                    ddk.Broadcast((Broadcast)Enum.Parse(typeof(Broadcast), rest, true));
+                    return null;
+                case "preflight":
+                {
+                    bool ready = words.Length > 0 && words[0].Equals("ready", StringComparison.OrdinalIgnoreCase);
+                    int before = ddk.AuditTrail.Count;
+                    string error;
+                    if (ddk.Preflight(ready, Steps(ready ? rest.Substring(5) : rest), out error) == null)
+                    {
+                        return error;
+                    }
+                    Print("preflight: " + (ddk.AuditTrail.Count - before) + " message(s)");
+                    return null;
+                }
+                case "run":
+                    return ddk.Run(Steps(rest));
+                case "batchpreflight":
+                {
+                    int before = ddk.AuditTrail.Count;
+                    ddk.BatchPreflight(new List<IRunContext>());
+                    Print("batch preflight: " + (ddk.AuditTrail.Count - before) + " message(s)");
+                    return null;
+                }
+                case "symbols":
+                    lock (s_console)
+                    {
+                        ddk.WriteSymbolTable(Console.Out);
+                    }
+                    return null;
+                case "data":
+                    PrintData(ddk);
+                    return null;
+                case "connect":
+                    ddk.ConnectDriver();
+                    return null;
+                case "disconnect":
+                    ddk.DisconnectDriver();
+                    return null;
+                default:
+                    return "unknown command '" + verb + "'";
+            }
+        }
+
+        private static IEnumerable<string> Steps(string text)
+        {
+            return text.Split(';').Select(s => s.Trim()).Where(s => s.Length > 0);
+        }
+
+        private static void PrintData(Ddk ddk)
+        {
+            foreach (Channel channel in ddk.Devices.OfType<Channel>())
+            {
+                IList<KeyValuePair<double, double>> last = channel.LastPoints(3);
+                string unit = string.IsNullOrEmpty(channel.SignalType.Unit) ? "" : " " + channel.SignalType.Unit;
+                Print("data " + channel.Name + ": " + channel.DataCount + " point(s)" + (last.Count == 0 ? "" : ", last: " +
+                    string.Join("; ", last.Select(p => p.Key.ToString("0.00", CultureInfo.InvariantCulture) + " s " +
+                        p.Value.ToString("G6", CultureInfo.InvariantCulture) + unit))));
+            }
+        }
+
+        private static IEnumerable<string> ReadLines(TextReader reader)
+        {
+            string line;
+            while ((line = reader.ReadLine()) != null)
+            {
+                yield return line;
+            }
+        }
+
+        private static void Print(string text)
+        {
+            lock (s_console)
+            {
+                Console.WriteLine(text);
+            }
+        }
+    }
+}
