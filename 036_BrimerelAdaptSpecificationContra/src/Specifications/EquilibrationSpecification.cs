@@ -11,6 +11,8 @@ namespace Brimerel.Adapt.Specification.Contracts.Specifications
         [JsonProperty("@type", Required=Required.Always)]
         public string Type => "adapt:EquilibrationSpecification";
 
+        public string ValidateAction() => Utils.ValidateAction(ActionCategory, PrefLabel?.Count > 0 ? PrefLabel[0] : null, string.Empty, Id, GetType().ToString());
+
         [JsonIgnore]
         public string TypeName => Misc.Utils.GetTypeName(Type);
     }

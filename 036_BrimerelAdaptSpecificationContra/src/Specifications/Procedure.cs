@@ -54,6 +54,14 @@ namespace Brimerel.Adapt.Specification.Contracts.Specifications
         public string QudtUnit { get; set; }
 
         /// <summary>
+        /// Procedures carry no action category, so nothing is checked.
+        /// </summary>
+        public string ValidateAction()
+        {
+            return null;
+        }
+
+        /// <summary>
         /// Kept out of the JSON. Derived from the constant Type.
         /// </summary>
         [JsonIgnore]

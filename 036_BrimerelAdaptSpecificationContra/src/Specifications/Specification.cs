@@ -87,9 +87,9 @@ namespace Brimerel.Adapt.Specification.Contracts.Specifications
                     _toxUri = "";
                     if (Graph != null)
                     {
-                        // Only a node whose Type is owl:Ontology and that is also an Ontology
+                        // Only a node whose Type is adapt:Ontology and that is also an Ontology
                         // instance is used. Otherwise the result stays empty.
-                        var ontology = Graph.Find(x => x.Type == "owl:Ontology") as Ontology;
+                        var ontology = Graph.Find(x => x.Type == "adapt:Ontology") as Ontology;
                         if (ontology != null)
                         {
                             // The first import containing /cmd-taxonomy wins, and the match is

@@ -50,6 +50,8 @@ namespace Brimerel.Adapt.Specification.Contracts.Specifications
         [JsonProperty("actionCategory", Required = Required.Always)]
         public Specifications.Misc.ActionCategory ActionCategory { get; set; }
 
+        public string ValidateAction() => Utils.ValidateAction(ActionCategory, PrefLabel?.Count > 0 ? PrefLabel[0] : null, string.Empty, Id, GetType().ToString());
+
         [JsonIgnore]
         public string TypeName => Utils.GetTypeName(Type);
 

@@ -41,7 +41,34 @@ namespace Brimerel.Torrerix.Adapt.Signature.Models
         private readonly System.Timers.Timer m_SignatureReadyTimer;
         private readonly ITorrerixAccessImplementation m_CmAccess;
 
-        IServiceConfiguration ISignatureProvider.ServiceConfiguration { get; }
+        IServiceConfiguration ISignatureProvider.ServiceConfiguration => m_ServiceConfiguration;
+
+        /// <summary>
+        /// Reads the settings, starts watching the instrument configuration reports and the queued
+        /// signature items, and creates one monitor per local instrument.
+        /// </summary>
+        internal SignatureProvider(ITorrerixAccessImplementation cmAccess)
+        {
+            m_CmAccess = cmAccess ?? throw new ArgumentNullException(nameof(cmAccess));
+            m_ServiceConfiguration = new ServiceConfiguration();
+            m_InstrumentMonitors = new List<InstrumentMonitor>();
+
+            m_InstrumentReportDirectoryWatcher = new DirectoryWatcher(s_InstrumentReportPath);
+            m_InstrumentReportDirectoryWatcher.DirectoryChanged += OnInstrumentReportDirectoryChanged;
+
+            m_SignatureReadyTimer = new System.Timers.Timer(SignatureReadyIntervalMilliSeconds) { AutoReset = true };
+            m_SignatureReadyTimer.Elapsed += OnSignatureReady;
+
+            CreateMonitors(m_CmAccess.LocalInstruments);
+            m_SignatureReadyTimer.Start();
+        }
+
+        /// <summary>
+        /// How often the queued items are checked for Info and Error items.
+        /// </summary>
+        private const double SignatureReadyIntervalMilliSeconds = 1000;
+
+        private readonly IServiceConfiguration m_ServiceConfiguration;
 
         /// <summary>
         /// Exposes the declarations for the device modules of all local instruments.

@@ -85,7 +85,7 @@ namespace Brimerel.Torrerix.Adapt.Signature.Monitors
 				return int.MaxValue;
 			}
 
-			var interval = additionalData.Property(Constants.SignatureItemJsonProperties.IntervalInMinutes);
+			var interval = additionalData.Property(Constants.AdditionalData.IntervalInMinutesName);
 			int? intervalInMinutes;
 			try
 			{
@@ -101,7 +101,7 @@ namespace Brimerel.Torrerix.Adapt.Signature.Monitors
 
 			// Both bounds are inclusive. An out-of-range value gets the same int.MaxValue fallback
 			// as a missing property.
-			if (intervalInMinutes.HasValue && intervalInMinutes.Value >= Constants.MinIntervalInMinutes && intervalInMinutes.Value <= Constants.MaxIntervalInMinutes)
+			if (intervalInMinutes.HasValue && intervalInMinutes.Value >= Constants.TriggerInterval.MinValueInMin && intervalInMinutes.Value <= Constants.TriggerInterval.MaxValueInMin)
 			{
 				return intervalInMinutes.Value;
 			}

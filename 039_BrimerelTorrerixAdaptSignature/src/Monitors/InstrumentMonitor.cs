@@ -3,8 +3,6 @@ using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
-using Brimerel.Adapt.Signature.Contracts.SCPI.Query;
-using Brimerel.Adapt.Signature.Contracts.SCPI.Result;
 using Brimerel.Adapt.Signature.Contracts.Signature;
 using Brimerel.Torrerix.Adapt.Signature.Generators;
 using Brimerel.Torrerix.Adapt.Signature.Models;

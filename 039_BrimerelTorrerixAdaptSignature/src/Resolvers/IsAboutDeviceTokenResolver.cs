@@ -1,8 +1,5 @@
 using System;
 using Brimerel.Adapt.Signature.Contracts.Signature;
-using Brimerel.Adapt.Signature.Semantics.SHACL.Validator;
-using Brimerel.Adapt.Signature.Semantics.SHACL.Validator.Extensions;
-using Brimerel.Adapt.Signature.Semantics.SHACL.Validator.Resolve;
 using Brimerel.Torrerix.Ardia.InstrumentAccess.Connector.Interfaces;
 
 namespace Brimerel.Torrerix.Adapt.Signature.Resolvers

@@ -24,6 +24,10 @@ namespace Brimerel.Torrerix.Adapt.Signature.Resolvers
 			m_TokenResolvers = tokenResolvers ?? throw new ArgumentNullException(nameof(tokenResolvers));
 		}
 
+		internal Resolver(ITokenResolver tokenResolver) : this(new List<ITokenResolver> { tokenResolver })
+		{
+		}
+
 		/// <summary>
 		/// Resolves all tokens in a <see cref="SignaturePacket"/>.
 		/// </summary>

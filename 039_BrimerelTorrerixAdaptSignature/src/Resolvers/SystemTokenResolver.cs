@@ -1,4 +1,3 @@
-using Brimerel.Adapt.Signature.Semantics.SHACL.Validator;
 using Brimerel.Torrerix.Ardia.InstrumentAccess.Connector.Interfaces;
 
 namespace Brimerel.Torrerix.Adapt.Signature.Resolvers
