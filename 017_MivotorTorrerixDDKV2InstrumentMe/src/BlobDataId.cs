@@ -1,7 +1,5 @@
 using System;
 using System.Text;
-using Mivotor.Torrerix.DDK.V2.InstrumentMethodEditor.Common;
-using Mivotor.Torrerix.DDK.V2.Common;
 
 namespace Mivotor.Torrerix.DDK.V2.InstrumentMethodEditor.Implementation
 {

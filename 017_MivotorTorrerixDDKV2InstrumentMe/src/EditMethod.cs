@@ -412,7 +412,7 @@ namespace Mivotor.Torrerix.DDK.V2.InstrumentMethodEditor.Implementation
 		/// Deferred iteration in stage order, then time step order within each stage, then step
 		/// order within each time step.
 		/// </summary>
-		public IEnumerable<Mivotor.Torrerix.DDK.V2.InstrumentMethodEditor.SmartX.ISymbolStep> GetAllSymbolSteps()
+		public IEnumerable<Mivotor.Torrerix.DDK.V2.InstrumentMethodEditor.ISymbolStep> GetAllSymbolSteps()
 		{
 			foreach (ITimeStep timeStep in this.GetAllTimeSteps())
 			{
@@ -423,7 +423,7 @@ namespace Mivotor.Torrerix.DDK.V2.InstrumentMethodEditor.Implementation
 			}
 		}
 
-		public IEnumerable<Mivotor.Torrerix.DDK.V2.InstrumentMethodEditor.SmartX.ITimeStep> GetAllTimeSteps()
+		public IEnumerable<Mivotor.Torrerix.DDK.V2.InstrumentMethodEditor.ITimeStep> GetAllTimeSteps()
 		{
 			foreach (IStage stage in this.Stages)
 			{

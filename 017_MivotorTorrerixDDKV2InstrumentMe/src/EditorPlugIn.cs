@@ -59,7 +59,7 @@ namespace Mivotor.Torrerix.DDK.V2.InstrumentMethodEditor.Implementation
 
     #region IEditorPlugInExtensions Members
 
-    public Extensions.CommonPlugInData.ICommonPlugInData PlugInData
+    public Mivotor.Torrerix.DDK.V2.InstrumentMethodEditor.Extensions.CommonPlugInData.ICommonPlugInData PlugInData
     {
       // Comes from the runtime's edit method, so all plug-ins of that runtime see the same data.
       get { return Runtime.EditMethod.CommonPlugInData; }

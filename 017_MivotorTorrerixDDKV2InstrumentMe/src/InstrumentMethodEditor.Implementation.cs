@@ -7,7 +7,7 @@ using Mivotor.Torrerix.DDK.V2.Symbols;
 
 namespace Mivotor.Torrerix.DDK.V2.InstrumentMethodEditor.Implementation
 {
-    using IEditMethod = DDK.V2.InstrumentMethodEditor.Components.IEditMethod;
+    using IEditMethod = DDK.V2.InstrumentMethodEditor.IEditMethod;
 
     #region Namespace Mivotor.Torrerix.DDK.V2.InstrumentMethodEditor.Implementation.Extensions
 
@@ -460,7 +460,7 @@ namespace Mivotor.Torrerix.DDK.V2.InstrumentMethodEditor.Implementation
                             if (ts != null)
                             {
                                 var lastTimeStep =
-                                stgNode.Children.Select(child => child.NodeType == Torrerix.InstrumentMethod.Interfaces.NodeType.TimeStep).LastOrDefault() as
+                                stgNode.Children.Where(child => child.NodeType == Torrerix.InstrumentMethod.Interfaces.NodeType.TimeStep).LastOrDefault() as
                                     Torrerix.InstrumentMethod.Interfaces.ITimeStepNode;
                                 if (lastTimeStep != null)
                                 {

@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using Mivotor.Torrerix.InstrumentMethod.Interfaces;
+using Mivotor.Torrerix.DDK.V2.Symbols;
 
 namespace Mivotor.Torrerix.DDK.V2.InstrumentMethodEditor.Implementation
 {

@@ -26,7 +26,7 @@ namespace Mivotor.Torrerix.DDK.V2.InstrumentMethodEditor.Implementation
 
 		EditMethod m_EditMethod;
 		CoMethod m_CoMethod;
-		IEditMethod m_CoEditMethod;
+		Mivotor.Torrerix.InstrumentMethod.Interfaces.IEditMethod m_CoEditMethod;
 
 		internal StageCollection(EditMethod editMethod)
 		{

@@ -15,7 +15,12 @@ namespace Mivotor.Common.Utilities.FluidicsAnalyzer
         /// <summary>
         /// This member is used, when an object is defined implicitly by a user
         /// </summary>
-        User
+        User,
+
+        /// <summary>
+        /// This member is used, when an object is defined by a connected fluidics device
+        /// </summary>
+        ConnectFluidicsDevice
     }
 
     /// <summary>

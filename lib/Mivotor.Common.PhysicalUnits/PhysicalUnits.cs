@@ -6,7 +6,7 @@ namespace Mivotor.Common
     /// The physical units the drivers and plug-ins put on their symbols. The non-localized name is
     /// the unit text the symbol table carries (the same in every language).
     /// </summary>
-    public static class PhysicalUnits
+    public static partial class PhysicalUnits
     {
         public enum Unit
         {
@@ -26,6 +26,15 @@ namespace Mivotor.Common
             Minute,
             SamplingRate,
             Percent,
+            MICROLITER,
+            Milliliter,
+            Micrometer,
+            Millimeter,
+
+            // Other names the code uses for the same units. Keep them last: a member after an
+            // alias would take the alias's value plus one, i.e. the value of another unit.
+            PERCENT = Percent,
+            NONE = Undefined,
         }
 
         // One entry per unit; units that differ only in how the code names them share a text.
@@ -47,6 +56,10 @@ namespace Mivotor.Common
             { Unit.Minute, "min" },
             { Unit.SamplingRate, "Hz" },
             { Unit.Percent, "%" },
+            { Unit.MICROLITER, "µl" },
+            { Unit.Milliliter, "ml" },
+            { Unit.Micrometer, "µm" },
+            { Unit.Millimeter, "mm" },
         };
 
         /// <summary>

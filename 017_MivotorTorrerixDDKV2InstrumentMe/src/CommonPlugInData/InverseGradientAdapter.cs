@@ -5,7 +5,6 @@ using DdkDataBlocks = Mivotor.Torrerix.DDK.V2.InstrumentMethodEditor.Extensions.
 using CoIInverseGradient = Mivotor.Torrerix.InstrumentMethod.Interfaces.SystemSolutions.InverseGradient.IInverseGradient;
 using DdkIInverseGradient = Mivotor.Torrerix.DDK.V2.InstrumentMethodEditor.Extensions.CommonPlugInData.IInverseGradient;
 using Mivotor.Torrerix.DDK.V2.Symbols.Client.Implementation;
-using Mivotor.Torrerix.Common.Symbols.Interfaces;
 using Mivotor.Torrerix.DDK.V2.Symbols.Client;
 
 namespace Mivotor.Torrerix.DDK.V2.InstrumentMethodEditor.Implementation.CommonPlugInData

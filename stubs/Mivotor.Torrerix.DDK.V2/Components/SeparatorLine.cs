@@ -1,0 +1,29 @@
+// Stand-in for the DDK V2 separator line: a horizontal line that groups the controls of a page.
+using System.Drawing;
+using System.Windows.Forms;
+
+namespace Mivotor.Torrerix.DDK.V2.InstrumentMethodEditor.Components
+{
+    public class SeparatorLine : Control
+    {
+        private Color m_LineColor = Color.Gray;
+
+        public SeparatorLine()
+        {
+            SetStyle(ControlStyles.SupportsTransparentBackColor | ControlStyles.ResizeRedraw, true);
+        }
+
+        public Color LineColor
+        {
+            get { return m_LineColor; }
+            set { m_LineColor = value; Invalidate(); }
+        }
+
+        protected override void OnPaint(PaintEventArgs e)
+        {
+            base.OnPaint(e);
+            using (var pen = new Pen(m_LineColor))
+                e.Graphics.DrawLine(pen, 0, Height / 2, Width, Height / 2);
+        }
+    }
+}

@@ -1,0 +1,147 @@
+// Stand-in for the Torrerix instrument-method editor's session: loads the plug-ins of a method
+// through the DDK runtime (017's EditorRuntime, handed in by the caller), opens and closes the device
+// view session, shows and leaves pages with the page events the editor raises, finishes the wizard,
+// saves the method and prints it (stages, time steps, steps).
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Text;
+using Mivotor.Torrerix.InstrumentMethod.Interfaces;
+using Mivotor.Torrerix.InstrumentMethod.Interfaces.ComponentModel;
+using Ddk = Mivotor.Torrerix.DDK.V2.InstrumentMethodEditor;
+
+namespace Mivotor.Torrerix.InstrumentMethod.Host
+{
+    public class EditorSession
+    {
+        private readonly IEditorRuntime m_Runtime;
+        private readonly List<HostEditorPlugIn> m_PlugIns = new List<HostEditorPlugIn>();
+
+        public EditorSession(IEditorRuntime runtime, HostSymbolTable symbolTable, EditMode mode)
+            : this(runtime, symbolTable, mode, HostMethod.CreateDefault())
+        {
+        }
+
+        public EditorSession(IEditorRuntime runtime, HostSymbolTable symbolTable, EditMode mode, HostMethod method)
+        {
+            m_Runtime = runtime;
+            SymbolTable = symbolTable;
+            Method = method;
+            EditMethod = new HostEditMethod(method, symbolTable, mode);
+            System = new HostChromatographySystem();
+            m_Runtime.Initialize(new DDKHost(EditMethod, System));
+        }
+
+        public HostSymbolTable SymbolTable { get; private set; }
+        public HostMethod Method { get; private set; }
+        public HostEditMethod EditMethod { get; private set; }
+        public HostChromatographySystem System { get; private set; }
+        public IEnumerable<HostEditorPlugIn> PlugIns { get { return m_PlugIns; } }
+
+        /// <summary>Loads the plug-in ("Type, Assembly") for the device of the driver ID and initialises it.</summary>
+        public HostEditorPlugIn LoadPlugIn(string plugInDescription, string driverId)
+        {
+            HostSymbol device = SymbolTable.FindDevice(driverId);
+            if (device == null)
+                throw new ArgumentException("The symbol table has no device of the driver '" + driverId + "'.", "driverId");
+            var plugIn = m_Runtime.LoadPlugIn(plugInDescription) as IInitEditorPlugIn;
+            if (plugIn == null)
+                throw new ArgumentException("'" + plugInDescription + "' is not an instrument-method editor plug-in.", "plugInDescription");
+            var properties = new HostEditorPlugIn(driverId, device, EditMethod.Root);
+            plugIn.Initialize(properties);
+            plugIn.EndInitialize();
+            m_PlugIns.Add(properties);
+            return properties;
+        }
+
+        public IEnumerable<HostDeviceModel> DeviceModels { get { return m_PlugIns.SelectMany(p => p.DeviceModels.Cast<HostDeviceModel>()); } }
+
+        /// <summary>The visible pages of the device views, in the order of the views.</summary>
+        public IEnumerable<HostPage> EditorPages
+        {
+            get
+            {
+                return DeviceModels.SelectMany(m => m.EditorDeviceViews.Cast<HostEditorDeviceView>())
+                    .OrderBy(v => v.Order)
+                    .SelectMany(v => v.Pages.Cast<HostPage>())
+                    .Where(p => p.Visible);
+            }
+        }
+
+        /// <summary>The visible wizard pages in wizard order.</summary>
+        public IEnumerable<HostPage> WizardPages
+        {
+            get
+            {
+                return DeviceModels.SelectMany(m => m.WizardPages.Cast<HostPage>())
+                    .Where(p => p.Visible)
+                    .OrderBy(p => p.WizardPageOrder);
+            }
+        }
+
+        public void OpenSession()
+        {
+            EditMethod.SessionEnter();
+            foreach (var component in EditMethod.Root.DepthFirst())
+                component.RaiseSessionEnter();
+        }
+
+        /// <summary>Closes the device view session; in wizard mode this is the wizard's Finish.</summary>
+        public void CloseSession()
+        {
+            foreach (var component in EditMethod.Root.DepthFirst())
+                component.RaiseSessionLeave();
+            EditMethod.SessionLeave();
+        }
+
+        public void ShowPage(HostPage page)
+        {
+            page.Initialize();
+            page.Component.RaisePageEnter(Context);
+        }
+
+        /// <summary>Validates and leaves the page; returns the failure message (and leaves nothing) if a validator fails.</summary>
+        public string LeavePage(HostPage page)
+        {
+            var args = new PageValidationArgs(Context);
+            page.Component.RaisePageValidation(args);
+            if (args.Failed)
+                return string.IsNullOrEmpty(args.ErrorMessage) ? "The page holds an invalid value." : args.ErrorMessage;
+            page.Component.RaisePageLeave(Context);
+            return null;
+        }
+
+        private Ddk.PageEventContext Context
+        {
+            get { return EditMethod.Mode == EditMode.Wizard ? Ddk.PageEventContext.Wizard : Ddk.PageEventContext.Page; }
+        }
+
+        /// <summary>Validates the method; saves it unless an error forbids saving. Returns the messages.</summary>
+        public MethodValidationEventArgs Save()
+        {
+            MethodValidationEventArgs result = EditMethod.Validate();
+            bool hasErrors = result.Messages.Any(m => m.Severity == Severity.Error);
+            if (!hasErrors || result.AllowSavingMethodWithErrors)
+                EditMethod.Save();
+            return result;
+        }
+
+        /// <summary>The method as text: each stage, its time steps and their steps.</summary>
+        public string PrintMethod()
+        {
+            var text = new StringBuilder();
+            text.AppendLine("Instrument method" + (Method.Modified ? " (modified)" : string.Empty));
+            foreach (var stage in Method.Stages)
+            {
+                text.AppendLine("Stage " + stage.Definition.Name + " (" + stage.Definition.DisplayName + ")");
+                foreach (var timeStep in stage.TimeSteps)
+                {
+                    text.AppendLine("  " + (timeStep.Time.IsInitial ? "Initial" : timeStep.Time + " min"));
+                    foreach (var step in timeStep.Children.OfType<SymbolStepNode>())
+                        text.AppendLine("    " + step.Text);
+                }
+            }
+            return text.ToString();
+        }
+    }
+}

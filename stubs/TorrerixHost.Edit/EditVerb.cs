@@ -1,0 +1,195 @@
+// Stand-in for the Torrerix instrument-method editor ("TorrerixHost edit"): opens a method for the
+// driver of an editor plug-in the way the editor does (017's EditorRuntime, Initialize, LoadPlugIn,
+// the plug-in's Initialize), shows its device views and pages or its wizard, and prints the method
+// when it is saved.
+//
+//   edit <plug-in assembly> <symbols.xml> [--driver ID] [--wizard | --create] [--batch]
+//        [--set Path=Value]... [--select-injector N|none] [--inactive] [--screenshot file.png]
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using Mivotor.Torrerix.DDK.V2.InstrumentMethodEditor.Components;
+using Mivotor.Torrerix.DDK.V2.InstrumentMethodEditor.Implementation;
+using Mivotor.Torrerix.InstrumentMethod.Host;
+using Mivotor.Torrerix.InstrumentMethod.Interfaces;
+
+namespace TorrerixHost
+{
+    public static class EditVerb
+    {
+        private const string Usage = "usage: TorrerixHost edit <plug-in assembly> <symbols.xml> [--driver ID] [--wizard|--create] [--batch] [--set Path=Value]... [--select-injector N|none] [--inactive] [--screenshot file.png]";
+
+        public static int Run(string[] args)
+        {
+            if (args.Length < 2)
+            {
+                Console.Error.WriteLine(Usage);
+                return 2;
+            }
+            var options = new Options(args.Skip(2).ToArray());
+            if (options.Error != null)
+            {
+                Console.Error.WriteLine(options.Error);
+                Console.Error.WriteLine(Usage);
+                return 2;
+            }
+            try
+            {
+                HostSymbolTable symbols = HostSymbolTable.Load(args[1]);
+                Assembly assembly = Assembly.LoadFrom(args[0]);
+                Type plugInType;
+                string driverId;
+                if (!FindPlugIn(assembly, symbols, options.DriverId, out plugInType, out driverId))
+                {
+                    Console.Error.WriteLine("No editor plug-in of {0} serves a driver of {1}.", args[0], args[1]);
+                    return 1;
+                }
+                var session = new EditorSession(new EditorRuntime(), symbols, options.Mode);
+                session.LoadPlugIn(plugInType.FullName + ", " + assembly.Location, driverId);
+                Console.WriteLine("Loaded {0} for driver {1} ({2} device model(s), {3} page(s), {4} wizard page(s)).",
+                    plugInType.FullName, driverId, session.DeviceModels.Count(), session.EditorPages.Count(), session.WizardPages.Count());
+                if (options.InjectorIndex.HasValue)
+                    session.System.Injectors.Injectors.Select(options.InjectorIndex.Value, Mivotor.Torrerix.DDK.V2.InstrumentMethodEditor.DeviceSelectionChangeContext.UserSelection);
+                if (options.Inactive)
+                    foreach (var model in session.DeviceModels)
+                        ((HostComponent)model.Component).SetActive(false, true);
+                if (options.Batch)
+                    return RunBatch(session, options);
+                Application.EnableVisualStyles();
+                using (var window = new EditorWindow(session, options.Screenshot))
+                    Application.Run(window);
+                return 0;
+            }
+            catch (Exception ex)
+            {
+                Console.Error.WriteLine("edit: " + ex);
+                return 1;
+            }
+        }
+
+        /// <summary>The plug-in class: marked with a DriverID the symbol table has a device for.</summary>
+        private static bool FindPlugIn(Assembly assembly, HostSymbolTable symbols, string wantedDriverId, out Type plugInType, out string driverId)
+        {
+            foreach (Type type in assembly.GetTypes().Where(t => t.IsClass && !t.IsAbstract))
+            {
+                if (!typeof(Mivotor.Torrerix.DDK.V2.InstrumentMethodEditor.IInitEditorPlugIn).IsAssignableFrom(type))
+                    continue;
+                foreach (var attribute in type.GetCustomAttributes(typeof(Mivotor.Torrerix.DDK.V2.Driver.DriverIDAttribute), false).Cast<Mivotor.Torrerix.DDK.V2.Driver.DriverIDAttribute>())
+                {
+                    if ((wantedDriverId == null || wantedDriverId == attribute.DriverID) && symbols.FindDevice(attribute.DriverID) != null)
+                    {
+                        plugInType = type;
+                        driverId = attribute.DriverID;
+                        return true;
+                    }
+                }
+            }
+            plugInType = null;
+            driverId = null;
+            return false;
+        }
+
+        /// <summary>Without a window: visits every page (entering the values given by --set), finishes, saves and prints.</summary>
+        private static int RunBatch(EditorSession session, Options options)
+        {
+            bool wizard = options.Mode == EditMode.Wizard;
+            session.OpenSession();
+            var pending = options.Values.ToDictionary(v => v.Key, v => v.Value);
+            foreach (HostPage page in (wizard ? session.WizardPages : session.EditorPages).ToList())
+            {
+                session.ShowPage(page);
+                Console.WriteLine("Page {0}", page);
+                foreach (var entry in pending.ToList())
+                    if (EnterValue(page.Control, entry.Key, entry.Value))
+                        pending.Remove(entry.Key);
+                string error = session.LeavePage(page);
+                if (error != null)
+                {
+                    Console.WriteLine("Page {0} refused: {1}", page, error);
+                    session.CloseSession();
+                    return 1;
+                }
+            }
+            foreach (var entry in pending)
+                Console.WriteLine("No control on the pages edits {0}.", entry.Key);
+            session.CloseSession();
+            if (wizard)
+                Console.WriteLine("Wizard finished.");
+            var result = session.Save();
+            foreach (var message in result.Messages)
+                Console.WriteLine("{0}: {1} {2}", message.Severity, message.DeviceName, message.Message);
+            Console.Write(session.PrintMethod());
+            return pending.Count == 0 ? 0 : 1;
+        }
+
+        /// <summary>Types the value into the control of the page bound to the symbol path.</summary>
+        internal static bool EnterValue(Control parent, string symbolPath, string value)
+        {
+            foreach (Control control in parent.Controls)
+            {
+                var textBox = control as PropertyStepTextBox;
+                var checkBox = control as PropertyStepCheckBox;
+                if (textBox != null && textBox.SymbolPath == symbolPath)
+                {
+                    textBox.Text = value;
+                    return true;
+                }
+                if (checkBox != null && checkBox.SymbolPath == symbolPath)
+                {
+                    checkBox.CheckState = value == "1" || string.Equals(value, "on", StringComparison.OrdinalIgnoreCase) ? CheckState.Checked : CheckState.Unchecked;
+                    return true;
+                }
+                if (EnterValue(control, symbolPath, value))
+                    return true;
+            }
+            return false;
+        }
+
+        private class Options
+        {
+            public Options(string[] args)
+            {
+                Values = new List<KeyValuePair<string, string>>();
+                Mode = EditMode.StandardMode;
+                for (int i = 0; i < args.Length; i++)
+                {
+                    string arg = args[i];
+                    string next = i + 1 < args.Length ? args[i + 1] : null;
+                    switch (arg)
+                    {
+                        case "--wizard": Mode = EditMode.Wizard; break;
+                        case "--create": Mode = EditMode.Create; break;
+                        case "--batch": Batch = true; break;
+                        case "--inactive": Inactive = true; break;
+                        case "--driver": DriverId = next; i++; break;
+                        case "--screenshot": Screenshot = next; i++; break;
+                        case "--select-injector":
+                            InjectorIndex = next == "none" ? -1 : int.Parse(next ?? "0");
+                            i++;
+                            break;
+                        case "--set":
+                            int equals = next == null ? -1 : next.IndexOf('=');
+                            if (equals < 1)
+                                Error = "--set needs Path=Value";
+                            else
+                                Values.Add(new KeyValuePair<string, string>(next.Substring(0, equals), next.Substring(equals + 1)));
+                            i++;
+                            break;
+                        default: Error = "unknown option " + arg; break;
+                    }
+                }
+            }
+
+            public EditMode Mode { get; private set; }
+            public bool Batch { get; private set; }
+            public bool Inactive { get; private set; }
+            public string DriverId { get; private set; }
+            public string Screenshot { get; private set; }
+            public int? InjectorIndex { get; private set; }
+            public List<KeyValuePair<string, string>> Values { get; private set; }
+            public string Error { get; private set; }
+        }
+    }
+}
