@@ -184,7 +184,7 @@ namespace Brimerel.Torrerix.Sii.Implementation
 				((IDataItem)sequence).Delete();
 				((IDisposable)sequence).Dispose();
 				m_InjectionList.SdkInstrument = null;
-				m_InjectionList.Clear(clearInjections: false);
+				m_InjectionList.Clear(checkReadonly: false);
 				m_InjectionList.SdkInstrument = m_SdkInstrument;
 				m_MethodCache.Clear();
 				// The emergency method is kept only as serialized bytes under a fixed name and
@@ -310,7 +310,7 @@ namespace Brimerel.Torrerix.Sii.Implementation
 					m_CurrentInjection = null;
 				}
 				m_InjectionList.SdkInstrument = null;
-				m_InjectionList.Clear(clearInjections: false);
+				m_InjectionList.Clear(checkReadonly: false);
 				m_MethodCache.Clear();
 				m_InjectionList.IsReadOnly = true;
 				InjectionsState = InjectionCollectionState.Idle;
@@ -1552,7 +1552,7 @@ namespace Brimerel.Torrerix.Sii.Implementation
 							{
 								dictionary[item2.ChannelName] = new List<ISiiSignal3DDataPackage>();
 							}
-							SiiSignalState siiSignalState = item3.State;
+							SiiSignalState siiSignalState = (SiiSignalState)item3.State;
 							if (siiSignalState == SiiSignalState.Finished)
 							{
 								// A signal reported Finished before all of its spectra were

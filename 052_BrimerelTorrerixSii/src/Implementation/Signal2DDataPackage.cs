@@ -32,7 +32,7 @@ namespace Brimerel.Torrerix.Sii.Implementation
         {
             SignalUnit = signalData.SignalUnit;
             TimeUnit = signalData.TimeUnit;
-            State = signalData.State;
+            State = (SiiSignalState)signalData.State;
             ErrorMessage = signalData.ErrorMessage;
 
             // Null values or times add no points, but units, state and error message are still

@@ -350,7 +350,7 @@ namespace Brimerel.Torrerix.Sii.Implementation
         /// Example: snapshot {A=1,B=2} and online {A=1,B=3,C=4} give {B=3,C=4}. Removed keys are
         /// not reported.
         /// </summary>
-        private SiiMessage GetPropertyValues(SiiMessage requestMessage, Instrument sdkInstrument)
+        private SiiMessage GetPropertyValues(SiiMessage requestMessage, Sdk.Instruments.Instrument sdkInstrument)
         {
             try
             {
@@ -394,18 +394,18 @@ namespace Brimerel.Torrerix.Sii.Implementation
             }
         }
 
-        private Instrument GetSdkInstrument(Uri instrumentUri)
+        private Sdk.Instruments.Instrument GetSdkInstrument(Uri instrumentUri)
         {
             // The first instrument whose ApplicationUri matches is used. An entry that is not an
             // Instrument yields null.
-            return CmSdk.GetInstrumentAccess().Instruments.Where(item => UriHelper.IsUriMatch(item.ApplicationUri, instrumentUri)).FirstOrDefault() as Instrument;
+            return CmSdk.GetInstrumentAccess().Instruments.Where(item => UriHelper.IsUriMatch(item.ApplicationUri, instrumentUri)).FirstOrDefault() as Sdk.Instruments.Instrument;
         }
 
         private IWcfInstrument GetWcfInstrument(Uri instrumentUri)
         {
             IWcfInstrument result = null;
 
-            var sdkInstrument = CmSdk.GetInstrumentAccess().Instruments.Where(item => UriHelper.IsUriMatch(item.ApplicationUri, instrumentUri)).FirstOrDefault() as Instrument;
+            var sdkInstrument = CmSdk.GetInstrumentAccess().Instruments.Where(item => UriHelper.IsUriMatch(item.ApplicationUri, instrumentUri)).FirstOrDefault() as Sdk.Instruments.Instrument;
             if (sdkInstrument != null)
             {
                 result = sdkInstrument.WcfInstrument;

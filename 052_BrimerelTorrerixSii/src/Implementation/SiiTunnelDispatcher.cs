@@ -5,6 +5,7 @@ using Mivotor.Torrerix.Instruments.Client;
 using Mivotor.Common.Utilities;
 using log4net;
 using Brimerel.Torrerix.Sii.Interfaces;
+using ISiiTunnel = Mivotor.Torrerix.Common.Sii.Tunneling.ISiiTunnel;
 
 namespace Brimerel.Torrerix.Sii.Implementation
 {

@@ -5,6 +5,7 @@ namespace Brimerel.Torrerix.Sii.Interfaces
         /// <summary>
         /// Each Smart X and diagnostic operation has its own Running and Finished value.
         /// </summary>
+        Unknown = -1,
         Idle = 0,
         Created = 1,
         Running = 2,

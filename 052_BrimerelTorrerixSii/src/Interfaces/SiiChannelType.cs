@@ -8,5 +8,7 @@ namespace Brimerel.Torrerix.Sii.Interfaces
         Unknown = -1,
         Evaluation = 0,
         Diagnostic = 1,
+        Counts = 2,
+        Absorbance = 3,
     }
 }
