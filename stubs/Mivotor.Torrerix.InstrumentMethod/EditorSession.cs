@@ -103,11 +103,17 @@ namespace Mivotor.Torrerix.InstrumentMethod.Host
         /// <summary>Validates and leaves the page; returns the failure message (and leaves nothing) if a validator fails.</summary>
         public string LeavePage(HostPage page)
         {
-            var args = new PageValidationArgs(Context);
+            return LeavePage(page, Context);
+        }
+
+        /// <summary>Validates and leaves the page in the context the editor names (ExitPage: the user leaves the editor).</summary>
+        public string LeavePage(HostPage page, Ddk.PageEventContext context)
+        {
+            var args = new PageValidationArgs(context);
             page.Component.RaisePageValidation(args);
             if (args.Failed)
                 return string.IsNullOrEmpty(args.ErrorMessage) ? "The page holds an invalid value." : args.ErrorMessage;
-            page.Component.RaisePageLeave(Context);
+            page.Component.RaisePageLeave(context);
             return null;
         }
 
@@ -138,7 +144,7 @@ namespace Mivotor.Torrerix.InstrumentMethod.Host
                 {
                     text.AppendLine("  " + (timeStep.Time.IsInitial ? "Initial" : timeStep.Time + " min"));
                     foreach (var step in timeStep.Children.OfType<SymbolStepNode>())
-                        text.AppendLine("    " + step.Text);
+                        text.AppendLine("    " + step.Text + (step.Link == null ? string.Empty : " (linked" + (step.Link.Position == Ddk.StepLinkPosition.Collapsed ? ", collapsed)" : ")")));
                 }
             }
             return text.ToString();

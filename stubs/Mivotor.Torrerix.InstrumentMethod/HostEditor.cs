@@ -54,6 +54,15 @@ namespace Mivotor.Torrerix.InstrumentMethod.Host
         public IEditorComponent Parent { get; private set; }
         public bool? IsActive { get { return m_IsActive; } }
 
+        /// <summary>The method the component edits: the root component's, set by the edit method.</summary>
+        public HostEditMethod EditMethod
+        {
+            get { return m_EditMethod ?? (Parent as HostComponent)?.EditMethod; }
+            internal set { m_EditMethod = value; }
+        }
+
+        private HostEditMethod m_EditMethod;
+
         public bool? Enabled
         {
             get { return m_Enabled; }
@@ -333,6 +342,19 @@ namespace Mivotor.Torrerix.InstrumentMethod.Host
         public Ddk.StepLinkPosition Position { get; private set; }
         public event EventHandler NodeConnected;
         public event EventHandler NodeDisconnecting;
+
+        /// <summary>Connects the link to a new step of the symbol in the first time step of the stage (created
+        /// if missing): appended for AfterFirstTimeOnSeparationMethodStage, else at the start.</summary>
+        internal void Connect(HostMethod method, ISymbol symbol, string stageName)
+        {
+            var stage = (StageNode)method.GetStage(stageName, true, SyntaxNodeEditContext.None);
+            var timeStep = stage.TimeSteps.First();
+            var node = (SymbolStepNode)method.CreateSymbolStep(symbol);
+            node.Link = this;
+            timeStep.Children.InsertAt(Position == Ddk.StepLinkPosition.AfterFirstTimeOnSeparationMethodStage ? timeStep.Children.Count : 0, node);
+            ConnectedNode = node;
+            NodeConnected?.Invoke(this, EventArgs.Empty);
+        }
     }
 
     /// <summary>The method being edited in one editor session.</summary>
@@ -344,7 +366,7 @@ namespace Mivotor.Torrerix.InstrumentMethod.Host
             HostMethod = method;
             SymbolTable = symbolTable;
             Mode = mode;
-            Root = new HostComponent(null, symbolTable, "Root", null);
+            Root = new HostComponent(null, symbolTable, "Root", null) { EditMethod = this };
             RuntimeEditor = new HostRuntimeEditor(method);
             PlugInDataBlocks = new HostPlugInDataBlocks();
             PlugInBlobData = new HostPlugInBlobData();
@@ -400,7 +422,9 @@ namespace Mivotor.Torrerix.InstrumentMethod.Host
 
         public ISymbolStepNodeLink CreateStepLink(ISymbol symbol, IEditorComponent component, string stageName, Ddk.StepLinkPosition position, string identifier)
         {
-            return new HostStepLink((HostComponent)component, position);
+            var link = new HostStepLink((HostComponent)component, position);
+            link.Connect(HostMethod, symbol, stageName);
+            return link;
         }
 
         /// <summary>Asks the plug-ins to validate the method; the messages and the saving permission come back.</summary>

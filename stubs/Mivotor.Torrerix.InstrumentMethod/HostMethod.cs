@@ -170,6 +170,11 @@ namespace Mivotor.Torrerix.InstrumentMethod.Host
 
         public ITimeStepNode GetOrCreateTimeStepNode(MethodTime time, bool relative, SyntaxNodeEditContext editContext)
         {
+            // A stage without a time table holds one time step, whatever the time; a relative time counts from the stage's start.
+            if (!Definition.IsTimeTableSection && TimeSteps.Any())
+                return TimeSteps.First();
+            if (relative && Definition.IsTimeTableSection && !m_Time.IsInitial)
+                time = m_Time + time;
             var existing = TimeSteps.FirstOrDefault(t => t.Time == time);
             if (existing != null)
                 return existing;
@@ -398,6 +403,8 @@ namespace Mivotor.Torrerix.InstrumentMethod.Host
 
         public ISymbol Symbol { get; private set; }
         public IStepData StepData { get; private set; }
+        /// <summary>The step link a plug-in made for the step, if any.</summary>
+        public HostStepLink Link { get; internal set; }
 
         /// <summary>The step as the method script shows it, e.g. "Sampler.SyringeDelay = 2.0 s".</summary>
         public abstract string Text { get; }
@@ -577,15 +584,29 @@ namespace Mivotor.Torrerix.InstrumentMethod.Host
         {
             StageSequenceDefinition = new StageSequenceDefinition(new[]
             {
-                new StageDefinition("Initial", "Initial Conditions", 1, false),
-                new StageDefinition("Equilibration", "Equilibration", 2, true),
-                new StageDefinition("Separation", "Run", 3, true),
-                new StageDefinition("Gradient", "Gradient", 4, true),
-                new StageDefinition("Detection", "Detection", 5, true),
-                new StageDefinition("Cleanup", "Cleanup", 6, true),
+                new StageDefinition("Startup", "Startup", 2, false),
+                new StageDefinition("StandbyInitial", "Standby Initial Conditions", 5, false),
+                new StageDefinition("Initial", "Initial Conditions", 10, false),
+                new StageDefinition("Prepare", "Preparation", 12, false),
+                new StageDefinition("PreRun", "Pre-Run", 16, true),
+                new StageDefinition("Equilibration", "Equilibration", 20, true),
+                new StageDefinition("DetectorInitial", "Detector Initial Conditions", 22, false),
+                new StageDefinition("EventAndEfc", "Events and Flow Control", 25, false),
+                new StageDefinition("BeginRun", "Begin of Run", 28, false),
+                new StageDefinition("Separation", "Run", 30, true),
+                new StageDefinition("Gradient", "Gradient", 40, true),
+                new StageDefinition("Detection", "Detection", 50, true),
+                new StageDefinition("PostRun", "Post-Run", 55, true),
+                new StageDefinition("Cleanup", "Cleanup", 60, true),
             }, "Separation");
             MethodData = new MethodDataBlocks();
             ConstraintVerifier = new RuleVerifier();
+        }
+
+        /// <summary>A method with its own stage sequence (a Smart Startup, Shutdown or Standby method).</summary>
+        public HostMethod(StageSequenceDefinition stageSequence) : this()
+        {
+            StageSequenceDefinition = stageSequence;
         }
 
         internal override HostMethod Method { get { return this; } }

@@ -132,7 +132,7 @@ namespace Mivotor.Torrerix.InstrumentMethod.Host
                 case "Command": return new HostCommand(this, parent, e);
                 case "NumericParameter": return new HostNumericParameter(this, parent, e, NumericTypeOf(e));
                 case "StringParameter": return new HostStringParameter(this, parent, e, StringTypeOf(e));
-                case "Channel": return new HostSymbol(this, parent, e, SymbolKind.Channel);
+                case "Channel": return new HostSymbol(this, parent, e, e.GetAttribute("Virtual") == "true" ? SymbolKind.VirtualChannel : SymbolKind.Channel);
                 case "Unit": return new HostSymbol(this, parent, e, SymbolKind.Unit);
                 default: return null; // Value elements of a type
             }
@@ -209,12 +209,28 @@ namespace Mivotor.Torrerix.InstrumentMethod.Host
     {
         internal HostNumericProperty(HostSymbolTable table, HostSymbol parent, XmlElement element, IType type)
             : base(table, parent, element, SymbolKind.NumericProperty, type) { }
+
+        /// <summary>The current value: the element's Value attribute (a number or the name of a value).</summary>
+        public double? Value
+        {
+            get
+            {
+                string text = Element.GetAttribute("Value");
+                if (text.Length == 0)
+                    return null;
+                var named = ((ITypeNumeric)DataType).DiscreteValues.Where(v => v.Key == text).ToList();
+                return named.Count > 0 ? named[0].Value : double.Parse(text, CultureInfo.InvariantCulture);
+            }
+        }
     }
 
     public class HostStringProperty : HostProperty, IStringProperty
     {
         internal HostStringProperty(HostSymbolTable table, HostSymbol parent, XmlElement element, IType type)
             : base(table, parent, element, SymbolKind.StringProperty, type) { }
+
+        /// <summary>The value published by the driver: the element's Value attribute.</summary>
+        public string Value { get { return Element.HasAttribute("Value") ? Element.GetAttribute("Value") : null; } }
     }
 
     public class HostNumericParameter : HostParameter, INumericParameter

@@ -113,14 +113,29 @@ namespace Mivotor.Torrerix.InstrumentMethod.Host
         public bool InitialActivated { get; set; }
         public event EventHandler OnChannelEditorCreated;
 
-        public IChannelEditor CreateChannelEditor(IEditorComponent component) { throw new NotSupportedException("Channel editors are not part of the method editor stand-in yet."); }
-        public IChannelEditor GetChannelEditor() { return null; }
+        private HostChannelEditor m_Editor;
+
+        /// <summary>The editor of the channel's activation and acquisition times in the method of the component.</summary>
+        public IChannelEditor CreateChannelEditor(IEditorComponent component)
+        {
+            m_Editor = new HostChannelEditor(this, (HostComponent)component);
+            OnChannelEditorCreated?.Invoke(this, EventArgs.Empty);
+            return m_Editor;
+        }
+
+        public IChannelEditor GetChannelEditor() { return m_Editor; }
+
+        /// <summary>A channel symbol's own acquisition commands (AcqOn, AcqOff), as its driver publishes them.</summary>
+        internal static HostChannelDescription OfChannel(ISymbol symbol)
+        {
+            return new HostChannelDescription(symbol, symbol.Child("AcqOn") as ICommand, symbol.Child("AcqOff") as ICommand);
+        }
     }
 
     public class HostChannelCollection : SynchronizableCollection<IChannelDescription>, IChannelCollection
     {
         public IChannelDescription CreateChannelDescription(ISymbol symbol, ICommand on, ICommand off) { return new HostChannelDescription(symbol, on, off); }
-        public IChannelDescription CreateChannelDescription(ISymbol symbol) { return new HostChannelDescription(symbol, null, null); }
+        public IChannelDescription CreateChannelDescription(ISymbol symbol) { return HostChannelDescription.OfChannel(symbol); }
     }
 
     public class HostDetector : IDetector
@@ -136,7 +151,8 @@ namespace Mivotor.Torrerix.InstrumentMethod.Host
         public IDcrCalculator DcrCalculator { get; set; }
         public event EventHandler SelectedChanged;
         public event EventHandler<DetectorSelectionChangedArgs> OnApplyDetectorSelection;
-        private bool m_Selected;
+        // A detector of the instrument is used by the method until the user deselects it.
+        private bool m_Selected = true;
 
         public bool Selected
         {
@@ -147,7 +163,17 @@ namespace Mivotor.Torrerix.InstrumentMethod.Host
 
     public class HostDetectorCollection : SynchronizableCollection<IDetector>, IDetectorCollection
     {
-        public IDetector CreateDetector(ISymbol symbol) { return new HostDetector(symbol); }
+        private readonly List<HostDetector> m_Created = new List<HostDetector>();
+
+        /// <summary>Every detector a plug-in registered, also one kept out of the collection (registered for the wizard only).</summary>
+        public IEnumerable<HostDetector> Created { get { return m_Created; } }
+
+        public IDetector CreateDetector(ISymbol symbol)
+        {
+            var detector = new HostDetector(symbol);
+            m_Created.Add(detector);
+            return detector;
+        }
     }
 
     public class HostAuxiliaryChannel : IAuxiliaryChannel
@@ -164,7 +190,7 @@ namespace Mivotor.Torrerix.InstrumentMethod.Host
 
     public class HostAuxiliaryChannelCollection : SynchronizableCollection<IAuxiliaryChannel>, IAuxiliaryChannelCollection
     {
-        public IAuxiliaryChannel CreateChannel(ISymbol symbol, IEditorComponent component) { return new HostAuxiliaryChannel(new HostChannelDescription(symbol, null, null), component); }
+        public IAuxiliaryChannel CreateChannel(ISymbol symbol, IEditorComponent component) { return new HostAuxiliaryChannel(HostChannelDescription.OfChannel(symbol), component); }
     }
 
     public class HostDataAcquisition : IDataAcquisition
@@ -178,7 +204,7 @@ namespace Mivotor.Torrerix.InstrumentMethod.Host
         public IDetectorCollection Detectors { get; private set; }
         public IAuxiliaryChannelCollection Channels { get; private set; }
         public IChannelDescription CreateChannelDescription(ISymbol symbol, ICommand on, ICommand off) { return new HostChannelDescription(symbol, on, off); }
-        public IChannelDescription CreateChannelDescription(ISymbol symbol) { return new HostChannelDescription(symbol, null, null); }
+        public IChannelDescription CreateChannelDescription(ISymbol symbol) { return HostChannelDescription.OfChannel(symbol); }
     }
 
     public class HostPumpDescriptionCollection : SynchronizableCollection<IPumpDescription>, IPumpDescriptionCollection { }

@@ -3,7 +3,7 @@
 // the plug-in's Initialize), shows its device views and pages or its wizard, and prints the method
 // when it is saved.
 //
-//   edit <plug-in assembly> <symbols.xml> [--driver ID] [--wizard | --create] [--batch]
+//   edit <plug-in assembly> <symbols.xml> [--driver ID] [--wizard] [--create] [--batch]
 //        [--set Path=Value]... [--select-injector N|none] [--inactive] [--screenshot file.png]
 using System;
 using System.Collections.Generic;
@@ -19,7 +19,7 @@ namespace TorrerixHost
 {
     public static class EditVerb
     {
-        private const string Usage = "usage: TorrerixHost edit <plug-in assembly> <symbols.xml> [--driver ID] [--wizard|--create] [--batch] [--set Path=Value]... [--select-injector N|none] [--inactive] [--screenshot file.png]";
+        private const string Usage = "usage: TorrerixHost edit <plug-in assembly> <symbols.xml> [--driver ID] [--wizard] [--create] [--batch] [--set Path=Value]... [--select-injector N|none] [--inactive] [--screenshot file.png]";
 
         public static int Run(string[] args)
         {
@@ -58,7 +58,7 @@ namespace TorrerixHost
                 if (options.Batch)
                     return RunBatch(session, options);
                 Application.EnableVisualStyles();
-                using (var window = new EditorWindow(session, options.Screenshot))
+                using (var window = new EditorWindow(session, options.Screenshot, options.Wizard))
                     Application.Run(window);
                 return 0;
             }
@@ -94,7 +94,7 @@ namespace TorrerixHost
         /// <summary>Without a window: visits every page (entering the values given by --set), finishes, saves and prints.</summary>
         private static int RunBatch(EditorSession session, Options options)
         {
-            bool wizard = options.Mode == EditMode.Wizard;
+            bool wizard = options.Wizard;
             session.OpenSession();
             var pending = options.Values.ToDictionary(v => v.Key, v => v.Value);
             foreach (HostPage page in (wizard ? session.WizardPages : session.EditorPages).ToList())
@@ -141,6 +141,12 @@ namespace TorrerixHost
                     checkBox.CheckState = value == "1" || string.Equals(value, "on", StringComparison.OrdinalIgnoreCase) ? CheckState.Checked : CheckState.Unchecked;
                     return true;
                 }
+                var comboBox = control as PropertyStepComboBox;
+                if (comboBox != null && comboBox.SymbolPath == symbolPath)
+                {
+                    comboBox.Text = value;
+                    return true;
+                }
                 if (EnterValue(control, symbolPath, value))
                     return true;
             }
@@ -159,7 +165,8 @@ namespace TorrerixHost
                     string next = i + 1 < args.Length ? args[i + 1] : null;
                     switch (arg)
                     {
-                        case "--wizard": Mode = EditMode.Wizard; break;
+                        // --wizard shows the wizard; with --create the wizard creates a new method (Create mode).
+                        case "--wizard": Wizard = true; if (Mode == EditMode.StandardMode) Mode = EditMode.Wizard; break;
                         case "--create": Mode = EditMode.Create; break;
                         case "--batch": Batch = true; break;
                         case "--inactive": Inactive = true; break;
@@ -183,6 +190,7 @@ namespace TorrerixHost
             }
 
             public EditMode Mode { get; private set; }
+            public bool Wizard { get; private set; }
             public bool Batch { get; private set; }
             public bool Inactive { get; private set; }
             public string DriverId { get; private set; }

@@ -25,12 +25,14 @@ namespace TorrerixHost
         private readonly ComboBox m_Injector = new ComboBox { DropDownStyle = ComboBoxStyle.DropDownList, Width = 220 };
         private HostPage m_Current;
         private bool m_Changing;
+        private FlowLayoutPanel m_Top;
+        private readonly System.Collections.Generic.List<HostDetector> m_DetectorsShown = new System.Collections.Generic.List<HostDetector>();
 
-        public EditorWindow(EditorSession session, string screenshot)
+        public EditorWindow(EditorSession session, string screenshot, bool wizard = false)
         {
             m_Session = session;
             m_Screenshot = screenshot;
-            m_Wizard = session.EditMethod.Mode == EditMode.Wizard;
+            m_Wizard = wizard || session.EditMethod.Mode == EditMode.Wizard;
             Text = m_Wizard ? "Instrument Method Wizard" : "Instrument Method Editor";
             Size = new Size(760, 520);
             StartPosition = FormStartPosition.CenterScreen;
@@ -43,6 +45,9 @@ namespace TorrerixHost
                 m_Injector.Items.Add(injector.ToString());
             m_Injector.SelectedIndex = session.System.Injectors.Injectors.SelectedInjectorIndex + 1;
             m_Injector.SelectedIndexChanged += OnInjectorChanged;
+            top.WrapContents = false;
+            m_Top = top;
+            AddDetectorBoxes();
 
             var buttons = new FlowLayoutPanel { Dock = DockStyle.Bottom, Height = 40, FlowDirection = FlowDirection.RightToLeft, Padding = new Padding(6) };
             if (m_Wizard)
@@ -69,6 +74,18 @@ namespace TorrerixHost
 
             FillTree();
             m_Tree.BeforeSelect += OnBeforeSelect;
+        }
+
+        /// <summary>One box per detector the plug-ins registered (also on page initialisation): the user selects the detectors the method uses.</summary>
+        private void AddDetectorBoxes()
+        {
+            foreach (var detector in ((HostDetectorCollection)m_Session.System.DataAcquisition.Detectors).Created.Except(m_DetectorsShown).ToList())
+            {
+                var box = new CheckBox { Text = "Use detector " + detector.Symbol.Name, Checked = detector.Selected, AutoSize = true, Margin = new Padding(12, 4, 0, 0) };
+                box.CheckedChanged += (s, e) => { detector.Selected = box.Checked; RefreshTree(); };
+                m_Top.Controls.Add(box);
+                m_DetectorsShown.Add(detector);
+            }
         }
 
         private static Button Button(string text, EventHandler click)
@@ -149,11 +166,11 @@ namespace TorrerixHost
             Show(page);
         }
 
-        private bool LeaveCurrent()
+        private bool LeaveCurrent(Ddk.PageEventContext? context = null)
         {
             if (m_Current == null)
                 return true;
-            string error = m_Session.LeavePage(m_Current);
+            string error = context.HasValue ? m_Session.LeavePage(m_Current, context.Value) : m_Session.LeavePage(m_Current);
             m_Status.Text = error ?? string.Empty;
             return error == null;
         }
@@ -166,6 +183,7 @@ namespace TorrerixHost
             page.Control.Location = new Point(8, 8);
             m_PageHost.Controls.Add(page.Control);
             m_Session.ShowPage(page);
+            AddDetectorBoxes();
         }
 
         private void Move(int step)
@@ -188,7 +206,7 @@ namespace TorrerixHost
 
         private void Save()
         {
-            if (!m_Wizard && !LeaveCurrent())
+            if (!m_Wizard && !LeaveCurrent(Ddk.PageEventContext.ExitPage))
                 return;
             var result = m_Session.Save();
             m_Status.Text = string.Join(Environment.NewLine, result.Messages.Select(m => m.Severity + ": " + m.Message));
@@ -200,6 +218,12 @@ namespace TorrerixHost
         private void OnInjectorChanged(object sender, EventArgs e)
         {
             m_Session.System.Injectors.Injectors.Select(m_Injector.SelectedIndex - 1, Ddk.DeviceSelectionChangeContext.UserSelection);
+            RefreshTree();
+        }
+
+        /// <summary>Shows the pages visible now; the current page stays selected if it still shows.</summary>
+        private void RefreshTree()
+        {
             m_Changing = true;
             try
             {
@@ -226,7 +250,12 @@ namespace TorrerixHost
             if (m_Session.EditMethod.IsDeviceViewSessionOpen && m_Wizard)
                 m_Session.EditMethod.SessionLeave();
             else if (m_Session.EditMethod.IsDeviceViewSessionOpen)
+            {
+                // Leaving the editor leaves its page with ExitPage.
+                if (m_Current != null)
+                    m_Session.LeavePage(m_Current, Ddk.PageEventContext.ExitPage);
                 m_Session.CloseSession();
+            }
             base.OnFormClosed(e);
         }
     }

@@ -36,6 +36,11 @@ namespace Mivotor.Torrerix.DDK.V2.InstrumentMethodEditor.Components
 
         public Control Control { get; private set; }
         public IEditorComponent Component { get; private set; }
+        public IEditorComponent EditorComponent { get { return Component; } }
+
+        /// <summary>The property's value in the method as a symbol value: setting it checks and writes the step.</summary>
+        public Symbols.INumericSymbolValue SymbolValue { get { return m_SymbolValue ?? (m_SymbolValue = new ControllerSymbolValue(this)); } }
+        private ControllerSymbolValue m_SymbolValue;
         public INumericProperty Property { get; private set; }
         public bool IsBound { get { return Property != null; } }
 
@@ -56,6 +61,15 @@ namespace Mivotor.Torrerix.DDK.V2.InstrumentMethodEditor.Components
             Component = page.Component;
             ISymbol deviceSymbol = Component.Symbol;
             Property = (string.IsNullOrEmpty(symbolPath) ? deviceSymbol : deviceSymbol == null ? null : deviceSymbol.Child(symbolPath)) as INumericProperty;
+            Reload();
+        }
+
+        /// <summary>Binds to a property given by the plug-in (a controller made in code).</summary>
+        internal void Bind(IEditorComponent component, ISymbol property)
+        {
+            m_EditMethod = component.EditMethod;
+            Component = component;
+            Property = property as INumericProperty;
             Reload();
         }
 

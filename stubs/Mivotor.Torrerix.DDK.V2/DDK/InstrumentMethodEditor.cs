@@ -113,6 +113,7 @@ namespace Mivotor.Torrerix.DDK.V2.InstrumentMethodEditor
     /// <summary>The position of a device view among the editor's device views.</summary>
     public enum EditorViewOrder
     {
+        Earlier = -100,
         Default = 0,
         General = 100,
         Pump = 200,
@@ -122,12 +123,17 @@ namespace Mivotor.Torrerix.DDK.V2.InstrumentMethodEditor
         ColumnOven = 500,
         AlphabetK = 600,
         DetectorPage = 700,
+        TRI520Detector = 720,
+        Page7 = 770,
         AfterRS = 900,
+        Extra1 = 950,
     }
 
     /// <summary>The position of a plug-in page in the method wizard (between the host's system pages).</summary>
     public enum WizardPageOrder
     {
+        NewMethodCmdButton = 2800,
+        Start = 2900,
         Default = 3000,
         General = 3100,
         Pump = 3200,
@@ -136,6 +142,9 @@ namespace Mivotor.Torrerix.DDK.V2.InstrumentMethodEditor
         ColumnOven = 3500,
         AlphabetK = 3600,
         Detector = 3700,
+        Extra1 = 3950,
+        TRI520Detector = 3720,
+        Page7 = 3770,
     }
 
     /// <summary>The icons the editor shows for device models.</summary>
@@ -144,6 +153,7 @@ namespace Mivotor.Torrerix.DDK.V2.InstrumentMethodEditor
         public static Icon Sampler { get { return BlankIcon.Create(Color.SteelBlue); } }
         public static Icon Pump { get { return BlankIcon.Create(Color.SeaGreen); } }
         public static Icon GenericDetector { get { return BlankIcon.Create(Color.DarkOrange); } }
+        public static Icon UvDetector { get { return BlankIcon.Create(Color.MediumPurple); } }
         public static Icon ColumnCompartment { get { return BlankIcon.Create(Color.Firebrick); } }
     }
 
@@ -345,6 +355,14 @@ namespace Mivotor.Torrerix.DDK.V2.InstrumentMethodEditor
         Gradient = 4,
         Detection = 5,
         Cleanup = 6,
+        Startup = 10,
+        StandbyInitial = 11,
+        Prepare = 12,
+        EventAndEfc = 13,
+        BeginRun = 14,
+        PreRun = 7,
+        DetectorInitial = 8,
+        PostRun = 9,
     }
 
     public enum StepLinkPosition
@@ -353,6 +371,8 @@ namespace Mivotor.Torrerix.DDK.V2.InstrumentMethodEditor
         Beginning = 1,
         Before = 2,
         AfterFirstTimeOnSeparationMethodStage = 3,
+        /// <summary>At the start of the stage, shown collapsed in the method.</summary>
+        Collapsed = 4,
     }
 
     public interface IStageCollection : IEnumerable<IStage>
@@ -753,6 +773,8 @@ namespace Mivotor.Torrerix.DDK.V2.InstrumentMethodEditor
 
     public interface IChannelCollection : IEnumerable<IChannelDescription>
     {
+        int Count { get; }
+        IChannelDescription this[int index] { get; }
         IChannelDescription Add(ISymbol symbol, ICommand acquisitionOnCommand, ICommand acquisitionOffCommand);
         IChannelDescription Add(ISymbol deviceSymbol);
         void AddChannelsOfDevice(ISymbol deviceSymbol, AuditLevel minimumAuditLevel);

@@ -1,6 +1,7 @@
 // Stand-in for the DDK V2 Smart Startup/Shutdown API (namespace
 // Mivotor.Torrerix.DDK.V2.InstrumentMethodEditor.SmartX): declarations the editor implementation (017)
-// compiles against. They stay plain until a SmartX plug-in's job reaches them.
+// compiles against, with the stage sequences of the SmartX methods; the sampler components are in
+// SmartX/SamplerComponents.cs.
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -10,9 +11,16 @@ using HostSmartX = Mivotor.Torrerix.InstrumentMethod.Interfaces.SmartX;
 
 namespace Mivotor.Torrerix.DDK.V2.InstrumentMethodEditor
 {
+    /// <summary>The error a value or a plug-in puts on a value or a settings node (shown on its control).</summary>
     public interface IConstraintError
     {
         string Message { get; }
+        bool HasError { get; }
+        string ErrorText { get; }
+        Mivotor.Torrerix.DDK.V2.Symbols.ConstraintErrorSeverity Severity { get; }
+        void SetError(string errorText, Mivotor.Torrerix.DDK.V2.Symbols.ConstraintErrorSeverity severity);
+        void ResetError();
+        event EventHandler ErrorChanged;
     }
 }
 
@@ -57,8 +65,19 @@ namespace Mivotor.Torrerix.DDK.V2.InstrumentMethodEditor.SmartX
         IEnumerable<ITimeStep> GetAllTimeSteps();
     }
 
-    public enum SmartStartupStage { StartupMin, Startup, StartupMax }
-    public enum SmartShutdownStage { ShutdownMin, Shutdown, ShutdownMax }
+    /// <summary>The stages of a Smart Startup method in the order they run (the host's stage sequence).</summary>
+    public enum SmartStartupStage
+    {
+        StartupMin, PerformPowerOnSelfTest, PreDeviceStart, TurnOnControllable, DeviceStart, Initialization,
+        RampStart, Stabilize, Equilibration, SampleDeckSetEquilibrateInitializeSettings, SetAutozero, PlugInDefiner,
+        Startup, Complete, PostRun, Off, BlinkOff, Shutdown, Finish, StartupMax,
+    }
+
+    /// <summary>The stages of a Smart Shutdown or Standby method in the order they run.</summary>
+    public enum SmartShutdownStage
+    {
+        ShutdownMin, BeforeMethod, PreLampOff, TurnOffControllable, Shutdown, FinishShutdown, FinishOptional, ShutdownMax,
+    }
 
     public enum SmartXMethodType { StartInstrument, StartMethodSet, StartAcquisition, EndMethodSet, GotoStandby }
 
@@ -121,14 +140,13 @@ namespace Mivotor.Torrerix.DDK.V2.InstrumentMethodEditor.SmartX
         }
     }
 
-    public class ConstraintError : IConstraintError
+    public class ConstraintError : Mivotor.Torrerix.DDK.V2.Symbols.SymbolConstraintError
     {
         public ConstraintError(string message)
         {
-            Message = message;
+            if (message != null)
+                SetError(message, ConstraintErrorSeverity.Error);
         }
-
-        public string Message { get; private set; }
     }
 
     public class SmartXUpdateValueArgs : EventArgs
@@ -217,6 +235,17 @@ namespace Mivotor.Torrerix.DDK.V2.InstrumentMethodEditor.SmartX
 
         public ISmartXDefineStageContext Context { get; private set; }
         public object Task { get; private set; }
+
+        /// <summary>Registers the stage for the task being asked, so that it is asked to create steps there.</summary>
+        public void RegisterStage(SmartStartupStage stage, MethodTime duration)
+        {
+            Context.RegisterStage(stage.ToString(), duration, Task);
+        }
+
+        public void RegisterStage(SmartShutdownStage stage, MethodTime duration)
+        {
+            Context.RegisterStage(stage.ToString(), duration, Task);
+        }
     }
 
     public class SmartXCreateStepsArgs : EventArgs

@@ -85,6 +85,9 @@ namespace Mivotor.Torrerix.DDK.V2.Symbols
         bool AllowNullValue { get; set; }
         object Value { get; }
         event EventHandler ValueChanged;
+        /// <summary>Raised after a new value was set (or refused: Result.Failed).</summary>
+        event EventHandler<ValidationEventArgs> OnValidation;
+        InstrumentMethodEditor.IConstraintError ConstraintError { get; }
     }
 
     public interface INumericSymbolValue : ISymbolValue
@@ -100,10 +103,17 @@ namespace Mivotor.Torrerix.DDK.V2.Symbols
     /// <summary>How important a symbol or message is; a larger value is more important.</summary>
     public enum AuditLevel
     {
+        Invisible = -30,
+        SilentMissing = -20,
+        User10 = -10,
+        /// <summary>The lowest level: every symbol the driver publishes is at or above it.</summary>
+        FactoryLevel = -1,
         Service = 0,
         Expert = 1,
         Advanced = 2,
         Normal = 3,
+        /// <summary>The level a symbol has when the driver names none.</summary>
+        Default = Normal,
         Warning = 4,
         Error = 5,
         Abort = 6,

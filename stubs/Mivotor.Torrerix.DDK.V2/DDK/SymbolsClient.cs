@@ -18,6 +18,8 @@ namespace Mivotor.Torrerix.DDK.V2.Symbols.Client
         Baseline = 8,
         Unit = 9,
         Root = 10,
+        /// <summary>A data channel of a detector: the same kind as Baseline (the host's Channel symbols).</summary>
+        Channel = Baseline,
     }
 
     public interface ISymbol
@@ -25,11 +27,20 @@ namespace Mivotor.Torrerix.DDK.V2.Symbols.Client
         string Name { get; }
         ISymbol Parent { get; }
         SymbolType Type { get; }
+        /// <summary>Dotted path from the symbol table root, e.g. "Detector.Autozero".</summary>
+        string Path { get; }
         AuditLevel AuditLevel { get; }
-        IEnumerable<ISymbol> Children { get; }
+        ISymbolCollection Children { get; }
         /// <summary>The child with this name, or with this dotted path ("Temperature.Nominal"); null if absent.</summary>
         ISymbol Child(string name);
         IEnumerable<ISymbol> ChildrenOfType(SymbolType type);
+    }
+
+    /// <summary>The children of a symbol, in the driver's order; the indexer finds one by name (null if absent).</summary>
+    public interface ISymbolCollection : IEnumerable<ISymbol>
+    {
+        ISymbol this[string name] { get; }
+        int Count { get; }
     }
 
     public interface ISymbolTable : ISymbol
@@ -37,6 +48,11 @@ namespace Mivotor.Torrerix.DDK.V2.Symbols.Client
     }
 
     public interface IDevice : ISymbol
+    {
+    }
+
+    /// <summary>A channel the device acquires data on (a Channel symbol that is not virtual).</summary>
+    public interface IChannel : ISymbol
     {
     }
 
@@ -66,11 +82,15 @@ namespace Mivotor.Torrerix.DDK.V2.Symbols.Client
     public interface INumericProperty : IProperty
     {
         ITypeNumeric DataType { get; }
+        double? Value { get; }
+        double? OnlineValue { get; }
     }
 
     public interface IStringProperty : IProperty
     {
         ITypeString DataType { get; }
+        /// <summary>The value the driver publishes for the property (null if none).</summary>
+        string Value { get; }
     }
 
     public interface IStruct : ISymbol

@@ -43,6 +43,7 @@ namespace Mivotor.Torrerix.DDK.V2.Symbols.Client.Implementation
                 case Co.SymbolKind.StringProperty: return new StringProperty(this, coSymbol);
                 case Co.SymbolKind.Struct: return new Struct(this, coSymbol);
                 case Co.SymbolKind.Command: return new Command(this, coSymbol);
+                case Co.SymbolKind.Channel: return new Channel(this, coSymbol);
                 case Co.SymbolKind.NumericParameter: return new NumericParameter(this, coSymbol);
                 case Co.SymbolKind.StringParameter: return new StringParameter(this, coSymbol);
                 default: return new Symbol(this, coSymbol);
@@ -70,9 +71,10 @@ namespace Mivotor.Torrerix.DDK.V2.Symbols.Client.Implementation
         protected SymbolFactory Factory { get { return m_Factory; } }
 
         public string Name { get { return CoSymbol.Name; } }
+        public string Path { get { return CoSymbol.Path; } }
         public ISymbol Parent { get { return m_Factory.GetSymbol(CoSymbol.Parent); } }
         public AuditLevel AuditLevel { get { return (AuditLevel)CoSymbol.AuditLevel; } }
-        public IEnumerable<ISymbol> Children { get { return CoSymbol.Children.Select(c => m_Factory.GetSymbol(c)); } }
+        public ISymbolCollection Children { get { return new SymbolCollection(CoSymbol.Children.Select(c => m_Factory.GetSymbol(c)).ToList()); } }
 
         public SymbolType Type
         {
@@ -89,6 +91,7 @@ namespace Mivotor.Torrerix.DDK.V2.Symbols.Client.Implementation
                     case Co.SymbolKind.NumericParameter: return SymbolType.NumericParameter;
                     case Co.SymbolKind.StringParameter: return SymbolType.StringParameter;
                     case Co.SymbolKind.Channel: return SymbolType.Baseline;
+                    case Co.SymbolKind.VirtualChannel: return SymbolType.Baseline;
                     case Co.SymbolKind.Unit: return SymbolType.Unit;
                     default: return SymbolType.Unknown;
                 }
@@ -117,6 +120,13 @@ namespace Mivotor.Torrerix.DDK.V2.Symbols.Client.Implementation
         public override string ToString() { return CoSymbol.Path; }
     }
 
+    public class SymbolCollection : System.Collections.ObjectModel.ReadOnlyCollection<ISymbol>, ISymbolCollection
+    {
+        public SymbolCollection(IList<ISymbol> symbols) : base(symbols) { }
+
+        public ISymbol this[string name] { get { return this.FirstOrDefault(s => s.Name == name); } }
+    }
+
     public class SymbolTable : Symbol, ISymbolTable
     {
         internal SymbolTable(SymbolFactory factory, Co.ISymbol coSymbol) : base(factory, coSymbol) { }
@@ -127,11 +137,19 @@ namespace Mivotor.Torrerix.DDK.V2.Symbols.Client.Implementation
         internal Device(SymbolFactory factory, Co.ISymbol coSymbol) : base(factory, coSymbol) { }
     }
 
+    public class Channel : Symbol, IChannel
+    {
+        internal Channel(SymbolFactory factory, Co.ISymbol coSymbol) : base(factory, coSymbol) { }
+    }
+
     public class NumericProperty : Symbol, INumericProperty
     {
         internal NumericProperty(SymbolFactory factory, Co.ISymbol coSymbol) : base(factory, coSymbol) { }
         public bool Writeable { get { return ((Co.IProperty)CoSymbol).Writeable; } }
         public ITypeNumeric DataType { get { return new TypeNumeric((CoTypes.ITypeNumeric)((Co.IProperty)CoSymbol).DataType); } }
+        /// <summary>The value the symbol table holds; with no instrument connected the online value is the same.</summary>
+        public double? Value { get { return ((Co.INumericProperty)CoSymbol).Value; } }
+        public double? OnlineValue { get { return ((Co.INumericProperty)CoSymbol).Value; } }
     }
 
     public class StringProperty : Symbol, IStringProperty
@@ -139,6 +157,7 @@ namespace Mivotor.Torrerix.DDK.V2.Symbols.Client.Implementation
         internal StringProperty(SymbolFactory factory, Co.ISymbol coSymbol) : base(factory, coSymbol) { }
         public bool Writeable { get { return ((Co.IProperty)CoSymbol).Writeable; } }
         public ITypeString DataType { get { return new TypeString((CoTypes.ITypeString)((Co.IProperty)CoSymbol).DataType); } }
+        public string Value { get { return ((Co.IStringProperty)CoSymbol).Value; } }
     }
 
     public class Struct : Symbol, IStruct
@@ -241,6 +260,27 @@ namespace Mivotor.Torrerix.DDK.V2.Symbols.Client.Implementation
         public ISymbol Symbol { get; private set; }
         public object Value { get { return m_CoValue == null ? null : m_CoValue.Value; } }
         public event EventHandler ValueChanged;
+        public event EventHandler<ValidationEventArgs> OnValidation;
+        public InstrumentMethodEditor.IConstraintError ConstraintError { get; } = new SymbolConstraintError();
+
+        /// <summary>Refuses a number outside the range of the value's property (the error goes on
+        /// ConstraintError), else clears the error; OnValidation tells the result.</summary>
+        protected bool Validate(double? value, Action write)
+        {
+            var property = Symbol as INumericProperty;
+            string error = null;
+            if (value.HasValue && property != null && (value < property.DataType.Minimum || value > property.DataType.Maximum))
+                error = string.Format(System.Globalization.CultureInfo.CurrentCulture, "{0} must be between {1} and {2}.", property.Name, property.DataType.Minimum, property.DataType.Maximum);
+            if (error != null)
+                ConstraintError.SetError(error, ConstraintErrorSeverity.Error);
+            else
+            {
+                ConstraintError.ResetError();
+                write();
+            }
+            OnValidation?.Invoke(this, new ValidationEventArgs(new ValidationResult(error)));
+            return error == null;
+        }
 
         public bool AllowNullValue
         {
@@ -281,7 +321,7 @@ namespace Mivotor.Torrerix.DDK.V2.Symbols.Client.Implementation
         public new double? Value
         {
             get { return m_CoValue == null ? null : m_CoValue.Value; }
-            set { m_CoValue.Value = value; }
+            set { Validate(value, () => m_CoValue.Value = value); }
         }
     }
 

@@ -139,6 +139,8 @@ namespace Mivotor.Torrerix.Common.Symbols.Interfaces
         StringParameter,
         Channel,
         Unit,
+        /// <summary>A channel the driver computes from others (no data of its own): not an IChannel.</summary>
+        VirtualChannel,
     }
 
     public interface ISymbol
@@ -172,10 +174,14 @@ namespace Mivotor.Torrerix.Common.Symbols.Interfaces
 
     public interface INumericProperty : IProperty
     {
+        /// <summary>The current value the driver publishes; null if it has none.</summary>
+        double? Value { get; }
     }
 
     public interface IStringProperty : IProperty
     {
+        /// <summary>The value the driver publishes for the property (null if none).</summary>
+        string Value { get; }
     }
 
     public interface IStruct : ISymbol

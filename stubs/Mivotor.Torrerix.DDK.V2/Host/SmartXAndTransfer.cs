@@ -1,7 +1,9 @@
 // Stand-in for the editor host's Smart Startup/Shutdown model, method-transfer model and gradient plot
 // (Mivotor.Torrerix.InstrumentMethod.Interfaces.SmartX, .MethodTransfer, .UserInterfaces,
 // Mivotor.Common.Plotting): what the editor implementation (017) compiles against. The settings
-// nodes keep their state; the rest stays plain until a SmartX or method-transfer job reaches it.
+// nodes keep their state, start from the defaults the plug-in gave and check values against their
+// range (the SmartX session is in Mivotor.Torrerix.InstrumentMethod/SmartX); the rest stays plain until
+// a method-transfer job reaches it.
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -287,14 +289,28 @@ namespace Mivotor.Torrerix.InstrumentMethod.Interfaces.SmartX
         public object DefaultValue { get; set; }
         public event EventHandler<SmartXUpdateValueArgs> OnUpdateValue;
 
-        public void SetDefaultValueLimitToRange(object value) { DefaultValue = value; }
         public void SetDefaultValue(double value, string unit) { DefaultValue = value; }
 
+        public void SetDefaultValueLimitToRange(object value)
+        {
+            var type = Value.DataType as ITypeNumeric;
+            DefaultValue = type == null || value == null ? value : Math.Max(type.Minimum, Math.Min(type.Maximum, Convert.ToDouble(value)));
+        }
+
+        /// <summary>Sets the value (a number is checked against the range of its type) and tells the plug-in.</summary>
         public void UpdateValue(object value, Ddk.SmartX.ValueState newState)
         {
             var numeric = Value as INumericSymbolValue;
+            var type = Value.DataType as ITypeNumeric;
+            if (numeric != null && value != null && type != null)
+            {
+                double number = Convert.ToDouble(value, System.Globalization.CultureInfo.InvariantCulture);
+                if (number < type.Minimum || number > type.Maximum)
+                    throw new ArgumentOutOfRangeException(null, string.Format(System.Globalization.CultureInfo.InvariantCulture,
+                        "{0}: {1} is outside the range {2} to {3}.", DisplayName ?? SettingsID, number, type.Minimum, type.Maximum));
+            }
             if (numeric != null)
-                numeric.Value = value == null ? (double?)null : Convert.ToDouble(value);
+                numeric.Value = value == null ? (double?)null : Convert.ToDouble(value, System.Globalization.CultureInfo.InvariantCulture);
             var text = Value as IStringSymbolValue;
             if (text != null)
                 text.Value = value == null ? null : value.ToString();
@@ -375,7 +391,26 @@ namespace Mivotor.Torrerix.InstrumentMethod.Interfaces.SmartX
 
         public SmartXSettingsNode RootNode { get; private set; }
 
-        public void AddDevice(SmartXDeviceNode node) { RootNode.Children.Add(node); }
+        /// <summary>A registered device takes part in the method unless the user leaves it out.</summary>
+        public void AddDevice(SmartXDeviceNode node)
+        {
+            node.Selectable = true;
+            node.DefaultSelected = true;
+            RootNode.Children.Add(node);
+        }
+
+        /// <summary>Starts the settings from their defaults: selections and values as the plug-in gave them.</summary>
+        public void ApplyDefaults()
+        {
+            foreach (SmartXSettingsNode node in RootNode.GetDepthFirstTreeEnumerable())
+            {
+                if (node.Selectable)
+                    node.Selected = node.DefaultSelected;
+                var valueNode = node as SmartXValueNode;
+                if (valueNode != null && valueNode.DefaultValue != null)
+                    valueNode.UpdateValue(valueNode.DefaultValue, Ddk.SmartX.ValueState.Default);
+            }
+        }
     }
 }
 

@@ -1,0 +1,155 @@
+// Stand-in for the DDK V2 controllers a page makes in code for its plain controls: each binds one
+// control to a property of the device (or of a channel) the way the PropertyStep* controls bind theirs
+// by SymbolPath: it shows the value the method holds, writes an entered value as the property step
+// and refuses (page validation fails, nothing written) a value outside the range or refused by a
+// controller such as MinMaxController.
+using System;
+using System.Globalization;
+using System.Linq;
+using System.Windows.Forms;
+using Mivotor.Torrerix.DDK.V2.Symbols.Client;
+
+namespace Mivotor.Torrerix.DDK.V2.InstrumentMethodEditor.Components
+{
+    /// <summary>A plain text box bound to a numeric property.</summary>
+    public class PropertyStepTextController : PropertyStepController
+    {
+        private readonly TextBox m_TextBox;
+        private readonly ErrorProvider m_ErrorProvider = new ErrorProvider();
+
+        public PropertyStepTextController(IEditorComponent component, TextBox textBox, IProperty property) : base(textBox)
+        {
+            m_TextBox = textBox;
+            Pending = () => { double value; return Parse(out value) == null && m_TextBox.Text.Trim().Length > 0 ? value : Value; };
+            ValueChanged += (s, e) => Show();
+            Bind(component, property);
+            component.PageEnterEvent += (s, e) => Reload();
+            component.PageValidationEvent += (s, e) =>
+            {
+                if (m_TextBox.Enabled && m_TextBox.Visible && !e.Failed && !Commit())
+                    e.Fail(m_ErrorProvider.GetError(m_TextBox), m_TextBox);
+            };
+            m_TextBox.Validating += (s, e) => e.Cancel = component.EditMethod.IsDeviceViewSessionOpen && !Commit();
+            Show();
+        }
+
+        /// <summary>Checks the text and writes it; false (with the box's error set) if it is refused.</summary>
+        public bool Commit()
+        {
+            if (!IsBound)
+                return true;
+            double value;
+            string error = Parse(out value);
+            bool empty = m_TextBox.Text.Trim().Length == 0;
+            if (error == null && !empty)
+                error = Check(value);
+            m_ErrorProvider.SetError(m_TextBox, error ?? string.Empty);
+            if (error == null)
+                Write(empty ? (double?)null : value);
+            return error == null;
+        }
+
+        private string Parse(out double value)
+        {
+            string text = m_TextBox.Text.Trim();
+            value = 0;
+            if (text.Length == 0 || double.TryParse(text, NumberStyles.Float, CultureInfo.CurrentCulture, out value)
+                || double.TryParse(text, NumberStyles.Float, CultureInfo.InvariantCulture, out value))
+                return null;
+            return string.Format("'{0}' is not a number.", text);
+        }
+
+        private void Show()
+        {
+            m_TextBox.Text = Value.HasValue ? Format(Value.Value) : string.Empty;
+            m_ErrorProvider.SetError(m_TextBox, string.Empty);
+        }
+    }
+
+    /// <summary>A label showing the range and unit of a property, e.g. "[190 - 600 nm]".</summary>
+    public class PropertyRangeTextController : PropertyStepController
+    {
+        public PropertyRangeTextController(IEditorComponent component, Label label, IProperty property) : base(label)
+        {
+            Bind(component, property);
+            label.Text = PropertyRangeLabel.RangeText(this);
+        }
+    }
+
+    /// <summary>A plain check box bound to a numeric property: checked writes 1, unchecked 0.</summary>
+    public class PropertyStepCheckBoxController : PropertyStepController
+    {
+        private readonly CheckBox m_CheckBox;
+        private bool m_Showing;
+
+        public PropertyStepCheckBoxController(IEditorComponent component, CheckBox checkBox, INumericProperty property) : base(checkBox)
+        {
+            m_CheckBox = checkBox;
+            ValueChanged += (s, e) => Show();
+            Bind(component, property);
+            component.PageEnterEvent += (s, e) => Reload();
+            m_CheckBox.CheckedChanged += (s, e) => { if (!m_Showing && IsBound) Write(m_CheckBox.Checked ? 1 : 0); };
+            Show();
+        }
+
+        private void Show()
+        {
+            m_Showing = true;
+            m_CheckBox.Checked = Value.HasValue && Value.Value != 0;
+            m_Showing = false;
+        }
+    }
+
+    /// <summary>A plain combo box listing the legal values of a property; the chosen value becomes the step.</summary>
+    public class PropertyStepComboBoxController : PropertyStepController
+    {
+        private readonly ComboBox m_ComboBox;
+        private bool m_Showing;
+
+        public PropertyStepComboBoxController(IEditorComponent component, ComboBox comboBox, IProperty property) : base(comboBox)
+        {
+            m_ComboBox = comboBox;
+            ValueChanged += (s, e) => Show();
+            Bind(component, property);
+            if (IsBound)
+                foreach (var value in Property.DataType.DiscreteValues)
+                    m_ComboBox.Items.Add(value.Key);
+            component.PageEnterEvent += (s, e) => Reload();
+            m_ComboBox.SelectedIndexChanged += (s, e) =>
+            {
+                if (!m_Showing && IsBound && m_ComboBox.SelectedIndex >= 0)
+                    Write(Property.DataType.DiscreteValues.ElementAt(m_ComboBox.SelectedIndex).Value);
+            };
+            Show();
+        }
+
+        private void Show()
+        {
+            m_Showing = true;
+            var values = IsBound ? Property.DataType.DiscreteValues.Select(v => v.Value).ToList() : null;
+            m_ComboBox.SelectedIndex = Value.HasValue && values != null ? values.IndexOf(Value.Value) : -1;
+            m_Showing = false;
+        }
+    }
+
+    /// <summary>Keeps a minimum below its maximum (e.g. a wavelength range): a value breaking the order is refused.</summary>
+    public class MinMaxController
+    {
+        public MinMaxController(IEditorComponent component, ISymbol symbol, PropertyStepController minimum, PropertyStepController maximum)
+        {
+            Symbol = symbol;
+            minimum.ValueValidating += (s, e) => e.ErrorMessage = Check(e.Value, maximum.CurrentValue, minimum);
+            maximum.ValueValidating += (s, e) => e.ErrorMessage = Check(minimum.CurrentValue, e.Value, minimum);
+        }
+
+        public ISymbol Symbol { get; private set; }
+
+        private static string Check(double? minimum, double? maximum, PropertyStepController minimumController)
+        {
+            if (minimum == null || maximum == null || minimum < maximum)
+                return null;
+            return string.Format(CultureInfo.CurrentCulture, "The minimum {0} must be below the maximum {1}.",
+                minimumController.Format(minimum.Value), minimumController.Format(maximum.Value));
+        }
+    }
+}
