@@ -7,5 +7,8 @@ namespace Mivotor.Torrerix.Help
         Invalid = -1,
         Empty = 0,
         Dx_InstMethodEditor_ASI100Options = 11201100,
+        TemperatureControlPageHelpTopicId = 12800200,
+        SamplerInjectOptionsPageHelpTopicId = 12800300,
+        Net_InstrumentRID520 = 15700100,
     }
 }

@@ -209,7 +209,12 @@ namespace Mivotor.Torrerix.InstrumentMethod.Host
 
         public IPage CreatePage(UserControl control, string caption, ISymbol symbol)
         {
-            return new HostPage(this, control, caption, symbol, m_Component);
+            // A page of another symbol of the device (e.g. a child device) edits it through its own component.
+            if (symbol == null || symbol == Symbol)
+                return new HostPage(this, control, caption, symbol, m_Component);
+            var component = m_Component.Children.OfType<HostComponent>().FirstOrDefault(c => c.Symbol == symbol)
+                ?? new HostComponent(m_Component, symbol, symbol.Name, m_Component.AssociatedDriverId);
+            return new HostPage(this, control, caption, symbol, component);
         }
 
         public IPage CreatePage(UserControl control, string caption, ISymbol symbol, string componentName)

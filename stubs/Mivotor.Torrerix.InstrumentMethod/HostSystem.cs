@@ -228,7 +228,7 @@ namespace Mivotor.Torrerix.InstrumentMethod.Host
         public ICurveProperty CreateCurveProperty(INumericProperty curveSymbol) { throw NotYet(); }
         public IGradientProperty CreateGradientProperty(INumericProperty gradientSymbol, ICurveProperty controllingCurveProperty) { throw NotYet(); }
         public ISolventProperty CreateSolventProperty(IStruct solventSymbol, ICurveProperty controllingCurveProperty, int pumpHeadId) { throw NotYet(); }
-        public IPumpDescription CreatePumpDescription(IDevice device) { throw NotYet(); }
+        public IPumpDescription CreatePumpDescription(IDevice device) { return new HostPumpDescription(device); }
         public IPumpDescription CreatePumpDescription(IDevice device, IGradientProperty flowProperty, ICurveProperty curveProperty, ISolventPropertyCollection solvents) { throw NotYet(); }
         public ISolventPropertyCollection CreateSolventPropertyCollection(IDictionary<string, IStruct> solventSymbols, ICurveProperty controllingCurveProperty) { throw NotYet(); }
         public ISymbol GetDefaultCurveSymbol(IDevice device) { return device.Child("Curve"); }

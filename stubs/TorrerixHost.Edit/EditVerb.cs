@@ -3,7 +3,7 @@
 // the plug-in's Initialize), shows its device views and pages or its wizard, and prints the method
 // when it is saved.
 //
-//   edit <plug-in assembly> <symbols.xml> [--driver ID] [--wizard] [--create] [--batch]
+//   edit <plug-in assembly> <symbols.xml> [<plug-in assembly> <symbols.xml>]... [--driver ID] [--wizard] [--create|--experiment] [--batch]
 //        [--set Path=Value]... [--select-injector N|none] [--inactive] [--screenshot file.png]
 using System;
 using System.Collections.Generic;
@@ -19,16 +19,18 @@ namespace TorrerixHost
 {
     public static class EditVerb
     {
-        private const string Usage = "usage: TorrerixHost edit <plug-in assembly> <symbols.xml> [--driver ID] [--wizard] [--create] [--batch] [--set Path=Value]... [--select-injector N|none] [--inactive] [--screenshot file.png]";
+        private const string Usage = "usage: TorrerixHost edit <plug-in assembly> <symbols.xml> [<plug-in assembly> <symbols.xml>]... [--driver ID] [--wizard] [--create|--experiment] [--batch] [--set Path=Value]... [--select-injector N|none] [--inactive] [--screenshot file.png]";
 
         public static int Run(string[] args)
         {
-            if (args.Length < 2)
+            // One or more "<plug-in assembly> <symbols.xml>" pairs (the editor loads a plug-in per device), then the options.
+            int positional = args.TakeWhile(a => !a.StartsWith("--")).Count();
+            if (positional < 2 || positional % 2 != 0)
             {
                 Console.Error.WriteLine(Usage);
                 return 2;
             }
-            var options = new Options(args.Skip(2).ToArray());
+            var options = new Options(args.Skip(positional).ToArray());
             if (options.Error != null)
             {
                 Console.Error.WriteLine(options.Error);
@@ -37,19 +39,22 @@ namespace TorrerixHost
             }
             try
             {
-                HostSymbolTable symbols = HostSymbolTable.Load(args[1]);
-                Assembly assembly = Assembly.LoadFrom(args[0]);
-                Type plugInType;
-                string driverId;
-                if (!FindPlugIn(assembly, symbols, options.DriverId, out plugInType, out driverId))
-                {
-                    Console.Error.WriteLine("No editor plug-in of {0} serves a driver of {1}.", args[0], args[1]);
-                    return 1;
-                }
+                HostSymbolTable symbols = LoadSymbols(Enumerable.Range(0, positional / 2).Select(i => args[2 * i + 1]).ToList());
                 var session = new EditorSession(new EditorRuntime(), symbols, options.Mode);
-                session.LoadPlugIn(plugInType.FullName + ", " + assembly.Location, driverId);
-                Console.WriteLine("Loaded {0} for driver {1} ({2} device model(s), {3} page(s), {4} wizard page(s)).",
-                    plugInType.FullName, driverId, session.DeviceModels.Count(), session.EditorPages.Count(), session.WizardPages.Count());
+                for (int i = 0; i < positional; i += 2)
+                {
+                    Assembly assembly = Assembly.LoadFrom(args[i]);
+                    Type plugInType;
+                    string driverId;
+                    if (!FindPlugIn(assembly, positional == 2 ? symbols : HostSymbolTable.Load(args[i + 1]), options.DriverId, out plugInType, out driverId))
+                    {
+                        Console.Error.WriteLine("No editor plug-in of {0} serves a driver of {1}.", args[i], args[i + 1]);
+                        return 1;
+                    }
+                    session.LoadPlugIn(plugInType.FullName + ", " + assembly.Location, driverId);
+                    Console.WriteLine("Loaded {0} for driver {1} ({2} device model(s), {3} page(s), {4} wizard page(s)).",
+                        plugInType.FullName, driverId, session.DeviceModels.Count(), session.EditorPages.Count(), session.WizardPages.Count());
+                }
                 if (options.InjectorIndex.HasValue)
                     session.System.Injectors.Injectors.Select(options.InjectorIndex.Value, Mivotor.Torrerix.DDK.V2.InstrumentMethodEditor.DeviceSelectionChangeContext.UserSelection);
                 if (options.Inactive)
@@ -67,6 +72,23 @@ namespace TorrerixHost
                 Console.Error.WriteLine("edit: " + ex);
                 return 1;
             }
+        }
+
+        /// <summary>One symbols file, or the devices of several files under the first file's root (one instrument).</summary>
+        private static HostSymbolTable LoadSymbols(IList<string> paths)
+        {
+            if (paths.Count == 1)
+                return HostSymbolTable.Load(paths[0]);
+            var document = new System.Xml.XmlDocument();
+            document.Load(paths[0]);
+            foreach (string path in paths.Skip(1))
+            {
+                var other = new System.Xml.XmlDocument();
+                other.Load(path);
+                foreach (var device in other.DocumentElement.ChildNodes.OfType<System.Xml.XmlElement>())
+                    document.DocumentElement.AppendChild(document.ImportNode(device, true));
+            }
+            return HostSymbolTable.Parse(document.OuterXml);
         }
 
         /// <summary>The plug-in class: marked with a DriverID the symbol table has a device for.</summary>
@@ -168,6 +190,7 @@ namespace TorrerixHost
                         // --wizard shows the wizard; with --create the wizard creates a new method (Create mode).
                         case "--wizard": Wizard = true; if (Mode == EditMode.StandardMode) Mode = EditMode.Wizard; break;
                         case "--create": Mode = EditMode.Create; break;
+                        case "--experiment": Mode = EditMode.Experiment; break;
                         case "--batch": Batch = true; break;
                         case "--inactive": Inactive = true; break;
                         case "--driver": DriverId = next; i++; break;

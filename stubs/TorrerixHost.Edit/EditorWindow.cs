@@ -183,6 +183,7 @@ namespace TorrerixHost
             page.Control.Location = new Point(8, 8);
             m_PageHost.Controls.Add(page.Control);
             m_Session.ShowPage(page);
+            page.Control.Enabled = page.Enabled;
             AddDetectorBoxes();
         }
 
@@ -224,6 +225,9 @@ namespace TorrerixHost
         /// <summary>Shows the pages visible now; the current page stays selected if it still shows.</summary>
         private void RefreshTree()
         {
+            // A page its plug-in disabled (e.g. for a deselected detector) is shown greyed.
+            if (m_Current != null)
+                m_Current.Control.Enabled = m_Current.Enabled;
             m_Changing = true;
             try
             {

@@ -74,6 +74,14 @@ namespace Mivotor.Torrerix.DDK.V2.InstrumentMethodEditor.Components
             m_Upper.ValueValidating += (s, e) => e.ErrorMessage = CheckOrder(m_Lower.CurrentValue, m_Nominal.CurrentValue, e.Value, "upper limit");
         }
 
+        /// <summary>Binds three plain text boxes to the symbol's LowerLimit, UpperLimit and Nominal.</summary>
+        public MinMaxNominalController(IEditorComponent component, ISymbol symbol, TextBox lowerLimit, TextBox upperLimit, TextBox nominal)
+            : this(component, symbol, new PropertyStepTextController(component, lowerLimit, symbol.Child("LowerLimit") as IProperty),
+                  new PropertyStepTextController(component, upperLimit, symbol.Child("UpperLimit") as IProperty),
+                  new PropertyStepTextController(component, nominal, symbol.Child("Nominal") as IProperty))
+        {
+        }
+
         public ISymbol Symbol { get; private set; }
 
         private string CheckOrder(double? lower, double? nominal, double? upper, string what)

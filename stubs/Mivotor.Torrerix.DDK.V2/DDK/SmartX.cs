@@ -68,9 +68,9 @@ namespace Mivotor.Torrerix.DDK.V2.InstrumentMethodEditor.SmartX
     /// <summary>The stages of a Smart Startup method in the order they run (the host's stage sequence).</summary>
     public enum SmartStartupStage
     {
-        StartupMin, PerformPowerOnSelfTest, PreDeviceStart, TurnOnControllable, DeviceStart, Initialization,
-        RampStart, Stabilize, Equilibration, SampleDeckSetEquilibrateInitializeSettings, SetAutozero, PlugInDefiner,
-        Startup, Complete, PostRun, Off, BlinkOff, Shutdown, Finish, StartupMax,
+        StartupMin, PlugInDefiner, PerformPowerOnSelfTest, PreDeviceStart, TurnOnControllable, DeviceStart,
+        Initialization, SampleDeckSetEquilibrateInitializeSettings, Off, Stabilize, BlinkOff, RampStart,
+        Equilibration, SetAutozero, Startup, PostRun, Complete, Shutdown, Finish, StartupMax,
     }
 
     /// <summary>The stages of a Smart Shutdown or Standby method in the order they run.</summary>
@@ -90,6 +90,8 @@ namespace Mivotor.Torrerix.DDK.V2.InstrumentMethodEditor.SmartX
         AcqControlExtern = 4,
         AcquisitionStart = 8,
         StartupAndPostRun = SystemStartup | MethodStart | AcqControlExtern,
+        /// <summary>Whenever the device is started: with the instrument or with a method set.</summary>
+        Device = SystemStartup | MethodStart,
     }
 
     public enum DeviceCategory
@@ -97,10 +99,10 @@ namespace Mivotor.Torrerix.DDK.V2.InstrumentMethodEditor.SmartX
         Unknown = 0,
         Detector, Pump, TemperatureControl, Valve, SwitchingValve, Autosampler, AutosamplerCoolingBox,
         AutosamplerTray, DeviceSimulation, ContactClosureOutput, ContactClosureInput, Chromatography,
-        AnalogIn, SwitchableAnalogIn,
+        AnalogIn, SwitchableAnalogIn, VCAD, Flow, Temperature, Monitoring, Sampler,
     }
 
-    public enum SystemTaskId { CommonWait, CommonPumpManualPurge }
+    public enum SystemTaskId { CommonWait, CommonPumpManualPurge, TurnOnControllable }
 
     public enum ValueState { Default, Modified, Online, Invalid }
 
@@ -234,6 +236,7 @@ namespace Mivotor.Torrerix.DDK.V2.InstrumentMethodEditor.SmartX
         }
 
         public ISmartXDefineStageContext Context { get; private set; }
+        public ISystemTaskCollection SystemTasks { get { return Context.SystemTasks; } }
         public object Task { get; private set; }
 
         /// <summary>Registers the stage for the task being asked, so that it is asked to create steps there.</summary>

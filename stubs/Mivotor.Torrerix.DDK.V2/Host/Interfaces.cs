@@ -344,6 +344,7 @@ namespace Mivotor.Torrerix.InstrumentMethod.Interfaces
         StandardMode = 0,
         Create = 1,
         Wizard = 2,
+        Experiment = 4,
     }
 
     public enum SyntaxNodeEditContext
