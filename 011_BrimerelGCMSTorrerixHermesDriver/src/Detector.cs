@@ -799,7 +799,7 @@ namespace Brimerel.GCMS.Torrerix.Hermes.Driver
         private bool EnableBaselineMonitoring(bool enable)
         {
             DataChannelDefinition frontDef = default(DataChannelDefinition), backDef = default(DataChannelDefinition), auxRightDef = default(DataChannelDefinition), auxLeftDef = default(DataChannelDefinition);
-            if (!Driver.GC.GetDataChannelDefinitions(ref frontDef, ref backDef, ref auxRightDef, ref auxLeftDef))
+            if (!Driver.GC.GetDataChannelDefinitions(out frontDef, out backDef, out auxRightDef, out auxLeftDef))
                 return false;
 
             // Each location maps to its own fixed definition when enabled, and to None when

@@ -994,11 +994,11 @@ namespace Brimerel.GCMS.Torrerix.Hermes.Driver
 
         string GetStatus()
         {
-            HermesStatus status;
+            global::Brimerel.GCMS.Hermes.HermesStatus status;
             if (!GC.GetStatus(out status))
                 return null;
 
-            return DataContractUtil.SerializeString<HermesStatus>(status);
+            return DataContractUtil.SerializeString(status);
         }
 
         string GetDiagnostics()
@@ -1019,10 +1019,9 @@ namespace Brimerel.GCMS.Torrerix.Hermes.Driver
 
         string GetMaintenanceCool()
         {
-            // This value is only a default for the ref argument. On failure, null is returned
-            // instead.
+            // On failure, null is returned.
             var mc = MaintenanceCool.NotActive;
-            if (!GC.GetMaintenanceCoolInfo(ref mc))
+            if (!GC.GetMaintenanceCoolInfo(out mc))
                 return null;
             return DataContractUtil.SerializeString<MaintenanceCool>(mc);
         }
@@ -1110,10 +1109,9 @@ namespace Brimerel.GCMS.Torrerix.Hermes.Driver
 
         string GetColumnEvalStatus(InletLocation location)
         {
-            // This value is only a default for the ref argument. On failure, null is returned
-            // instead.
+            // On failure, null is returned.
             ColumnEvalStatus info = ColumnEvalStatus.NotRequired;
-            if (!GC.GetColumnEvalStatus(location, ref info))
+            if (!GC.GetColumnEvalStatus(location, out info))
                 return null;
             return DataContractUtil.SerializeString<ColumnEvalStatus>(info);
         }

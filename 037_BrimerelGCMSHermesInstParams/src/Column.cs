@@ -89,6 +89,10 @@ namespace Brimerel.GCMS.Hermes.Inst.Params
 			: base(ColumnParam.GetGroupID(loc), ColumnParam.GetParamID(loc, ParamID.Oven_DeviceType), 2, 6)
 		{}
 
+		public Column_NominalID(GC.Location loc)
+			: base(loc, GroupID.Column_Front, ParamID.Oven_DeviceType, 2, 6)
+		{}
+
 		public Column_NominalID(GC.InletLocation loc, PhysicalQuantity.Length value) : this(loc)
 		{
 			Value = value;
@@ -99,6 +103,10 @@ namespace Brimerel.GCMS.Hermes.Inst.Params
 	{
 		public Column_MeasuredID(GC.InletLocation loc)
 			: base(ColumnParam.GetGroupID(loc), ColumnParam.GetParamID(loc, ParamID.FID_SerialNumber), 2, 6)
+		{}
+
+		public Column_MeasuredID(GC.Location loc)
+			: base(loc, GroupID.Column_Front, ParamID.FID_SerialNumber, 2, 6)
 		{}
 
 		public Column_MeasuredID(GC.InletLocation loc, PhysicalQuantity.Length value) : this(loc)
@@ -113,6 +121,10 @@ namespace Brimerel.GCMS.Hermes.Inst.Params
 			: base(ColumnParam.GetGroupID(loc), ColumnParam.GetParamID(loc, ParamID.Main_DigIOStatus), 2, 8)
 		{ }
 
+		public Column_FilmThickness(GC.Location loc)
+			: base(loc, GroupID.Column_Front, ParamID.Main_DigIOStatus, 2, 8)
+		{}
+
 		public Column_FilmThickness(GC.InletLocation loc, PhysicalQuantity.Length value) : this(loc)
 		{
 			Value = value;
@@ -124,6 +136,10 @@ namespace Brimerel.GCMS.Hermes.Inst.Params
 		public Column_Length(GC.InletLocation loc)
 			: base(ColumnParam.GetGroupID(loc), ColumnParam.GetParamID(loc, ParamID.FID_Status), 2, 2)
 		{ }
+
+		public Column_Length(GC.Location loc)
+			: base(loc, GroupID.Column_Front, ParamID.FID_Status, 2, 2)
+		{}
 
 		public Column_Length(GC.InletLocation loc, PhysicalQuantity.Length value) : this(loc)
 		{
@@ -137,6 +153,10 @@ namespace Brimerel.GCMS.Hermes.Inst.Params
 			: base(ColumnParam.GetGroupID(loc), ColumnParam.GetParamID(loc, ParamID.Main_GCState))
 		{ }
 
+		public Column_PreColumnPresent(GC.Location loc)
+			: base(loc, GroupID.Column_Front, ParamID.Main_GCState)
+		{}
+
 		public Column_PreColumnPresent(GC.InletLocation loc, bool value) : this(loc)
 		{
 			Value = value;
@@ -148,6 +168,10 @@ namespace Brimerel.GCMS.Hermes.Inst.Params
 		public Column_PostColumnPresent(GC.InletLocation loc)
 			: base(ColumnParam.GetGroupID(loc), ColumnParam.GetParamID(loc, ParamID.Main_DeviceList))
 		{ }
+
+		public Column_PostColumnPresent(GC.Location loc)
+			: base(loc, GroupID.Column_Front, ParamID.Main_DeviceList)
+		{}
 
 		public Column_PostColumnPresent(GC.InletLocation loc, bool value) : this(loc)
 		{
@@ -161,6 +185,10 @@ namespace Brimerel.GCMS.Hermes.Inst.Params
 			: base(ColumnParam.GetGroupID(loc), ColumnParam.GetParamID(loc, ParamID.Main_Date), 2, 2)
 		{ }
 
+		public Column_PreColumnLength(GC.Location loc)
+			: base(loc, GroupID.Column_Front, ParamID.Main_Date, 2, 2)
+		{}
+
 		public Column_PreColumnLength(GC.InletLocation loc, PhysicalQuantity.Length value) : this(loc)
 		{
 			Value = value;
@@ -173,6 +201,10 @@ namespace Brimerel.GCMS.Hermes.Inst.Params
 			: base(ColumnParam.GetGroupID(loc), ColumnParam.GetParamID(loc, ParamID.InletMethod_PurgeFlowSet), 2, 2)
 		{ }
 
+		public Column_PostColumnLength(GC.Location loc)
+			: base(loc, GroupID.Column_Front, ParamID.InletMethod_PurgeFlowSet, 2, 2)
+		{}
+
 		public Column_PostColumnLength(GC.InletLocation loc, PhysicalQuantity.Length value) : this(loc)
 		{
 			Value = value;
@@ -183,6 +215,10 @@ namespace Brimerel.GCMS.Hermes.Inst.Params
 	{
 		public Column_PreColumnNominalID(GC.InletLocation loc)
 			: base(ColumnParam.GetGroupID(loc), ColumnParam.GetParamID(loc, ParamID.Main_MACAddress), 2, 6)
+		{}
+
+		public Column_PreColumnNominalID(GC.Location loc)
+			: base(loc, GroupID.Column_Front, ParamID.Main_MACAddress, 2, 6)
 		{}
 
 		public Column_PreColumnNominalID(GC.InletLocation loc, PhysicalQuantity.Length value) : this(loc)
@@ -197,6 +233,10 @@ namespace Brimerel.GCMS.Hermes.Inst.Params
 			: base(ColumnParam.GetGroupID(loc), ColumnParam.GetParamID(loc, ParamID.Main_IPAddress), 2, 6)
 		{}
 
+		public Column_PostColumnNominalID(GC.Location loc)
+			: base(loc, GroupID.Column_Front, ParamID.Main_IPAddress, 2, 6)
+		{}
+
 		public Column_PostColumnNominalID(GC.InletLocation loc, PhysicalQuantity.Length value) : this(loc)
 		{
 			Value = value;
@@ -208,6 +248,10 @@ namespace Brimerel.GCMS.Hermes.Inst.Params
 		public Column_LeakCheckPressureSet(GC.InletLocation loc) : 
 			base(ColumnParam.GetGroupID(loc), ColumnParam.GetParamID(loc, ParamID.Main_TelnetPort))
 		{ }
+
+		public Column_LeakCheckPressureSet(GC.Location loc)
+			: base(loc, GroupID.Column_Front, ParamID.Main_TelnetPort)
+		{}
 
 		public Column_LeakCheckPressureSet(GC.InletLocation loc, PhysicalQuantity.Pressure value) : this(loc)
 		{
@@ -221,6 +265,10 @@ namespace Brimerel.GCMS.Hermes.Inst.Params
 			base(ColumnParam.GetGroupID(loc), ColumnParam.GetParamID(loc, ParamID.Main_BootloaderPort))
 		{ }
 
+		public Column_LeakCheckAllowedPressureDrop(GC.Location loc)
+			: base(loc, GroupID.Column_Front, ParamID.Main_BootloaderPort)
+		{}
+
 		public Column_LeakCheckAllowedPressureDrop(GC.InletLocation loc, PhysicalQuantity.Pressure value) : this(loc)
 		{
 			Value = value;
@@ -231,6 +279,10 @@ namespace Brimerel.GCMS.Hermes.Inst.Params
 	{
 		public Column_LeakCheckTimeout(GC.InletLocation loc) :
 			base(ColumnParam.GetGroupID(loc), ColumnParam.GetParamID(loc, ParamID.Main_AlarmCode))
+		{}
+
+		public Column_LeakCheckTimeout(GC.Location loc)
+			: base(loc, GroupID.Column_Front, ParamID.Main_AlarmCode)
 		{}
 
 		public Column_LeakCheckTimeout(GC.InletLocation loc, TimeSpan value) : this(loc)
@@ -286,6 +338,10 @@ namespace Brimerel.GCMS.Hermes.Inst.Params
 		public Column_ColumnEvalLeakCheckStatus(GC.InletLocation loc) :
 			base(ColumnParam.GetGroupID(loc), ColumnParam.GetParamID(loc, ParamID.InletMethod_StopPurgeTime))
 		{ }
+
+		public Column_ColumnEvalLeakCheckStatus(GC.Location loc)
+			: base(loc, GroupID.Column_Front, ParamID.InletMethod_StopPurgeTime)
+		{}
 
 		/// <summary>
 		/// Leak-check states and values outside the enum read as NotSupported here. Idle,
@@ -368,6 +424,28 @@ namespace Brimerel.GCMS.Hermes.Inst.Params
 		public Column_Description(GC.InletLocation loc, string value) : this(loc)
 		{
 			Value = value;
+		}
+
+		public override bool ReadValue(System.IO.Stream stream)
+		{
+			// The value is the string-length byte followed by the UTF-8 text.
+			int strLen = stream.ReadByte();
+			if (strLen < 0)
+				return false;
+
+			var strBytes = new byte[strLen];
+			if (stream.Read(strBytes, 0, strLen) != strLen)
+				return false;
+
+			Value = System.Text.Encoding.UTF8.GetString(strBytes);
+			return true;
+		}
+
+		public override void WriteValue(System.IO.Stream stream)
+		{
+			var bytes = System.Text.Encoding.UTF8.GetBytes(Value ?? string.Empty);
+			stream.WriteByte((byte)bytes.Length);
+			stream.Write(bytes, 0, bytes.Length);
 		}
 	}
 }

@@ -79,6 +79,12 @@ namespace Brimerel.GCMS.Hermes.Inst.Params
          /// Second aux carrier event
          /// </summary>
          AuxCarrier2 = 17,
+
+         /// <summary>
+         /// Aux carrier events of the first and second aux carrier module
+         /// </summary>
+         AuxCarrierModule1 = AuxCarrier1,
+         AuxCarrierModule2 = AuxCarrier2,
          
          /// <summary>
          /// Invalid event type.

@@ -73,5 +73,13 @@ namespace Brimerel.GCMS.Hermes.Inst.Params
         TCD_AuxLeft                     = 0xA9,
         FPD_AuxRight                    = 0xAA,
         FPD_AuxLeft                     = 0xAB,
+
+        // Other names the parameter classes use: the front group of a device kind, and no group.
+        None                            = Unknown,
+        SSL                             = SSL_Front,
+        PTV                             = PTV_Front,
+        FPD                             = FPD_Front,
+        Events                          = EventsMethod,
+        Config                          = Config_MainFront,
     }
 }

@@ -120,7 +120,7 @@ namespace Brimerel.GCMS.Hermes.Inst.Params
 		/// <remarks>
 		/// This constructor is meant to be used for non-location specific parameters.
 		/// </remarks>
-		public ByteArrayParam(GroupID groupID, ParamID paramID, byte? count)
+		public ByteArrayParam(GroupID groupID, ParamID paramID, byte? count = null)
 			: base(groupID, paramID, count)
 		{
 			// Since ByteArrayParams can be variable length, need to create the array

@@ -29,6 +29,14 @@ namespace Brimerel.GCMS.Hermes.Inst.Params
 		{
 		}
 
+		/// <summary>
+		/// Initializes a new length parameter of a device location.
+		/// </summary>
+		public LengthParam(Brimerel.GCMS.GC.Location location, GroupID frontGroupID, ParamID paramID, byte size, int dpMeters)
+			: base(location, frontGroupID, paramID, size, dpMeters)
+		{
+		}
+
 		#endregion
 
 		#region Conversions
@@ -61,9 +69,8 @@ namespace Brimerel.GCMS.Hermes.Inst.Params
 			get
 			{
 				// The value is in meters, and the subclass chooses the size and decimals. With 4
-				// decimals, 0.25 m is sent as 2500. There is no location constructor, so the group
-				// id is used as given.
-				return Length.FromMeters(InnerValue);
+				// decimals, 0.25 m is sent as 2500.
+				return Data.PhysicalQuantity.Length.FromMeters(InnerValue);
 			}
 			set
 			{

@@ -20,11 +20,11 @@ namespace Mivotor.Torrerix.DDK
     /// <summary>
     /// The DDK: creates devices, channels and data types in the server's symbol table.
     /// </summary>
-    public interface IDDK
+    public partial interface IDDK
     {
         IDevice CreateDevice(string name, string helpText);
         IChannel CreateChannel(string name, string helpText, ITypeDouble signalType);
-        ITypeInt CreateInt(int minimum, int maximum);
+        IIntType CreateInt(int minimum, int maximum);
         ITypeDouble CreateDouble(double minimum, double maximum, int precision);
         ITypeString CreateString(int maxLength);
 

@@ -7,7 +7,7 @@ using Mivotor.Torrerix.Symbols;
 
 namespace Mivotor.Torrerix.DDK.Implementation
 {
-    public class Channel : Device, IChannel
+    public partial class Channel : Device, IChannel
     {
         private readonly object m_dataLock = new object();
         private readonly List<int> m_data = new List<int>();

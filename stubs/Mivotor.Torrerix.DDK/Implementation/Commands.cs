@@ -7,7 +7,7 @@ using Mivotor.Torrerix.Symbols;
 
 namespace Mivotor.Torrerix.DDK.Implementation
 {
-    public class Parameter : IParameter
+    public partial class Parameter : IParameter
     {
         public Parameter(string name, string helpText, IDataType dataType)
         {
@@ -49,7 +49,7 @@ namespace Mivotor.Torrerix.DDK.Implementation
         }
     }
 
-    public class Command : ICommand
+    public partial class Command : ICommand
     {
         private readonly List<Parameter> m_parameters = new List<Parameter>();
 
@@ -88,7 +88,7 @@ namespace Mivotor.Torrerix.DDK.Implementation
 
         public IParameter AddParameter(string name, string helpText, IDataType dataType)
         {
-            Parameter parameter = new Parameter(name, helpText, dataType);
+            Parameter parameter = new Parameter(name, helpText, dataType) { Command = this };
             m_parameters.Add(parameter);
             return parameter;
         }

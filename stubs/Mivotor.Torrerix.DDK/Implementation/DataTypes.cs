@@ -8,7 +8,7 @@ using Mivotor.Torrerix.Symbols;
 
 namespace Mivotor.Torrerix.DDK.Implementation
 {
-    public abstract class DataTypeBase : IDataType
+    public abstract partial class DataTypeBase : IDataType
     {
         public string Unit { get; set; }
 
@@ -21,7 +21,7 @@ namespace Mivotor.Torrerix.DDK.Implementation
         }
     }
 
-    public class TypeInt : DataTypeBase, ITypeInt
+    public partial class TypeInt : DataTypeBase, ITypeInt
     {
         private readonly List<KeyValuePair<string, int>> m_namedValues = new List<KeyValuePair<string, int>>();
 
@@ -91,7 +91,7 @@ namespace Mivotor.Torrerix.DDK.Implementation
         }
     }
 
-    public class TypeDouble : DataTypeBase, ITypeDouble
+    public partial class TypeDouble : DataTypeBase, ITypeDouble
     {
         private readonly List<KeyValuePair<string, double>> m_namedValues = new List<KeyValuePair<string, double>>();
 
@@ -156,7 +156,7 @@ namespace Mivotor.Torrerix.DDK.Implementation
         }
     }
 
-    public class TypeString : DataTypeBase, ITypeString
+    public partial class TypeString : DataTypeBase, ITypeString
     {
         public TypeString(int maxLength)
         {

@@ -33,7 +33,7 @@ namespace Mivotor.Torrerix.DDK.Implementation
         }
     }
 
-    public class Ddk : IDDK
+    public partial class Ddk : IDDK
     {
         private readonly List<Device> m_devices = new List<Device>();
         private readonly List<AuditEntry> m_audit = new List<AuditEntry>();
@@ -71,7 +71,7 @@ namespace Mivotor.Torrerix.DDK.Implementation
             return AddDevice(new Channel(this, name, helpText, (TypeDouble)signalType));
         }
 
-        public ITypeInt CreateInt(int minimum, int maximum)
+        public IIntType CreateInt(int minimum, int maximum)
         {
             return new TypeInt(minimum, maximum);
         }
@@ -113,6 +113,7 @@ namespace Mivotor.Torrerix.DDK.Implementation
         {
             Driver.Configuration = configuration;
             Driver.Init(this);
+            (Driver as IPortProvidingDriver)?.InitPorts(this);
         }
 
         public void ConnectDriver()
@@ -271,6 +272,12 @@ namespace Mivotor.Torrerix.DDK.Implementation
         public RunContext Preflight(bool readyCheck, IEnumerable<string> steps, out string error)
         {
             RunContext runContext = new RunContext(readyCheck, Devices);
+            PrepareRunContext(runContext);
+            PreflightEventArgs beginArgs = new PreflightEventArgs(runContext);
+            foreach (Device device in Devices)
+            {
+                device.RaisePreflightBegin(beginArgs);
+            }
             foreach (string stepText in steps.Select(s => s.Trim()).Where(s => s.Length > 0))
             {
                 string[] tokens = stepText.Split(new[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries);
@@ -326,6 +333,10 @@ namespace Mivotor.Torrerix.DDK.Implementation
             PreflightEventArgs preflightArgs = new PreflightEventArgs(runContext);
             foreach (Device device in Devices)
             {
+                device.RaisePreflightLatch(preflightArgs);
+            }
+            foreach (Device device in Devices)
+            {
                 device.RaisePreflightSync(preflightArgs);
             }
             foreach (Device device in Devices)
@@ -348,6 +359,7 @@ namespace Mivotor.Torrerix.DDK.Implementation
             {
                 return error;
             }
+            runContext.IsExecution = true;
             PreflightEventArgs args = new PreflightEventArgs(runContext);
             foreach (Device device in Devices)
             {
@@ -383,6 +395,10 @@ namespace Mivotor.Torrerix.DDK.Implementation
         public void BatchPreflight(IList<IRunContext> runContexts)
         {
             BatchPreflightEventArgs args = new BatchPreflightEventArgs(runContexts);
+            foreach (Device device in Devices)
+            {
+                device.RaiseBatchPreflightBegin(args);
+            }
             foreach (Device device in Devices)
             {
                 device.RaiseBatchPreflightEnd(args);

@@ -7,7 +7,7 @@ using Mivotor.Torrerix.Symbols;
 
 namespace Mivotor.Torrerix.DDK.Implementation
 {
-    public class Device : IDevice
+    public partial class Device : IDevice
     {
         private readonly List<PropertyBase> m_properties = new List<PropertyBase>();
         private readonly List<Command> m_commands = new List<Command>();

@@ -6,7 +6,7 @@ using Mivotor.Torrerix.Symbols;
 
 namespace Mivotor.Torrerix.DDK.Implementation
 {
-    public abstract class PropertyBase : IProperty
+    public abstract partial class PropertyBase : IProperty
     {
         protected readonly object m_lock = new object();
 
@@ -83,7 +83,7 @@ namespace Mivotor.Torrerix.DDK.Implementation
         }
     }
 
-    public class IntProperty : PropertyBase, IIntProperty
+    public partial class IntProperty : PropertyBase, IIntProperty
     {
         private readonly TypeInt m_type;
         private int? m_value;
@@ -143,7 +143,7 @@ namespace Mivotor.Torrerix.DDK.Implementation
         }
     }
 
-    public class DoubleProperty : PropertyBase, IDoubleProperty
+    public partial class DoubleProperty : PropertyBase, IDoubleProperty
     {
         private readonly TypeDouble m_type;
         private double? m_value;
@@ -199,7 +199,7 @@ namespace Mivotor.Torrerix.DDK.Implementation
         }
     }
 
-    public class StringProperty : PropertyBase, IStringProperty
+    public partial class StringProperty : PropertyBase, IStringProperty
     {
         private readonly TypeString m_type;
         private string m_value;

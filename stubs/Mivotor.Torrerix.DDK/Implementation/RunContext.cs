@@ -6,7 +6,7 @@ using Mivotor.Torrerix.Symbols;
 
 namespace Mivotor.Torrerix.DDK.Implementation
 {
-    public class PropertyAssignmentStep : IPropertyAssignmentStep
+    public partial class PropertyAssignmentStep : IPropertyAssignmentStep
     {
         public PropertyAssignmentStep(PropertyBase property, IPropertyValue value, SetPropertyEventArgs args)
         {
@@ -22,7 +22,7 @@ namespace Mivotor.Torrerix.DDK.Implementation
         internal SetPropertyEventArgs Arguments { get; }
     }
 
-    public class CommandStep : ICommandStep
+    public partial class CommandStep : ICommandStep
     {
         private readonly IDictionary<IParameter, IParameterValue> m_values;
 
@@ -76,7 +76,7 @@ namespace Mivotor.Torrerix.DDK.Implementation
         }
     }
 
-    public class RunContext : IRunContext
+    public partial class RunContext : IRunContext
     {
         private readonly Dictionary<IDevice, PropertyState> m_precondition = new Dictionary<IDevice, PropertyState>();
 

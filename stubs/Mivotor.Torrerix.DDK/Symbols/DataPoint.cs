@@ -19,7 +19,7 @@ namespace Mivotor.Torrerix.Symbols
     /// <summary>
     /// A time within a run, counted in hundredths of a second from the injection.
     /// </summary>
-    public class RetentionTime
+    public partial class RetentionTime
     {
         public RetentionTime(int hundredthSeconds)
         {

@@ -13,7 +13,7 @@ namespace Mivotor.Torrerix.Symbols
     public delegate void RuntimeEventHandler(RuntimeEventArgs args);
     public delegate void DataFinishedEventHandler(DataFinishedEventArgs args);
 
-    public class SetPropertyEventArgs : EventArgs
+    public partial class SetPropertyEventArgs : EventArgs
     {
         public SetPropertyEventArgs(IProperty property, IRunContext runContext)
         {
@@ -37,7 +37,7 @@ namespace Mivotor.Torrerix.Symbols
         public int? NewValue { get; }
     }
 
-    public class SetDoublePropertyEventArgs : SetPropertyEventArgs
+    public partial class SetDoublePropertyEventArgs : SetPropertyEventArgs
     {
         public SetDoublePropertyEventArgs(IProperty property, IRunContext runContext, double? newValue)
             : base(property, runContext)
@@ -94,7 +94,7 @@ namespace Mivotor.Torrerix.Symbols
         public IRunContext RunContext { get; }
     }
 
-    public class BatchPreflightEventArgs : EventArgs
+    public partial class BatchPreflightEventArgs : EventArgs
     {
         public BatchPreflightEventArgs(IList<IRunContext> runContexts)
         {
@@ -105,7 +105,7 @@ namespace Mivotor.Torrerix.Symbols
         public IList<IRunContext> RunContexts { get; }
     }
 
-    public class BroadcastEventArgs : EventArgs
+    public partial class BroadcastEventArgs : EventArgs
     {
         public BroadcastEventArgs(Broadcast broadcast)
         {

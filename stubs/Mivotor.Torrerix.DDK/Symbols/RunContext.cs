@@ -44,7 +44,7 @@ namespace Mivotor.Torrerix.Symbols
         string Value { get; }
     }
 
-    public interface IProgramStep
+    public partial interface IProgramStep
     {
         RetentionTime RetentionTime { get; }
     }
@@ -74,7 +74,7 @@ namespace Mivotor.Torrerix.Symbols
         IPropertyValue PropertyValue(IProperty property);
     }
 
-    public interface IRunContext
+    public partial interface IRunContext
     {
         /// <summary>True when the method is checked before it is run (e.g. at batch start).</summary>
         bool IsReadyCheck { get; }

@@ -2,7 +2,7 @@
 // commands and parameters as the drivers create and use them.
 namespace Mivotor.Torrerix.Symbols
 {
-    public interface ISymbol
+    public partial interface ISymbol
     {
         string Name { get; }
         string HelpText { get; }
@@ -13,14 +13,14 @@ namespace Mivotor.Torrerix.Symbols
         string Unit { get; set; }
     }
 
-    public interface ITypeInt : IDataType
+    public partial interface ITypeInt : IDataType
     {
         int? Minimum { get; set; }
         int? Maximum { get; set; }
         void AddNamedValue(string name, int value);
     }
 
-    public interface ITypeDouble : IDataType
+    public partial interface ITypeDouble : IDataType
     {
         double? Minimum { get; set; }
         double? Maximum { get; set; }
@@ -30,12 +30,12 @@ namespace Mivotor.Torrerix.Symbols
         void AddNamedValue(string name, double value);
     }
 
-    public interface ITypeString : IDataType
+    public partial interface ITypeString : IDataType
     {
         int MaxLength { get; }
     }
 
-    public interface IProperty : ISymbol
+    public partial interface IProperty : ISymbol
     {
         IDevice Device { get; }
         AuditLevel AuditLevel { get; set; }
@@ -50,34 +50,34 @@ namespace Mivotor.Torrerix.Symbols
         event SetPropertyEventHandler OnPreflightSetProperty;
     }
 
-    public interface IIntProperty : IProperty
+    public partial interface IIntProperty : IProperty
     {
         int? Value { get; }
         ITypeInt DataType { get; }
         void Update(int? value);
     }
 
-    public interface IDoubleProperty : IProperty
+    public partial interface IDoubleProperty : IProperty
     {
         double? Value { get; }
         ITypeDouble DataType { get; }
         void Update(double? value);
     }
 
-    public interface IStringProperty : IProperty
+    public partial interface IStringProperty : IProperty
     {
         string Value { get; }
         ITypeString DataType { get; }
         void Update(string value);
     }
 
-    public interface IParameter : ISymbol
+    public partial interface IParameter : ISymbol
     {
         IDataType DataType { get; }
         bool Required { get; set; }
     }
 
-    public interface ICommand : ISymbol
+    public partial interface ICommand : ISymbol
     {
         /// <summary>The device the command belongs to.</summary>
         IDevice Owner { get; }
@@ -89,7 +89,7 @@ namespace Mivotor.Torrerix.Symbols
         event CommandEventHandler OnPreflightCommand;
     }
 
-    public interface IDevice : ISymbol
+    public partial interface IDevice : ISymbol
     {
         IDevice Owner { get; }
         /// <summary>Makes the device a sub-device of owner (controlled from its procedures).</summary>
@@ -119,7 +119,7 @@ namespace Mivotor.Torrerix.Symbols
     /// <summary>
     /// A signal channel: a device with the standard acquisition symbols.
     /// </summary>
-    public interface IChannel : IDevice
+    public partial interface IChannel : IDevice
     {
         bool NeedsIntegration { get; set; }
         string PhysicalQuantity { get; set; }

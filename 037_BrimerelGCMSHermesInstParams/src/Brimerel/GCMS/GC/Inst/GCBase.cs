@@ -56,6 +56,16 @@ namespace Brimerel.GCMS.GC.Inst
         GetHermesRunLog           = (byte)0x95,
         ClearStandardMaintItem    = (byte)0x96,
 
+        // Other names for the commands above
+        GetRunLog                 = GetHermesRunLog,
+        GetDataChannelDefinition  = GetDataChannelDefinitions,
+        SetDataChannelDefinition  = SetDataChannelDefinitions,
+
+        // Reads back the data levels of a channel bank, reads and sets the valve/relay controls
+        CheckData                 = (byte)0x84,
+        GetControls               = (byte)0x85,
+        SetControls               = (byte)0x86,
+
         DebugTest                 = (byte)0xFF
     }
 
@@ -101,7 +111,15 @@ namespace Brimerel.GCMS.GC.Inst
         DetectorFront = DataChannelDefinition.DetectorA,
         DetectorBack = DataChannelDefinition.DetectorB,
         AuxDetectorRight = DataChannelDefinition.AuxDetectorA,
-        AuxDetectorLeft = DataChannelDefinition.AuxDetectorB
+        AuxDetectorLeft = DataChannelDefinition.AuxDetectorB,
+        InletDetector1 = DataChannelDefinition.DetectorA,
+        InletDetector2 = DataChannelDefinition.DetectorB,
+        AuxDetectorR = DataChannelDefinition.AuxDetectorA,
+        AuxDetectorL = DataChannelDefinition.AuxDetectorB,
+        Fast_Signals = DataChannelDefinition.DetectorA,
+        Chromatogram_Traces = DataChannelDefinition.DetectorB,
+        Intensity = DataChannelDefinition.AuxDetectorA,
+        Auxiliary_Input1 = DataChannelDefinition.AuxDetectorB
     }
 
     /// <summary>
@@ -169,7 +187,10 @@ namespace Brimerel.GCMS.GC.Inst
     {
         Start = (byte)'W',
         PrepRun = (byte)'_',
-        Stop = (byte)'g'
+        Stop = (byte)'g',
+        BackOvenStart = (byte)'b',
+        BackOvenStop = (byte)'c',
+        PostRunStop = (byte)'h'
     }
 
     /// <summary>

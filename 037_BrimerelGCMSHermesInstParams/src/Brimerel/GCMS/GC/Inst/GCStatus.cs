@@ -27,7 +27,17 @@ namespace Brimerel.GCMS.GC.Inst
         LeakCheckPressureOn   = 96, 
         LeakCheckWaiting      = 97,
         ColumnEvalRunning     = 104,
-        NotConnected          = 255
+        NotConnected          = 255,
+
+        // Other names for the states above
+        Off                   = Startup,
+        Standby               = StandBy,
+        RUN_READY             = Ready,
+        Special               = Error,     // the upper bit marks a special (error) state
+        CoolForMaintenance    = CoolingForMaintenance,
+        LeakTest              = LeakCheckPressureOn,
+        LeakTestWait          = LeakCheckWaiting,
+        ColumnEval255         = ColumnEvalRunning
 
     }
 

@@ -491,7 +491,7 @@ namespace Brimerel.GCMS.Hermes.Inst
 
             // Filled in by MatchesConfig and used only to describe the mismatch in the trace.
             ConfigMismatch mismatch = default(ConfigMismatch);
-            if (!method.MatchesConfig(Configuration, ref mismatch))
+            if (!method.MatchesConfig(Configuration, out mismatch))
             {
                 Trace.WriteLine("HermesGC: Cannot send method, configuration mismatch: " + mismatch.ToString());
                 return false;
