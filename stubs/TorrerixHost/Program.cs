@@ -9,7 +9,7 @@ namespace TorrerixHost
 {
     internal static class Program
     {
-        private static readonly string[] Verbs = { "Edit", "SmartX", "Driver", "Config", "Import" };
+        private static readonly string[] Verbs = { "Edit", "SmartX", "Transfer", "Driver", "Config", "Import" };
 
         [STAThread]
         private static int Main(string[] args)
