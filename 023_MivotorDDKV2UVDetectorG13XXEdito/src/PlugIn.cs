@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using Mivotor.Torrerix.DDK.V2.Driver;
 using Mivotor.Torrerix.DDK.V2.InstrumentMethodEditor;
 using Mivotor.Torrerix.DDK.V2.InstrumentMethodEditor.Components;
+using Mivotor.Torrerix.DDK.V2.Symbols;
 using Mivotor.Torrerix.DDK.V2.Symbols.Client;
 using Mivotor.DDK.V2.UVDetectorG13XX.EditorPlugIn.Properties;
 

@@ -1,6 +1,7 @@
 using Mivotor.Torrerix.DDK.V2.Driver;
 using Mivotor.Torrerix.DDK.V2.InstrumentMethodEditor;
 using Mivotor.Torrerix.DDK.V2.InstrumentMethodEditor.Components;
+using Mivotor.Torrerix.DDK.V2.Symbols;
 using Mivotor.Torrerix.DDK.V2.Symbols.Client;
 using Mivotor.DDK.V2.ELSD2100.EditorPlugIn.Properties;
 

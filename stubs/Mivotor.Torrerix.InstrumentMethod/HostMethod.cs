@@ -504,14 +504,19 @@ namespace Mivotor.Torrerix.InstrumentMethod.Host
             return null;
         }
 
-        private static IEnumerable<KeyValuePair<string, string>> Pairs(string expression)
+        /// <summary>"Name=Value, …"; a value without a name goes to the parameter at its position ("Wait Sampler.Ready").</summary>
+        private IEnumerable<KeyValuePair<string, string>> Pairs(string expression)
         {
+            int index = 0;
             foreach (string part in (expression ?? string.Empty).Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries))
             {
                 int equals = part.IndexOf('=');
-                yield return equals < 0
-                    ? new KeyValuePair<string, string>(part.Trim(), string.Empty)
-                    : new KeyValuePair<string, string>(part.Substring(0, equals).Trim(), part.Substring(equals + 1).Trim());
+                yield return equals >= 0
+                    ? new KeyValuePair<string, string>(part.Substring(0, equals).Trim(), part.Substring(equals + 1).Trim())
+                    : index < m_Parameters.Count
+                    ? new KeyValuePair<string, string>(m_Parameters[index].Symbol.Name, part.Trim())
+                    : new KeyValuePair<string, string>(part.Trim(), string.Empty);
+                index++;
             }
         }
     }
@@ -585,6 +590,9 @@ namespace Mivotor.Torrerix.InstrumentMethod.Host
             StageSequenceDefinition = new StageSequenceDefinition(new[]
             {
                 new StageDefinition("Startup", "Startup", 2, false),
+                new StageDefinition("InitMethod", "Method Initialization", 3, false),
+                new StageDefinition("InitialSetup", "Initial Setup", 4, false),
+                new StageDefinition("InstrumentSetup", "Instrument Setup", 6, false),
                 new StageDefinition("StandbyInitial", "Standby Initial Conditions", 5, false),
                 new StageDefinition("Initial", "Initial Conditions", 10, false),
                 new StageDefinition("Prepare", "Preparation", 12, false),
@@ -592,8 +600,11 @@ namespace Mivotor.Torrerix.InstrumentMethod.Host
                 new StageDefinition("Equilibration", "Equilibration", 20, true),
                 new StageDefinition("DetectorInitial", "Detector Initial Conditions", 22, false),
                 new StageDefinition("EventAndEfc", "Events and Flow Control", 25, false),
+                new StageDefinition("SystemReady", "System Ready", 26, false),
+                new StageDefinition("BeforeInjection", "Before Injection", 27, false),
                 new StageDefinition("BeginRun", "Begin of Run", 28, false),
                 new StageDefinition("Separation", "Run", 30, true),
+                new StageDefinition("Method", "Time Table", 35, true),
                 new StageDefinition("Gradient", "Gradient", 40, true),
                 new StageDefinition("Detection", "Detection", 50, true),
                 new StageDefinition("PostRun", "Post-Run", 55, true),

@@ -47,6 +47,11 @@ namespace Mivotor.Torrerix.InstrumentMethod.Host
             return m_Children.FirstOrDefault(c => c.Name == name);
         }
 
+        public IEnumerable<ISymbol> SelectSymbols(string xpath)
+        {
+            return Table.SymbolsOf(Element.SelectNodes(xpath));
+        }
+
         public override string ToString() { return Path; }
     }
 
@@ -65,7 +70,8 @@ namespace Mivotor.Torrerix.InstrumentMethod.Host
         internal XmlSymbolTable Xml { get; private set; }
 
         /// <summary>Reads a symbols file: nested Device, NumericProperty, StringProperty, Struct, Command,
-        /// NumericParameter, StringParameter, Channel and Unit elements, each with a Name.</summary>
+        /// NumericParameter, StringParameter, Channel and Unit elements, each with a Name; a Property element
+        /// is a string property with Type="String", else a numeric one.</summary>
         public static HostSymbolTable Load(string path)
         {
             var document = new XmlDocument();
@@ -98,9 +104,14 @@ namespace Mivotor.Torrerix.InstrumentMethod.Host
             return new ResolvePathResult(current);
         }
 
-        public IEnumerable<ISymbol> SelectSymbols(string xpath)
+        public new IEnumerable<ISymbol> SelectSymbols(string xpath)
         {
-            foreach (XmlNode node in Element.OwnerDocument.SelectNodes(xpath))
+            return SymbolsOf(Element.OwnerDocument.SelectNodes(xpath));
+        }
+
+        internal IEnumerable<ISymbol> SymbolsOf(XmlNodeList nodes)
+        {
+            foreach (XmlNode node in nodes)
             {
                 HostSymbol symbol;
                 if (m_ByElement.TryGetValue(node, out symbol))
@@ -128,6 +139,8 @@ namespace Mivotor.Torrerix.InstrumentMethod.Host
                 case "Device": return new HostDevice(this, parent, e);
                 case "NumericProperty": return new HostNumericProperty(this, parent, e, NumericTypeOf(e));
                 case "StringProperty": return new HostStringProperty(this, parent, e, StringTypeOf(e));
+                case "Property": return e.GetAttribute("Type") == "String" ? (HostSymbol)new HostStringProperty(this, parent, e, StringTypeOf(e))
+                    : new HostNumericProperty(this, parent, e, NumericTypeOf(e));
                 case "Struct": return new HostStruct(this, parent, e);
                 case "Command": return new HostCommand(this, parent, e);
                 case "NumericParameter": return new HostNumericParameter(this, parent, e, NumericTypeOf(e));

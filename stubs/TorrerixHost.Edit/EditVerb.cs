@@ -3,7 +3,7 @@
 // the plug-in's Initialize), shows its device views and pages or its wizard, and prints the method
 // when it is saved.
 //
-//   edit <plug-in assembly> <symbols.xml> [<plug-in assembly> <symbols.xml>]... [--driver ID] [--wizard] [--create|--experiment] [--batch]
+//   edit <plug-in assembly> <symbols.xml> [<plug-in assembly> <symbols.xml>]... [--driver ID] [--wizard] [--create|--experiment|--mode M] [--batch]
 //        [--set Path=Value]... [--select-injector N|none] [--inactive] [--screenshot file.png]
 using System;
 using System.Collections.Generic;
@@ -19,7 +19,7 @@ namespace TorrerixHost
 {
     public static class EditVerb
     {
-        private const string Usage = "usage: TorrerixHost edit <plug-in assembly> <symbols.xml> [<plug-in assembly> <symbols.xml>]... [--driver ID] [--wizard] [--create|--experiment] [--batch] [--set Path=Value]... [--select-injector N|none] [--inactive] [--screenshot file.png]";
+        private const string Usage = "usage: TorrerixHost edit <plug-in assembly> <symbols.xml> [<plug-in assembly> <symbols.xml>]... [--driver ID] [--wizard] [--create|--experiment|--mode M] [--batch] [--set Path=Value]... [--select-injector N|none] [--inactive] [--screenshot file.png]";
 
         public static int Run(string[] args)
         {
@@ -163,6 +163,9 @@ namespace TorrerixHost
                     checkBox.CheckState = value == "1" || string.Equals(value, "on", StringComparison.OrdinalIgnoreCase) ? CheckState.Checked : CheckState.Unchecked;
                     return true;
                 }
+                var channelGrid = control as ChannelGridControl;
+                if (channelGrid != null && channelGrid.EnterValue(symbolPath, value))
+                    return true;
                 var comboBox = control as PropertyStepComboBox;
                 if (comboBox != null && comboBox.SymbolPath == symbolPath)
                 {
@@ -191,6 +194,8 @@ namespace TorrerixHost
                         case "--wizard": Wizard = true; if (Mode == EditMode.StandardMode) Mode = EditMode.Wizard; break;
                         case "--create": Mode = EditMode.Create; break;
                         case "--experiment": Mode = EditMode.Experiment; break;
+                        // --mode Setup|Method|Edit|Current|...: the mode the editor opens the method in.
+                        case "--mode": Mode = (EditMode)Enum.Parse(typeof(EditMode), next ?? string.Empty, true); i++; break;
                         case "--batch": Batch = true; break;
                         case "--inactive": Inactive = true; break;
                         case "--driver": DriverId = next; i++; break;

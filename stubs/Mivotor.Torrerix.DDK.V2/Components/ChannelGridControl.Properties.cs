@@ -3,6 +3,7 @@
 // like a PropertyStep text box (a value out of range or not a number is marked and fails validation).
 using System.Collections.Generic;
 using System.Globalization;
+using System.Linq;
 using System.Windows.Forms;
 
 namespace Mivotor.Torrerix.DDK.V2.InstrumentMethodEditor.Components
@@ -13,17 +14,47 @@ namespace Mivotor.Torrerix.DDK.V2.InstrumentMethodEditor.Components
 
         public void Init(IEditorComponent component, IEnumerable<IChannelDescription> channels, IList<string> propertyNames)
         {
+            InitPropertyColumns(component, channels, propertyNames.Select(name => new ChannelGridColumnInfo(name, name)).ToList());
+        }
+
+        /// <summary>Types a value into the grid as a user would: "Channel" = on/off switches the channel,
+        /// "Channel.Property" = number enters the property's cell. False if the grid has no such cell.</summary>
+        public bool EnterValue(string path, string text)
+        {
+            string[] parts = path.Split(new[] { '.' }, 2);
+            int row = m_Editors.FindIndex(editor => editor.Name == parts[0]);
+            if (row < 0 || (parts.Length == 2 && !m_Grid.Columns.Contains(parts[1])))
+                return false;
+            DataGridViewCell cell = m_Grid.Rows[row].Cells[parts.Length == 2 ? m_Grid.Columns[parts[1]].Index : ActiveColumn];
+            cell.Value = parts.Length == 2 ? (object)text : text == "1" || string.Equals(text, "on", System.StringComparison.OrdinalIgnoreCase);
+            return true;
+        }
+
+        /// <summary>The value of a channel's property in the grid (row = channel index); null where the channel has none.</summary>
+        public Symbols.ISymbolValue GetSymbolValue(string propertyName, int row)
+        {
+            if (row < 0 || row >= m_Editors.Count || !m_Grid.Columns.Contains(propertyName))
+                return null;
+            PropertyStepController controller;
+            return m_PropertyCells.TryGetValue(m_Grid.Rows[row].Cells[propertyName], out controller) && controller.IsBound ? controller.SymbolValue : null;
+        }
+
+        private void InitPropertyColumns(IEditorComponent component, IEnumerable<IChannelDescription> channels, IList<ChannelGridColumnInfo> columns)
+        {
             Init(component, channels, (IList<ChannelGridColumnInfo>)null);
-            foreach (string name in propertyNames)
+            foreach (ChannelGridColumnInfo info in columns)
             {
-                int column = m_Grid.Columns.Add(new DataGridViewTextBoxColumn { HeaderText = name, Name = name });
+                string name = info.PropertyName;
+                int column = m_Grid.Columns.Add(new DataGridViewTextBoxColumn { HeaderText = info.DisplayName ?? name, Name = name });
                 for (int row = 0; row < m_Editors.Count; row++)
                 {
                     DataGridViewCell cell = m_Grid.Rows[row].Cells[column];
                     var controller = new PropertyStepController(this);
                     controller.Bind(component, m_Editors[row].ChannelDescription.Symbol.Child(name));
                     controller.ValueChanged += (s, e) => ShowProperty(cell);
-                    cell.ReadOnly = !controller.IsBound;
+                    // A constraint error a plug-in puts on the value shows on the cell.
+                    controller.SymbolValue.ConstraintError.ErrorChanged += (s, e) => ShowProperty(cell);
+                    cell.ReadOnly = !controller.IsBound || !info.Editable;
                     m_PropertyCells.Add(cell, controller);
                     ShowProperty(cell);
                 }
@@ -37,7 +68,7 @@ namespace Mivotor.Torrerix.DDK.V2.InstrumentMethodEditor.Components
             PropertyStepController controller = m_PropertyCells[cell];
             m_Showing = true;
             cell.Value = controller.Value.HasValue ? controller.Format(controller.Value.Value) : string.Empty;
-            cell.ErrorText = string.Empty;
+            cell.ErrorText = controller.SymbolValue.ConstraintError.HasError ? controller.SymbolValue.ConstraintError.ErrorText : string.Empty;
             m_Showing = false;
         }
 
@@ -56,8 +87,13 @@ namespace Mivotor.Torrerix.DDK.V2.InstrumentMethodEditor.Components
             else if (text.Length > 0)
                 error = controller.Check(value);
             if (error == null)
-                controller.Write(text.Length == 0 ? (double?)null : value);
-            cell.ErrorText = error ?? string.Empty;
+            {
+                // Through the symbol value, so that its validation (and the plug-in's constraints) follow.
+                controller.SymbolValue.Value = text.Length == 0 ? (double?)null : value;
+                ShowProperty(cell);
+            }
+            else
+                cell.ErrorText = error;
         }
     }
 }

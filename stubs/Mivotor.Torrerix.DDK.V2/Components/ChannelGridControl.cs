@@ -13,8 +13,20 @@ namespace Mivotor.Torrerix.DDK.V2.InstrumentMethodEditor.Components
     /// <summary>A further column of the grid: a property of each channel.</summary>
     public class ChannelGridColumnInfo
     {
+        public ChannelGridColumnInfo() { }
+
+        /// <summary>A column of the channel's property (e.g. "Wavelength") headed by the display name.</summary>
+        public ChannelGridColumnInfo(string propertyName, string displayName, bool editable = true)
+        {
+            PropertyName = SymbolName = propertyName;
+            DisplayName = displayName;
+            Editable = editable;
+        }
+
         public string DisplayName { get; set; }
         public string SymbolName { get; set; }
+        public string PropertyName { get; set; }
+        public bool Editable { get; set; } = true;
     }
 
     public partial class ChannelGridControl : UserControl
@@ -74,7 +86,10 @@ namespace Mivotor.Torrerix.DDK.V2.InstrumentMethodEditor.Components
         public void Init(IEditorComponent component, IEnumerable<IChannelDescription> channels, IList<ChannelGridColumnInfo> columns)
         {
             if (columns != null && columns.Count > 0)
-                throw new NotSupportedException("Property columns of the channel grid are not part of the DDK stand-in yet.");
+            {
+                InitPropertyColumns(component, channels, columns);
+                return;
+            }
             foreach (IChannelDescription channel in channels)
             {
                 IChannelEditor editor = channel.CreateChannelEditor(component);

@@ -6,14 +6,27 @@ using Mivotor.Torrerix.DDK.V2.Symbols;
 
 namespace Mivotor.Torrerix.DDK.V2.InstrumentMethodEditor.Components
 {
-    internal class ControllerSymbolValue : INumericSymbolValue
+    internal class ControllerSymbolValue : INumericSymbolValue, ISupportConstraintError
     {
         private readonly PropertyStepController m_Controller;
 
         internal ControllerSymbolValue(PropertyStepController controller)
         {
             m_Controller = controller;
-            m_Controller.ValueChanged += (s, e) => ValueChanged?.Invoke(this, EventArgs.Empty);
+            m_Controller.ValueChanged += (s, e) =>
+            {
+                ValueChanged?.Invoke(this, EventArgs.Empty);
+                PropertyChanged?.Invoke(this, new System.ComponentModel.PropertyChangedEventArgs("Value"));
+            };
+        }
+
+        public event System.ComponentModel.PropertyChangedEventHandler PropertyChanged;
+        public Symbols.Client.ISymbol Symbol { get { return m_Controller.Property; } }
+
+        public string BindingValue
+        {
+            get { return Value.HasValue ? Value.Value.ToString(System.Globalization.CultureInfo.InvariantCulture) : null; }
+            set { Value = string.IsNullOrEmpty(value) ? (double?)null : double.Parse(value, System.Globalization.CultureInfo.InvariantCulture); }
         }
 
         public bool AllowNullValue { get; set; }

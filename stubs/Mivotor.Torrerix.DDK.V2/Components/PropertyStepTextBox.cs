@@ -16,6 +16,8 @@ namespace Mivotor.Torrerix.DDK.V2.InstrumentMethodEditor.Components
         {
             Controller = new PropertyStepController(this);
             Controller.ValueChanged += (s, e) => ShowValue();
+            // A constraint error put on the value (by the value or by a plug-in's check) shows on the box.
+            Controller.SymbolValue.ConstraintError.ErrorChanged += (s, e) => ShowConstraintError();
             Controller.Pending = () =>
             {
                 double value;
@@ -72,7 +74,8 @@ namespace Mivotor.Torrerix.DDK.V2.InstrumentMethodEditor.Components
             m_ErrorProvider.SetError(this, error ?? string.Empty);
             if (error != null)
                 return false;
-            Controller.Write(text.Length == 0 ? (double?)null : value);
+            // Through the symbol value, so that its validation (and the plug-in's constraints) follow.
+            Controller.SymbolValue.Value = text.Length == 0 ? (double?)null : value;
             return true;
         }
 
@@ -95,7 +98,13 @@ namespace Mivotor.Torrerix.DDK.V2.InstrumentMethodEditor.Components
         private void ShowValue()
         {
             Text = Controller.Value.HasValue ? Controller.Format(Controller.Value.Value) : string.Empty;
-            m_ErrorProvider.SetError(this, string.Empty);
+            ShowConstraintError();
+        }
+
+        private void ShowConstraintError()
+        {
+            IConstraintError error = Controller.SymbolValue.ConstraintError;
+            m_ErrorProvider.SetError(this, error.HasError ? error.ErrorText : string.Empty);
         }
     }
 }

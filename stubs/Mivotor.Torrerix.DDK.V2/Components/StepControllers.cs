@@ -11,60 +11,7 @@ using Mivotor.Torrerix.DDK.V2.Symbols.Client;
 
 namespace Mivotor.Torrerix.DDK.V2.InstrumentMethodEditor.Components
 {
-    /// <summary>A plain text box bound to a numeric property.</summary>
-    public class PropertyStepTextController : PropertyStepController
-    {
-        private readonly TextBox m_TextBox;
-        private readonly ErrorProvider m_ErrorProvider = new ErrorProvider();
-
-        public PropertyStepTextController(IEditorComponent component, TextBox textBox, IProperty property) : base(textBox)
-        {
-            m_TextBox = textBox;
-            Pending = () => { double value; return Parse(out value) == null && m_TextBox.Text.Trim().Length > 0 ? value : Value; };
-            ValueChanged += (s, e) => Show();
-            Bind(component, property);
-            component.PageEnterEvent += (s, e) => Reload();
-            component.PageValidationEvent += (s, e) =>
-            {
-                if (m_TextBox.Enabled && m_TextBox.Visible && !e.Failed && !Commit())
-                    e.Fail(m_ErrorProvider.GetError(m_TextBox), m_TextBox);
-            };
-            m_TextBox.Validating += (s, e) => e.Cancel = component.EditMethod.IsDeviceViewSessionOpen && !Commit();
-            Show();
-        }
-
-        /// <summary>Checks the text and writes it; false (with the box's error set) if it is refused.</summary>
-        public bool Commit()
-        {
-            if (!IsBound)
-                return true;
-            double value;
-            string error = Parse(out value);
-            bool empty = m_TextBox.Text.Trim().Length == 0;
-            if (error == null && !empty)
-                error = Check(value);
-            m_ErrorProvider.SetError(m_TextBox, error ?? string.Empty);
-            if (error == null)
-                Write(empty ? (double?)null : value);
-            return error == null;
-        }
-
-        private string Parse(out double value)
-        {
-            string text = m_TextBox.Text.Trim();
-            value = 0;
-            if (text.Length == 0 || double.TryParse(text, NumberStyles.Float, CultureInfo.CurrentCulture, out value)
-                || double.TryParse(text, NumberStyles.Float, CultureInfo.InvariantCulture, out value))
-                return null;
-            return string.Format("'{0}' is not a number.", text);
-        }
-
-        private void Show()
-        {
-            m_TextBox.Text = Value.HasValue ? Format(Value.Value) : string.Empty;
-            m_ErrorProvider.SetError(m_TextBox, string.Empty);
-        }
-    }
+    // PropertyStepTextController: Components/PropertyStepTextController.cs (namespace …InstrumentMethodEditor).
 
     /// <summary>A label showing the range and unit of a property, e.g. "[190 - 600 nm]".</summary>
     public class PropertyRangeTextController : PropertyStepController

@@ -55,6 +55,11 @@ namespace Mivotor.Torrerix.DDK.V2.Symbols
             ErrorChanged?.Invoke(this, EventArgs.Empty);
         }
 
+        public void SetError(string errorText)
+        {
+            SetError(errorText, ConstraintErrorSeverity.Error);
+        }
+
         public void ResetError()
         {
             if (ErrorText == null)

@@ -127,6 +127,8 @@ namespace Mivotor.Torrerix.DDK.V2.InstrumentMethodEditor
         Page7 = 770,
         AfterRS = 900,
         Extra1 = 950,
+        /// <summary>The detector device views.</summary>
+        DeviceDetectors = 710,
     }
 
     /// <summary>The position of a plug-in page in the method wizard (between the host's system pages).</summary>
@@ -145,6 +147,8 @@ namespace Mivotor.Torrerix.DDK.V2.InstrumentMethodEditor
         Extra1 = 3950,
         TRI520Detector = 3720,
         Page7 = 3770,
+        /// <summary>The detector pages (channels, time table).</summary>
+        PageDetectors = 3710,
     }
 
     /// <summary>The icons the editor shows for device models.</summary>
@@ -314,6 +318,10 @@ namespace Mivotor.Torrerix.DDK.V2.InstrumentMethodEditor
         Default = 3,
         Experiment = 4,
         AcquisitionActive = 5,
+        Setup = 6,
+        Method = 7,
+        Edit = 8,
+        Current = 9,
     }
 
     #endregion
@@ -363,6 +371,15 @@ namespace Mivotor.Torrerix.DDK.V2.InstrumentMethodEditor
         PreRun = 7,
         DetectorInitial = 8,
         PostRun = 9,
+        /// <summary>Instrument set-up before the method (e.g. a detector's autozero).</summary>
+        InitialSetup = 15,
+        /// <summary>The detector's time table (timed steps after the start of the run).</summary>
+        Method = 16,
+        InstrumentSetup = 17,
+        InitMethod = 18,
+        SystemReady = 19,
+        /// <summary>Waits for the devices before the injection.</summary>
+        BeforeInjection = -40000,
     }
 
     public enum StepLinkPosition
@@ -478,6 +495,8 @@ namespace Mivotor.Torrerix.DDK.V2.InstrumentMethodEditor
     {
         Standard = 0,
         All = 1,
+        /// <summary>The text is a number or the name of one of the type's values ("False").</summary>
+        AsNumber = 2,
     }
 
     public class ExpressionValidationResult

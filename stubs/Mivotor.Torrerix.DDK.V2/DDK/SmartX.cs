@@ -1,7 +1,7 @@
 // Stand-in for the DDK V2 Smart Startup/Shutdown API (namespace
 // Mivotor.Torrerix.DDK.V2.InstrumentMethodEditor.SmartX): declarations the editor implementation (017)
 // compiles against, with the stage sequences of the SmartX methods; the sampler components are in
-// SmartX/SamplerComponents.cs.
+// SmartX/SamplerComponents.cs, the detector and single-setting components in SmartX/DetectorComponents.cs.
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -19,6 +19,8 @@ namespace Mivotor.Torrerix.DDK.V2.InstrumentMethodEditor
         string ErrorText { get; }
         Mivotor.Torrerix.DDK.V2.Symbols.ConstraintErrorSeverity Severity { get; }
         void SetError(string errorText, Mivotor.Torrerix.DDK.V2.Symbols.ConstraintErrorSeverity severity);
+        /// <summary>Sets the error with the severity Error.</summary>
+        void SetError(string errorText);
         void ResetError();
         event EventHandler ErrorChanged;
     }

@@ -80,10 +80,15 @@ namespace Mivotor.Torrerix.DDK.V2.Symbols
         T Maximum { get; }
     }
 
-    public interface ISymbolValue : IDisposable
+    /// <summary>PropertyChanged("Value") follows ValueChanged.</summary>
+    public interface ISymbolValue : IDisposable, System.ComponentModel.INotifyPropertyChanged
     {
         bool AllowNullValue { get; set; }
         object Value { get; }
+        /// <summary>The property (or parameter) the value belongs to; null if none.</summary>
+        Client.ISymbol Symbol { get; }
+        /// <summary>The value as text: reading formats it (number with the digits of its type), writing parses it.</summary>
+        string BindingValue { get; set; }
         event EventHandler ValueChanged;
         /// <summary>Raised after a new value was set (or refused: Result.Failed).</summary>
         event EventHandler<ValidationEventArgs> OnValidation;

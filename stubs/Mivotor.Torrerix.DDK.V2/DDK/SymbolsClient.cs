@@ -20,6 +20,8 @@ namespace Mivotor.Torrerix.DDK.V2.Symbols.Client
         Root = 10,
         /// <summary>A data channel of a detector: the same kind as Baseline (the host's Channel symbols).</summary>
         Channel = Baseline,
+        /// <summary>A detector's data channel (ChildrenOfType(Detector) gives a detector's channels): the same kind as Channel.</summary>
+        Detector = Baseline,
     }
 
     public interface ISymbol
@@ -34,6 +36,9 @@ namespace Mivotor.Torrerix.DDK.V2.Symbols.Client
         /// <summary>The child with this name, or with this dotted path ("Temperature.Nominal"); null if absent.</summary>
         ISymbol Child(string name);
         IEnumerable<ISymbol> ChildrenOfType(SymbolType type);
+        /// <summary>The symbols an XPath over the symbol table's XML selects, with this symbol as context node
+        /// (devices are Device elements; properties may be Property elements with Name and Value).</summary>
+        IList<ISymbol> SelectSymbols(string xpath);
     }
 
     /// <summary>The children of a symbol, in the driver's order; the indexer finds one by name (null if absent).</summary>
@@ -67,6 +72,9 @@ namespace Mivotor.Torrerix.DDK.V2.Symbols.Client
         int Digits { get; }
         string Unit { get; }
         IEnumerable<KeyValuePair<string, double>> DiscreteValues { get; }
+        IRange<double> Range { get; }
+        /// <summary>The value as text: its value name if it has one, else the number with the type's digits.</summary>
+        string ToString(double value, NumericFormatInfo format);
     }
 
     public interface ITypeString : IType
@@ -91,6 +99,8 @@ namespace Mivotor.Torrerix.DDK.V2.Symbols.Client
         ITypeString DataType { get; }
         /// <summary>The value the driver publishes for the property (null if none).</summary>
         string Value { get; }
+        /// <summary>The value the instrument has now; with no instrument connected the same as Value.</summary>
+        string OnlineValue { get; }
     }
 
     public interface IStruct : ISymbol
@@ -116,4 +126,10 @@ namespace Mivotor.Torrerix.DDK.V2.Symbols.Client
     {
         IEnumerable<IParameter> Parameters { get; }
     }
+}
+
+namespace Mivotor.Torrerix.DDK.V2.Symbols.Client.Write
+{
+    /// <summary>Named by a using directive of the plug-ins; nothing of it is used.</summary>
+    public static class WriteNamespace { }
 }

@@ -117,6 +117,11 @@ namespace Mivotor.Torrerix.DDK.V2.Symbols.Client.Implementation
             return Children.Where(c => c.Type == type);
         }
 
+        public IList<ISymbol> SelectSymbols(string xpath)
+        {
+            return CoSymbol.SelectSymbols(xpath).Select(s => m_Factory.GetSymbol(s)).ToList();
+        }
+
         public override string ToString() { return CoSymbol.Path; }
     }
 
@@ -158,6 +163,7 @@ namespace Mivotor.Torrerix.DDK.V2.Symbols.Client.Implementation
         public bool Writeable { get { return ((Co.IProperty)CoSymbol).Writeable; } }
         public ITypeString DataType { get { return new TypeString((CoTypes.ITypeString)((Co.IProperty)CoSymbol).DataType); } }
         public string Value { get { return ((Co.IStringProperty)CoSymbol).Value; } }
+        public string OnlineValue { get { return ((Co.IStringProperty)CoSymbol).Value; } }
     }
 
     public class Struct : Symbol, IStruct
@@ -198,6 +204,16 @@ namespace Mivotor.Torrerix.DDK.V2.Symbols.Client.Implementation
         public int Digits { get { return CoType.Digits; } }
         public string Unit { get { return CoType.Unit; } }
         public IEnumerable<KeyValuePair<string, double>> DiscreteValues { get { return CoType.DiscreteValues; } }
+        public IRange<double> Range { get { return new Range<double>(Minimum, Maximum); } }
+
+        public string ToString(double value, NumericFormatInfo format)
+        {
+            foreach (var named in DiscreteValues)
+                if (named.Value == value)
+                    return named.Key;
+            int digits = format != null && format.Digits.HasValue ? format.Digits.Value : Math.Max(0, Digits);
+            return value.ToString("F" + digits, format != null ? format.Culture : System.Globalization.CultureInfo.CurrentCulture);
+        }
 
         public static TypeNumeric CreateType(IRange<double> range, int digits, string unit, IEnumerable<KeyValuePair<string, double>> discreteValues)
         {
@@ -245,7 +261,7 @@ namespace Mivotor.Torrerix.DDK.V2.Symbols.Client.Implementation
     }
 
     /// <summary>A DDK value over a host value (of a step, a parameter or a settings node).</summary>
-    public abstract class SymbolValue : ISymbolValue
+    public abstract class SymbolValue : ISymbolValue, ISupportConstraintError
     {
         private readonly Co.ISymbolValue m_CoValue;
 
@@ -255,13 +271,21 @@ namespace Mivotor.Torrerix.DDK.V2.Symbols.Client.Implementation
             Symbol = symbol;
             if (m_CoValue != null)
                 m_CoValue.ValueChanged += OnCoValueChanged;
+            // A settings node's value shows the error in the host.
+            var hostError = m_CoValue as Mivotor.Torrerix.InstrumentMethod.Interfaces.SmartX.ISymbolValueError;
+            if (hostError != null)
+                ConstraintError.ErrorChanged += (sender, e) => hostError.ErrorText = ConstraintError.ErrorText;
         }
 
         public ISymbol Symbol { get; private set; }
         public object Value { get { return m_CoValue == null ? null : m_CoValue.Value; } }
         public event EventHandler ValueChanged;
+        public event System.ComponentModel.PropertyChangedEventHandler PropertyChanged;
         public event EventHandler<ValidationEventArgs> OnValidation;
         public InstrumentMethodEditor.IConstraintError ConstraintError { get; } = new SymbolConstraintError();
+        public abstract string BindingValue { get; set; }
+        /// <summary>The type of the value: the host value's, else the property's.</summary>
+        protected CoTypes.IType CoDataType { get { return m_CoValue != null ? m_CoValue.DataType : null; } }
 
         /// <summary>Refuses a number outside the range of the value's property (the error goes on
         /// ConstraintError), else clears the error; OnValidation tells the result.</summary>
@@ -298,6 +322,7 @@ namespace Mivotor.Torrerix.DDK.V2.Symbols.Client.Implementation
         private void OnCoValueChanged(object sender, EventArgs e)
         {
             ValueChanged?.Invoke(this, EventArgs.Empty);
+            PropertyChanged?.Invoke(this, new System.ComponentModel.PropertyChangedEventArgs("Value"));
         }
 
         public void Dispose()
@@ -323,6 +348,25 @@ namespace Mivotor.Torrerix.DDK.V2.Symbols.Client.Implementation
             get { return m_CoValue == null ? null : m_CoValue.Value; }
             set { Validate(value, () => m_CoValue.Value = value); }
         }
+
+        /// <summary>The number with the digits of its type; a value name ("On") or a number is parsed.</summary>
+        public override string BindingValue
+        {
+            get
+            {
+                var type = CoDataType as CoTypes.ITypeNumeric;
+                double? value = Value;
+                return value.HasValue ? value.Value.ToString("F" + (type != null ? Math.Max(0, type.Digits) : 2), System.Globalization.CultureInfo.InvariantCulture) : null;
+            }
+            set
+            {
+                var type = CoDataType as CoTypes.ITypeNumeric;
+                var named = type == null || value == null ? new List<KeyValuePair<string, double>>()
+                    : type.DiscreteValues.Where(v => string.Equals(v.Key, value.Trim(), StringComparison.OrdinalIgnoreCase)).ToList();
+                Value = string.IsNullOrEmpty(value) ? (double?)null
+                    : named.Count > 0 ? named[0].Value : double.Parse(value, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture);
+            }
+        }
     }
 
     public class StringSymbolValue : SymbolValue, IStringSymbolValue
@@ -340,6 +384,12 @@ namespace Mivotor.Torrerix.DDK.V2.Symbols.Client.Implementation
         {
             get { return m_CoValue == null ? null : m_CoValue.Value; }
             set { m_CoValue.Value = value; }
+        }
+
+        public override string BindingValue
+        {
+            get { return Value; }
+            set { Value = value; }
         }
     }
 }

@@ -154,6 +154,8 @@ namespace Mivotor.Torrerix.Common.Symbols.Interfaces
         IEnumerable<ISymbol> Children { get; }
         ISymbol Child(string name);
         Mivotor.Torrerix.Common.Symbols.Xml.XmlSymbolTable XmlSymbolTable { get; }
+        /// <summary>The symbols an XPath over the symbols XML selects, with this symbol's element as context node.</summary>
+        IEnumerable<ISymbol> SelectSymbols(string xpath);
     }
 
     public interface ISymbolTable : ISymbol
@@ -230,7 +232,7 @@ namespace Mivotor.Torrerix.Common.Symbols.Interfaces
 namespace Mivotor.Torrerix.Common.Symbols.Implementation
 {
     /// <summary>A free-standing numeric value (not bound to a method step).</summary>
-    public class NumericPropertySymbolValue : INumericSymbolValue
+    public class NumericPropertySymbolValue : INumericSymbolValue, Mivotor.Torrerix.InstrumentMethod.Interfaces.SmartX.ISymbolValueError
     {
         private double? m_Value;
 
@@ -239,6 +241,9 @@ namespace Mivotor.Torrerix.Common.Symbols.Implementation
             DataType = dataType;
             AllowNullValue = allowNullValue;
         }
+
+        /// <summary>The error a plug-in put on the value of a settings node; null if none.</summary>
+        public string ErrorText { get; set; }
 
         public DataTypes.IType DataType { get; private set; }
         public bool AllowNullValue { get; set; }
@@ -259,7 +264,7 @@ namespace Mivotor.Torrerix.Common.Symbols.Implementation
     }
 
     /// <summary>A free-standing string value (not bound to a method step).</summary>
-    public class StringPropertySymbolValue : IStringSymbolValue
+    public class StringPropertySymbolValue : IStringSymbolValue, Mivotor.Torrerix.InstrumentMethod.Interfaces.SmartX.ISymbolValueError
     {
         private string m_Value;
 
@@ -268,6 +273,9 @@ namespace Mivotor.Torrerix.Common.Symbols.Implementation
             DataType = dataType;
             AllowNullValue = allowNullValue;
         }
+
+        /// <summary>The error a plug-in put on the value of a settings node; null if none.</summary>
+        public string ErrorText { get; set; }
 
         public DataTypes.IType DataType { get; private set; }
         public bool AllowNullValue { get; set; }

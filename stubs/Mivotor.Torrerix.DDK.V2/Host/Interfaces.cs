@@ -345,6 +345,10 @@ namespace Mivotor.Torrerix.InstrumentMethod.Interfaces
         Create = 1,
         Wizard = 2,
         Experiment = 4,
+        Setup = 6,
+        Method = 7,
+        Edit = 8,
+        Current = 9,
     }
 
     public enum SyntaxNodeEditContext

@@ -1,9 +1,10 @@
 // Stand-in for the editor host's Smart Startup/Shutdown model, method-transfer model and gradient plot
 // (Mivotor.Torrerix.InstrumentMethod.Interfaces.SmartX, .MethodTransfer, .UserInterfaces,
 // Mivotor.Common.Plotting): what the editor implementation (017) compiles against. The settings
-// nodes keep their state, start from the defaults the plug-in gave and check values against their
-// range (the SmartX session is in Mivotor.Torrerix.InstrumentMethod/SmartX); the rest stays plain until
-// a method-transfer job reaches it.
+// nodes keep their state, start from the defaults the plug-in gave (else the base method's or the
+// online value, as the node asks), create steps only when chosen and enabled under chosen and enabled
+// nodes of the tree, and check values against their range (the SmartX session is in
+// Mivotor.Torrerix.InstrumentMethod/SmartX); the rest stays plain until a method-transfer job reaches it.
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -27,7 +28,7 @@ namespace Mivotor.Torrerix.InstrumentMethod.Interfaces.SmartX
     {
         Detector, Pump, TemperatureControl, Valve, SwitchingValve, Autosampler, AutosamplerCoolingBox,
         AutosamplerTray, DeviceSimulation, ContactClosureOutput, ContactClosureInput, Chromatography,
-        AnalogIn, SwitchableAnalogIn,
+        AnalogIn, SwitchableAnalogIn, VCAD, Flow, Temperature, Monitoring, Sampler,
     }
 
     public interface ISmartXRuntime : Contracts.IRuntime
@@ -192,12 +193,24 @@ namespace Mivotor.Torrerix.InstrumentMethod.Interfaces.SmartX
         {
             SettingsID = settingsId;
             Children = new SynchronizableCollection<SmartXSettingsNode>();
+            Children.ListChanged += (sender, e) =>
+            {
+                if (e.ListChangedType == ListChangedType.ItemAdded)
+                    Children[e.NewIndex].Parent = this;
+            };
         }
 
         public string SettingsID { get; private set; }
         public SynchronizableCollection<SmartXSettingsNode> Children { get; private set; }
+        public SmartXSettingsNode Parent { get; private set; }
+        internal bool IsRoot { get; set; }
         public bool Active { get; set; }
-        public bool CanCreateSteps { get { return Selected && Enabled; } }
+
+        /// <summary>A node in the settings tree that is chosen (or not selectable) and enabled, under such nodes only.</summary>
+        public bool CanCreateSteps
+        {
+            get { return (!Selectable || Selected) && Enabled && (IsRoot || (Parent != null && Parent.CanCreateSteps)); }
+        }
         public string CompatibilitySettingsID { get; set; }
         public bool DefaultSelected { get; set; }
         public string DisplayName { get; set; }
@@ -330,6 +343,12 @@ namespace Mivotor.Torrerix.InstrumentMethod.Interfaces.SmartX
         }
     }
 
+    /// <summary>The error a plug-in put on a settings value (shown beside the value).</summary>
+    public interface ISymbolValueError
+    {
+        string ErrorText { get; set; }
+    }
+
     public class SmartXPropertyNode : SmartXValueNode
     {
         public SmartXPropertyNode(string settingsId, IProperty property, object defaultValue)
@@ -345,6 +364,17 @@ namespace Mivotor.Torrerix.InstrumentMethod.Interfaces.SmartX
         public bool UseMethodValue { get; set; }
         public bool UseOnlineValue { get; set; }
         public event EventHandler<SmartXUpdateValueArgs> ReadFromMethod;
+
+        /// <summary>The value the node starts from: its default, else the base method's value (UseMethodValue) or the property's online value (UseOnlineValue).</summary>
+        public object InitialValue(Func<IProperty, object> methodValue)
+        {
+            object value = DefaultValue;
+            if (value == null && UseMethodValue && methodValue != null)
+                value = methodValue(Property);
+            if (value == null && UseOnlineValue)
+                value = Property is INumericProperty ? (object)((INumericProperty)Property).Value : (Property as IStringProperty)?.Value;
+            return value;
+        }
     }
 
     public class SmartXCustomSettingsNode : SmartXSettingsNode
@@ -386,7 +416,7 @@ namespace Mivotor.Torrerix.InstrumentMethod.Interfaces.SmartX
     {
         public SmartXSettings()
         {
-            RootNode = new SmartXSettingsNode("Root");
+            RootNode = new SmartXSettingsNode("Root") { IsRoot = true };
         }
 
         public SmartXSettingsNode RootNode { get; private set; }
@@ -402,13 +432,24 @@ namespace Mivotor.Torrerix.InstrumentMethod.Interfaces.SmartX
         /// <summary>Starts the settings from their defaults: selections and values as the plug-in gave them.</summary>
         public void ApplyDefaults()
         {
+            ApplyDefaults(null);
+        }
+
+        /// <summary>As ApplyDefaults; a value node the user has not set takes its default, else the value methodValue gives
+        /// for its property (the base method's) or the online value, as the node asks.</summary>
+        public void ApplyDefaults(Func<IProperty, object> methodValue)
+        {
             foreach (SmartXSettingsNode node in RootNode.GetDepthFirstTreeEnumerable())
             {
                 if (node.Selectable)
                     node.Selected = node.DefaultSelected;
                 var valueNode = node as SmartXValueNode;
-                if (valueNode != null && valueNode.DefaultValue != null)
-                    valueNode.UpdateValue(valueNode.DefaultValue, Ddk.SmartX.ValueState.Default);
+                if (valueNode == null || valueNode.ValueModifiedByUser)
+                    continue;
+                var propertyNode = node as SmartXPropertyNode;
+                object value = propertyNode != null ? propertyNode.InitialValue(methodValue) : valueNode.DefaultValue;
+                if (value != null)
+                    valueNode.UpdateValue(value, Ddk.SmartX.ValueState.Default);
             }
         }
     }

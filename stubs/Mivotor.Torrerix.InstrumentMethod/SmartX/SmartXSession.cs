@@ -1,12 +1,15 @@
 // Stand-in for the Torrerix Smart Startup/Shutdown host: loads SmartX plug-ins through the DDK's
 // SmartX runtime (017's SmartXRuntime, handed in by the caller), keeps the settings trees of Smart
 // Startup, Shutdown and Standby, lets the user change settings and creates the three methods stage by
-// stage (define stages, then create the steps of each stage in the order of the stage sequence).
+// stage (define stages, then create the steps of each stage in the order of the stage sequence). The
+// base method (the method value of a setting) comes from the symbols file; the startup's common wait
+// (system task TurnOnControllable) waits on the conditions the plug-ins hand it.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using System.Text;
+using System.Xml;
 using Mivotor.Torrerix.Common.DataTypes;
 using Mivotor.Torrerix.Common.Symbols.Interfaces;
 using Mivotor.Torrerix.InstrumentMethod.Interfaces;
@@ -81,7 +84,55 @@ namespace Mivotor.Torrerix.InstrumentMethod.Host
         public IEnumerable<string> Steps(string stageName)
         {
             return Method.Stages.Where(s => s.Definition.Name == stageName).SelectMany(s => s.TimeSteps)
-                .SelectMany(t => t.Children.OfType<SymbolStepNode>()).Select(step => step.Text);
+                .SelectMany(StepLines);
+        }
+
+        /// <summary>The steps below a node as text, in method order; an IF or WHILE block gives its condition, its steps (indented) and its end.</summary>
+        public static IEnumerable<string> StepLines(SyntaxNode node)
+        {
+            foreach (SyntaxNode child in node.Children.OfType<SyntaxNode>())
+            {
+                var step = child as SymbolStepNode;
+                if (step != null)
+                    yield return step.Text;
+                var condition = child as ConditionNode;
+                if (condition == null)
+                    continue;
+                string text = ((ConditionExpression)condition.ConditionExpression).Text;
+                string head = condition.NodeType == NodeType.If ? "IF " + text : condition.NodeType == NodeType.Else ? "ELSE" : condition.NodeType == NodeType.WhileBlock ? "WHILE " + text : null;
+                if (head != null)
+                    yield return head;
+                foreach (string line in StepLines(condition))
+                    yield return head != null ? "  " + line : line;
+                if (condition.NodeType == NodeType.IfBlock || condition.NodeType == NodeType.WhileBlock)
+                    yield return condition.NodeType == NodeType.IfBlock ? "END IF" : "END WHILE";
+            }
+        }
+    }
+
+    /// <summary>
+    /// The host's common wait of the startup (system task TurnOnControllable): the plug-ins add the
+    /// conditions; if they did, the method waits in that stage, after the plug-ins' steps, until all hold.
+    /// </summary>
+    public class CommonWaitTask : ICommonWaitTask
+    {
+        private readonly List<string> m_Clauses = new List<string>();
+
+        public IEnumerable<string> Clauses { get { return m_Clauses; } }
+
+        public void AddCompareClause(IProperty property) { m_Clauses.Add(property.Path); }
+        public void AddCompareClause(IProperty property, string compareConstant) { m_Clauses.Add(property.Path + " == " + compareConstant); }
+        public void AddCompareClause(string compareClause) { m_Clauses.Add(compareClause); }
+
+        /// <summary>Adds the symbol table's Wait command with the conditions to the stage.</summary>
+        internal void CreateSteps(HostMethod method, string stageName, HostSymbolTable symbolTable)
+        {
+            var wait = symbolTable.Child("Wait") as ICommand;
+            if (m_Clauses.Count == 0 || wait == null)
+                return;
+            var step = (CommandStepNode)method.CreateSymbolStep(wait);
+            ((CommandStepParameter)step.StepParameters.First()).BindingValue = string.Join(" && ", m_Clauses);
+            ((StageNode)method.GetStage(stageName, true, SyntaxNodeEditContext.None)).TimeSteps.First().Children.Add(step);
         }
     }
 
@@ -89,13 +140,37 @@ namespace Mivotor.Torrerix.InstrumentMethod.Host
     {
         private readonly ISmartXRuntime m_Runtime;
         private readonly SmartXDDKHost m_Host;
+        private readonly HostMethod m_BaseMethod;
 
+        /// <summary>The base method holds the property steps of the symbols file's BaseMethod element
+        /// (&lt;PropertyStep Symbol="Sampler.TrayTemperature.Nominal" Value="10"/&gt;): the method the instrument runs.</summary>
         public SmartXSession(ISmartXRuntime runtime, HostSymbolTable symbolTable)
         {
             m_Runtime = runtime;
             SymbolTable = symbolTable;
-            m_Host = new SmartXDDKHost(new HostEditMethod(HostMethod.CreateDefault(), symbolTable, EditMode.StandardMode), symbolTable);
+            m_BaseMethod = HostMethod.CreateDefault();
+            foreach (XmlElement step in symbolTable.Element.SelectNodes("BaseMethod/PropertyStep"))
+            {
+                var property = symbolTable.ResolvePath(step.GetAttribute("Symbol"), Mivotor.Torrerix.Common.Symbols.Xml.ResolvePathOptions.None)?.ResolvedSymbol as IProperty;
+                if (property == null)
+                    throw new ArgumentException("The base method names no property '" + step.GetAttribute("Symbol") + "'.");
+                var node = (PropertyStepNode)m_BaseMethod.CreateSymbolStep(property);
+                node.ValueExpression.Parse(step.GetAttribute("Value"), Mivotor.Torrerix.DDK.V2.InstrumentMethodEditor.ExpressionParseOptions.Standard);
+                m_BaseMethod.Stages.First().TimeSteps.First().Children.Add(node);
+            }
+            m_BaseMethod.Modified = false;
+            m_Host = new SmartXDDKHost(new HostEditMethod(m_BaseMethod, symbolTable, EditMode.StandardMode), symbolTable);
             runtime.Initialize(m_Host);
+        }
+
+        /// <summary>The value of the base method's last step of the property; null if it has none.</summary>
+        private object MethodValue(IProperty property)
+        {
+            var step = m_BaseMethod.Stages.SelectMany(s => s.TimeSteps).SelectMany(t => t.Children.OfType<PropertyStepNode>()).LastOrDefault(p => p.Symbol == property);
+            var expression = step == null ? null : (ValueExpression)step.ValueExpression;
+            if (expression == null || !expression.IsValid)
+                return null;
+            return expression.IsNumeric ? (object)expression.ValueAsConstantDouble : expression.ValueAsConstantString;
         }
 
         public HostSymbolTable SymbolTable { get; private set; }
@@ -114,7 +189,7 @@ namespace Mivotor.Torrerix.InstrumentMethod.Host
             plugIn.Initialize(new HostSmartXPlugIn(m_Host, driverId, device));
             plugIn.EndInitialize();
             foreach (SmartXType type in Enum.GetValues(typeof(SmartXType)))
-                Settings(type).ApplyDefaults();
+                Settings(type).ApplyDefaults(MethodValue);
         }
 
         /// <summary>
@@ -193,12 +268,20 @@ namespace Mivotor.Torrerix.InstrumentMethod.Host
             var editMethod = new HostEditMethod(method, SymbolTable, EditMode.Create);
             var errors = new List<MethodCheckResultItem>();
             editMethod.SessionEnter();
-            m_Runtime.BeginCreateMethod(type, new SmartXDefineStageContext(editMethod, new SystemTaskCollection()));
+            var systemTasks = new SystemTaskCollection();
+            var wait = new CommonWaitTask();
+            if (startup)
+                systemTasks.Add(new SystemTaskItem(Ddk.SystemTaskId.TurnOnControllable, wait));
+            m_Runtime.BeginCreateMethod(type, new SmartXDefineStageContext(editMethod, systemTasks));
             try
             {
                 m_Runtime.DefineStages(errors);
                 foreach (string stage in stages)
+                {
                     m_Runtime.CreateSteps(errors, stage);
+                    if (stage == Ddk.SmartStartupStage.TurnOnControllable.ToString())
+                        wait.CreateSteps(method, stage, SymbolTable);
+                }
             }
             finally
             {
@@ -224,6 +307,8 @@ namespace Mivotor.Torrerix.InstrumentMethod.Host
             text.Append(Key(node));
             if (node.DisplayName != null && node.DisplayName != Key(node))
                 text.Append(" (").Append(node.DisplayName).Append(')');
+            if (!node.Enabled)
+                text.Append(" (disabled)");
             var device = node as SmartXDeviceNode;
             if (device != null)
                 text.Append(" — ").Append(device.DeviceCategory).Append(", driver ").Append(device.DriverID);
@@ -236,6 +321,9 @@ namespace Mivotor.Torrerix.InstrumentMethod.Host
                     text.Append(' ').Append(type.Unit);
                 if (valueNode.ValueModifiedByUser)
                     text.Append(" (changed)");
+                var error = valueNode.Value as ISymbolValueError;
+                if (error != null && !string.IsNullOrEmpty(error.ErrorText))
+                    text.Append(" — error: ").Append(error.ErrorText);
             }
             text.AppendLine();
             foreach (SmartXSettingsNode child in node.Children)
@@ -247,17 +335,17 @@ namespace Mivotor.Torrerix.InstrumentMethod.Host
         {
             var text = new StringBuilder();
             text.AppendLine("Method " + result.Type);
-            foreach (var stage in result.Method.Stages.Where(s => s.TimeSteps.Any(t => t.Children.OfType<SymbolStepNode>().Any())))
+            foreach (var stage in result.Method.Stages.Where(s => s.TimeSteps.Any(t => SmartXMethodResult.StepLines(t).Any())))
             {
                 text.AppendLine("  Stage " + stage.Definition.Name);
                 foreach (var timeStep in stage.TimeSteps)
                 {
                     text.AppendLine("    " + (timeStep.Time.IsInitial ? "Initial" : timeStep.Time.Minutes.ToString("0.000", CultureInfo.InvariantCulture) + " min"));
-                    foreach (var step in timeStep.Children.OfType<SymbolStepNode>())
-                        text.AppendLine("      " + step.Text);
+                    foreach (string step in SmartXMethodResult.StepLines(timeStep))
+                        text.AppendLine("      " + step);
                 }
             }
-            if (!result.Method.Stages.Any(s => s.TimeSteps.Any(t => t.Children.OfType<SymbolStepNode>().Any())))
+            if (!result.Method.Stages.Any(s => s.TimeSteps.Any(t => SmartXMethodResult.StepLines(t).Any())))
                 text.AppendLine("  (no steps)");
             foreach (var error in result.Errors)
                 text.AppendLine("  Error: " + error.Message);
