@@ -163,6 +163,9 @@ namespace TorrerixHost
                     checkBox.CheckState = value == "1" || string.Equals(value, "on", StringComparison.OrdinalIgnoreCase) ? CheckState.Checked : CheckState.Unchecked;
                     return true;
                 }
+                var gradientGrid = control as Mivotor.Torrerix.DDK.V2.InstrumentMethodEditor.InternalComponents.PumpGradientGridControl;
+                if (gradientGrid != null && gradientGrid.EnterValue(symbolPath, value))
+                    return true;
                 var channelGrid = control as ChannelGridControl;
                 if (channelGrid != null && channelGrid.EnterValue(symbolPath, value))
                     return true;

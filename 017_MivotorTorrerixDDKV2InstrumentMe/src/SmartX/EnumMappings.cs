@@ -27,6 +27,11 @@ namespace Mivotor.Torrerix.DDK.V2.InstrumentMethodEditor.Implementation.SmartX
 				case Mivotor.Torrerix.DDK.V2.InstrumentMethodEditor.SmartX.DeviceCategory.Chromatography: return InstrumentMethod.Interfaces.SmartX.DeviceCategory.Chromatography;
 				case Mivotor.Torrerix.DDK.V2.InstrumentMethodEditor.SmartX.DeviceCategory.AnalogIn: return InstrumentMethod.Interfaces.SmartX.DeviceCategory.AnalogIn;
 				case Mivotor.Torrerix.DDK.V2.InstrumentMethodEditor.SmartX.DeviceCategory.SwitchableAnalogIn: return InstrumentMethod.Interfaces.SmartX.DeviceCategory.SwitchableAnalogIn;
+				case Mivotor.Torrerix.DDK.V2.InstrumentMethodEditor.SmartX.DeviceCategory.VCAD: return InstrumentMethod.Interfaces.SmartX.DeviceCategory.VCAD;
+				case Mivotor.Torrerix.DDK.V2.InstrumentMethodEditor.SmartX.DeviceCategory.Flow: return InstrumentMethod.Interfaces.SmartX.DeviceCategory.Flow;
+				case Mivotor.Torrerix.DDK.V2.InstrumentMethodEditor.SmartX.DeviceCategory.Temperature: return InstrumentMethod.Interfaces.SmartX.DeviceCategory.Temperature;
+				case Mivotor.Torrerix.DDK.V2.InstrumentMethodEditor.SmartX.DeviceCategory.Monitoring: return InstrumentMethod.Interfaces.SmartX.DeviceCategory.Monitoring;
+				case Mivotor.Torrerix.DDK.V2.InstrumentMethodEditor.SmartX.DeviceCategory.Sampler: return InstrumentMethod.Interfaces.SmartX.DeviceCategory.Sampler;
 				// A new category added to either enum needs a case in both methods, or it falls to
 				// these defaults.
 				default: return (InstrumentMethod.Interfaces.SmartX.DeviceCategory)Int32.MaxValue;
@@ -56,6 +61,11 @@ namespace Mivotor.Torrerix.DDK.V2.InstrumentMethodEditor.Implementation.SmartX
 				case DeviceCategory.Chromatography: return Mivotor.Torrerix.DDK.V2.InstrumentMethodEditor.SmartX.DeviceCategory.Chromatography;
 				case DeviceCategory.AnalogIn: return Mivotor.Torrerix.DDK.V2.InstrumentMethodEditor.SmartX.DeviceCategory.AnalogIn;
 				case DeviceCategory.SwitchableAnalogIn: return Mivotor.Torrerix.DDK.V2.InstrumentMethodEditor.SmartX.DeviceCategory.SwitchableAnalogIn;
+				case DeviceCategory.VCAD: return Mivotor.Torrerix.DDK.V2.InstrumentMethodEditor.SmartX.DeviceCategory.VCAD;
+				case DeviceCategory.Flow: return Mivotor.Torrerix.DDK.V2.InstrumentMethodEditor.SmartX.DeviceCategory.Flow;
+				case DeviceCategory.Temperature: return Mivotor.Torrerix.DDK.V2.InstrumentMethodEditor.SmartX.DeviceCategory.Temperature;
+				case DeviceCategory.Monitoring: return Mivotor.Torrerix.DDK.V2.InstrumentMethodEditor.SmartX.DeviceCategory.Monitoring;
+				case DeviceCategory.Sampler: return Mivotor.Torrerix.DDK.V2.InstrumentMethodEditor.SmartX.DeviceCategory.Sampler;
 				default: return Mivotor.Torrerix.DDK.V2.InstrumentMethodEditor.SmartX.DeviceCategory.Unknown;
 			}
 		}

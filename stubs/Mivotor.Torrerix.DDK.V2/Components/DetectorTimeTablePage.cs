@@ -1,7 +1,8 @@
 // Stand-in for the DDK V2 detector time-table page: a page base class with a grid of the detector
 // channels' timed property steps (time, channel, one column per property) in the method's time table
-// (stage Method). Each row shows the steps of one channel at one time; a value typed in a row writes or
-// updates the property step at that time, a constraint error put on a row's value shows on its cell.
+// (stage Method). Each row shows the steps of one channel at one time; a value typed in a row (or in the
+// blank last row, after its time and channel) writes or updates the property step at that time; a
+// constraint error put on a row's value shows on its cell.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -58,7 +59,8 @@ namespace Mivotor.Torrerix.DDK.V2.InstrumentMethodEditor.Components
             m_Grid = new DataGridView
             {
                 Dock = DockStyle.Fill,
-                AllowUserToAddRows = true,
+                // The last row is always a blank one for a new setting (kept by ShowRows).
+                AllowUserToAddRows = false,
                 RowHeadersVisible = false,
                 AutoSizeColumnsMode = DataGridViewAutoSizeColumnsMode.Fill,
                 Name = "m_TimeGrid",
@@ -167,6 +169,7 @@ namespace Mivotor.Torrerix.DDK.V2.InstrumentMethodEditor.Components
                             value.ConstraintError.ErrorChanged += (s, e) => ShowError(cell, value);
                     }
                 }
+                m_Grid.Rows.Add();
             }
             finally
             {

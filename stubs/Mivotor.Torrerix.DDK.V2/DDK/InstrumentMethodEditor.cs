@@ -139,6 +139,9 @@ namespace Mivotor.Torrerix.DDK.V2.InstrumentMethodEditor
         Default = 3000,
         General = 3100,
         Pump = 3200,
+        /// <summary>A pump's General Settings page, then its Flow/Gradient page.</summary>
+        PumpGeneralSettings = 3200,
+        PumpFlowGradient = 3210,
         Sampler = 3300,
         Options = 3400,
         ColumnOven = 3500,
@@ -923,6 +926,7 @@ namespace Mivotor.Torrerix.DDK.V2.InstrumentMethodEditor
 
     public interface ISolventPropertyCollection : IEnumerable<ISolventProperty>
     {
+        int Count { get; }
     }
 
     #endregion

@@ -96,8 +96,30 @@ namespace Mivotor.Torrerix.DDK.V2.InstrumentMethodTransfer
         }
     }
 
-    public enum TranslationCapability { None, Download, Upload }
-    public enum ModuleMatchLevel { NoMatch, LimitedMatch, GoodMatch, PerfectMatch }
+    /// <summary>
+    /// 017 hands the capability to the host by name (None, Download, Upload); the names the plug-ins use
+    /// carry the value of the member they mean: a target that takes the source's method translates it in
+    /// (Download), Blocked and Unavailable take nothing (None).
+    /// </summary>
+    public enum TranslationCapability
+    {
+        None, Download, Upload,
+        Translate = Download, PartlyTranslate = Download, Full = Download, Partial = Download,
+        Blocked = None, Unavailable = None,
+    }
+
+    /// <summary>
+    /// 017 hands the match level to the host by name; the plug-ins' names carry the value of the member
+    /// they mean: exact and perfect are PerfectMatch, one step GoodMatch, two steps (or the same series,
+    /// model or a suggested type) LimitedMatch, the rest NoMatch.
+    /// </summary>
+    public enum ModuleMatchLevel
+    {
+        NoMatch, LimitedMatch, GoodMatch, PerfectMatch,
+        ExactMatch = PerfectMatch, Perfect = PerfectMatch, OneStepMatch = GoodMatch, TwoStepMatch = LimitedMatch,
+        Series = GoodMatch, Model = PerfectMatch, SameTypeSuggested = LimitedMatch,
+        DoesNotMatch = NoMatch, None = NoMatch, Unavailable = NoMatch,
+    }
     public enum PlugInResolvingCapability { None, Limited, Full }
 
     public class QueryTranslationCapabilitiesEventArgs : EventArgs
@@ -123,6 +145,8 @@ namespace Mivotor.Torrerix.DDK.V2.InstrumentMethodTransfer
         public IEditMethod EditMethod { get; private set; }
         public string TargetParentDevicePath { get; private set; }
         public ModuleMatchLevel MatchLevel { get; set; }
+        /// <summary>The target device the source device goes to (empty: none of them by default).</summary>
+        public string DefaultTargetDevicePath { get; set; }
         public IList<string> MatchingTargetDevicePaths { get; private set; }
         public string IncompatibilityWarning { get; set; }
     }

@@ -122,5 +122,15 @@ namespace Mivotor.Torrerix.DDK.V2.Symbols
         Warning = 4,
         Error = 5,
         Abort = 6,
+        // The levels the pump transfer compares by name (a channel's or device's role); distinct values.
+        Minor = 7,
+        Display = 8,
+        Critical = 9,
+        Secured = 10,
+        /// <summary>Symbols for the session only; ~Session as a minimum takes every published level from User10 up.</summary>
+        Session = 11,
+        SalCommonEventOut = 12,
+        SalCommonMethodOut = 13,
+        SalMeasuredOutput = 14,
     }
 }

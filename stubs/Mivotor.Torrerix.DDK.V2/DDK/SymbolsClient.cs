@@ -22,6 +22,8 @@ namespace Mivotor.Torrerix.DDK.V2.Symbols.Client
         Channel = Baseline,
         /// <summary>A detector's data channel (ChildrenOfType(Detector) gives a detector's channels): the same kind as Channel.</summary>
         Detector = Baseline,
+        /// <summary>A module built into a device; the host publishes none, so no symbol has this type.</summary>
+        IntegratedModule = 11,
     }
 
     public interface ISymbol
@@ -71,6 +73,8 @@ namespace Mivotor.Torrerix.DDK.V2.Symbols.Client
         double Maximum { get; }
         int Digits { get; }
         string Unit { get; }
+        /// <summary>The unit's name the driver publishes, not localized (e.g. "bar", "psi").</summary>
+        string DefaultUnit { get; }
         IEnumerable<KeyValuePair<string, double>> DiscreteValues { get; }
         IRange<double> Range { get; }
         /// <summary>The value as text: its value name if it has one, else the number with the type's digits.</summary>

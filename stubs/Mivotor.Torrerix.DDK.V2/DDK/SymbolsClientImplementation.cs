@@ -203,6 +203,7 @@ namespace Mivotor.Torrerix.DDK.V2.Symbols.Client.Implementation
         public double Maximum { get { return CoType.Maximum; } }
         public int Digits { get { return CoType.Digits; } }
         public string Unit { get { return CoType.Unit; } }
+        public string DefaultUnit { get { return CoType.Unit; } }
         public IEnumerable<KeyValuePair<string, double>> DiscreteValues { get { return CoType.DiscreteValues; } }
         public IRange<double> Range { get { return new Range<double>(Minimum, Maximum); } }
 

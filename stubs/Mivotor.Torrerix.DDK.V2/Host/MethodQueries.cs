@@ -117,11 +117,12 @@ namespace Mivotor.Torrerix.InstrumentMethod.Interfaces
                 step.Value.Remove();
         }
 
-        /// <summary>A channel is activated when the method holds its acquisition-on command, else by its initial setting.</summary>
+        /// <summary>A channel with an acquisition-on command is activated when the method holds that command
+        /// (as its channel editor shows it), a channel without one by its initial setting.</summary>
         public static bool IsChannelActivated(IMethod method, IChannelDescription channel)
         {
-            if (channel.AcquisitionOnCommand != null && GetSymbolSteps(method).Any(s => s.Value.Symbol == channel.AcquisitionOnCommand))
-                return true;
+            if (channel.AcquisitionOnCommand != null)
+                return GetSymbolSteps(method).Any(s => s.Value.Symbol == channel.AcquisitionOnCommand);
             return channel.InitialActivated;
         }
     }
