@@ -106,7 +106,7 @@ namespace Mivotor.Pump4000Driver
         Unknown = -1,
         Ok = 0,
         Timeout = 1,
-        BusBlocked = 2,
+        BusBlocked = 2, Busy = BusBlocked,
         Error = 9,
         NoChip = 10
     }
@@ -126,7 +126,8 @@ namespace Mivotor.Pump4000Driver
         NotRunning = 0,
         Running = 1,
         Finished = 254,
-        Aborted = 255
+        Aborted = 255,
+        Undefined = NotRunning, Startphase = Running
     }
 
     /// <summary>
@@ -166,13 +167,16 @@ namespace Mivotor.Pump4000Driver
     public enum EFlowHandlerType
     {
         Normal,
-        NanoCap
+        NanoCap,
+        LowPressureFlow,
+        ProFlow2500
     }
 
     public enum EInAlarmState
     {
         NoAlarm,
-        Alarm
+        Alarm,
+        No = NoAlarm
     }
 
     public enum ELeakSensorMode
@@ -186,7 +190,8 @@ namespace Mivotor.Pump4000Driver
     public enum ELeakSensorSilent
     {
         Silent,
-        Audible
+        Audible,
+        Alarm = Audible
     }
 
     public enum ELeakSensorState
@@ -196,14 +201,18 @@ namespace Mivotor.Pump4000Driver
         DoorOpen,
         DoorClosed,
         SwitchOn,
-        On
+        On,
+        Ready,
+        OverConcentrationError,
+        InitRead = Off
     }
 
     public enum ELeakSensorType
     {
         Common,
         Humidity,
-        Gas
+        Gas,
+        Total
     }
 
     public enum ELeakState
@@ -343,7 +352,8 @@ namespace Mivotor.Pump4000Driver
     {
         Load,
         Inject,
-        Unknown
+        Unknown,
+        Undefined = Unknown
     }
 
     public enum KModeEnums
@@ -474,7 +484,8 @@ namespace Mivotor.Pump4000Driver
     /// </summary>
     public enum NeutrinoValveTypes
     {
-        None = 0,
+        None = 0, NoValve = None,
+        IsNOTMultiPosValve = 16,
         Rheodyne_06_m = 6,
         Rheodyne_10_m = 10,
         Rheodyne_06_2 = 22,
@@ -531,7 +542,8 @@ namespace Mivotor.Pump4000Driver
         BuildingUpPressure = 2,
         PleaseRemoveRestrictor = 3,
         Finished = 254,
-        Aborted = 255
+        Aborted = 255,
+        notInitialized = NotRunning, OnStart = PleaseFitRestrictor, OnFlow = BuildingUpPressure, OnEnd = PleaseRemoveRestrictor, ok = Finished, aborted = Aborted
     }
 
     /// <summary>
@@ -627,7 +639,8 @@ namespace Mivotor.Pump4000Driver
         NoStandby,
         Standby,
         WakingUp,
-        EnteringStandby
+        EnteringStandby,
+        OFF = NoStandby, Yes = Standby
     }
 
     public delegate void ValueUpdatedEventHandler(object sender, ValueUpdatedEventArgs args);

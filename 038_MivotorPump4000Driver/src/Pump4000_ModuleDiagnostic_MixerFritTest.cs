@@ -187,7 +187,7 @@ namespace Mivotor.Pump4000Driver
 
         private void m_cmd_startFlow_OnCommandCallback(Pump4000ComPackage package)
         {
-            Pump4000Result result = package.Result;
+            ECommunicationResults result = package.Result;
         }
         #endregion
 

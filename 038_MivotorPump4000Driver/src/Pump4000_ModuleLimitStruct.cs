@@ -79,7 +79,7 @@ namespace Mivotor.Pump4000Driver
             m_prop_ChangeDate = new Pump4000_ParameterString(dateTimeProp, owner);
             if (m_prop_ChangeDate != null)
             {
-                m_prop_ChangeDate.InitSymbol(m_Driver, "<T>" + m_perfCounterCfg.structInternalName, 0, m_level, isModuleSymbol: true);
+                m_prop_ChangeDate.InitSymbol(m_Driver, "<T>" + m_perfCounterCfg.structInternalName, 0, m_level, true);
                 m_parameterQueue.Enqueue(m_prop_ChangeDate);
                 AttachCMPredPerformanceAttributes.AddDateFormatAttribute(m_prop_ChangeDate.Property, EDateFormat.FormatUsingDateTimeMinute);
             }

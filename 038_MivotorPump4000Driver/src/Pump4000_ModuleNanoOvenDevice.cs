@@ -5,7 +5,7 @@ using Mivotor.Pump4000Driver.Properties;
 using Mivotor.Pump4000Utils;
 using System;
 using System.Collections.Generic;
-using CmHelpers = Mivotor.Torrerix.CmHelpers;
+using CmHelpers;
 
 namespace Mivotor.Pump4000Driver
 {

@@ -4,7 +4,7 @@ using Mivotor.Pump4000Communication;
 using Mivotor.Pump4000Driver.Properties;
 using Mivotor.Pump4000Utils;
 using System.Collections.Generic;
-using CmHelpers = Mivotor.Torrerix.CmHelpers;
+using CmHelpers;
 
 namespace Mivotor.Pump4000Driver
 {

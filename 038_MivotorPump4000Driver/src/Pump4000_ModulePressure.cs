@@ -460,7 +460,6 @@ namespace Mivotor.Pump4000Driver
             }
         }
 
-        internal delegate void PressurePreflightSet(Mivotor.Torrerix.Symbols.SetPropertyEventArgs args);
 
         internal event PressurePreflightSet OnPreflightSetUpperPressure;
         internal event PressurePreflightSet OnPreflightSetLowerPressure;

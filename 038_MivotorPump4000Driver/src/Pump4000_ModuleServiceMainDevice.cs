@@ -76,7 +76,7 @@ namespace Mivotor.Pump4000Driver
       m_prop_PressChannelDebugMode = new Pump4000_ParameterInt(m_Driver.DDK, m_DDKServiceDevice, "PressChannelDebugMode", Resources.HID_PressChannel_DebugMode, 0, 1, typeof(BoolEnums));
       if (m_prop_PressChannelDebugMode != null)
       {
-        m_prop_PressChannelDebugMode.InitSymbol(m_Driver, "ADCDemoMode", AuditLevel.Debug);
+        m_prop_PressChannelDebugMode.InitSymbol(m_Driver, "ADCDemoMode", AuditLevel.Debug, false);
         m_ParameterQueue.Enqueue(m_prop_PressChannelDebugMode);
       }
 
@@ -86,7 +86,7 @@ namespace Mivotor.Pump4000Driver
       m_prop_ModelSubType = new Pump4000_ParameterInt(m_Driver.DDK, m_DDKServiceDevice, "ModelID", Resources.HID_ModelID, 0, 256, null, typeof(Pump4000_ModelIDs));
       if (m_prop_ModelSubType != null)
       {
-        m_prop_ModelSubType.InitSymbol(m_Driver, "ModelID", AuditLevel.Debug);
+        m_prop_ModelSubType.InitSymbol(m_Driver, "ModelID", AuditLevel.Debug, true);
         m_ParameterQueue.Enqueue(m_prop_ModelSubType);
       }
 

@@ -131,8 +131,8 @@ namespace Mivotor.Pump4000Driver
       // Allowed positions run from 0 to NoOfPositions-1. A 2-position valve allows 0 and 1.
       ITypeInt typeInt = (ITypeInt) this.m_Driver.DDK.CreateInt(0, this.NoOfPositions - 1);
       typeInt.Unit = "";
-      this.m_Driver.AddNamedValues((ISymbol) typeInt, this.m_enumValvePositionType, "Pos_");
-      this.m_prop_ValvePosition = owner.CreateProperty(string.Format("Valve{0:s}", (object) this.m_positionName), Resources.HID_ValvePosition, (ISymbolType) typeInt);
+      this.m_Driver.AddNamedValues(typeInt, this.m_enumValvePositionType, "Pos_");
+      this.m_prop_ValvePosition = owner.CreateProperty(string.Format("Valve{0:s}", (object) this.m_positionName), Resources.HID_ValvePosition, typeInt);
       this.m_prop_ValvePosition.OnPreflightSetProperty += new SetPropertyEventHandler(this.OnPreflightSetValvePositionProperty);
       this.m_prop_ValvePosition.OnSetProperty += new SetPropertyEventHandler(this.OnSetValvePositionProperty);
       ((ISymbol) this.m_prop_ValvePosition).AuditLevel = AuditLevel.Service;
@@ -165,7 +165,7 @@ namespace Mivotor.Pump4000Driver
         performanceCounterConfig.type = default (CmHelpers.PredPerfCounterType);
         // The seal counter and the valve counter share this range of 0 to 1000000.
         ITypeDouble typeDouble = this.m_Driver.DDK.CreateDouble(0.0, 1000000.0, 0);
-        this.m_mod_SealChange = new Pump4000_ModuleLimitStruct(this.m_Driver.Main, performanceCounterConfig, AuditLevel.Internal, (ISymbolType) typeDouble);
+        this.m_mod_SealChange = new Pump4000_ModuleLimitStruct(this.m_Driver.Main, performanceCounterConfig, AuditLevel.Internal, typeDouble);
         if (this.m_mod_SealChange != null)
         {
           this.m_mod_SealChange.Init(this.m_Driver, this.m_wellnessDevice);
@@ -184,7 +184,7 @@ namespace Mivotor.Pump4000Driver
         counterConfigValve.structInternalName = string.Format("Oven.Valve{0:s}.ValveSwitchesWellness", (object) this.m_internalValveName);
         counterConfigValve.structName = string.Format("{0:s}ValveSwitches", (object) this.m_positionName);
         counterConfigValve.type = default (CmHelpers.PredPerfCounterType);
-        this.m_mod_ValveChange = new Pump4000_ModuleLimitStruct(this.m_Driver.Main, counterConfigValve, AuditLevel.Internal, (ISymbolType) typeDouble);
+        this.m_mod_ValveChange = new Pump4000_ModuleLimitStruct(this.m_Driver.Main, counterConfigValve, AuditLevel.Internal, typeDouble);
         if (this.m_mod_ValveChange != null)
         {
           this.m_mod_ValveChange.Init(this.m_Driver, this.m_wellnessDevice);

@@ -5,6 +5,8 @@
 //   acqon Channel / acqoff Channel wait seconds              broadcast Name
 //   preflight [ready] step; step…  run step; step…           batchpreflight
 //   symbols   data   connect   disconnect                    (# starts a comment)
+//   ramp Device.Property start end minutes                   sendreceive <xml query>
+//   batchpreflight step; step… | step; step…                 (one method per sample)
 // A step is "Device.Property=value" or "Device.Command [Name=value …]". Property changes, audit
 // messages and, at the end, the data points each channel received are printed.
 using System;
@@ -31,9 +33,12 @@ namespace TorrerixHost
                 Console.Error.WriteLine("usage: TorrerixHost driver <driver assembly> <configuration file> [command …]");
                 return 2;
             }
-            Assembly assembly = Assembly.LoadFrom(Path.GetFullPath(args[0]));
+            // "assembly#DriverID" picks one of several driver classes of an assembly
+            string[] assemblyAndId = args[0].Split('#');
+            Assembly assembly = Assembly.LoadFrom(Path.GetFullPath(assemblyAndId[0]));
             Type driverType = assembly.GetTypes().FirstOrDefault(t => !t.IsAbstract && typeof(IDriver).IsAssignableFrom(t)
-                && t.GetCustomAttributes(typeof(DriverIDAttribute), false).Length > 0);
+                && t.GetCustomAttributes(typeof(DriverIDAttribute), false).Cast<DriverIDAttribute>().Any(
+                    a => assemblyAndId.Length < 2 || a.DriverID == assemblyAndId[1]));
             if (driverType == null)
             {
                 Console.Error.WriteLine("No [DriverID] IDriver class in " + args[0]);
@@ -133,11 +138,30 @@ namespace TorrerixHost
                     return ddk.Run(Steps(rest));
                 case "batchpreflight":
                 {
+                    // samples separated by '|', each a method of steps
+                    List<IRunContext> samples = new List<IRunContext>();
+                    foreach (string sample in rest.Split('|').Where(t => t.Trim().Length > 0))
+                    {
+                        string error;
+                        RunContext runContext = ddk.Preflight(false, Steps(sample), out error);
+                        if (runContext == null)
+                        {
+                            return error;
+                        }
+                        samples.Add(runContext);
+                    }
                     int before = ddk.AuditTrail.Count;
-                    ddk.BatchPreflight(new List<IRunContext>());
+                    ddk.BatchPreflight(samples);
                     Print("batch preflight: " + (ddk.AuditTrail.Count - before) + " message(s)");
                     return null;
                 }
+                case "ramp":
+                    return words.Length != 4 ? "ramp needs Device.Property start end minutes" : ddk.WriteRamp(words[0],
+                        double.Parse(words[1], CultureInfo.InvariantCulture), double.Parse(words[2], CultureInfo.InvariantCulture),
+                        double.Parse(words[3], CultureInfo.InvariantCulture));
+                case "sendreceive":
+                    Print("  " + ddk.SendReceive(rest));
+                    return null;
                 case "symbols":
                     lock (s_console)
                     {

@@ -29,7 +29,30 @@ namespace Mivotor.Torrerix.DDK.Implementation
 
         public override string ToString()
         {
-            return "[" + Level + "] " + (Device != null ? Device.Name + ": " : "") + Text;
+            return "[" + LevelText(Level) + "] " + (Device != null ? Device.Name + ": " : "") + Text;
+        }
+
+        /// <summary>The level by its plain names (the enum has several names for one level).</summary>
+        public static string LevelText(AuditLevel level)
+        {
+            KeyValuePair<AuditLevel, string>[] names =
+            {
+                P(AuditLevel.Debug, nameof(AuditLevel.Debug)), P(AuditLevel.Diagnostic, nameof(AuditLevel.Diagnostic)),
+                P(AuditLevel.Status, nameof(AuditLevel.Status)), P(AuditLevel.Normal, nameof(AuditLevel.Normal)),
+                P(AuditLevel.Note, nameof(AuditLevel.Note)), P(AuditLevel.Warning, nameof(AuditLevel.Warning)),
+                P(AuditLevel.Error, nameof(AuditLevel.Error)), P(AuditLevel.Abort, nameof(AuditLevel.Abort)),
+                P(AuditLevel.Serious, nameof(AuditLevel.Serious)), P(AuditLevel.Operational, nameof(AuditLevel.Operational)),
+                P(AuditLevel.Analytical, nameof(AuditLevel.Analytical)), P(AuditLevel.Structural, nameof(AuditLevel.Structural)),
+                P(AuditLevel.Logical, nameof(AuditLevel.Logical)), P(AuditLevel.Maintenance, nameof(AuditLevel.Maintenance)),
+                P(AuditLevel.Convenience, nameof(AuditLevel.Convenience)),
+            };
+            string text = string.Join(", ", names.Where(n => (level & n.Key) != 0).Select(n => n.Value));
+            return text.Length > 0 ? text : level == AuditLevel.None ? nameof(AuditLevel.None) : ((int)level).ToString("X", CultureInfo.InvariantCulture);
+        }
+
+        private static KeyValuePair<AuditLevel, string> P(AuditLevel level, string name)
+        {
+            return new KeyValuePair<AuditLevel, string>(level, name);
         }
     }
 
@@ -112,8 +135,9 @@ namespace Mivotor.Torrerix.DDK.Implementation
         public void InitDriver(string configuration)
         {
             Driver.Configuration = configuration;
-            Driver.Init(this);
+            // the ports come first: the driver's devices take theirs when Init creates them
             (Driver as IPortProvidingDriver)?.InitPorts(this);
+            Driver.Init(this);
         }
 
         public void ConnectDriver()
@@ -278,8 +302,11 @@ namespace Mivotor.Torrerix.DDK.Implementation
             {
                 device.RaisePreflightBegin(beginArgs);
             }
-            foreach (string stepText in steps.Select(s => s.Trim()).Where(s => s.Length > 0))
+            foreach (string timedStepText in steps.Select(s => s.Trim()).Where(s => s.Length > 0))
             {
+                // "@minutes step" gives the step its time in the method
+                RetentionTime time;
+                string stepText = StepTime(timedStepText, out time);
                 string[] tokens = stepText.Split(new[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries);
                 int eq = tokens[0].IndexOf('=');
                 if (eq > 0)
@@ -297,7 +324,8 @@ namespace Mivotor.Torrerix.DDK.Implementation
                         error = property.Path + ": " + error;
                         return null;
                     }
-                    runContext.ProgramSteps.Add(new PropertyAssignmentStep(property, value, args));
+                    args.RetentionTime = time;
+                    runContext.ProgramSteps.Add(new PropertyAssignmentStep(property, value, args) { RetentionTime = time });
                 }
                 else
                 {
@@ -312,7 +340,7 @@ namespace Mivotor.Torrerix.DDK.Implementation
                     {
                         return null;
                     }
-                    runContext.ProgramSteps.Add(new CommandStep(command, values));
+                    runContext.ProgramSteps.Add(new CommandStep(command, values) { RetentionTime = time });
                 }
             }
 

@@ -282,6 +282,24 @@ namespace Mivotor.Torrerix.DDK.Implementation
 
 namespace Mivotor.Torrerix.DDK.Implementation
 {
+    public partial class Ddk
+    {
+        /// <summary>Takes a leading "@minutes" off a step; the time is 0 without one.</summary>
+        private static string StepTime(string stepText, out RetentionTime time)
+        {
+            time = new RetentionTime(0);
+            int space = stepText.IndexOfAny(new[] { ' ', '\t' });
+            double minutes;
+            if (stepText.StartsWith("@") && space > 1 && double.TryParse(stepText.Substring(1, space - 1),
+                System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out minutes))
+            {
+                time = new RetentionTime(minutes);
+                return stepText.Substring(space).Trim();
+            }
+            return stepText;
+        }
+    }
+
     public partial class PropertyAssignmentStep
     {
         public RetentionTime Retention { get { return RetentionTime; } }

@@ -18,7 +18,7 @@ namespace Mivotor.Torrerix.DDK.Implementation
 
         public IProperty Property { get; }
         public IPropertyValue Value { get; }
-        public RetentionTime RetentionTime { get; }
+        public RetentionTime RetentionTime { get; internal set; }
         internal SetPropertyEventArgs Arguments { get; }
     }
 
@@ -34,7 +34,7 @@ namespace Mivotor.Torrerix.DDK.Implementation
         }
 
         public ICommand Command { get; }
-        public RetentionTime RetentionTime { get; }
+        public RetentionTime RetentionTime { get; internal set; }
         internal IDictionary<IParameter, IParameterValue> Values { get { return m_values; } }
 
         public IParameterValue ParameterValue(IParameter parameter)
