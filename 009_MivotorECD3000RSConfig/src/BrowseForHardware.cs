@@ -344,7 +344,7 @@ namespace Mivotor.ECD3000RS.Config
         private void BrowseForHardware_HelpRequested(object sender, HelpEventArgs hlpevent)
         {
             if (m_helpManager != null)
-                m_helpManager.CallHelpSystem(this.Handle, HelpTopics.TopicId.HID_BROWSE_FOR_HARDWARE);
+                m_helpManager.CallHelpSystem(this.Handle, Mivotor.Torrerix.DDK.HelpTopics.TopicId.HID_BROWSE_FOR_HARDWARE);
         }
     }
 }

@@ -330,7 +330,7 @@ namespace Mivotor.ECD3000RS.Config
 
 				//send the command to the specified instrument
 				string response = null;
-				this.m_sendReceive.SendReceiveEx(string.Format("EcdCmd${0}${1}", this.m_usbPort, str), ref response);
+				this.m_sendReceive.SendReceiveEx(string.Format("EcdCmd${0}${1}", this.m_usbPort, str), out response);
 
 				this.Cursor = currentCursor;
 			}

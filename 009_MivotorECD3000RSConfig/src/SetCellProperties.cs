@@ -255,7 +255,7 @@ namespace Mivotor.ECD3000RS.Config
 				Cursor oldCursor = this.Cursor;
 				this.Cursor = Cursors.WaitCursor;
 				// The command is wrapped as "EcdCmd$<port>$<command>".
-				m_sendReceive.SendReceiveEx(String.Format("EcdCmd${0}${1}", m_usbPort, cmdStr), ref rspStr);
+				m_sendReceive.SendReceiveEx(String.Format("EcdCmd${0}${1}", m_usbPort, cmdStr), out rspStr);
 				this.Cursor = oldCursor;
 			}
 
@@ -422,7 +422,7 @@ namespace Mivotor.ECD3000RS.Config
 		private void bu_Help_Click(object sender, EventArgs e)
 		{
 			if (this.m_helpManager != null)
-				this.m_helpManager.CallHelpSystem(this.Handle, HelpTopics.TopicId.GENERAL_EditChipDataForECD);
+				this.m_helpManager.CallHelpSystem(this.Handle, Mivotor.Torrerix.DDK.HelpTopics.TopicId.GENERAL_EditChipDataForECD);
 		}
 
 		private void btnSetAmperometric_Click(object sender, EventArgs e)
@@ -671,7 +671,7 @@ namespace Mivotor.ECD3000RS.Config
 			UpdateCellChipData((int)cellToProgram);
 
 			// Confirm save.
-			m_sendReceive.SendReceiveEx(String.Format("EcdCmd${0}$SYSTEM:CHIPID,{1}\n", m_usbPort, cellToProgram), ref rspStr);
+			m_sendReceive.SendReceiveEx(String.Format("EcdCmd${0}$SYSTEM:CHIPID,{1}\n", m_usbPort, cellToProgram), out rspStr);
 			// The chip is read again and each value sent is compared with what came back. A short
 			// response counts as a write error.
 			if (rtn == 0 && rspStr.Length > 21)
@@ -797,7 +797,7 @@ namespace Mivotor.ECD3000RS.Config
 				// cleared.
 				Cursor oldCursor = this.Cursor;
 				this.Cursor = Cursors.WaitCursor;
-				m_sendReceive.SendReceiveEx(String.Format("EcdCmd${0}$SYSTEM:CHIPID,{1}\n", m_usbPort, cell), ref rspStr);
+				m_sendReceive.SendReceiveEx(String.Format("EcdCmd${0}$SYSTEM:CHIPID,{1}\n", m_usbPort, cell), out rspStr);
 				this.Cursor = oldCursor;
 				// Responses of 21 characters or fewer are not parsed.
 				if (rspStr.Length > 21)

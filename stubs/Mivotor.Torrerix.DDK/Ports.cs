@@ -104,6 +104,10 @@ namespace Mivotor.Torrerix.DDK
         public bool Found { get; }
         public string Value { get; }
         public string Unit { get; }
+        /// <summary>What was asked for (set by the server).</summary>
+        public string InstrumentName { get; set; }
+        public string DeviceName { get; set; }
+        public string PropertyName { get; set; }
     }
 
     public partial interface IDDK

@@ -53,6 +53,11 @@ namespace TorrerixHost
                     return string.Join("#", ports);
 
                 default:
+                    string answer;
+                    if (DriverStandIns.TryAnswer(m_DriverID, request, out answer))
+                    {
+                        return answer;
+                    }
                     Console.Error.WriteLine("Driver " + m_DriverID + ": request not understood: " + request);
                     return string.Empty;
             }

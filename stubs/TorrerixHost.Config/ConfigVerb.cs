@@ -17,10 +17,16 @@ namespace TorrerixHost
         public static int Run(string[] args)
         {
             bool debugMode = args.Contains("--debug");
-            string[] files = args.Where(a => a != "--debug").ToArray();
+            int driverOption = Array.IndexOf(args, "--driver");
+            string driverAssembly = driverOption >= 0 && driverOption + 1 < args.Length ? args[driverOption + 1] : null;
+            string[] files = args.Where((a, i) => a != "--debug" && a != "--accept" && (driverOption < 0 || (i != driverOption && i != driverOption + 1))).ToArray();
+            if (args.Contains("--accept"))
+            {
+                DriverExchange.AcceptDialogs();
+            }
             if (files.Length < 1 || files.Length > 2)
             {
-                Console.Error.WriteLine("usage: TorrerixHost config <plug-in assembly> [configuration file] [--debug]");
+                Console.Error.WriteLine("usage: TorrerixHost config <plug-in assembly> [configuration file] [--debug] [--driver <driver assembly>] [--accept]");
                 return 2;
             }
 
@@ -58,7 +64,8 @@ namespace TorrerixHost
                     }
                 }
 
-                ConfigDriverExchange exchange = new ConfigDriverExchange(driverID, debugMode, null);
+                ConfigDriverExchange exchange = driverAssembly == null ? new ConfigDriverExchange(driverID, debugMode, null)
+                    : new DriverExchange(driverID, debugMode, null, driverAssembly, original);
                 if (!plugin.ShowConfigurationDialog(exchange))
                 {
                     Console.WriteLine("Cancelled: the configuration is unchanged.");

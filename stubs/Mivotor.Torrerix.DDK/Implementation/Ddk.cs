@@ -436,7 +436,7 @@ namespace Mivotor.Torrerix.DDK.Implementation
         /// <summary>Writes the published symbol table: symbols excluded by the driver are left out.</summary>
         public void WriteSymbolTable(TextWriter writer)
         {
-            foreach (Device device in Devices)
+            foreach (Device device in Devices.Where(d => !d.ExcludeFromSymbolTable))
             {
                 Channel channel = device as Channel;
                 string kind = channel != null
@@ -448,7 +448,7 @@ namespace Mivotor.Torrerix.DDK.Implementation
                     writer.WriteLine("  " + property.Name + " : " + property.Type.Describe() + " = " + property.ValueText +
                         (property.AcceptsWrites ? "" : " [read-only]"));
                 }
-                foreach (Command command in device.Commands)
+                foreach (Command command in device.Commands.Where(c => !c.ExcludeFromSymbolTable))
                 {
                     writer.WriteLine("  " + command.Name + "(" + string.Join(", ", command.Parameters.Select(
                         p => p.Name + " : " + ((DataTypeBase)p.DataType).Describe() + (p.Required ? "" : " [optional]"))) + ")");

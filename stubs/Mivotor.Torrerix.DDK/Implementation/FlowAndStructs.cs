@@ -77,7 +77,7 @@ namespace Mivotor.Torrerix.DDK.Implementation
     }
 
     /// <summary>A structure: a device of its own named "Owner.Struct".</summary>
-    public class Struct : Device, IStruct
+    public partial class Struct : Device, IStruct
     {
         public Struct(Ddk ddk, string name, string helpText)
             : base(ddk, name, helpText)
@@ -249,6 +249,7 @@ namespace Mivotor.Torrerix.DDK.Implementation
         public bool MayApproveQualification { get; }
         public bool MayChangePerformanceLimit { get; set; } = true;
         public bool MayChangeQualificationInterval { get; set; } = true;
+        public bool MayOverrideFailedDiagnostics { get; set; } = true;
     }
 
     public partial class RunContext

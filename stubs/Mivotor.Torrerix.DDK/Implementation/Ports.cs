@@ -233,7 +233,14 @@ namespace Mivotor.Torrerix.DDK.Implementation
                 value = d != null ? d.Value?.ToString(CultureInfo.CurrentCulture) : i != null ? i.Value?.ToString(CultureInfo.CurrentCulture) : s?.Value;
                 unit = property.Type.Unit;
             }
-            RequestPropertyValueArgs args = new RequestPropertyValueArgs(property != null && value != null, value, unit);
+            if (property == null)
+            {
+                FindPeerProperty(instrumentName, deviceName, propertyName, out value, out unit);
+            }
+            RequestPropertyValueArgs args = new RequestPropertyValueArgs(value != null, value, unit)
+            {
+                InstrumentName = instrumentName, DeviceName = deviceName, PropertyName = propertyName,
+            };
             ThreadPool.QueueUserWorkItem(state => callback?.Invoke(args));
         }
 

@@ -50,6 +50,7 @@ namespace Mivotor.Torrerix.DDK.Implementation
 
         public void Add(IProgramStep step) { m_steps.Add(step); }
         public int Count { get { return m_steps.Count; } }
+        public IProgramStep this[int index] { get { return m_steps[index]; } }
         public IEnumerator<IProgramStep> GetEnumerator() { return m_steps.GetEnumerator(); }
         IEnumerator IEnumerable.GetEnumerator() { return GetEnumerator(); }
     }

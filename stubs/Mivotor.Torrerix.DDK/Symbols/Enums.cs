@@ -68,6 +68,17 @@ namespace Mivotor.Torrerix.Symbols
         // Names the GC drivers (TRACE 1110) use for the levels above.
         Nothing = None, Local = Debug, Debug2 = Debug, DebugInfo = Debug, LogOnly = Debug, StateChange = Status, Audit = Normal,
         RuntimeError = Error, PreflightCheck = Rule, Locked = Block, Immediate = Control, ChromImmediate = Analytical, ChromDelayed = Logical,
+        // Names the Vanquish VWD driver uses for the levels above.
+        Hidden = NoEntry, InvisibleEvenForAdministrators = NoEntry, InvisibleInControlPanel = NoEntry,
+        HexValueC0 = Debug, HexValueE0 = Debug, Ignore0 = Debug, LogDebug = Debug, LogConfig = Debug, Trace = Debug, InternalData = Debug,
+        InternalFileter = Debug, AlwaysDump = Debug,
+        Access = Normal, ActionAuditExplicit = Normal, ActionAuditImplicit = Normal, AlwaysAudit = Normal, AlwaysReport = Normal,
+        ApplicationControl = Normal, Display = Normal, FlowState = Normal, HistoryOnly = Normal, InfoMajor = Normal, Initial = Normal,
+        LogInformation = Normal, LogMessage = Normal, Meaningful = Normal, ModificationInControlPanel = Normal, NormalAndDump = Normal,
+        Notify = Normal, PerRun = Normal, ResultStorage = Normal, RunCommandSetMonit = Normal, System = Normal, User = Normal,
+        UserResponsible = Normal, eCommunications = Normal, eDescription = Normal, eModification = Normal, TooltipsForControlPanel = Normal,
+        Importance3 = Normal, Importance4 = Normal, Importance5 = Normal, Importance6 = Normal, BaseOnly = Normal, Reserved = Normal, Max = Normal,
+        LogWarning = Warning, LogError = Error, FatalError = Abort, eFatal = Abort, ServiceOnly = Maintenance, ImplementorOnly = Expert,
     }
 
     /// <summary>
@@ -129,6 +140,15 @@ namespace Mivotor.Torrerix.Symbols
         PowerFailure = 63,
         AcquisitionArmed = 64,
         Acquired = 65,
+        // Broadcasts the Vanquish VWD driver handles
+        Abort = 70,
+        EndMethod = 71,
+        EndRun = 72,
+        Preflight = 73,
+        SampleEnd = 74,
+        Standby = 75,
+        Status = 76,
+        StopTimeTable = 77,
     }
 
     /// <summary>
@@ -167,6 +187,19 @@ namespace Mivotor.Torrerix.Symbols
         GetPressure = 45,
         GetFlowRate = 46,
         PropertyID_DemoMode = 47,
+        // Properties the Vanquish VWD driver names
+        Fluidics = 60,
+        Model = 61,
+        PeakWavelength = 62,
+        SerialNo = 63,
+        eInfoIQDate = 64,
+        eInfoIQInterval = 65,
+        eInfoIQIntervalGrace = 66,
+        eInfoIQIntervalWarning = 67,
+        eInfoIQOperator = 68,
+        eInfoLampOperationTimeLimit = 69,
+        eInfoLampOperationTimeValue = 70,
+        eInfoLampOperationTimeWarning = 71,
     }
 
     /// <summary>

@@ -101,7 +101,7 @@ namespace Mivotor.Torrerix.Symbols
     }
 
     /// <summary>A named group of properties below a device ("Device.Struct.Property").</summary>
-    public interface IStruct : IDevice
+    public partial interface IStruct : IDevice
     {
         /// <summary>The property that stands for the structure when it is read ("Device.Struct").</summary>
         IProperty DefaultGetProperty { get; set; }
@@ -150,6 +150,7 @@ namespace Mivotor.Torrerix.Symbols
         bool MayApproveQualification { get; }
         bool MayChangePerformanceLimit { get; }
         bool MayChangeQualificationInterval { get; }
+        bool MayOverrideFailedDiagnostics { get; }
     }
 
     public enum InstrumentMethodTypeID
@@ -157,6 +158,10 @@ namespace Mivotor.Torrerix.Symbols
         eStandardMethod = 0,
         eHardwareConfigMethod = 1,
         eSystemSetupMethod = 2,
+        // the kinds of method the Vanquish VWD driver tells apart
+        SingleProgram = 3,
+        BatchProgram = 4,
+        VialProtocol = 5,
     }
 
     public partial interface IRunContext
@@ -230,6 +235,11 @@ namespace Mivotor.Torrerix.Symbols
     public interface IBatchPreflight
     {
         IList<IBatchEntryPreflight> Entries { get; }
+        /// <summary>The emergency and power-failure programs of the batch (null when there is none).</summary>
+        IBatchEntryPreflight EmergencyProgramPreflight { get; }
+        IBatchEntryPreflight PowerFailureProgramPreflight { get; }
+        /// <summary>The driver asks to be told of changes to the batch while it runs.</summary>
+        bool UpdatesWanted { get; set; }
     }
 
     public partial class BatchPreflightEventArgs
@@ -242,6 +252,9 @@ namespace Mivotor.Torrerix.Symbols
         class Batch : IBatchPreflight
         {
             public IList<IBatchEntryPreflight> Entries { get; set; }
+            public IBatchEntryPreflight EmergencyProgramPreflight { get; set; }
+            public IBatchEntryPreflight PowerFailureProgramPreflight { get; set; }
+            public bool UpdatesWanted { get; set; }
         }
 
         /// <summary>The batch: one entry per sample, in order.</summary>

@@ -46,6 +46,11 @@ namespace Mivotor.Torrerix.Symbols
     {
         string Name { get; }
         SampleType SampleType { get; }
+        /// <summary>Number of the sample in its sequence (from 1).</summary>
+        int Number { get; }
+        /// <summary>Where the sample is stored ("…/sequence/sample").</summary>
+        string LocalUrl { get; }
+        IRunContext RunContext { get; }
     }
 
     /// <summary>The sequence a run belongs to.</summary>

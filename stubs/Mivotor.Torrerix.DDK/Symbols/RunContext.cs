@@ -64,6 +64,7 @@ namespace Mivotor.Torrerix.Symbols
     public interface IProgramSteps : IEnumerable<IProgramStep>
     {
         int Count { get; }
+        IProgramStep this[int index] { get; }
     }
 
     /// <summary>
