@@ -12,7 +12,7 @@ using System.Drawing;
 using Localization = Norrato.TOFDS.GlobalObject.Localization;
 using USERINTERFACE = Norrato.TOFDS.UserInterface;
 using GLOBALOBJECT = Norrato.TOFDS.GlobalObject;
-using Preferences = Norrato.TOFDS.UserInterface.Preferences;
+using Preferences = Norrato.TOFDS.Preferences;
 
 namespace Norrato.TOFDS.UserInterface
 {

@@ -19,6 +19,7 @@ namespace Mivotor.Common
             Ratio,
             Volume,
             Length,
+            Pressure,
         }
 
         private struct Scale
@@ -57,6 +58,9 @@ namespace Mivotor.Common
             { Unit.Milliliter, new Scale(Quantity.Volume, 1000) },
             { Unit.Micrometer, new Scale(Quantity.Length, 1) },
             { Unit.Millimeter, new Scale(Quantity.Length, 1000) },
+            // Pressure in pascal: 1 bar = 100000 Pa, 1 psi = 6894.757 Pa.
+            { Unit.bar, new Scale(Quantity.Pressure, 100000) },
+            { Unit.psi, new Scale(Quantity.Pressure, 6894.757293168) },
         };
 
         // The names the user interface shows (English). The symbol is shown as well, and users
@@ -79,6 +83,8 @@ namespace Mivotor.Common
             { Unit.Milliliter, "milliliter" },
             { Unit.Micrometer, "micrometer" },
             { Unit.Millimeter, "millimeter" },
+            { Unit.bar, "bar" },
+            { Unit.psi, "psi" },
         };
 
         /// <summary>
@@ -141,6 +147,21 @@ namespace Mivotor.Common
                 throw new ArgumentException(string.Format("A value in {0} cannot be converted into {1}.", from, to));
             }
             return value * s_scales[from].Factor / s_scales[to].Factor;
+        }
+
+        /// <summary>
+        /// Converts like <see cref="Convert"/>; false when the units measure different quantities (or are
+        /// unknown), and <paramref name="result"/> is then the value unconverted.
+        /// </summary>
+        public static bool TryConvert(Unit from, Unit to, double value, out double result)
+        {
+            if (!IsConvertible(from, to))
+            {
+                result = value;
+                return false;
+            }
+            result = value * s_scales[from].Factor / s_scales[to].Factor;
+            return true;
         }
     }
 }

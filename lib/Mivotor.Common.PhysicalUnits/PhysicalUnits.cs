@@ -30,11 +30,16 @@ namespace Mivotor.Common
             Milliliter,
             Micrometer,
             Millimeter,
+            bar,
+            psi,
 
             // Other names the code uses for the same units. Keep them last: a member after an
             // alias would take the alias's value plus one, i.e. the value of another unit.
             PERCENT = Percent,
             NONE = Undefined,
+            Sec = Second,
+            MilliLiter = Milliliter,
+            MicroLiter = MICROLITER,
         }
 
         // One entry per unit; units that differ only in how the code names them share a text.
@@ -60,6 +65,8 @@ namespace Mivotor.Common
             { Unit.Milliliter, "ml" },
             { Unit.Micrometer, "µm" },
             { Unit.Millimeter, "mm" },
+            { Unit.bar, "bar" },
+            { Unit.psi, "psi" },
         };
 
         /// <summary>

@@ -2,6 +2,7 @@
 // host listens to, and the grouping of files by folder.
 using System;
 using System.Collections.Generic;
+using System.ComponentModel;
 using System.IO;
 using System.Linq;
 
@@ -15,6 +16,14 @@ namespace Brimerel.DataImport.Utilities
         public static void RaiseImportEvent(object sender, ImportEventArgs e)
         {
             ImportEvent?.Invoke(sender, e);
+        }
+
+        /// <summary>Raised when a plug-in reports how far its import has got (percent).</summary>
+        public static event EventHandler<ProgressChangedEventArgs> ProgressUpdate;
+
+        public static void RaiseProgressUpdateEvent(object sender, ProgressChangedEventArgs e)
+        {
+            ProgressUpdate?.Invoke(sender, e);
         }
 
         /// <summary>One group per folder (keyed by the folder's full path), files in their given order.</summary>

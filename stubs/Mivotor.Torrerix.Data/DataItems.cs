@@ -29,6 +29,9 @@ namespace Mivotor.Torrerix.Data
 
         public string Name { get; set; }
 
+        /// <summary>The items in the folder; a sequence joins or leaves it through its Parent.</summary>
+        public IList<IDataItem> Items { get; } = new List<IDataItem>();
+
         public Uri Url => new Uri("torrerix://data/" + Uri.EscapeDataString(Name ?? string.Empty));
     }
 
@@ -52,6 +55,8 @@ namespace Mivotor.Torrerix.Data
 
         private readonly List<IProcessingMethod> m_ProcessingMethods = new List<IProcessingMethod>();
 
+        private IParentItem m_Parent;
+
         public Sequence(string name)
         {
             Name = name;
@@ -61,7 +66,20 @@ namespace Mivotor.Torrerix.Data
 
         public Uri Url => new Uri((Parent != null ? Parent.Url.ToString().TrimEnd('/') : "torrerix://data") + "/" + Uri.EscapeDataString(Name ?? string.Empty));
 
-        public IParentItem Parent { get; set; }
+        public IParentItem Parent
+        {
+            get { return m_Parent; }
+            set
+            {
+                if (m_Parent == value)
+                {
+                    return;
+                }
+                (m_Parent as DataFolder)?.Items.Remove(this);
+                m_Parent = value;
+                (m_Parent as DataFolder)?.Items.Add(this);
+            }
+        }
 
         public IInjectionList Injections => m_Injections;
 
@@ -103,5 +121,17 @@ namespace Mivotor.Torrerix.Data
         public IEnumerator<IInjection> GetEnumerator() => m_Items.GetEnumerator();
 
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
+    }
+}
+
+namespace Mivotor.Torrerix.Data.Common
+{
+    /// <summary>The kinds of item of the data tree.</summary>
+    public enum ItemTypeId
+    {
+        Folder,
+        Sequence,
+        Injection,
+        ProcessingMethod
     }
 }

@@ -6,9 +6,39 @@ namespace Mivotor.Torrerix.Help
     {
         Invalid = -1,
         Empty = 0,
+        /// <summary>No topic of its own (the page's or form's topic applies).</summary>
+        None = -2,
+        ED3000WaveformEditor = 20800300,
         Dx_InstMethodEditor_ASI100Options = 11201100,
         TemperatureControlPageHelpTopicId = 12800200,
         SamplerInjectOptionsPageHelpTopicId = 12800300,
         Net_InstrumentRID520 = 15700100,
+        Plugin_Empower = 30700100,
+        /// <summary>The Vanquish DAD's and MWD's channels pages and the signal-parameter help.</summary>
+        Help_Ids_34200100 = 34200100,
+        Help_Ids_34210100 = 34210100,
+        Help_Ids_35100100 = 35100100,
+        // The GC (7890/68x0) editor pages.
+        GCGeneralInjector = 21300100,
+        AdditionalInjector = 21300200,
+        IMEGC_CreatingGasInlet = 21300300,
+        InstrumentMethodEditor_pageInlet = 21300400,
+        SplitSplitlessInlet = 21300500,
+        GCInletPTV = 21300600,
+        GC_PCM_V2_7890A_MethodCreationAdvancedView_7890A_InletPage = 21300700,
+        EditorPlugIn_InjectorLegacy_PCM = 21300800,
+        GcFluidicSetupPage = 21300900,
+        GenericGC8000ColumnsPage = 21301000,
+        PageDetector = 21301100,
+        PageDetector7890 = 21301200,
+        TimedEvents = 21301300,
+        /// <summary>The TriPlus 300 headspace sampler's additional options page.</summary>
+        TriPlus300HSAdditionalOptions = 34000500,
+    }
+
+    /// <summary>Topics of the editor's common pages.</summary>
+    public static class HelpTopicIds
+    {
+        public const HelpTopicId DetectorChannelsPage = (HelpTopicId)12200100;
     }
 }

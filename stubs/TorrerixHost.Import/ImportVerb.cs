@@ -1,7 +1,15 @@
 // Stand-in for the Torrerix data import host: creates the import plug-in of an assembly, lets it
 // group the chosen files (PreImport), imports each group into a folder of the data tree and prints
 // the sequences it returns, with the messages the plug-in reports on the way.
+// A plug-in that imports several data items (SupportsMultiDataItemImport) is run the way the
+// framework runs it: its task is created, its page is shown in a window, UpdateTask is called on OK
+// and MultipleImport imports into the folder; each sequence made is printed.
 // Usage: TorrerixHost import <plug-in assembly> <file or folder>...
+//        TorrerixHost import <plug-in assembly> [<control>=<value> | <button>]...
+// For the page, each argument is done on the page in its order, as a user would: a text box takes the
+// value, a combo box selects the item shown as the value, a checked list box checks the items shown
+// as the comma-separated values (and unchecks the others), a check box takes true or false, and a
+// button name alone clicks it; OK is then pressed. Without arguments the window waits for the user.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -17,9 +25,9 @@ namespace TorrerixHost
     {
         public static int Run(string[] args)
         {
-            if (args.Length < 2)
+            if (args.Length < 1)
             {
-                Console.Error.WriteLine("usage: TorrerixHost import <plug-in assembly> <file or folder>...");
+                Console.Error.WriteLine("usage: TorrerixHost import <plug-in assembly> <file or folder>... | [<control>=<value> | <button>]...");
                 return 2;
             }
             string pluginPath = Path.GetFullPath(args[0]);
@@ -36,6 +44,15 @@ namespace TorrerixHost
                 return 2;
             }
             ImportPluginBase plugin = (ImportPluginBase)Activator.CreateInstance(pluginType, true);
+            if (plugin.SupportsMultiDataItemImport)
+            {
+                return TaskImport.Run(plugin, args.Skip(1).ToList());
+            }
+            if (args.Length < 2)
+            {
+                Console.Error.WriteLine("usage: TorrerixHost import <plug-in assembly> <file or folder>...");
+                return 2;
+            }
             List<FileInfo> files = new List<FileInfo>();
             foreach (string source in args.Skip(1))
             {
@@ -64,6 +81,7 @@ namespace TorrerixHost
                 if (item is ISequence sequence)
                 {
                     PrintSequence(sequence, requiresLock);
+                    plugin.PostImport(sequence.Url);
                 }
                 else
                 {
@@ -74,7 +92,7 @@ namespace TorrerixHost
             return failed == 0 ? 0 : 1;
         }
 
-        private static void PrintSequence(ISequence sequence, bool requiresLock)
+        internal static void PrintSequence(ISequence sequence, bool requiresLock)
         {
             CultureInfo c = CultureInfo.InvariantCulture;
             Console.WriteLine("Sequence '" + sequence.Name + "' in '" + sequence.Parent?.Name + "': " + sequence.Injections.Count + " injection(s), imported " + sequence.Imported + ", locked " + requiresLock);

@@ -2182,8 +2182,8 @@ namespace Norrato.TOFDS.UserInterface.UserControls
 	    {
 		    this.components = new System.ComponentModel.Container();
 		    this.toolTips = new System.Windows.Forms.ToolTip(this.components);
-		    this.chartVScrollBar = new Norrato.TOFDS.UserInterface.UserControls.VScrollBarDouble();
-		    this.chartHScrollBar = new Norrato.TOFDS.UserInterface.UserControls.HScrollBarDouble();
+		    this.chartVScrollBar = new Norrato.TOFDS.UserInterface.VScrollBarDouble();
+		    this.chartHScrollBar = new Norrato.TOFDS.UserInterface.HScrollBarDouble();
 		    this.SuspendLayout();
 		    // 
 		    // ParameterGraph

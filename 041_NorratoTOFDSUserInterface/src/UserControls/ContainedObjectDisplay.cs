@@ -1004,9 +1004,9 @@ namespace Norrato.TOFDS.UserInterface.UserControls
                     if (typeof(GridKey).IsInstanceOfType(ddp.Tag) == true)
                         ddp.Text = ((GridKey)ddp.Tag).Caption;
                     ddp.Panel.Controls.Add(m_sampleGrids[0].Key);
-                    KeyValuePair<DataGridView, Control> kvp = new KeyValuePair<DataGridView, Control>(m_sampleGrids[0].Key, ddp);
+                    KeyValuePair<DataGridView, Control> kvpFirst = new KeyValuePair<DataGridView, Control>(m_sampleGrids[0].Key, ddp);
                     m_sampleGrids.Clear();
-                    m_sampleGrids.Add(kvp);
+                    m_sampleGrids.Add(kvpFirst);
 
                     ddp.CheckedChanged += new EventHandler(OnSize);
 

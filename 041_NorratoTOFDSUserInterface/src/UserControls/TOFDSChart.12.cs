@@ -589,7 +589,7 @@ namespace Norrato.TOFDS.UserInterface.UserControls
                                         }
                                         else
                                         {
-                                            start.X = canvasRect.Left + ((int)Math.Round((double)((this.m_arrPointSets[this.m_iCurrentPointSet].chartFlavour.AdjustX(furniture.ptStart.X) - this.m_rfZoomWindow.X) / ((double)width), 0)));
+                                            start.X = canvasRect.Left + ((int)Math.Round((double)((this.m_arrPointSets[this.m_iCurrentPointSet].chartFlavour.AdjustX(furniture.ptStart.X) - this.m_rfZoomWindow.X) / ((double)width)), 0));
                                         }
                                         if (furniture.ptEnd.X == double.MinValue)
                                         {
@@ -601,7 +601,7 @@ namespace Norrato.TOFDS.UserInterface.UserControls
                                         }
                                         else
                                         {
-                                            end.X = canvasRect.Left + ((int)Math.Round((double)((this.m_arrPointSets[this.m_iCurrentPointSet].chartFlavour.AdjustX(furniture.ptEnd.X) - this.m_rfZoomWindow.X) / ((double)width), 0)));
+                                            end.X = canvasRect.Left + ((int)Math.Round((double)((this.m_arrPointSets[this.m_iCurrentPointSet].chartFlavour.AdjustX(furniture.ptEnd.X) - this.m_rfZoomWindow.X) / ((double)width)), 0));
                                         }
                                         if (furniture.ptStart.Y == double.MinValue)
                                         {
@@ -687,7 +687,7 @@ namespace Norrato.TOFDS.UserInterface.UserControls
                                                 {
                                                     for (int j = first; j <= last; j++)
                                                     {
-                                                        float x = canvasRect.Left + ((int)Math.Round((double)((this.m_arrPointSets[this.m_iCurrentPointSet].chartFlavour.AdjustX(this.m_arrPointSets[this.m_iCurrentPointSet].chartData.XData(j)) - this.m_rfZoomWindow.X) / ((double)width), 0)));
+                                                        float x = canvasRect.Left + ((int)Math.Round((double)((this.m_arrPointSets[this.m_iCurrentPointSet].chartFlavour.AdjustX(this.m_arrPointSets[this.m_iCurrentPointSet].chartData.XData(j)) - this.m_rfZoomWindow.X) / ((double)width)), 0));
                                                         float y = canvasRect.Top + ((int)Math.Round((double)((this.m_arrPointSets[this.m_iCurrentPointSet].chartFlavour.AdjustY(this.m_arrPointSets[this.m_iCurrentPointSet].chartData.YData(j), (double)this.m_rfDataWindow.Height, (double)extent.Height, this.m_scaleType) - this.m_rfZoomWindow.Y) / ((double)height))));
                                                         points[j - first] = new PointF(x, y);
                                                         types[j - first] = (byte)((j == first) ? 0 : 1);
@@ -759,7 +759,7 @@ namespace Norrato.TOFDS.UserInterface.UserControls
                                 Rectangle dragRect = new Rectangle();
                                 // Converts the drag range from data units to pixels using the same
                                 // per-pixel scale as the markers.
-                                dragRect.X = canvasRect.Left + ((int)Math.Round((double)((this.m_arrPointSets[this.m_iCurrentPointSet].chartFlavour.AdjustX((double)this.m_rectDragRange.X) - this.m_rfZoomWindow.X) / ((double)xScale), 0)));
+                                dragRect.X = canvasRect.Left + ((int)Math.Round((double)((this.m_arrPointSets[this.m_iCurrentPointSet].chartFlavour.AdjustX((double)this.m_rectDragRange.X) - this.m_rfZoomWindow.X) / ((double)xScale)), 0));
                                 dragRect.Width = (int)Math.Round((double)(((float)this.m_rectDragRange.Width) / xScale));
                                 dragRect.Y = canvasRect.Y - canvasRect.Height;
                                 dragRect.Height = canvasRect.Height;
@@ -813,7 +813,7 @@ namespace Norrato.TOFDS.UserInterface.UserControls
                                             }
                                             else
                                             {
-                                                crossX = canvasRect.Left + ((int)Math.Round((double)((this.m_arrPointSets[this.m_iCurrentPointSet].chartFlavour.AdjustX(selectedX) - this.m_rfZoomWindow.X) / ((double)xScale), 0)));
+                                                crossX = canvasRect.Left + ((int)Math.Round((double)((this.m_arrPointSets[this.m_iCurrentPointSet].chartFlavour.AdjustX(selectedX) - this.m_rfZoomWindow.X) / ((double)xScale)), 0));
                                                 if (!this.m_arrPointSets[this.m_iCurrentPointSet].chartFlavour.bInvert || (this.m_displayMode != ChartDisplayModes.Normal))
                                                 {
                                                     direction *= -1f;
@@ -945,8 +945,8 @@ namespace Norrato.TOFDS.UserInterface.UserControls
                                             Pen darkPen = new Pen(Color.FromArgb(Math.Max(0, colour.R - 0x40), Math.Max(0, colour.G - 0x40), Math.Max(0, colour.B - 0x40)));
                                             if (section.Vertical)
                                             {
-                                                float crossEnd = canvasRect.Left + ((int)Math.Round((double)((this.m_arrPointSets[this.m_iCurrentPointSet].chartFlavour.AdjustX(section.Value + section.Extent) - this.m_rfZoomWindow.X) / ((double)xScale), 0)));
-                                                crossX = canvasRect.Left + ((int)Math.Round((double)((this.m_arrPointSets[this.m_iCurrentPointSet].chartFlavour.AdjustX(section.Value) - this.m_rfZoomWindow.X) / ((double)xScale), 0)));
+                                                float crossEnd = canvasRect.Left + ((int)Math.Round((double)((this.m_arrPointSets[this.m_iCurrentPointSet].chartFlavour.AdjustX(section.Value + section.Extent) - this.m_rfZoomWindow.X) / ((double)xScale)), 0));
+                                                crossX = canvasRect.Left + ((int)Math.Round((double)((this.m_arrPointSets[this.m_iCurrentPointSet].chartFlavour.AdjustX(section.Value) - this.m_rfZoomWindow.X) / ((double)xScale)), 0));
                                                 if (((crossX >= canvasRect.Left) && (crossX <= canvasRect.Right)) || ((crossEnd >= canvasRect.Left) && (crossEnd <= canvasRect.Right)))
                                                 {
                                                     // A band of zero pixel width gets its edge lines but
@@ -985,8 +985,8 @@ namespace Norrato.TOFDS.UserInterface.UserControls
                                                     double sectionExtent = (section.Extent * this.m_arrPointSets[this.m_iCurrentPointSet].gcxgcChart.CutInterval) / this.MaxIntensity;
                                                     for (double periodStart = 0.0; periodStart < this.m_rfDataWindow.Width; periodStart += modulationPeriod)
                                                     {
-                                                        float periodEnd = canvasRect.Left + ((int)Math.Round((double)((this.m_arrPointSets[this.m_iCurrentPointSet].chartFlavour.AdjustX((periodStart + sectionStart) + sectionExtent) - this.m_rfZoomWindow.X) / ((double)xScale), 0)));
-                                                        crossX = canvasRect.Left + ((int)Math.Round((double)((this.m_arrPointSets[this.m_iCurrentPointSet].chartFlavour.AdjustX(periodStart + sectionStart) - this.m_rfZoomWindow.X) / ((double)xScale), 0)));
+                                                        float periodEnd = canvasRect.Left + ((int)Math.Round((double)((this.m_arrPointSets[this.m_iCurrentPointSet].chartFlavour.AdjustX((periodStart + sectionStart) + sectionExtent) - this.m_rfZoomWindow.X) / ((double)xScale)), 0));
+                                                        crossX = canvasRect.Left + ((int)Math.Round((double)((this.m_arrPointSets[this.m_iCurrentPointSet].chartFlavour.AdjustX(periodStart + sectionStart) - this.m_rfZoomWindow.X) / ((double)xScale)), 0));
                                                         if (((crossX >= canvasRect.Left) && (crossX <= canvasRect.Right)) || ((periodEnd >= canvasRect.Left) && (periodEnd <= canvasRect.Right)))
                                                         {
                                                             if (periodEnd != crossX)

@@ -560,7 +560,7 @@ namespace Norrato.TOFDS.UserInterface.UserControls
                                                 // both axes.
                                                 profileOffsetTime = xData + yData;
                                             }
-                                            ChartValueSelected(this, new ChartValueSelectedEventArgs(m_arrPointSets[iDataSet].dataSource, m_arrPointSets[iDataSet].chartFlavour.iId, new RetentionTimeData(profileOffsetTime)));
+                                            ChartValueSelected(this, new ChartValueSelectedEventArgs(m_arrPointSets[iDataSet].dataSource, m_arrPointSets[iDataSet].chartFlavour.iId, new RetentionTimeData(profileOffsetTime), RectangleF.Empty, false, false));
                                         }
                                         catch (Exception)
                                         {

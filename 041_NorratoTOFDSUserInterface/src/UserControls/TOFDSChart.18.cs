@@ -2,7 +2,7 @@ using System;
 using System.Drawing;
 using Norrato.TOFDS.TracerUtils;
 using System.Windows.Forms;
-using ChartFlavour = Norrato.TOFDS.GlobalObject.Charting.ChartFlavour;
+using ChartFlavour = Norrato.TOFDS.GlobalObject.ChartFlavour;
 using Point = System.Drawing.Point;
 using Rectangle = System.Drawing.Rectangle;
 using Norrato.TOFDS.GlobalObject;

@@ -67,9 +67,9 @@ namespace Norrato.TOFDS.UserInterface.UserControls
                             if (i >= 0)
                             {
                                 // valid peak: store the peak location in newRetentionTime
-                                double time1 = 0.0, time2 = 0.0, x, y, time1tr;
+                                double time1 = 0.0, time2 = 0.0, x = 0.0, y = 0.0, time1tr = 0.0;
                                 // retrieve peak offset and time location
-                                cd.PeakGCxGCLocation(i, _gcxgcSettings.ModulationPeriod, out x, out y, out time1tr);
+                                cd.PeakGCxGCLocation(i, _gcxgcSettings.ModulationPeriod, ref x, ref y, ref time1tr);
 
                                 // adapt the time1tr in case time1 was changed during the peak location search in <PeakGCxGCLocation>;
                                 // apply the locally stored <_selectedRetentionTime.Offset1tr> as well

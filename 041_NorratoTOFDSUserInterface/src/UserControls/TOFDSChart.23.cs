@@ -20,58 +20,14 @@ namespace Norrato.TOFDS.UserInterface.UserControls
     public partial class TOFDSChart : UserControl
     {
         #region Private Fields
-        /// <summary>
-        /// Index into m_arrPointSets. Undo state (file name, offset list, position) is kept per
-        /// point set.
-        /// </summary>
-        private int m_iCurrentPointSet = 0;
-        private RegionOfInterest m_roiCurrentSelection = null;
-        private Bitmap m_annotationOverlay = null;
-
-        private System.IO.FileStream m_objUndoHistoryFileStream = null;
-        private System.IO.BinaryWriter m_objWriteUndoHistory = null;
-        private System.IO.BinaryReader m_objReadUndoHistory = null;
-
-        private RectangleF m_rfDataWindow;
-        private List<PointSet> m_arrPointSets = null;
-        /// <summary>
-        /// This is a list of annotations for ALL datasets loaded
-        /// </summary>
-        private List<RegionOfInterest> m_roiAllBounds = new List<RegionOfInterest>();
-        /// <summary>
-        /// Scales pixel size into units of data.
-        /// </summary>
-        private WorldTransform m_wt = new WorldTransform();
         #endregion
 
         #region mesh vars
-        /// <summary>
-        /// Exactly four entries switch FindAnnotation into mesh editing.
-        /// </summary>
-        private List<VertexPoint> m_meshSelectPoints = new List<VertexPoint>();
-        private List<VertexPoint> m_meshPath = new List<VertexPoint>();
-        private List<VertexPoint> m_meshContainedPoints = new List<VertexPoint>();
-        //undo vars
-        private List<VertexPoint> m_meshOriginalPath = new List<VertexPoint>();
-        private List<VertexPoint> m_meshOriginalContainedPoints = new List<VertexPoint>();
 
        
         #endregion
 
         
-        #region Public Properties
-        /// <summary>
-        /// When true, LoadAnnotations and UndoEdit skip RefreshControl but still rebuild the
-        /// overlay.
-        /// </summary>
-        public bool DisableRefresh { get; set; }
-
-        /// <summary>
-        /// Built from m_wt on each read, so an instance already taken does not follow later
-        /// changes.
-        /// </summary>
-        public GCxGCSettings CurrentGCxGCSettings { get { return new GCxGCSettings(m_wt.CutInterval, m_wt.PhaseShift, m_wt.ModulationPeriod); } }
-        #endregion
 
         #region Move/Resize Graphics
 

@@ -17,41 +17,12 @@ namespace Norrato.TOFDS.UserInterface.UserControls
 	{
 		#region Class Variables
 		
-		private int m_iCurrentPointSet = 0;
-		private RegionOfInterest m_roiCurrentSelection = null;
-		private bool m_annDragLine = false;
-		private HotspotTypes m_annLineHotspot = HotspotTypes.None;
-		private Point m_newAnnotationStartPoint;
-		private bool m_bNewAnn = false;
-		private bool m_bMesh = false;
-		private VertexPoint m_vpSelectMain;
-		private VertexPoint m_vpSelectSec;
-		private Bitmap m_annotationOverlay = null;
-		private FileStream m_objUndoHistoryFileStream;
-		private BinaryReader m_objReadUndoHistory;
-		private AnnotationStyle m_nextAnnStyle = AnnotationStyle.Rectangle;
-		private bool m_bWasSolvent;
-		private List<PointSet> m_arrPointSets = null;
-		private List<RegionOfInterest> m_roiAllBounds = new List<RegionOfInterest>();
-		private WorldTransform m_wt = new WorldTransform();
-		private Point m_mostRecentMousePosition;
-		private int m_annLineIndex;
-		private List<VertexPoint> m_listmove;
-		private List<VertexPoint> m_liststart;
-
-		private List<VertexPoint> m_meshSelectPoints=null;
-		private List<VertexPoint> m_meshPath=null;
-		private List<VertexPoint> m_meshContainedPoints = null;
-		private List<VertexPoint> m_meshOriginalPath = null;
-		private List<VertexPoint> m_meshOriginalContainedPoints = null;
 
 
 		#endregion
 
 		#region properties
 
-		public bool DisableRefresh { get; set; }
-		public AnnotationStyle NextAnnotationStyle { get; set; }
 		#endregion
 
 		#region method
@@ -136,7 +107,7 @@ namespace Norrato.TOFDS.UserInterface.UserControls
 						bmpOld.Dispose();
 
 					if (!DisableRefresh)
-						TOFDSChart.RefreshControl(this);
+						RefreshControl(this);
 				}
 			}
 			catch (Exception exc)
@@ -197,7 +168,7 @@ namespace Norrato.TOFDS.UserInterface.UserControls
 				}
 
 				if (!DisableRefresh)
-					TOFDSChart.RefreshControl(this);
+					RefreshControl(this);
 			}
 			catch (Exception exc)
 			{
@@ -273,7 +244,7 @@ namespace Norrato.TOFDS.UserInterface.UserControls
 				}
 
 				if (!DisableRefresh)
-					TOFDSChart.RefreshControl(this);
+					RefreshControl(this);
 			}
 			catch (Exception exc)
 			{
@@ -335,7 +306,7 @@ namespace Norrato.TOFDS.UserInterface.UserControls
 				}
 
 				if (!DisableRefresh)
-					TOFDSChart.RefreshControl(this);
+					RefreshControl(this);
 			}
 			catch (Exception exc)
 			{
@@ -410,6 +381,7 @@ namespace Norrato.TOFDS.UserInterface.UserControls
 
 				if (roiAnnotation != null)
 				{
+					this.m_roiCurrentSelection = roiAnnotation;
 					// left click
 					if (e.Button == MouseButtons.Left || (e.Button == MouseButtons.Right && (m_annLineHotspot == HotspotTypes.Line ||m_annLineHotspot ==HotspotTypes.MeshLine||m_annLineHotspot==HotspotTypes.Path || m_annLineHotspot == HotspotTypes.MeshArea)))
 					{
@@ -577,7 +549,7 @@ namespace Norrato.TOFDS.UserInterface.UserControls
 				}
 
 				if ((bRedrawOverlays) && (!DisableRefresh))
-					TOFDSChart.RefreshControl(this);
+					RefreshControl(this);
 			}
 			catch (Exception exc)
 			{

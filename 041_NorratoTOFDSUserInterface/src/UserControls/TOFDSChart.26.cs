@@ -923,7 +923,11 @@ namespace Norrato.TOFDS.UserInterface.UserControls
         {
             Normal,
             IonMap,
-            Heatmap
+            Heatmap,
+            // Other names the code uses for the same three modes.
+            Chromatogram = Normal, Overlay = Normal, Overlap = Normal, TIC = Normal, TOF = Normal, RTS = Normal,
+            doubleChart = Normal, Inverted = Normal, NonInverted = Normal,
+            ChartDisplayMode_Window = IonMap, Circular = IonMap, CxgC = Heatmap
         }
 
         private enum MsgIds
@@ -944,14 +948,16 @@ namespace Norrato.TOFDS.UserInterface.UserControls
             Left = 1,
             Right = 2,
             Top = 4,
-            Bottom = 8
+            Bottom = 8,
+            SizeNone = None
         }
 
         internal enum AnnotationDataFormat : int
         {
             Absolute,
             BasePeakRelative,
-            TotalPC
+            TotalPC,
+            Normal = Absolute
         }
 
         #endregion

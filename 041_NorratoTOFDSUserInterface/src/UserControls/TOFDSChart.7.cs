@@ -83,7 +83,7 @@ namespace Norrato.TOFDS.UserInterface.UserControls
                 if (cd != null)
                 {
                     bool        bTimeSlice          = !m_DisplayOptions.PointHeatmap;
-                    SizeF       szExtent            = cd.Extent;
+                    SizeF       szExtent            = cd.Extent.Size;
                     double      dMaxVal             = 0;
                     int[]       piSubsetEnd         = null;
 

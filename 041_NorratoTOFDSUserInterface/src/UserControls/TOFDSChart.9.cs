@@ -699,7 +699,7 @@ namespace Norrato.TOFDS.UserInterface.UserControls
                 m_fOffset = fOffset;    // Follies in System.Drawing require us to remember fOffset
                 m_fSkew = fSkew;        // and fSkew for the mouse position tracking
                 bool zoomChartOnRight;
-                Rectangle rectCanvas = GetCanvasRect(forZoom: false, bAxisVisible: m_bAxesVisible, zoomChartOnRight: out zoomChartOnRight);
+                Rectangle rectCanvas = GetCanvasRect(false, m_bAxesVisible, out zoomChartOnRight);
                 // The scroll ranges must be set from the new offsets before the redraw uses them.
                 SetVerticalScroll(rectCanvas);
                 SetHorizontalScroll(rectCanvas, panelChart.Height);
@@ -804,8 +804,8 @@ namespace Norrato.TOFDS.UserInterface.UserControls
                             else 
                                 m_bgBufferSwap.Graphics.TranslateTransform(-ClientRectangle.Width / 2, -ClientRectangle.Height / 2);
                             bool zoomChartOnRight;
-                            Rectangle rectCanvasZoom = GetCanvasRect(forZoom: true, bAxisVisible: m_bAxesVisible, zoomChartOnRight: out zoomChartOnRight);
-                            Rectangle rectCanvas = GetCanvasRect(forZoom: false, bAxisVisible: m_bAxesVisible, zoomChartOnRight: out zoomChartOnRight);
+                            Rectangle rectCanvasZoom = GetCanvasRect(true, m_bAxesVisible, out zoomChartOnRight);
+                            Rectangle rectCanvas = GetCanvasRect(false, m_bAxesVisible, out zoomChartOnRight);
                             double dblNormalMax = 1;
                             DrawAllSets(bLockDataWindow, m_bShowCrossHairs, m_bgBufferSwap.Graphics, rectCanvas, zoomChartOnRight, ShowZoomMap ? m_bgZoomBufferSwap.Graphics : null, rectCanvasZoom, out dblNormalMax);
                             if (m_angle == 90 || m_angle == 270)
