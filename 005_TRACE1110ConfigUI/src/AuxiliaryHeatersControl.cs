@@ -4,6 +4,7 @@ using System.Linq;
 using System.Windows.Forms;
 using TRACE1110Utils;
 using GcUtils;
+using Defines = GcUtils.Defines;
 
 namespace TRACE1110ConfigUI
 {

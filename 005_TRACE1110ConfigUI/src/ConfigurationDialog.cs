@@ -13,7 +13,7 @@ using TRACE1110Utils;
 using Mivotor.Torrerix.DDK;
 using Mivotor.Torrerix.DDK.HelpTopics;
 using Resources = TRACE1110ConfigUI.Properties.Resources;
-using CmHelpers.UnitConversion;
+using static CmHelpers.UnitConversion;
 using System.Diagnostics.CodeAnalysis;
 using GcUtils.ConfigurationHelper;
 using System.Text.RegularExpressions;

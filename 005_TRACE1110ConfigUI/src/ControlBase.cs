@@ -6,6 +6,7 @@ using System.Linq;
 using System.Windows.Forms;
 using CmHelpers;
 using GcUtils;
+using ConfigurationHelper = GcUtils.ConfigurationHelper;
 using TRACE1110Utils;
 
 namespace TRACE1110ConfigUI

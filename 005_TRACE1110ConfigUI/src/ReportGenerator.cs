@@ -4,6 +4,8 @@ using System.Diagnostics;
 using System.Globalization;
 using CmHelpers;
 using GcUtils;
+using ConfigurationHelper = GcUtils.ConfigurationHelper;
+using Defines = GcUtils.Defines;
 
 namespace TRACE1110ConfigUI
 {

@@ -72,15 +72,15 @@ namespace TRACE1110ConfigUI
       // by the configured upper limit when its own value arrives.
       numericUpDownMaximumTemperature.DataBindings.Add (
         "Value",
-        m_BindingSource,
-        "OvenConfig.TemperatureConfig.UpperLimit",
+        m_ConfigUi.Config.OvenConfig,
+        "TemperatureConfig.UpperLimit",
         true,
         System.Windows.Forms.DataSourceUpdateMode.OnPropertyChanged);
 
       numericUpDownMinimumTemperature.DataBindings.Add (
         "Value",
-        m_BindingSource,
-        "OvenConfig.TemperatureConfig.LowerLimit",
+        m_ConfigUi.Config.OvenConfig,
+        "TemperatureConfig.LowerLimit",
         true,
         System.Windows.Forms.DataSourceUpdateMode.OnPropertyChanged);
 

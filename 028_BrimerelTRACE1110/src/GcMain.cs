@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using Mivotor.Torrerix.Symbols;
 using GcUtils.Defines;
 using GcUtils.Modules;
-using Brimerel.TRACE1110.Communication.Protocol;
+using static Brimerel.TRACE1110.Communication.Protocol;
 using Brimerel.TRACE1110.Modules;
 using Brimerel.TRACE1110.Utils;
 using TRACE1110Utils;

@@ -375,7 +375,7 @@ namespace Brimerel.TRACE1110
             bool namedValuesOnly, List<KeyValuePair<string,double>> namedValues, List<double> legalValues, 
             double min, double max, int noDigits, [Localizable(false)] string unit, bool ramped,
             string getCommand, string getCmdOutputParam, Usage getUsage, string snapshotFromConfig,
-            [Localizable(false)] string setCommand, [Localizable(false)] string setCmdInputParam, Usage setUsage, double initialValue)
+            [Localizable(false)] string setCommand, [Localizable(false)] string setCmdInputParam, Usage setUsage, double initialValue = double.NegativeInfinity)
             : this(condition, auditLevel, writeable, structParent, namedValuesOnly, namedValues, legalValues,
                    min, max, noDigits, unit, ramped,
                    getCommand, getCmdOutputParam, getUsage, snapshotFromConfig,
@@ -391,7 +391,7 @@ namespace Brimerel.TRACE1110
             bool namedValuesOnly, List<KeyValuePair<string,double>> namedValues, List<double> legalValues, 
             double min, double max, int noDigits, string unit, bool ramped,
             string getCommand, string getCmdOutputParam, Usage getUsage, string snapshotFromConfig,
-            string setCommand, string setCmdInputParam, Usage setUsage, double initialValue)
+            string setCommand, string setCmdInputParam, Usage setUsage, double initialValue = double.NegativeInfinity)
             : this(condition, auditLevel, writeable, structParent, namedValuesOnly, namedValues, legalValues,
                    min, max, noDigits, unit, ramped,
                    getCommand, getCmdOutputParam, getUsage, snapshotFromConfig,
@@ -525,6 +525,7 @@ namespace Brimerel.TRACE1110
         [Flags]
         public enum Usage
         {
+            None = 0, Nothing = 0, Default = 0,
             OnConnection = 1,
             PollRegularly = 2,
             SendWithMethodDownload = 4,

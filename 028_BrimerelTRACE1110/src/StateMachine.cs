@@ -1,7 +1,7 @@
 using System;
 using System.Diagnostics;
 using Mivotor.Torrerix.Symbols;
-using Brimerel.TRACE1110.Communication.Protocol;
+using static Brimerel.TRACE1110.Communication.Protocol;
 using Brimerel.TRACE1110.Properties;
 
 namespace Brimerel.TRACE1110

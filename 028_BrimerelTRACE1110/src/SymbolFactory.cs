@@ -3,6 +3,7 @@ using System.ComponentModel;
 using Mivotor.Torrerix.Symbols;
 using System.Reflection;
 using System.Xml.Serialization;
+using GcUtils.Defines;
 
 namespace Brimerel.TRACE1110
 {
@@ -61,7 +62,7 @@ namespace Brimerel.TRACE1110
             return retVal;
         }
 
-        public int GetValueForPropertySymbol(IDevice device, string structParent, [Localizable(false)] string name, SymbolType sType)
+        public int GetValueForPropertySymbol(IDevice device, string structParent, [Localizable(false)] string name, SymbolType sType = SymbolType.Numeric)
         {
             int retVal = -1;
 

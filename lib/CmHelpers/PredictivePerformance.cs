@@ -26,6 +26,10 @@ namespace CmHelpers
         HMS_Unlimited = 1,
         Days = 2,
         MillisecondsToSeconds = 3,
+        /// <summary>Elapsed time shown in hours.</summary>
+        eElapsedHours = 4,
+        /// <summary>Elapsed time shown in days.</summary>
+        eElapsedDays = 5,
     }
 
     /// <summary>How a date value is shown.</summary>

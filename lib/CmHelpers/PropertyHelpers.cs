@@ -4,7 +4,7 @@ using System.Resources;
 namespace CmHelpers
 {
     /// <summary>Help texts of symbols: resource "HID_&lt;symbol name&gt;".</summary>
-    public static class PropertyHelpers
+    public static partial class PropertyHelpers
     {
         public static string GetHelpTextForSymbol(string symbolName, ResourceManager resourceManager)
         {

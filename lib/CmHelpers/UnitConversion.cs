@@ -57,6 +57,22 @@ namespace CmHelpers
             UNIT_Step = 51,
             Pump4000_MacRel3400DefP = 52,
             Pump4000_MacRel3200DefP = 53,
+            // names and units the Vanquish VWD driver uses
+            Nanometre = NanoMeter, nm = NanoMeter, puNm = NanoMeter,
+            NoUnit = None, PHYS_UNIT_NONE = None, Default = None,
+            Second = eS, Seconds = eS, eCmSecond = eS, Minutes = Minute, eCmHour = Hour, eCmDay = day,
+            MicroLitre = UL, PHYS_UNIT_VOLUME_MICROLITER = UL, MicroMetre = MIKROMETER, KPa = Pump4000_kPa,
+            percent = Percentage, DegreeCentigrade = Celsius,
+            AU = 80, mAU = 81,
+            Count = 82, count = 82, Cts = 82, eCmCount = 82, eCmCounts = 82,
+            eCmCycles = 83,
+            DigValMilliVolt = 84, Volt = 85, MicroVolt = 86, Microvolts = 86,
+            HertzReal = 87,
+            MicroWatt = 88,
+            Millisecond = 89, ms = 89, puMS = 89,
+            PerMille = 90, puPM = 90,
+            TemperatureDifference = 91,
+            nl = 92,
         }
 
         class UnitInfo
@@ -107,6 +123,19 @@ namespace CmHelpers
             U(PhysUnitEnum.UNIT_Step, "steps", "steps", "steps", 1.0),
             U(PhysUnitEnum.Pump4000_MacRel3400DefP, "% of 3400 default", "rel3400", "rel3400", 1.0),
             U(PhysUnitEnum.Pump4000_MacRel3200DefP, "% of 3200 default", "rel3200", "rel3200", 1.0),
+            U(PhysUnitEnum.AU, "AU", "AU", "absorbance", 1.0),
+            U(PhysUnitEnum.mAU, "mAU", "mAU", "absorbance", 1.0e-3),
+            U(PhysUnitEnum.Count, "counts", "counts", "count", 1.0, "Counts"),
+            U(PhysUnitEnum.eCmCycles, "cycles", "cycles", "cycles", 1.0),
+            U(PhysUnitEnum.DigValMilliVolt, "mV", "mV", "voltage", 1.0e-3),
+            U(PhysUnitEnum.Volt, "V", "V", "voltage", 1.0),
+            U(PhysUnitEnum.MicroVolt, "µV", "uV", "voltage", 1.0e-6),
+            U(PhysUnitEnum.HertzReal, "Hz", "Hz", "frequency", 1.0),
+            U(PhysUnitEnum.MicroWatt, "µW", "uW", "power", 1.0e-6),
+            U(PhysUnitEnum.Millisecond, "ms", "ms", "time", 1.0e-3),
+            U(PhysUnitEnum.PerMille, "‰", "permille", "fraction", 0.1),
+            U(PhysUnitEnum.TemperatureDifference, "K", "K", "temperaturedifference", 1.0),
+            U(PhysUnitEnum.nl, "nl", "nl", "volume", 1.0e-6, "nL"),
         };
 
         static UnitInfo U(PhysUnitEnum unit, string name, string latin, string quantity, double factor, params string[] aliases)
@@ -201,6 +230,16 @@ namespace CmHelpers
         public static double PhysUnitConvert(UnitConversion.PhysUnitEnum from, UnitConversion.PhysUnitEnum to, double value)
         {
             return s_conversion.PhysUnitConvert(from, to, value);
+        }
+
+        public static UnitConversion.PhysUnitEnum PhysUnitFindName(string name)
+        {
+            return s_conversion.PhysUnitFindName(name);
+        }
+
+        public static bool PhysUnitIsConvertible(UnitConversion.PhysUnitEnum from, UnitConversion.PhysUnitEnum to)
+        {
+            return s_conversion.PhysUnitIsConvertible(from, to);
         }
     }
 }

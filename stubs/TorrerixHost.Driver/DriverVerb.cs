@@ -7,6 +7,7 @@
 //   symbols   data   connect   disconnect                    (# starts a comment)
 //   ramp Device.Property start end minutes                   sendreceive <xml query>
 //   batchpreflight step; step… | step; step…                 (one method per sample)
+//   samplerun step; step…  (run of a sample: checked before it runs, "@minutes" before a step gives its time)
 // A step is "Device.Property=value" or "Device.Command [Name=value …]". Property changes, audit
 // messages and, at the end, the data points each channel received are printed.
 using System;
@@ -135,6 +136,10 @@ namespace TorrerixHost
                     return null;
                 }
                 case "run":
+                    return ddk.Run(Steps(rest));
+                case "samplerun":
+                    // a run of a sample of a sequence (checked before it runs, as the server does)
+                    ddk.SampleRun = true;
                     return ddk.Run(Steps(rest));
                 case "batchpreflight":
                 {

@@ -15,11 +15,11 @@ using System.Reflection;
 using System.Text;
 using System.Globalization;
 using GcUtils.TraceDiagnostics;
-using CmHelpers.UnitConversion;
+using static CmHelpers.UnitConversion;
 namespace Brimerel.TRACE1110.Communication
 {
     [Localizable(false)]
-    internal class Protocol
+    internal partial class Protocol
     {
 
         #region Class Constants
@@ -319,7 +319,8 @@ namespace Brimerel.TRACE1110.Communication
             Inlet1CarrierGasAbsent, 
             Inlet2CarrierGasAbsent, 
             Inlet3CarrierGasAbsent, 
-            Inlet4CarrierGasAbsent
+            Inlet4CarrierGasAbsent,
+            NoWarnings = NoError
         }
 
         /// <summary>

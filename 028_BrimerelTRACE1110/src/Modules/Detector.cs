@@ -6,18 +6,18 @@ using System.Linq;
 
 using Mivotor.Torrerix.DDK;
 using Mivotor.Torrerix.Symbols;
-using Mivotor.GC.Driver.Helper;
+using GcUtils.Modules;
 
 using Brimerel.TRACE1110.Properties;
 using Brimerel.TRACE1110.Utils;
-using Brimerel.TRACE1110.Utils.SharedResources;
+using TRACE1110Utils;
 
-using CmHelpers = Mivotor.GC.Driver.Helper.CmHelpers;
-using CmSymbols = Mivotor.GC.Driver.Symbols;
+using CmHelpers.CommunicationUtils;
+using CmSymbols = Mivotor.Torrerix.Symbols;
 using ErrorMessages = Brimerel.TRACE1110.Properties.ErrorMessages;
 using GcHelper = Brimerel.TRACE1110.Utils.General;
-using GcModules = Brimerel.GcUtils.Modules;
-using GcUtils = Brimerel.GcUtils.ConfigurationHelper;
+using GcModules = GcUtils.Modules;
+using GcUtils.ConfigurationHelper;
 
 namespace Brimerel.TRACE1110.Modules
 {

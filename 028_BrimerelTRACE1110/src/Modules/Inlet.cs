@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Globalization;
 
 using Brimerel.TRACE1110.Communication;
-using Brimerel.TRACE1110.Communication.Protocol;
+using static Brimerel.TRACE1110.Communication.Protocol;
 using Brimerel.TRACE1110.Properties;
 using Brimerel.TRACE1110.Utils;
 
@@ -14,7 +14,7 @@ using CmHelpers.ConstraintController;
 
 using Mivotor.Torrerix.Symbols;
 using Mivotor.Torrerix.DDK;
-using Mivotor.Torrerix.Plugin;
+using TRACE1110Utils;
 using GcUtils.ConfigurationHelper;
 
 namespace Brimerel.TRACE1110.Modules

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using Brimerel.TRACE1110.Properties;
 using Brimerel.TRACE1110.Utils;
 using CmHelpers.ConstraintController;
-using CmHelpers.UnitConversion;
+using static CmHelpers.UnitConversion;
 using Mivotor.Torrerix.Symbols;
 using GcUtils;
 using GcUtils.Defines;

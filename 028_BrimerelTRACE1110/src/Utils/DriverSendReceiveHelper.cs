@@ -169,6 +169,7 @@ namespace Brimerel.TRACE1110.Utils
             try
             {
                 List<string> result = new List<string>(SerialPort.GetPortNames());
+                success = true;
                 return result;
             }
             catch (Exception connPortEx)

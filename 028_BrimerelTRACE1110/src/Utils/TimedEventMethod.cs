@@ -4,7 +4,7 @@ using System.Linq;
 using System.Text;
 using Mivotor.Torrerix.DDK;
 using Mivotor.Torrerix.Symbols;
-using Brimerel.TRACE1110.Modules.TimedEvent;
+using static Brimerel.TRACE1110.Modules.TimedEvent;
 using ErrorMessages = Brimerel.TRACE1110.Properties.ErrorMessages;
 using Resources = Brimerel.TRACE1110.Properties.Resources;
 

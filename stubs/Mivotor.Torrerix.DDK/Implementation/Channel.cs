@@ -10,7 +10,7 @@ namespace Mivotor.Torrerix.DDK.Implementation
     public partial class Channel : Device, IChannel
     {
         private readonly object m_dataLock = new object();
-        private readonly List<int> m_data = new List<int>();
+        private readonly List<long> m_data = new List<long>();
         private readonly List<double> m_times = new List<double>();
         private readonly List<IProperty> m_channelInfo = new List<IProperty>();
         private long m_nextStep;
@@ -113,7 +113,7 @@ namespace Mivotor.Torrerix.DDK.Implementation
 
         public int[] RawData()
         {
-            lock (m_dataLock) { return m_data.ToArray(); }
+            lock (m_dataLock) { return m_data.Select(v => (int)v).ToArray(); }
         }
 
         private void StartAcquisition()

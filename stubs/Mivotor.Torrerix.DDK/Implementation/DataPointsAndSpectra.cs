@@ -17,7 +17,7 @@ namespace Mivotor.Torrerix.DDK.Implementation
                 foreach (DataPointInt64 point in data)
                 {
                     m_times.Add(point.TimeNanoseconds / 1.0e9);
-                    m_data.Add((int)System.Math.Max(int.MinValue, System.Math.Min(int.MaxValue, point.Data)));
+                    m_data.Add(point.Data);
                 }
             }
         }
@@ -335,6 +335,46 @@ namespace Mivotor.Torrerix.DDK.Implementation
             value = null;
             unit = null;
             return false;
+        }
+    }
+}
+
+namespace Mivotor.Torrerix.DDK.Implementation
+{
+    using System.Collections.Generic;
+
+    /// <summary>Properties and commands carry attributes for the server too.</summary>
+    public abstract partial class PropertyBase : IAttributeDefinition
+    {
+        private readonly Dictionary<short, char> m_attributes = new Dictionary<short, char>();
+
+        public IDictionary<short, char> Attributes { get { return m_attributes; } }
+
+        public void AddSmall(short id, char value)
+        {
+            m_attributes[id] = value;
+        }
+    }
+
+    public partial class Command : IAttributeDefinition
+    {
+        private readonly Dictionary<short, char> m_attributes = new Dictionary<short, char>();
+
+        public void AddSmall(short id, char value)
+        {
+            m_attributes[id] = value;
+        }
+    }
+}
+
+namespace Mivotor.Torrerix.DDK.Implementation
+{
+    public partial class Ddk
+    {
+        /// <summary>The run context of what the user does directly (a write or command outside a method).</summary>
+        internal RunContext ManualRunContext()
+        {
+            return new RunContext(false, Devices) { IsManual = true };
         }
     }
 }

@@ -223,7 +223,7 @@ namespace Mivotor.Torrerix.DDK.Implementation
                 SetPropertyEventArgs args;
                 IPropertyValue value;
                 string error;
-                if (!property.TryParse(assignment.Substring(eq + 1).Trim(), null, out args, out value, out error))
+                if (!property.TryParse(assignment.Substring(eq + 1).Trim(), ManualRunContext(), out args, out value, out error))
                 {
                     return property.Path + ": " + error;
                 }
@@ -258,7 +258,7 @@ namespace Mivotor.Torrerix.DDK.Implementation
             }
             try
             {
-                command.Raise(new CommandEventArgs(command, null, new RetentionTime(0), values));
+                command.Raise(new CommandEventArgs(command, ManualRunContext(), new RetentionTime(0), values));
             }
             catch (Exception ex)
             {

@@ -1,0 +1,220 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using Brimerel.TRACE1110;
+using Mivotor.Torrerix.DDK;
+using Mivotor.Torrerix.DDK.HelpTopics;
+using Mivotor.Torrerix.DDK.Implementation;
+using TRACE1110ConfigUI;
+using TRACE1110Utils;
+using Xunit;
+using R = TRACE1110ConfigUI.Properties.Resources;
+
+namespace Program.Tests.F005
+{
+    /// <summary>
+    /// The TRACE 1110 configuration dialog as the configuration program opens it, with its
+    /// send/receive requests answered by the TRACE 1110 driver (028) in demo mode. A timer plays the
+    /// user: it reads out and closes message boxes and clicks the dialog's buttons.
+    /// </summary>
+    public class TRACE1110ConfigDialogTests
+    {
+        /// <summary>The configuration program's link: requests go to the driver's OnSendReceive.</summary>
+        private sealed class Exchange : IConfigDriverExchange, IConfigSendReceive
+        {
+            readonly TRACE1110Driver m_Driver = new TRACE1110Driver();
+            readonly Ddk m_Ddk;
+            public readonly List<SendReceiveRequestType> Requests = new List<SendReceiveRequestType>();
+
+            public Exchange(string configuration)
+            {
+                m_Ddk = new Ddk(m_Driver);
+                m_Ddk.InitDriver(configuration);
+            }
+
+            public bool DebugMode { get { return false; } }
+            public IWin32Window ParentWindow { get { return null; } }
+
+            public void SendReceive(string request, ref string response)
+            {
+                SendReceiveEx(request, out response);
+            }
+
+            public void SendReceiveEx(string request, out string response)
+            {
+                Requests.Add(new SendReceiveHelper().Deserialize(request).RequestType);
+                m_Driver.OnSendReceive(m_Ddk, request, out response);
+            }
+        }
+
+        static string DefaultConfiguration(Action<TRACE1110Config> edit = null)
+        {
+            string text = null;
+            var helper = new ConfigHelper();
+            TRACE1110Config config = helper.GetDefaultConfiguration(typeof(TRACE1110Driver), ref text);
+            edit?.Invoke(config);
+            return helper.SetConfiguration(null, config);
+        }
+
+        /// <summary>Runs the dialog; each step runs once the previous one is done and no message box is open.</summary>
+        static bool Show(ConfigurationDialog dialog, Exchange exchange, List<string> messages, params Action<ConfigurationDialog>[] steps)
+        {
+            int next = 0;
+            var timer = new Timer { Interval = 300 };
+            timer.Tick += (sender, e) =>
+            {
+                Form box = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f != dialog && f.Visible);
+                if (box != null)
+                {
+                    messages.Add(string.Join("|", AllStrings(box)));
+                    box.Close();
+                }
+                else if (dialog.Visible && next < steps.Length)
+                {
+                    // Posted, so that a message box the step opens does not block this tick.
+                    Action<ConfigurationDialog> step = steps[next++];
+                    dialog.BeginInvoke((Action)(() => step(dialog)));
+                }
+            };
+            timer.Start();
+            try
+            {
+                return dialog.ShowConfigurationDialog(exchange);
+            }
+            finally
+            {
+                timer.Dispose();
+            }
+        }
+
+        // A message box shows its text itself (not in a child control): read its string fields.
+        static IEnumerable<string> AllStrings(Form box)
+        {
+            for (Type type = box.GetType(); type != null && type != typeof(Form); type = type.BaseType)
+            {
+                foreach (FieldInfo field in type.GetFields(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public))
+                {
+                    if (field.FieldType == typeof(string) && field.GetValue(box) is string text && text.Length > 0)
+                    {
+                        yield return text;
+                    }
+                }
+            }
+            yield return box.Text;
+        }
+
+        static void Click(Form dialog, string button)
+        {
+            ((Button)dialog.Controls.Find(button, true).Single()).PerformClick();
+        }
+
+        [Fact]
+        public void LoadsAndReturnsTheEditedConfigurationWithReportAndConnectInfo()
+        {
+            var dialog = new ConfigurationDialog();
+            dialog.Configuration = DefaultConfiguration();
+            dialog.Config.InstalledInletConfigs[0].ModuleName = "InjectorA";
+
+            TRACE1110Config returned = new ConfigHelper().ExtractConfiguration(dialog.Configuration);
+            Assert.Equal("InjectorA", returned.InstalledInletConfigs[0].ModuleName);
+            Assert.Contains("Module name: InjectorA (Inlet)", dialog.ConfigurationReport);
+            Assert.Equal(R.DemoMode, dialog.ConnectInfo);
+
+            var serial = new ConfigurationDialog();
+            serial.Configuration = DefaultConfiguration(c => { c.OperationMode = GcUtils.Defines.OperationMode.Normal; c.SerialPort = "COM3"; });
+            Assert.Equal("COM3", serial.ConnectInfo);
+        }
+
+        [Fact]
+        public void GetReadsTheDriversConfigurationAndOkPushesIt()
+        {
+            string configuration = DefaultConfiguration(c => c.InstalledInletConfigs[0].ModuleName = "Edited");
+            var exchange = new Exchange(configuration);
+            var dialog = new ConfigurationDialog();
+            dialog.Configuration = configuration;
+            var messages = new List<string>();
+
+            bool accepted = Show(dialog, exchange, messages, d => Click(d, "buttonGet"), d => Click(d, "buttonOk"));
+
+            Assert.True(accepted);
+            Assert.Contains(messages, m => m.Contains(R.GetConfigurationSuccess));
+            SendReceiveRequestType[] expected = { SendReceiveRequestType.DemoFiles, SendReceiveRequestType.ComPorts, SendReceiveRequestType.GetConfig, SendReceiveRequestType.PushConfig };
+            Assert.Equal(expected.Select(r => (int)r), exchange.Requests.Distinct().Select(r => (int)r));
+            // Get replaced the edited name with the driver's (demo mode: its default set-up).
+            Assert.Equal("FrontInlet", new ConfigHelper().ExtractConfiguration(dialog.Configuration).InstalledInletConfigs[0].ModuleName);
+        }
+
+        [Fact]
+        public void ThePressureUnitChangeConvertsTheInletLimits()
+        {
+            string configuration = DefaultConfiguration();
+            var dialog = new ConfigurationDialog();
+            dialog.Configuration = configuration;
+            var messages = new List<string>();
+
+            Assert.True(Show(dialog, new Exchange(configuration), messages,
+                d =>
+                {
+                    var unit = (ComboBox)d.Controls.Find("comboBoxPressureUnit", true).Single();
+                    unit.SelectedIndex = unit.Items.Cast<object>().ToList().FindIndex(i => unit.GetItemText(i) == "bar");
+                },
+                d => Click(d, "buttonOk")));
+
+            TRACE1110Config returned = new ConfigHelper().ExtractConfiguration(dialog.Configuration);
+            Assert.Equal(CmHelpers.UnitConversion.PhysUnitEnum.Bar, returned.SelectedPressureUnit);
+            Assert.Equal(10.0, returned.InstalledInletConfigs[0].PressureConfig.UpperLimit, 3);
+            Assert.Equal(CmHelpers.UnitConversion.PhysUnitEnum.Bar, returned.InstalledInletConfigs[0].PressureConfig.UserDefinedUnit);
+            Assert.Equal(CmHelpers.UnitConversion.PhysUnitEnum.BarPerMinute, returned.InstalledInletConfigs[0].PressureProgramRateConfig.UserDefinedUnit);
+        }
+
+        [Fact]
+        public void ABadEntryIsRefusedAndTheDialogStaysOpen()
+        {
+            string configuration = DefaultConfiguration(c => c.InstalledDetectorConfigs[1].ModuleName = "FrontInlet");
+            var exchange = new Exchange(DefaultConfiguration());
+            var dialog = new ConfigurationDialog();
+            dialog.Configuration = configuration;
+            var messages = new List<string>();
+
+            bool accepted = Show(dialog, exchange, messages, d => Click(d, "buttonOk"), d => Click(d, "buttonCancel"));
+
+            Assert.False(accepted);
+            Assert.Contains(messages, m => m.Contains("FrontInlet"));
+            Assert.DoesNotContain(SendReceiveRequestType.PushConfig, exchange.Requests);
+
+            string error;
+            Assert.False(dialog.CheckModuleNameIsValid(new GcUtils.ConfigurationHelper.ModuleConfig { ModuleName = "Front Inlet!" }, out error));
+            Assert.False(string.IsNullOrEmpty(error));
+        }
+
+        [Fact]
+        public void HelpFollowsTheSelectedTab()
+        {
+            string configuration = DefaultConfiguration();
+            var dialog = new ConfigurationDialog();
+            dialog.Configuration = configuration;
+            var messages = new List<string>();
+            TabControl tabs = null;
+
+            Show(dialog, new Exchange(configuration), messages,
+                d =>
+                {
+                    tabs = (TabControl)d.Controls.Find("tabControl", true).Single();
+                    tabs.SelectedIndex = 0;
+                    Click(d, "buttonHelp");
+                },
+                d =>
+                {
+                    tabs.SelectedTab = tabs.TabPages["tabPageOven"];
+                    Click(d, "buttonHelp");
+                },
+                d => Click(d, "buttonCancel"));
+
+            TopicId[] topics = HelpManager.Requests;
+            Assert.Equal(TopicId.TRACE1110_ConfigurationGeneral, topics[topics.Length - 2]);
+            Assert.Equal(TopicId.TRACE1110_ConfigurationOven, topics[topics.Length - 1]);
+        }
+    }
+}
