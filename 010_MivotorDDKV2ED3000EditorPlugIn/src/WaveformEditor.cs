@@ -834,8 +834,8 @@ namespace Mivotor.DDK.V2.ED3000.EditorPlugIn
             step.Voltage = number;
 
             step.Gain = (m_WaveformStepGrid[rowIndex, m_GainregionColumn].Text == Resource.Off)
-                          ? Gain.Low
-                          : Gain.High;
+                          ? Gain.Off
+                          : Gain.On;
             step.RampStep = (m_WaveformStepGrid[rowIndex, m_RampColumn].Text == Resource.Ramp)
                           ? RampStep.Ramp
                           : RampStep.Step;

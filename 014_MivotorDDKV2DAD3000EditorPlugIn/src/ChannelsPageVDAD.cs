@@ -10,6 +10,8 @@ using Mivotor.Torrerix.DDK.V2.InstrumentMethodEditor.Components;
 using Mivotor.Torrerix.DDK.V2.InstrumentMethodEditor.Extensions;
 using System.Linq;
 using Mivotor.Torrerix.Help;
+using PageValidationArgs = Mivotor.Torrerix.DDK.V2.InstrumentMethodEditor.PageValidationArgs;
+using PageLeaveArgs = Mivotor.Torrerix.DDK.V2.InstrumentMethodEditor.PageLeaveArgs;
 
 namespace Mivotor.DDK.V2.DAD3000.EditorPlugIn
 {

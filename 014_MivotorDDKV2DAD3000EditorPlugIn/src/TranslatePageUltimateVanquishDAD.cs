@@ -15,6 +15,8 @@ using ISymbol = Mivotor.Torrerix.DDK.V2.Symbols.Client.ISymbol;
 using SymbolType = Mivotor.Torrerix.DDK.V2.Symbols.Client.SymbolType;
 using IStage = Mivotor.Torrerix.DDK.V2.InstrumentMethodEditor.IStage;
 using ITimeStep = Mivotor.Torrerix.DDK.V2.InstrumentMethodEditor.ITimeStep;
+using PageValidationArgs = Mivotor.Torrerix.DDK.V2.InstrumentMethodTransfer.PageValidationArgs;
+using PageLeaveArgs = Mivotor.Torrerix.DDK.V2.InstrumentMethodTransfer.PageLeaveArgs;
 
 namespace Mivotor.DDK.V2.DAD3000.EditorPlugIn
 {

@@ -1,4 +1,5 @@
 using System;
+using Mivotor.Torrerix.DDK.V2.Symbols;
 using Mivotor.Torrerix.DDK.V2.Symbols.Client;
 using Mivotor.Torrerix.DDK.V2.InstrumentMethodTransfer;
 using System.Text;

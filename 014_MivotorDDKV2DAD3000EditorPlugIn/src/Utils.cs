@@ -72,8 +72,8 @@ namespace Mivotor.DDK.V2.DAD3000.EditorPlugIn
         {
           // An Initial step counts as time 0, so a step at 60 ticks after an Initial step gives 60
           // - 0 = 60, which is below 100 and fails.
-          int prevTicks = previousSymbolStep.TimeStep.Time == MethodTime.Initial ? 0 : previousSymbolStep.TimeStep.Time.Ticks;
-          int currentTicks = symbolStep.TimeStep.Time == MethodTime.Initial ? 0 : symbolStep.TimeStep.Time.Ticks;
+          int prevTicks = previousSymbolStep.TimeStep.Time == MethodTime.Initial ? 0 : (int)previousSymbolStep.TimeStep.Time.Ticks;
+          int currentTicks = symbolStep.TimeStep.Time == MethodTime.Initial ? 0 : (int)symbolStep.TimeStep.Time.Ticks;
           int ticksBetween = currentTicks - prevTicks;
           // With zero or one step there is no pair to compare, so the method returns true.
           if (ticksBetween < 100) return false; // difference is not acceptible

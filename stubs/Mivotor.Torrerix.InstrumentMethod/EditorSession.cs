@@ -47,7 +47,7 @@ namespace Mivotor.Torrerix.InstrumentMethod.Host
             var plugIn = m_Runtime.LoadPlugIn(plugInDescription) as IInitEditorPlugIn;
             if (plugIn == null)
                 throw new ArgumentException("'" + plugInDescription + "' is not an instrument-method editor plug-in.", "plugInDescription");
-            var properties = new HostEditorPlugIn(driverId, device, EditMethod.Root);
+            var properties = new HostEditorPlugIn(driverId, device, EditMethod.Root) { InitPlugIn = plugIn };
             plugIn.Initialize(properties);
             plugIn.EndInitialize();
             m_PlugIns.Add(properties);
@@ -77,6 +77,14 @@ namespace Mivotor.Torrerix.InstrumentMethod.Host
                     .Where(p => p.Visible)
                     .OrderBy(p => p.WizardPageOrder);
             }
+        }
+
+        /// <summary>Initialises every wizard page before the wizard starts (a page may steer the pages after it
+        /// before they are shown, e.g. the GC's fluidic setup).</summary>
+        public void InitializeWizardPages()
+        {
+            foreach (var page in DeviceModels.SelectMany(m => m.WizardPages.Cast<HostPage>()).OrderBy(p => p.WizardPageOrder).ToList())
+                page.Initialize();
         }
 
         public void OpenSession()

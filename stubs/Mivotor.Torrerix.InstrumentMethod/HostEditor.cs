@@ -463,6 +463,8 @@ namespace Mivotor.Torrerix.InstrumentMethod.Host
         public ISymbol Symbol { get; private set; }
         public IDeviceModelCollection DeviceModels { get; private set; }
         public Interfaces.Editor.IDDKInstrumentConnection DDKInstrumentConnection { get; private set; }
+        /// <summary>The loaded plug-in (017's adapter), e.g. for its plug-in info.</summary>
+        public IInitEditorPlugIn InitPlugIn { get; internal set; }
     }
 
     /// <summary>The method editor stand-in runs without an instrument: every driver request fails with a reason.</summary>

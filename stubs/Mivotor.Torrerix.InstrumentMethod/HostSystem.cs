@@ -223,10 +223,10 @@ namespace Mivotor.Torrerix.InstrumentMethod.Host
         public IEluentGeneratorCollection EluentGenerators { get; private set; }
 
         private static NotSupportedException NotYet() { return new NotSupportedException("Pump descriptions are not part of the method editor stand-in yet."); }
-        public IEluentGenerator CreateEluentGenerator(IDevice device, IGradientProperty concentrationProperty) { throw NotYet(); }
-        public ICurveProperty CreateCurveProperty(INumericProperty curveSymbol, ICurveInterpolation interpolation) { throw NotYet(); }
-        public ICurveProperty CreateCurveProperty(INumericProperty curveSymbol) { throw NotYet(); }
-        public IGradientProperty CreateGradientProperty(INumericProperty gradientSymbol, ICurveProperty controllingCurveProperty) { throw NotYet(); }
+        public IEluentGenerator CreateEluentGenerator(IDevice device, IGradientProperty concentrationProperty) { return new HostEluentGenerator(device, concentrationProperty); }
+        public ICurveProperty CreateCurveProperty(INumericProperty curveSymbol, ICurveInterpolation interpolation) { return new HostCurveProperty(curveSymbol, interpolation); }
+        public ICurveProperty CreateCurveProperty(INumericProperty curveSymbol) { return new HostCurveProperty(curveSymbol, null); }
+        public IGradientProperty CreateGradientProperty(INumericProperty gradientSymbol, ICurveProperty controllingCurveProperty) { return new HostGradientProperty(gradientSymbol, controllingCurveProperty); }
         public ISolventProperty CreateSolventProperty(IStruct solventSymbol, ICurveProperty controllingCurveProperty, int pumpHeadId) { throw NotYet(); }
         public IPumpDescription CreatePumpDescription(IDevice device) { return new HostPumpDescription(device); }
         public IPumpDescription CreatePumpDescription(IDevice device, IGradientProperty flowProperty, ICurveProperty curveProperty, ISolventPropertyCollection solvents) { throw NotYet(); }

@@ -19,7 +19,7 @@ namespace TorrerixHost
 {
     public static class EditVerb
     {
-        private const string Usage = "usage: TorrerixHost edit <plug-in assembly> <symbols.xml> [<plug-in assembly> <symbols.xml>]... [--driver ID] [--wizard] [--create|--experiment|--mode M] [--batch] [--set Path=Value]... [--select-injector N|none] [--inactive] [--screenshot file.png]";
+        private const string Usage = "usage: TorrerixHost edit <plug-in assembly> <symbols.xml> [<plug-in assembly> <symbols.xml>]... [--driver ID] [--wizard] [--create|--experiment|--mode M] [--batch] [--set Path=Value]... [--select-injector N|none] [--inactive] [--screenshot file.png] [--peak-width minutes]";
 
         public static int Run(string[] args)
         {
@@ -55,6 +55,9 @@ namespace TorrerixHost
                     Console.WriteLine("Loaded {0} for driver {1} ({2} device model(s), {3} page(s), {4} wizard page(s)).",
                         plugInType.FullName, driverId, session.DeviceModels.Count(), session.EditorPages.Count(), session.WizardPages.Count());
                 }
+                // The wizard initialises every page before it starts (pages register injectors and steer later pages).
+                if (options.Wizard)
+                    session.InitializeWizardPages();
                 if (options.InjectorIndex.HasValue)
                     session.System.Injectors.Injectors.Select(options.InjectorIndex.Value, Mivotor.Torrerix.DDK.V2.InstrumentMethodEditor.DeviceSelectionChangeContext.UserSelection);
                 if (options.Inactive)
@@ -119,8 +122,15 @@ namespace TorrerixHost
             bool wizard = options.Wizard;
             session.OpenSession();
             var pending = options.Values.ToDictionary(v => v.Key, v => v.Value);
-            foreach (HostPage page in (wizard ? session.WizardPages : session.EditorPages).ToList())
+            // The next page is looked up after each page: a page may show or hide the pages after it (hidden ones are skipped).
+            var visited = new HashSet<HostPage>();
+            HostPage page;
+            while ((page = (wizard ? session.WizardPages : session.EditorPages).FirstOrDefault(p => !visited.Contains(p))) != null)
             {
+                visited.Add(page);
+                page.Initialize();
+                if (!page.Visible)
+                    continue;
                 session.ShowPage(page);
                 Console.WriteLine("Page {0}", page);
                 foreach (var entry in pending.ToList())
@@ -136,6 +146,12 @@ namespace TorrerixHost
             }
             foreach (var entry in pending)
                 Console.WriteLine("No control on the pages edits {0}.", entry.Key);
+            // --peak-width: what the detectors' DCR calculators (set by their pages) give for it.
+            if (options.PeakWidth.HasValue)
+                foreach (var detector in session.System.DataAcquisition.Detectors.OfType<HostDetector>().Where(d => d.DcrCalculator != null))
+                    foreach (var property in detector.DcrCalculator.GetProperties())
+                        Console.WriteLine("Peak width {0} min: {1} = {2}", options.PeakWidth.Value.ToString(System.Globalization.CultureInfo.InvariantCulture),
+                            detector.DcrCalculator.GetDisplayName(property), detector.DcrCalculator.CalcValue(options.PeakWidth.Value, property));
             session.CloseSession();
             if (wizard)
                 Console.WriteLine("Wizard finished.");
@@ -175,6 +191,17 @@ namespace TorrerixHost
                     comboBox.Text = value;
                     return true;
                 }
+                // The DDK's advanced controls name their boxes by property (tb_, co_, cb_ + the path below the device).
+                if ((control is TextBox || control is ComboBox) && (control.Name == "tb_" + symbolPath || control.Name == "co_" + symbolPath))
+                {
+                    control.Text = value;
+                    return true;
+                }
+                if (control is CheckBox && control.Name == "cb_" + symbolPath)
+                {
+                    ((CheckBox)control).Checked = value == "1" || string.Equals(value, "on", StringComparison.OrdinalIgnoreCase);
+                    return true;
+                }
                 if (EnterValue(control, symbolPath, value))
                     return true;
             }
@@ -200,6 +227,7 @@ namespace TorrerixHost
                         // --mode Setup|Method|Edit|Current|...: the mode the editor opens the method in.
                         case "--mode": Mode = (EditMode)Enum.Parse(typeof(EditMode), next ?? string.Empty, true); i++; break;
                         case "--batch": Batch = true; break;
+                        case "--peak-width": PeakWidth = double.Parse(next ?? string.Empty, System.Globalization.CultureInfo.InvariantCulture); i++; break;
                         case "--inactive": Inactive = true; break;
                         case "--driver": DriverId = next; i++; break;
                         case "--screenshot": Screenshot = next; i++; break;
@@ -223,6 +251,7 @@ namespace TorrerixHost
             public EditMode Mode { get; private set; }
             public bool Wizard { get; private set; }
             public bool Batch { get; private set; }
+            public double? PeakWidth { get; private set; }
             public bool Inactive { get; private set; }
             public string DriverId { get; private set; }
             public string Screenshot { get; private set; }

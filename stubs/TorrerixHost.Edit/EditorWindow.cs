@@ -181,6 +181,8 @@ namespace TorrerixHost
             m_PageHost.Controls.Clear();
             m_PageCaption.Text = page.Caption;
             page.Control.Location = new Point(8, 8);
+            // The editor initialises a page before it shows it (its Load event may use what Initialize set).
+            page.Initialize();
             m_PageHost.Controls.Add(page.Control);
             m_Session.ShowPage(page);
             page.Control.Enabled = page.Enabled;

@@ -46,6 +46,21 @@ namespace Mivotor.DDK.V2.Pump3x00.EditorPlugIn.MethodTransfer
         }
 
         /// <summary>
+        /// One sentence per solvent written: the stage form for the initial time, the time form otherwise.
+        /// </summary>
+        public string Description
+        {
+            get
+            {
+                var values = new[] { "%B", "%C", "%D" }.Zip(new[] { m_ValueB, m_ValueC, m_ValueD },
+                    (name, value) => m_Time.IsInitial
+                        ? string.Format(Properties.Resources.TransferGradientStepActionStage, m_PumpName + "." + name, value)
+                        : string.Format(Properties.Resources.TransferGradientStepActionTime, m_PumpName + "." + name, value, m_Time.Minutes));
+                return m_StageId + ": " + string.Join("; ", values);
+            }
+        }
+
+        /// <summary>
         /// Executes the method.
         /// </summary>
         internal override bool Execute(IEditorComponent component, MethodTransferBase transferModule)

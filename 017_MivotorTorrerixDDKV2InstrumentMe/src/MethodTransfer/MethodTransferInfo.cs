@@ -117,6 +117,7 @@ namespace Mivotor.Torrerix.DDK.V2.InstrumentMethodEditor.Implementation.MethodTr
             coArgs.MatchingTargetDevicePaths.Add(targetPath);
           }
           coArgs.IncompatibilityWarning = args.IncompatibilityWarning;
+          coArgs.DefaultTargetDevicePath = args.DefaultTargetDevicePath;
         }
       }
     }

@@ -6,7 +6,7 @@ using Mivotor.Torrerix.DDK.V2.Symbols;
 
 namespace Mivotor.Torrerix.DDK.V2.InstrumentMethodEditor.Components
 {
-    internal class ControllerSymbolValue : INumericSymbolValue, ISupportConstraintError
+    public class ControllerSymbolValue : INumericSymbolValue, ISupportConstraintError
     {
         private readonly PropertyStepController m_Controller;
 
@@ -23,10 +23,19 @@ namespace Mivotor.Torrerix.DDK.V2.InstrumentMethodEditor.Components
         public event System.ComponentModel.PropertyChangedEventHandler PropertyChanged;
         public Symbols.Client.ISymbol Symbol { get { return m_Controller.Property; } }
 
+        /// <summary>The value as a control shows it (its value name, else the number with the type's digits); empty without a value.</summary>
         public string BindingValue
         {
-            get { return Value.HasValue ? Value.Value.ToString(System.Globalization.CultureInfo.InvariantCulture) : null; }
-            set { Value = string.IsNullOrEmpty(value) ? (double?)null : double.Parse(value, System.Globalization.CultureInfo.InvariantCulture); }
+            get { return !Value.HasValue ? string.Empty : m_Controller.Property == null ? Value.Value.ToString(System.Globalization.CultureInfo.CurrentCulture) : m_Controller.Property.DataType.ToString(Value.Value, NumericFormatInfo.DefaultFormat); }
+            set
+            {
+                double? number = null;
+                if (!string.IsNullOrEmpty(value) && m_Controller.Property != null)
+                    m_Controller.Property.DataType.TryParse(value, out number, NumericFormatInfo.DefaultFormat, false);
+                else if (!string.IsNullOrEmpty(value))
+                    number = double.Parse(value, System.Globalization.CultureInfo.CurrentCulture);
+                Value = number;
+            }
         }
 
         public bool AllowNullValue { get; set; }
@@ -50,6 +59,18 @@ namespace Mivotor.Torrerix.DDK.V2.InstrumentMethodEditor.Components
                 }
                 OnValidation?.Invoke(this, new ValidationEventArgs(new ValidationResult(error)));
             }
+        }
+
+        /// <summary>Checks a text the way a typed one is checked (number or value name, range, controllers) without writing it.</summary>
+        public ValidationResult ValidateValue(string text)
+        {
+            if (m_Controller.Property == null)
+                return new ValidationResult("The control is bound to no property.");
+            double? number;
+            ParseResult parsed = m_Controller.Property.DataType.TryParse(text, out number, NumericFormatInfo.DefaultFormat, false);
+            if (!parsed.Succeeded)
+                return new ValidationResult(parsed.ErrorMessage);
+            return new ValidationResult(number.HasValue ? m_Controller.Check(number.Value) : null);
         }
 
         public void Dispose()

@@ -24,8 +24,17 @@ namespace Mivotor.Torrerix.DDK.V2.InstrumentMethodEditor.Components
 
         public ControlledItemCollection ControlledItems { get; private set; }
 
-        /// <summary>True while the controlling property is on.</summary>
-        public bool IsOn { get { return m_Controller.Value.HasValue && m_Controller.Value.Value != 0; } }
+        /// <summary>When the controlled items are enabled, by the controlling property's value (default: not 0).</summary>
+        public Func<double, bool> EnableCondition
+        {
+            get { return m_EnableCondition; }
+            set { m_EnableCondition = value; Apply(); }
+        }
+
+        private Func<double, bool> m_EnableCondition;
+
+        /// <summary>True while the controlling property's value meets the condition.</summary>
+        public bool IsOn { get { return m_Controller.Value.HasValue && (EnableCondition == null ? m_Controller.Value.Value != 0 : EnableCondition(m_Controller.Value.Value)); } }
 
         internal void Apply()
         {

@@ -18,8 +18,17 @@ namespace Mivotor.Torrerix.DDK.V2.InstrumentMethodEditor.Components
             Detector = component.SystemComponent.DataAcquisition.Detectors.Add(component.Symbol, addInWizardModeOnly);
         }
 
+        public BasicDetectorComponent(IDeviceModel deviceModel) : this(deviceModel, false) { }
+
         public IDeviceModel DeviceModel { get; private set; }
         public IDetector Detector { get; private set; }
+        public IEditorComponent DeviceComponent { get { return DeviceModel.Component; } }
+
+        /// <summary>A channel of the detector that is not a detection channel: an auxiliary channel of the data acquisition.</summary>
+        public IAuxiliaryChannel AddAuxiliaryChannel(Symbols.Client.ISymbol channel)
+        {
+            return DeviceComponent.SystemComponent.DataAcquisition.Channels.Add(channel, DeviceComponent);
+        }
     }
 
     public class DataAcquisitionComponent

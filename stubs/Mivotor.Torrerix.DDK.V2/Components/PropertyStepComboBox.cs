@@ -103,9 +103,10 @@ namespace Mivotor.Torrerix.DDK.V2.InstrumentMethodEditor.Components
 
         protected override void OnSelectedIndexChanged(EventArgs e)
         {
-            base.OnSelectedIndexChanged(e);
+            // The value is written first, so the page's handlers read the new value.
             if (!m_Showing && SelectedIndex >= 0)
                 Commit();
+            base.OnSelectedIndexChanged(e);
         }
 
         protected override void OnValidating(CancelEventArgs e)

@@ -1,4 +1,4 @@
-// Stand-in for the DDK V2 editor components (namespace Mivotor.Torrerix.DDK.V2.InstrumentMethodEditor.Components):
+// Stand-in for the DDK V2 editor components (PropertyStepController lives in namespace Mivotor.Torrerix.DDK.V2.InstrumentMethodEditor):
 // the binding of a page control to one property of the device. It reads the property's value from the
 // method's steps (the property step in the first time step of the Initial stage), writes an entered
 // value back as that property step, refuses values outside the property's range and tells its
@@ -8,8 +8,9 @@ using System.Globalization;
 using System.Linq;
 using System.Windows.Forms;
 using Mivotor.Torrerix.DDK.V2.Symbols.Client;
+using Mivotor.Torrerix.DDK.V2.InstrumentMethodEditor.Components;
 
-namespace Mivotor.Torrerix.DDK.V2.InstrumentMethodEditor.Components
+namespace Mivotor.Torrerix.DDK.V2.InstrumentMethodEditor
 {
     public class ValueValidatingEventArgs : EventArgs
     {
@@ -36,10 +37,12 @@ namespace Mivotor.Torrerix.DDK.V2.InstrumentMethodEditor.Components
 
         public Control Control { get; private set; }
         public IEditorComponent Component { get; private set; }
-        public IEditorComponent EditorComponent { get { return Component; } }
+        /// <summary>The control's own component: disabling it takes the property's step out of the method.</summary>
+        public IEditorComponent EditorComponent { get { return m_ControlComponent ?? (m_ControlComponent = new ControlComponent(this)); } }
+        private ControlComponent m_ControlComponent;
 
         /// <summary>The property's value in the method as a symbol value: setting it checks and writes the step.</summary>
-        public Symbols.INumericSymbolValue SymbolValue { get { return m_SymbolValue ?? (m_SymbolValue = new ControllerSymbolValue(this)); } }
+        public ControllerSymbolValue SymbolValue { get { return m_SymbolValue ?? (m_SymbolValue = new ControllerSymbolValue(this)); } }
         private ControllerSymbolValue m_SymbolValue;
         public INumericProperty Property { get; private set; }
         public bool IsBound { get { return Property != null; } }

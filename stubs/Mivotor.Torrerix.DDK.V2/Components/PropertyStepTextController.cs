@@ -13,6 +13,7 @@ namespace Mivotor.Torrerix.DDK.V2.InstrumentMethodEditor
     {
         private readonly Control m_TextBox;
         private readonly ErrorProvider m_ErrorProvider = new ErrorProvider();
+        private bool m_Showing;
 
         public PropertyStepTextController(IEditorComponent component, Control textBox, IProperty property) : base(textBox)
         {
@@ -27,8 +28,18 @@ namespace Mivotor.Torrerix.DDK.V2.InstrumentMethodEditor
                     e.Fail(m_ErrorProvider.GetError(m_TextBox), m_TextBox);
             };
             m_TextBox.Validating += (s, e) => e.Cancel = component.EditMethod.IsDeviceViewSessionOpen && !Commit();
+            // A text the plug-in sets in a disabled box (the user cannot type there, e.g. a recommended
+            // value) is written at once; typed text is written when the box or the page is validated.
+            m_TextBox.TextChanged += (s, e) =>
+            {
+                if (!m_Showing && !m_TextBox.Enabled && component.EditMethod.IsDeviceViewSessionOpen)
+                    Commit();
+            };
             Show();
         }
+
+        /// <summary>The value the box shows (typed or from the method), null when empty.</summary>
+        public double? ValueAsDouble { get { return CurrentValue; } }
 
         /// <summary>Checks the text and writes it; false (with the box's error set) if it is refused.</summary>
         public bool Commit()
@@ -53,12 +64,21 @@ namespace Mivotor.Torrerix.DDK.V2.InstrumentMethodEditor
             if (text.Length == 0 || double.TryParse(text, NumberStyles.Float, CultureInfo.CurrentCulture, out value)
                 || double.TryParse(text, NumberStyles.Float, CultureInfo.InvariantCulture, out value))
                 return null;
+            // A value name or a number with the unit, as a combo box lists them (e.g. "5 Hz").
+            double? named;
+            if (Property != null && Property.DataType.TryParse(text, out named, Symbols.NumericFormatInfo.DefaultFormat, false).Succeeded)
+            {
+                value = named.Value;
+                return null;
+            }
             return string.Format("'{0}' is not a number.", text);
         }
 
         private void Show()
         {
+            m_Showing = true;
             m_TextBox.Text = Value.HasValue ? Format(Value.Value) : string.Empty;
+            m_Showing = false;
             m_ErrorProvider.SetError(m_TextBox, string.Empty);
         }
     }

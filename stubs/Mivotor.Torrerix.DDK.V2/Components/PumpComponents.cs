@@ -121,9 +121,10 @@ namespace Mivotor.Torrerix.DDK.V2.InstrumentMethodEditor.InternalComponents.Pump
 
         public PumpGeneralPage()
         {
-            m_Table.ColumnStyles.Add(new ColumnStyle(SizeType.Absolute, 180));
+            m_Table.ColumnStyles.Add(new ColumnStyle(SizeType.Absolute, 220));
             m_Table.ColumnStyles.Add(new ColumnStyle(SizeType.Absolute, 160));
             Controls.Add(m_Table);
+            Size = new System.Drawing.Size(480, 320);
         }
 
         public IEnumerable<EluentNameController> GetEluentNameControllers()
@@ -167,8 +168,10 @@ namespace Mivotor.Torrerix.DDK.V2.InstrumentMethodEditor.InternalComponents.Pump
 
         private void AddRow(string caption, Control control)
         {
-            m_Table.Controls.Add(new Label { Text = caption, AutoSize = true, Anchor = AnchorStyles.Left });
-            m_Table.Controls.Add(control);
+            int row = m_Table.RowCount++;
+            m_Table.RowStyles.Add(new RowStyle(SizeType.Absolute, 28));
+            m_Table.Controls.Add(new Label { Text = caption, AutoSize = true, Anchor = AnchorStyles.Left }, 0, row);
+            m_Table.Controls.Add(control, 1, row);
         }
     }
 
@@ -201,6 +204,7 @@ namespace Mivotor.Torrerix.DDK.V2.InstrumentMethodEditor.InternalComponents.Pump
             PumpDescription = pumpDescription;
             Grid = new PumpGradientGridControl { Dock = DockStyle.Fill, Name = "m_GradientGrid" };
             Controls.Add(Grid);
+            Size = new System.Drawing.Size(480, 320);
         }
 
         public IPumpDescription PumpDescription { get; private set; }

@@ -8,15 +8,16 @@ using System.Globalization;
 using System.Linq;
 using System.Windows.Forms;
 using Mivotor.Torrerix.DDK.V2.Symbols.Client;
+using Mivotor.Torrerix.DDK.V2.InstrumentMethodEditor.Components;
 
-namespace Mivotor.Torrerix.DDK.V2.InstrumentMethodEditor.Components
+namespace Mivotor.Torrerix.DDK.V2.InstrumentMethodEditor
 {
     // PropertyStepTextController: Components/PropertyStepTextController.cs (namespace …InstrumentMethodEditor).
 
     /// <summary>A label showing the range and unit of a property, e.g. "[190 - 600 nm]".</summary>
     public class PropertyRangeTextController : PropertyStepController
     {
-        public PropertyRangeTextController(IEditorComponent component, Label label, IProperty property) : base(label)
+        public PropertyRangeTextController(IEditorComponent component, Control label, IProperty property) : base(label)
         {
             Bind(component, property);
             label.Text = PropertyRangeLabel.RangeText(this);

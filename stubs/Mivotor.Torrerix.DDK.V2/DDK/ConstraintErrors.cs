@@ -15,6 +15,7 @@ namespace Mivotor.Torrerix.DDK.V2.Symbols
         }
 
         public bool Failed { get { return ErrorMessage != null; } }
+        public bool Success { get { return ErrorMessage == null; } }
         public string ErrorMessage { get; private set; }
     }
 

@@ -129,6 +129,22 @@ namespace Mivotor.Torrerix.DDK.V2.InstrumentMethodEditor
         Extra1 = 950,
         /// <summary>The detector device views.</summary>
         DeviceDetectors = 710,
+        /// <summary>The program (method) options of a device.</summary>
+        ProgramOptions = 420,
+        /// <summary>Where the views of user-defined devices end.</summary>
+        AfterUserDefined = 1000,
+        /// <summary>The system views of an ion chromatography system (flow, temperatures, power supply).</summary>
+        Omitted_1 = 250,
+        Suppressor = 730,
+        EluentGeneratorSymbol = 240,
+        /// <summary>The diode-array detector's view (after the flow, inlet and temperature views).</summary>
+        FlowInletAndTemperatures = 740,
+        // The GC plug-in's groups (046): injectors and samplers, inlets, columns and aux modules, detectors and valves; the GC view last.
+        Order0 = 810,
+        Order1 = 820,
+        Order2 = 830,
+        Order3 = 840,
+        EditorModeBottom = 1100,
     }
 
     /// <summary>The position of a plug-in page in the method wizard (between the host's system pages).</summary>
@@ -152,6 +168,25 @@ namespace Mivotor.Torrerix.DDK.V2.InstrumentMethodEditor
         Page7 = 3770,
         /// <summary>The detector pages (channels, time table).</summary>
         PageDetectors = 3710,
+        /// <summary>The diode-array detector's channels page (after the flow, inlet and temperature pages).</summary>
+        FlowInletAndTemperatures = 3740,
+        /// <summary>The program (method) options of a device.</summary>
+        ProgramOptions = 3420,
+        /// <summary>Where the pages of user-defined devices begin.</summary>
+        BeforeUserDefined = 4000,
+        /// <summary>The system pages of an ion chromatography system (flow, temperatures, power supply).</summary>
+        Omitted_1 = 3250,
+        Suppressor = 3730,
+        EluentGeneratorSymbol = 3240,
+        // The GC plug-in's pages (046): the oven first, the fluidic setup, then the device groups.
+        Basic = 3050,
+        Timebase = 3060,
+        Order0 = 3810,
+        Order1 = 3820,
+        Order2 = 3830,
+        Order3 = 3840,
+        /// <summary>The flow path pages of a sampler (TriPlus 300 headspace, 001).</summary>
+        FlowPath = 3310,
     }
 
     /// <summary>The icons the editor shows for device models.</summary>
@@ -241,26 +276,32 @@ namespace Mivotor.Torrerix.DDK.V2.InstrumentMethodEditor
         DeactivatePlugIns = 10,
     }
 
-    public class PageEnterArgs : EventArgs
+    /// <summary>The base of the page enter and leave arguments: the context of the page event.</summary>
+    public class PageEventArgs : EventArgs
     {
-        public PageEnterArgs(PageEventContext context, bool isUndoRedoContext)
+        public PageEventArgs(PageEventContext context)
         {
             Context = context;
+        }
+
+        public PageEventContext Context { get; private set; }
+    }
+
+    public class PageEnterArgs : PageEventArgs
+    {
+        public PageEnterArgs(PageEventContext context, bool isUndoRedoContext) : base(context)
+        {
             IsUndoRedoContext = isUndoRedoContext;
         }
 
-        public PageEventContext Context { get; private set; }
         public bool IsUndoRedoContext { get; private set; }
     }
 
-    public class PageLeaveArgs : EventArgs
+    public class PageLeaveArgs : PageEventArgs
     {
-        public PageLeaveArgs(PageEventContext context)
+        public PageLeaveArgs(PageEventContext context) : base(context)
         {
-            Context = context;
         }
-
-        public PageEventContext Context { get; private set; }
     }
 
     public class PageValidationArgs : EventArgs
@@ -325,6 +366,22 @@ namespace Mivotor.Torrerix.DDK.V2.InstrumentMethodEditor
         Method = 7,
         Edit = 8,
         Current = 9,
+        /// <summary>Editing the steps of a method (the steps view).</summary>
+        EditStepsMode = 10,
+        /// <summary>The gradient shared by the devices of a system (the peak width follows the DCR).</summary>
+        SharedGradientMode = 11,
+        /// <summary>The device views of an open method.</summary>
+        DeviceView = 12,
+        /// <summary>Editing an existing method in the editor.</summary>
+        EditMethod = 13,
+        // Modes of the GC editor pages (046); the same numbers on both sides.
+        CreateBlank = 14,
+        MethodCreation = 15,
+        MethodDevelopment = 16,
+        Optimization = 17,
+        Oriented = 18,
+        Settings = 19,
+        SettingsWizard = 20,
     }
 
     #endregion
@@ -383,6 +440,14 @@ namespace Mivotor.Torrerix.DDK.V2.InstrumentMethodEditor
         SystemReady = 19,
         /// <summary>Waits for the devices before the injection.</summary>
         BeforeInjection = -40000,
+        // Stages the detector plug-in (014) names; each is a stage of its own name in the method.
+        Init = 20,
+        InitialExperiments = 21,
+        Run = 22,
+        Invariant = 23,
+        // Stages the GC plug-in (046) writes to: the sampler's commands and the detectors' autozero.
+        AutoSampler = 24,
+        Miscellaneous = 25,
     }
 
     public enum StepLinkPosition
@@ -448,7 +513,7 @@ namespace Mivotor.Torrerix.DDK.V2.InstrumentMethodEditor
         int IndexOf(ISymbolStep item);
     }
 
-    public interface ISymbolStep : IDisposable
+    public interface ISymbolStep : IStep, IDisposable
     {
         bool Removed { get; }
         bool Connected { get; }
@@ -724,6 +789,8 @@ namespace Mivotor.Torrerix.DDK.V2.InstrumentMethodEditor
         }
 
         public DeviceSelectionChangeContext Context { get; private set; }
+        /// <summary>Whether the method follows the change (when a page appears or the user selects).</summary>
+        public bool UpdateScript { get { return Context == DeviceSelectionChangeContext.PageAppear || Context == DeviceSelectionChangeContext.UserSelection; } }
     }
 
     public class InjectorSelectionChangeArgs : DeviceSelectionChangeArgs
@@ -734,6 +801,8 @@ namespace Mivotor.Torrerix.DDK.V2.InstrumentMethodEditor
     public class DetectorSelectionChangedArgs : DeviceSelectionChangeArgs
     {
         public DetectorSelectionChangedArgs(DeviceSelectionChangeContext context) : base(context) { }
+        /// <summary>Whether the method script follows the selection (a user's change does, a load does not).</summary>
+        public new bool UpdateScript { get { return Context == DeviceSelectionChangeContext.UserSelection; } }
     }
 
     public interface IInjectorDevice
@@ -747,6 +816,9 @@ namespace Mivotor.Torrerix.DDK.V2.InstrumentMethodEditor
     {
         IInjectorDevice Add(ISymbol deviceSymbol);
         event EventHandler<EventArgs> InjectorSelectionChanged;
+        /// <summary>The injector the user selected (null for none).</summary>
+        IInjectorDevice SelectedInjector { get; }
+        event EventHandler<InjectorSelectionChangeArgs> OnApplyInjectorSelection;
     }
 
     public interface IReadyForInjectDevice

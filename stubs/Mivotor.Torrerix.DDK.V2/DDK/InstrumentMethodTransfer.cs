@@ -179,7 +179,25 @@ namespace Mivotor.Torrerix.DDK.V2.InstrumentMethodTransfer
         public CreateDevicePageEventArgs(string sourceDriverID) { SourceDriverID = sourceDriverID; }
         public string SourceDriverID { get; private set; }
         public object PageControl { get; set; }
-        public int PageOrder { get; set; }
+        public TransferPageOrder PageOrder { get; set; }
+    }
+
+    /// <summary>
+    /// The place of a transfer page: the plug-ins give a wizard page order, 017 hands the host its
+    /// number.
+    /// </summary>
+    public struct TransferPageOrder
+    {
+        private readonly int m_Order;
+
+        private TransferPageOrder(int order)
+        {
+            m_Order = order;
+        }
+
+        public static implicit operator TransferPageOrder(WizardPageOrder order) { return new TransferPageOrder((int)order); }
+        public static implicit operator int(TransferPageOrder order) { return order.m_Order; }
+        public override string ToString() { return ((WizardPageOrder)m_Order).ToString(); }
     }
 
     public class CollectActionsAndMessagesEventArgs : EventArgs

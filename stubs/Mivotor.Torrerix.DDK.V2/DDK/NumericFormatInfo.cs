@@ -3,10 +3,12 @@ using System.Globalization;
 
 namespace Mivotor.Torrerix.DDK.V2.Symbols
 {
-    public class NumericFormatInfo
+    public class NumericFormatInfo : FormatInfo
     {
         /// <summary>The type's digits, the current culture.</summary>
-        public static readonly NumericFormatInfo DefaultFormat = new NumericFormatInfo(CultureInfo.CurrentCulture, null);
+        public static new readonly NumericFormatInfo DefaultFormat = new NumericFormatInfo(CultureInfo.CurrentCulture, null);
+
+        public NumericFormatInfo() : this(CultureInfo.CurrentCulture, null) { }
 
         public NumericFormatInfo(CultureInfo culture, int? digits)
         {
@@ -14,8 +16,9 @@ namespace Mivotor.Torrerix.DDK.V2.Symbols
             Digits = digits;
         }
 
-        public CultureInfo Culture { get; private set; }
         /// <summary>Digits after the decimal point; null for the type's own.</summary>
         public int? Digits { get; private set; }
+        /// <summary>Whether the type's unit follows the number.</summary>
+        public bool UseUnits { get; set; }
     }
 }

@@ -132,5 +132,15 @@ namespace Mivotor.Torrerix.DDK.V2.Symbols
         SalCommonEventOut = 12,
         SalCommonMethodOut = 13,
         SalMeasuredOutput = 14,
+        /// <summary>Signals the driver always publishes (e.g. a VWD's signal channels).</summary>
+        Always = 15,
+        ServiceLevel = Service,
+    }
+
+    /// <summary>Access levels of symbols as audit levels.</summary>
+    public static class AccessLevel
+    {
+        /// <summary>Symbols up to this level are hidden: 020 keeps numeric properties from -32 up, so hidden is -33 and below.</summary>
+        public const AuditLevel Hidden = (AuditLevel)(-33);
     }
 }

@@ -24,6 +24,14 @@ namespace Mivotor.Torrerix.DDK.V2.Symbols.Client
         Detector = Baseline,
         /// <summary>A module built into a device; the host publishes none, so no symbol has this type.</summary>
         IntegratedModule = 11,
+        // Kinds the host publishes no symbols of (no symbol has these types).
+        CustomDevice = 12,
+        Section = 13,
+        Package = 14,
+        Group = 15,
+        /// <summary>A channel that acquires data: the same kind as Channel.</summary>
+        AcquisitionChannel = Baseline,
+        Command = CommandProperty,
     }
 
     public interface ISymbol
@@ -41,6 +49,8 @@ namespace Mivotor.Torrerix.DDK.V2.Symbols.Client
         /// <summary>The symbols an XPath over the symbol table's XML selects, with this symbol as context node
         /// (devices are Device elements; properties may be Property elements with Name and Value).</summary>
         IList<ISymbol> SelectSymbols(string xpath);
+        /// <summary>The first symbol SelectSymbols gives, or null.</summary>
+        ISymbol SelectSingleSymbol(string xpath);
     }
 
     /// <summary>The children of a symbol, in the driver's order; the indexer finds one by name (null if absent).</summary>
@@ -58,8 +68,9 @@ namespace Mivotor.Torrerix.DDK.V2.Symbols.Client
     {
     }
 
-    /// <summary>A channel the device acquires data on (a Channel symbol that is not virtual).</summary>
-    public interface IChannel : ISymbol
+    /// <summary>A channel the device acquires data on (a Channel symbol that is not virtual); a device of its
+    /// own to the method transfer (source channels map to target channels).</summary>
+    public interface IChannel : IDevice
     {
     }
 
@@ -75,10 +86,18 @@ namespace Mivotor.Torrerix.DDK.V2.Symbols.Client
         string Unit { get; }
         /// <summary>The unit's name the driver publishes, not localized (e.g. "bar", "psi").</summary>
         string DefaultUnit { get; }
-        IEnumerable<KeyValuePair<string, double>> DiscreteValues { get; }
+        IDiscreteValueCollection<double> DiscreteValues { get; }
         IRange<double> Range { get; }
         /// <summary>The value as text: its value name if it has one, else the number with the type's digits.</summary>
         string ToString(double value, NumericFormatInfo format);
+        /// <summary>As above; a plain FormatInfo gives the culture and the type's digits.</summary>
+        string ToString(double value, FormatInfo format);
+        /// <summary>As above; no value gives an empty text.</summary>
+        string ToString(double? value, FormatInfo format);
+        /// <summary>The range as text, e.g. "190 - 800 nm".</summary>
+        string FormatRange(NumericFormatInfo format);
+        /// <summary>Reads a number or value name; the result tells why the text is refused (value null then).</summary>
+        ParseResult TryParse(string text, out double? value, NumericFormatInfo format, bool checkRange);
     }
 
     public interface ITypeString : IType
@@ -94,6 +113,8 @@ namespace Mivotor.Torrerix.DDK.V2.Symbols.Client
     public interface INumericProperty : IProperty
     {
         ITypeNumeric DataType { get; }
+        /// <summary>The type of the property's value (the same as DataType).</summary>
+        IType ValueType { get; }
         double? Value { get; }
         double? OnlineValue { get; }
     }

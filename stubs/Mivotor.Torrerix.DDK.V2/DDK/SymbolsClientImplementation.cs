@@ -122,6 +122,11 @@ namespace Mivotor.Torrerix.DDK.V2.Symbols.Client.Implementation
             return CoSymbol.SelectSymbols(xpath).Select(s => m_Factory.GetSymbol(s)).ToList();
         }
 
+        public ISymbol SelectSingleSymbol(string xpath)
+        {
+            return SelectSymbols(xpath).FirstOrDefault();
+        }
+
         public override string ToString() { return CoSymbol.Path; }
     }
 
@@ -155,6 +160,7 @@ namespace Mivotor.Torrerix.DDK.V2.Symbols.Client.Implementation
         /// <summary>The value the symbol table holds; with no instrument connected the online value is the same.</summary>
         public double? Value { get { return ((Co.INumericProperty)CoSymbol).Value; } }
         public double? OnlineValue { get { return ((Co.INumericProperty)CoSymbol).Value; } }
+        public IType ValueType { get { return DataType; } }
     }
 
     public class StringProperty : Symbol, IStringProperty
@@ -204,7 +210,7 @@ namespace Mivotor.Torrerix.DDK.V2.Symbols.Client.Implementation
         public int Digits { get { return CoType.Digits; } }
         public string Unit { get { return CoType.Unit; } }
         public string DefaultUnit { get { return CoType.Unit; } }
-        public IEnumerable<KeyValuePair<string, double>> DiscreteValues { get { return CoType.DiscreteValues; } }
+        public IDiscreteValueCollection<double> DiscreteValues { get { return new DiscreteValueCollection<double>(CoType.DiscreteValues); } }
         public IRange<double> Range { get { return new Range<double>(Minimum, Maximum); } }
 
         public string ToString(double value, NumericFormatInfo format)
@@ -214,6 +220,42 @@ namespace Mivotor.Torrerix.DDK.V2.Symbols.Client.Implementation
                     return named.Key;
             int digits = format != null && format.Digits.HasValue ? format.Digits.Value : Math.Max(0, Digits);
             return value.ToString("F" + digits, format != null ? format.Culture : System.Globalization.CultureInfo.CurrentCulture);
+        }
+
+        public string ToString(double value, FormatInfo format)
+        {
+            var numeric = format as NumericFormatInfo ?? new NumericFormatInfo(format == null ? System.Globalization.CultureInfo.CurrentCulture : format.Culture, null);
+            string text = ToString(value, numeric);
+            return numeric.UseUnits && !string.IsNullOrEmpty(Unit) && !DiscreteValues.Any(v => v.Value == value) ? text + " " + Unit : text;
+        }
+
+        public string ToString(double? value, FormatInfo format)
+        {
+            return value.HasValue ? ToString(value.Value, format) : string.Empty;
+        }
+
+        public string FormatRange(NumericFormatInfo format)
+        {
+            return ToString(Minimum, (FormatInfo)format) + " - " + ToString(Maximum, (FormatInfo)format);
+        }
+
+        public ParseResult TryParse(string text, out double? value, NumericFormatInfo format, bool checkRange)
+        {
+            value = null;
+            var culture = format == null ? System.Globalization.CultureInfo.CurrentCulture : format.Culture;
+            text = (text ?? string.Empty).Trim();
+            if (!string.IsNullOrEmpty(Unit) && text.EndsWith(Unit))
+                text = text.Substring(0, text.Length - Unit.Length).Trim();
+            var named = DiscreteValues.Where(v => string.Equals(v.Key, text, StringComparison.OrdinalIgnoreCase)).ToList();
+            double number;
+            if (named.Count > 0)
+                number = named[0].Value;
+            else if (!double.TryParse(text, System.Globalization.NumberStyles.Float, culture, out number))
+                return new ParseResult(string.Format("'{0}' is not a number.", text));
+            if (checkRange && (number < Minimum || number > Maximum))
+                return new ParseResult(string.Format(culture, "The value must be between {0}.", FormatRange(format)));
+            value = number;
+            return new ParseResult(null);
         }
 
         public static TypeNumeric CreateType(IRange<double> range, int digits, string unit, IEnumerable<KeyValuePair<string, double>> discreteValues)

@@ -349,6 +349,18 @@ namespace Mivotor.Torrerix.InstrumentMethod.Interfaces
         Method = 7,
         Edit = 8,
         Current = 9,
+        EditStepsMode = 10,
+        SharedGradientMode = 11,
+        DeviceView = 12,
+        EditMethod = 13,
+        // Modes of the GC editor pages (046); the same numbers on both sides.
+        CreateBlank = 14,
+        MethodCreation = 15,
+        MethodDevelopment = 16,
+        Optimization = 17,
+        Oriented = 18,
+        Settings = 19,
+        SettingsWizard = 20,
     }
 
     public enum SyntaxNodeEditContext

@@ -535,6 +535,8 @@ namespace Mivotor.Torrerix.InstrumentMethod.Interfaces.MethodTransfer
         public ISymbol SourceDevice { get; private set; }
         public string TargetParentDevicePath { get; private set; }
         public ModuleMatchLevel MatchLevel { get; set; }
+        /// <summary>The target device the source device goes to by default (empty: none).</summary>
+        public string DefaultTargetDevicePath { get; set; }
         public IList<string> MatchingTargetDevicePaths { get; private set; }
         public string IncompatibilityWarning { get; set; }
     }
@@ -629,41 +631,7 @@ namespace Mivotor.Torrerix.InstrumentMethod.Interfaces.MethodTransfer
     }
 }
 
-namespace Mivotor.Common.Plotting
-{
-    public class Range
-    {
-        public Range(double from, double to)
-        {
-            From = from;
-            To = to;
-        }
-
-        public double From { get; private set; }
-        public double To { get; private set; }
-    }
-}
-
-namespace Mivotor.Common.Plotting.Model
-{
-    /// <summary>What a plot shows: its curves (name and points) and vertical markers.</summary>
-    public class PlotModel
-    {
-        public PlotModel()
-        {
-            Curves = new List<KeyValuePair<string, List<PointF>>>();
-        }
-
-        public IList<KeyValuePair<string, List<PointF>>> Curves { get; private set; }
-    }
-}
-
-namespace Mivotor.Common.Plotting.Controllers
-{
-    public class EventDispatcher
-    {
-    }
-}
+// Mivotor.Common.Plotting (Range, Model.PlotModel, Controllers.EventDispatcher): lib/Mivotor.Common.Plotting.
 
 namespace Mivotor.Torrerix.InstrumentMethod.UserInterfaces
 {
@@ -696,10 +664,12 @@ namespace Mivotor.Torrerix.InstrumentMethod.UserInterfaces
         public void AddZoomControllers() { }
         public ContextMenuStrip CreateContextMenu() { return new ContextMenuStrip(); }
         public void AddPumpCurves(IPumpDescription pump) { AddGradientCurve(pump.FlowProperty, Ddk.TrackYAxis.Left, Color.Black); }
-        public void AddGradientCurve(INumericProperty property, string displayName, Ddk.TrackYAxis axis, Color color) { PlotModel.Curves.Add(new KeyValuePair<string, List<PointF>>(displayName, new List<PointF>())); }
+        /// <summary>The names of the curves added (nothing is drawn).</summary>
+        public IList<string> Curves { get; } = new List<string>();
+        public void AddGradientCurve(INumericProperty property, string displayName, Ddk.TrackYAxis axis, Color color) { Curves.Add(displayName); }
         public void AddGradientCurve(IGradientProperty property, Ddk.TrackYAxis axis, Color color) { AddGradientCurve(property.Property, property.DisplayName, axis, color); }
         public IScalarPositionModel AddVerticalMarker(string caption, Pen pen) { return null; }
-        public void RemoveAllCurves() { PlotModel.Curves.Clear(); }
+        public void RemoveAllCurves() { Curves.Clear(); }
         public void Dispose() { }
     }
 }
