@@ -288,7 +288,7 @@ namespace Flux.Torrerix.Fluspeed.Shared
 
         // ResponseCode
         public static string ResponseCodePropertyName { get { return "ResponseCode"; } }
-        public static string ResponseCodePropertyHelpText { get { return Resources.ResponsePropertyHelpText; } }
+        public static string ResponseCodePropertyHelpText { get { return Resources.ResponseCodePropertyHelpText; } }
         public static int ResponseCodePropertyMinValue { get { return 0; } }
         /// <summary>
         /// Codes 0..3 are contiguous and each has a named value below. Adding a code means raising

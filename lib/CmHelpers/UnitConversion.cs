@@ -73,6 +73,9 @@ namespace CmHelpers
             PerMille = 90, puPM = 90,
             TemperatureDifference = 91,
             nl = 92,
+            // names the Fluspeed pump definitions use
+            Degree = 93, puDEG = Degree,
+            puSEC = eS, puMIN = Minute, puDAY = day, puML_pro_MIN = MilliLiterPerMin,
         }
 
         class UnitInfo
@@ -136,6 +139,7 @@ namespace CmHelpers
             U(PhysUnitEnum.PerMille, "‰", "permille", "fraction", 0.1),
             U(PhysUnitEnum.TemperatureDifference, "K", "K", "temperaturedifference", 1.0),
             U(PhysUnitEnum.nl, "nl", "nl", "volume", 1.0e-6, "nL"),
+            U(PhysUnitEnum.Degree, "°", "deg", "angle", 1.0),
         };
 
         static UnitInfo U(PhysUnitEnum unit, string name, string latin, string quantity, double factor, params string[] aliases)

@@ -106,13 +106,13 @@ namespace Mivotor.Torrerix.DDK
 
 namespace Mivotor.Torrerix.DDK.DiagnosticsV2
 {
-    /// <summary>The result of a diagnostics test (the numbers the server stores).</summary>
+    /// <summary>The result of a diagnostics test (the numbers the server stores, as modules report them).</summary>
     public enum Result
     {
-        Passed = 0,
-        Failed = 1,
-        Aborted = 2,
-        FailureOverridden = 3,
+        Aborted = 0,
+        Passed = 1,
+        FailureOverridden = 2,
+        Failed = 3,
         OperationNotAllowed = 4,
     }
 

@@ -79,6 +79,10 @@ namespace Mivotor.Torrerix.Symbols
         UserResponsible = Normal, eCommunications = Normal, eDescription = Normal, eModification = Normal, TooltipsForControlPanel = Normal,
         Importance3 = Normal, Importance4 = Normal, Importance5 = Normal, Importance6 = Normal, BaseOnly = Normal, Reserved = Normal, Max = Normal,
         LogWarning = Warning, LogError = Error, FatalError = Abort, eFatal = Abort, ServiceOnly = Maintenance, ImplementorOnly = Expert,
+        // Names the Fluspeed pump definitions combine (access | device category): each is its own flag.
+        ReadOnly = Query, ReadWrite = Control, DeviceAc = Structural, DeviceApp = Analytical, DeviceAs = Diagnostic,
+        DeviceDm = Maintenance, DeviceDmqv = Logical, DeviceSer = Note, DeviceSet = Operational, DeviceState = Status,
+        NoneDF = Convenience,
     }
 
     /// <summary>
