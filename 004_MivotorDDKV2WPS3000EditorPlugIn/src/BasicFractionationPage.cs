@@ -104,7 +104,7 @@ namespace Mivotor.DDK.V2.WPS3000.EditorPlugIn
 			IStage equilibrationStage = m_EditMethod.Stages.GetStage(SeparationMethodStage.Event0, true);
 			// With no Event0 stage, or with fraction collection not in use, none of the collection
 			// steps are added.
-			if (equilibrationStage == null || m_FractionCollectionContext.FractionCollectionMode == FractionCollectionMode.NotInUse)
+			if (equilibrationStage == null || (m_FractionCollectionContext != null && m_FractionCollectionContext.FractionCollectionMode == FractionCollectionMode.NotInUse))
 			    return;
 
             MethodTime time = MethodTime.FromMinutes(0.0);

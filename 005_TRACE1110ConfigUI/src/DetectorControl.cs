@@ -18,7 +18,7 @@ namespace TRACE1110ConfigUI
     /// </summary>
     public class DetectorControl : ControlBase
     {
-        private readonly BindingSource m_BindingSource = new BindingSource();
+        private BindingSource m_BindingSource = new BindingSource();
         private ConfigurationDialog m_ConfigUi;
         private int m_DetectorIndex;
         private TRACE1110DetectorConfig m_Config;
@@ -87,6 +87,8 @@ namespace TRACE1110ConfigUI
                 // The source holds only m_Config; it is emptied before the new entry is added so
                 // it keeps a single item.
                 m_BindingSource.Clear();
+                // A fresh source, as in InletControl (under Mono the reused one lets the type combo write its first item).
+                m_BindingSource = new BindingSource();
 
                 // Get the selected config
                 m_ConfigUi = configUi;

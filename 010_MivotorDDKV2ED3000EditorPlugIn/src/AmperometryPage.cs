@@ -82,6 +82,9 @@ namespace Mivotor.DDK.V2.ED3000.EditorPlugIn
             // Templates are looked for in WaveformTemplates beside the plug-in.
             string runPath = Path.GetDirectoryName(typeof(AmperometryPage).Assembly.Location);
             m_WaveformHelper = new WaveformHelper(runPath, (int)Electrode);
+            // The Pd-H shift of the waveforms AgCl and PdH share (the editor applies it for PdH): the
+            // second step is -0.05 V against Ag/AgCl and 0.05 V against Pd-H (Resource.Step1ErrorMessage).
+            m_WaveformHelper.m_Offset = -0.1;
             m_LabelElectrodeValue.Text = Electrode.ToString();
 
             var potential = WaveformCommand == null ? null : WaveformCommand.Children[m_ParameterPotential] as INumericParameter;

@@ -245,9 +245,9 @@ namespace Brimerel.Vanquish.VWD
             MaxDcrCalculationSettings maxDcrCalculationSettings,
             List<EntryWavelength> tableWavelengths)
         {
-            // Only MultiWavelengthDetector is limited to 750; every other model type allows up to
+            // Only the DualChannelDetector is limited to 750; every other model type allows up to
             // 900. The lower bound is 190 for all.
-            double wavelengthMaximum = modelSelectorModelType == ModelSelectorModelType.MultiWavelengthDetector ? 750 : 900;
+            double wavelengthMaximum = modelSelectorModelType == ModelSelectorModelType.DualChannelDetector ? 750 : 900;
             CalculationResult result;
             result.errorMsg = null;
             result.value = maxDcrCalculationSettings.DcrLimit;

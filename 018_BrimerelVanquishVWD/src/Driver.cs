@@ -775,13 +775,16 @@ namespace Brimerel.Vanquish.VWD
                     else
                     {
                         // Until the full status package has arrived, and while communication is
-                        // up, the first response without a callback is taken as the end of that
-                        // package. It is neither parsed nor distributed. It only sets the flag and
-                        // releases the WaitOne in MyConnect. Later responses go through the branch
-                        // above.
-                        m_HasReceivedFullStatusPackage = true;
-                        this.DumpWithTime("Received EndOfStatus Package, connect completed");
-                        this.m_WaitStatusPackageCompleteHandle.Set();
+                        // up, each response without a callback is a value of that package. The
+                        // end marker sets the flag and releases the WaitOne in MyConnect. Later
+                        // responses go through the branch above.
+                        DistributeDeviceResponse(cmd);
+                        if (cmd.Response.StartsWith("~StatusEnd") || cmd.Response.StartsWith("~Firmware=OK"))
+                        {
+                            m_HasReceivedFullStatusPackage = true;
+                            this.DumpWithTime("Received EndOfStatus Package, connect completed");
+                            this.m_WaitStatusPackageCompleteHandle.Set();
+                        }
                     }
                 }
             }

@@ -936,7 +936,7 @@ namespace Brimerel.Vanquish.VWD
                 }
                 if (m_Driver.Cfg.ChannelEnabled(sensor) == true)
                 {
-                    string type = this.Driver.Cfg.ChannelType(sensor);
+                    var type = this.Driver.Cfg.ChannelType(sensor);
                     String name = m_Driver.Cfg.ChannelName(sensor);
                     double factor = m_Driver.Cfg.ChannelFactor(sensor);
                     int digits = m_Driver.Cfg.ChannelDigits(sensor);
@@ -2314,7 +2314,7 @@ namespace Brimerel.Vanquish.VWD
             }
         }
 
-        private void GetUsedFwPropertiesOfModule(Module vwdModule)
+        private void GetUsedFwPropertiesOfModule(Modules.Module vwdModule)
         {
             foreach (string namestring in vwdModule.GetListFWPropertiesMappedToVanquishProperties())
             {
@@ -2523,7 +2523,7 @@ namespace Brimerel.Vanquish.VWD
                         string errorDetails = null;
                         AuditLevel auditLevel = new AuditLevel();
 
-                        ParseErrorMessage.ParseMessage(cmd.Response, FirmwareErrorList, ref errorId, ref errorDetails, ref auditLevel);
+                        ParseErrorMessage.ParseMessage(cmd.Response, FirmwareErrorList, out errorId, out errorDetails, out auditLevel);
 
                         string message;
 
@@ -2679,9 +2679,9 @@ namespace Brimerel.Vanquish.VWD
 
         internal void ProcessSendQueue()
         {
-            // Sends only while the communication layer reports ProgressRunning; otherwise commands
-            // stay queued.
-            while (m_SendQueue != null && m_SendQueue.Count > 0 && EFirmwareDownloadStatus.ProgressRunning == this.Driver.Comm.EFirmwareDownloadStatus)
+            // Sends unless the communication layer reports a running firmware download; during a
+            // download commands stay queued.
+            while (m_SendQueue != null && m_SendQueue.Count > 0 && EFirmwareDownloadStatus.ProgressRunning != this.Driver.Comm.EFirmwareDownloadStatus)
             {
                 object dataobj;
                 lock (m_SendQueue.SyncRoot)

@@ -9,7 +9,7 @@ using System.Text;
 namespace Brimerel.Vanquish.VWD
 {
     /// <summary>   Class for doing routine serializer string things. </summary>
-    internal class VanquishVWDUtils
+    internal static class VanquishVWDUtils
     {
         internal static int NowAsDays()
         {
@@ -283,15 +283,15 @@ namespace Brimerel.Vanquish.VWD
             return int.Parse(newValue, NumberStyles.AllowLeadingSign, CultureInfo.InvariantCulture);
         }
 
-        internal static int? ParseInt32(string newValue, string stringToReplace, int? replaceValue)
+        internal static int? ParseInt32(string newValue, string _doNotParseAsterix, int? _asterixValue = null)
         {
             if (string.IsNullOrEmpty(newValue)) return null;
             // special behavior: the vanquish has * to indicate there is no device level core data to read and will send * when nothing is there.
             // the value will then be ignored on per property base
             // convert to  zero to achieve that the property is not updated
             // higher level code will check against 0 and discard updates for those properties
-            if (newValue == stringToReplace) return replaceValue;
-            // stringToReplace is tested first, so passing "*" for it overrides the null result
+            if (newValue == _doNotParseAsterix) return _asterixValue;
+            // _doNotParseAsterix is tested first, so passing "*" for it overrides the null result
             // here.
             if (newValue == "*") return null;
             if (newValue == ".") return null;
@@ -300,7 +300,7 @@ namespace Brimerel.Vanquish.VWD
             return int.Parse(newValue, NumberStyles.AllowLeadingSign, CultureInfo.InvariantCulture);
         }
 
-        internal static ECommunicationResults RecalculateResultVanquishCommPackage(VanquishCommPackage cmd)
+        internal static ECommunicationResults RecalculateResultVanquishCommPackage(this VanquishCommPackage cmd)
         {
             string fullStr = cmd.Response;
             ECommunicationResults overrideResult = cmd.Result;

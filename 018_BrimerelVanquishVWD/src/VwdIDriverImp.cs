@@ -19,9 +19,9 @@ namespace Brimerel.Vanquish.VWD
             // GetType() returns the runtime type and inherit is false. A subclass without its own
             // DriverID attribute therefore passes a null driverId.
             m_CommonDriverClass = new Driver(
-                xiDriver: this,
-                vanquishVWDDefaultConfig: Properties.Resources.VanquishVWD_DefaultConfig,
-                driverId: GetType().GetCustomAttribute<DriverIDAttribute>(false)?.DriverID);
+                baseDriver: this,
+                defaultCfgStr: Properties.Resources.VanquishVWD_DefaultConfig,
+                driverID: GetType().GetCustomAttribute<DriverIDAttribute>(false)?.DriverID);
         }
 
         #region IDriver Members

@@ -62,7 +62,7 @@ namespace Mivotor.DDK.V2.GalleVan.LC200.EditorPlugIn
            m_PumpGradientComponent.Visible = false;
            m_SepLineGradientSettings.Text = Properties.Resources.HeadlineFlowSettings;
            m_SepLineGradientSettings.Location = new System.Drawing.Point(m_SepLineGradientSettings.Location.X, m_SepLineGradientSettings.Location.Y + 5);
-           m_IsoFlowPanel.Location = Location = new System.Drawing.Point(m_PumpGradientComponent.Location.X, m_PumpGradientComponent.Location.Y + 5);
+           m_IsoFlowPanel.Location = new System.Drawing.Point(m_PumpGradientComponent.Location.X, m_PumpGradientComponent.Location.Y + 5);
            // On this path the gradient component is never initialized. The flow panel takes its
            // place.
            Controls.Remove(m_PumpGradientComponent);

@@ -55,7 +55,7 @@ namespace Mivotor.DDK.V2.Corona.EditorPlugIn
         /// <summary>
         /// With Parameters
         /// </summary>
-        internal MethodTransferAction(String sourceModelNo, MethodTransferActionTypes type, String[] parameter)
+        internal MethodTransferAction(String sourceModelNo, MethodTransferActionTypes type, params String[] parameter)
         {
             SourceModelNo = sourceModelNo;
             ActionType = type;

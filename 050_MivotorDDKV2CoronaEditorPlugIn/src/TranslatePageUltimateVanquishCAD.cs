@@ -13,6 +13,8 @@ namespace Mivotor.DDK.V2.Corona.EditorPlugIn {
   using Mivotor.Torrerix.DDK.V2.InstrumentMethodTransfer;
   using Mivotor.Torrerix.DDK.V2.InstrumentMethodEditor.Components;
   using Mivotor.DDK.V2.Corona.EditorPlugIn.Properties;
+  using PageValidationArgs = Mivotor.Torrerix.DDK.V2.InstrumentMethodTransfer.PageValidationArgs;
+  using PageLeaveArgs = Mivotor.Torrerix.DDK.V2.InstrumentMethodTransfer.PageLeaveArgs;
   
   public class TranslatePageUltimateVanquishCAD : UserControl, IInitTransferDevicePage {
     /// <summary>

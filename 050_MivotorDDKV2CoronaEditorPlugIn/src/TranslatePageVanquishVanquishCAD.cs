@@ -9,6 +9,8 @@ using System;
 using System.Linq;
 using System.Text;
 using System.Windows.Forms;
+using PageValidationArgs = Mivotor.Torrerix.DDK.V2.InstrumentMethodTransfer.PageValidationArgs;
+using PageLeaveArgs = Mivotor.Torrerix.DDK.V2.InstrumentMethodTransfer.PageLeaveArgs;
 
 namespace Mivotor.DDK.V2.Corona.EditorPlugIn
 {

@@ -20,6 +20,7 @@ namespace Mivotor.Common
             Volume,
             Length,
             Pressure,
+            Flow,
         }
 
         private struct Scale
@@ -61,6 +62,13 @@ namespace Mivotor.Common
             // Pressure in pascal: 1 bar = 100000 Pa, 1 psi = 6894.757 Pa.
             { Unit.bar, new Scale(Quantity.Pressure, 100000) },
             { Unit.psi, new Scale(Quantity.Pressure, 6894.757293168) },
+            { Unit.NanoLiter, new Scale(Quantity.Volume, 0.001) },
+            // Flow in nanoliters per minute.
+            { Unit.MicroliterPerMinute, new Scale(Quantity.Flow, 1000) },
+            { Unit.MilliLiterPerMinute, new Scale(Quantity.Flow, 1000000) },
+            { Unit.MilliLiterPerHour, new Scale(Quantity.Flow, 1000000 / 60.0) },
+            { Unit.NanoLiterPerMinute, new Scale(Quantity.Flow, 1) },
+            { Unit.NanoLiterPerHour, new Scale(Quantity.Flow, 1 / 60.0) },
         };
 
         // The names the user interface shows (English). The symbol is shown as well, and users
@@ -85,6 +93,12 @@ namespace Mivotor.Common
             { Unit.Millimeter, "millimeter" },
             { Unit.bar, "bar" },
             { Unit.psi, "psi" },
+            { Unit.NanoLiter, "nanoliter" },
+            { Unit.MicroliterPerMinute, "microliter per minute" },
+            { Unit.MilliLiterPerMinute, "milliliter per minute" },
+            { Unit.MilliLiterPerHour, "milliliter per hour" },
+            { Unit.NanoLiterPerMinute, "nanoliter per minute" },
+            { Unit.NanoLiterPerHour, "nanoliter per hour" },
         };
 
         /// <summary>

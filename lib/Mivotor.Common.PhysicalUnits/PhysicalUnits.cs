@@ -32,6 +32,13 @@ namespace Mivotor.Common
             Millimeter,
             bar,
             psi,
+            // Volumes and flows of the sampler plug-in (004).
+            NanoLiter,
+            MicroliterPerMinute,
+            MilliLiterPerMinute,
+            MilliLiterPerHour,
+            NanoLiterPerMinute,
+            NanoLiterPerHour,
 
             // Other names the code uses for the same units. Keep them last: a member after an
             // alias would take the alias's value plus one, i.e. the value of another unit.
@@ -67,6 +74,12 @@ namespace Mivotor.Common
             { Unit.Millimeter, "mm" },
             { Unit.bar, "bar" },
             { Unit.psi, "psi" },
+            { Unit.NanoLiter, "nl" },
+            { Unit.MicroliterPerMinute, "µl/min" },
+            { Unit.MilliLiterPerMinute, "ml/min" },
+            { Unit.MilliLiterPerHour, "ml/h" },
+            { Unit.NanoLiterPerMinute, "nl/min" },
+            { Unit.NanoLiterPerHour, "nl/h" },
         };
 
         /// <summary>

@@ -86,5 +86,12 @@ namespace Mivotor.Common.Plotting.Controllers
     /// <summary>Hands the mouse and keyboard events of a view on to the plot's controllers.</summary>
     public class EventDispatcher
     {
+        /// <summary>A mouse button went down on the view.</summary>
+        public event System.Windows.Forms.MouseEventHandler MouseDown;
+
+        public void DispatchMouseDown(object sender, System.Windows.Forms.MouseEventArgs e)
+        {
+            MouseDown?.Invoke(sender, e);
+        }
     }
 }

@@ -19,6 +19,9 @@ namespace Mivotor.Torrerix.Help
             container.Add(this);
         }
 
+        /// <summary>The help manager that shows the topics.</summary>
+        public HelpManager Manager { get { return m_HelpManager; } }
+
         public void SetAssociatedHelpTopic(Control control, HelpTopicId topicId)
         {
             if (!m_Topics.ContainsKey(control))

@@ -29,6 +29,8 @@ namespace Mivotor.Torrerix.InstrumentMethod.Host
             Method = method;
             EditMethod = new HostEditMethod(method, symbolTable, mode);
             System = new HostChromatographySystem();
+            // An instrument with a Tandem system solution shares its context with the plug-ins.
+            HostTandemContext.Register(EditMethod, symbolTable);
             m_Runtime.Initialize(new DDKHost(EditMethod, System));
         }
 
@@ -41,7 +43,17 @@ namespace Mivotor.Torrerix.InstrumentMethod.Host
         /// <summary>Loads the plug-in ("Type, Assembly") for the device of the driver ID and initialises it.</summary>
         public HostEditorPlugIn LoadPlugIn(string plugInDescription, string driverId)
         {
-            HostSymbol device = SymbolTable.FindDevice(driverId);
+            return LoadPlugIn(plugInDescription, driverId, SymbolTable.FindDevice(driverId));
+        }
+
+        /// <summary>Loads the plug-in once per device of the driver ID, as the editor does for a driver that publishes several devices.</summary>
+        public IList<HostEditorPlugIn> LoadPlugInPerDevice(string plugInDescription, string driverId)
+        {
+            return SymbolTable.FindDevices(driverId).ToList().Select(device => LoadPlugIn(plugInDescription, driverId, device)).ToList();
+        }
+
+        private HostEditorPlugIn LoadPlugIn(string plugInDescription, string driverId, HostSymbol device)
+        {
             if (device == null)
                 throw new ArgumentException("The symbol table has no device of the driver '" + driverId + "'.", "driverId");
             var plugIn = m_Runtime.LoadPlugIn(plugInDescription) as IInitEditorPlugIn;
@@ -106,6 +118,8 @@ namespace Mivotor.Torrerix.InstrumentMethod.Host
         {
             page.Initialize();
             page.Component.RaisePageEnter(Context);
+            if (System.Injectors.Injectors.Any(i => i.Symbol == page.DeviceModel.Symbol))
+                System.Injectors.Injectors.ApplyOnPageAppear();
         }
 
         /// <summary>Validates and leaves the page; returns the failure message (and leaves nothing) if a validator fails.</summary>

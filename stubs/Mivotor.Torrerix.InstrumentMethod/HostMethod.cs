@@ -201,7 +201,8 @@ namespace Mivotor.Torrerix.InstrumentMethod.Host
                 return new InsertTimeStepValidationResult("The time step position is outside the stage.");
             if (!Definition.IsTimeTableSection && TimeSteps.Any())
                 return new InsertTimeStepValidationResult("The stage " + Definition.DisplayName + " holds one time step only.");
-            if (Definition.IsTimeTableSection && time < m_Time)
+            // A timed stage before the injection (the sequence's origin) counts back from it: its times may be negative.
+            if (Definition.IsTimeTableSection && time < m_Time && Definition.OrdinalNumber >= Method.StageSequenceDefinition.Origin.OrdinalNumber)
                 return new InsertTimeStepValidationResult("The time lies before the start of the stage " + Definition.DisplayName + ".");
             var before = Children.Take(index).OfType<TimeStepNode>().LastOrDefault();
             var after = Children.Skip(index).OfType<TimeStepNode>().FirstOrDefault();
@@ -277,6 +278,57 @@ namespace Mivotor.Torrerix.InstrumentMethod.Host
     }
 
     /// <summary>The value of a step: a number or text of the symbol's type, checked against its range.</summary>
+    /// <summary>A value given as a formula of numbers and symbols (e.g. "Position+3", "(6+((0.015/Pump.Flow)*60))"),
+    /// which the instrument evaluates when the step runs: + - * / and parentheses over numbers and symbol paths.</summary>
+    internal static class Formula
+    {
+        public static bool IsFormula(string text)
+        {
+            // A bare name or number is no formula: it has at least one operator.
+            if (text.IndexOfAny("+-*/".ToCharArray()) < 0)
+                return false;
+            int position = 0;
+            return Sum(text, ref position) && position == text.Length;
+        }
+
+        private static bool Sum(string text, ref int position)
+        {
+            if (!Operand(text, ref position))
+                return false;
+            while (position < text.Length && "+-*/".IndexOf(text[position]) >= 0)
+            {
+                position++;
+                if (!Operand(text, ref position))
+                    return false;
+            }
+            return true;
+        }
+
+        private static bool Operand(string text, ref int position)
+        {
+            while (position < text.Length && text[position] == ' ')
+                position++;
+            if (position < text.Length && text[position] == '(')
+            {
+                position++;
+                if (!Sum(text, ref position) || position >= text.Length || text[position] != ')')
+                    return false;
+                position++;
+            }
+            else
+            {
+                int start = position;
+                while (position < text.Length && (char.IsLetterOrDigit(text[position]) || "._%".IndexOf(text[position]) >= 0))
+                    position++;
+                if (position == start)
+                    return false;
+            }
+            while (position < text.Length && text[position] == ' ')
+                position++;
+            return true;
+        }
+    }
+
     public class ValueExpression : IValueExpression
     {
         private readonly IType m_Type;
@@ -343,7 +395,7 @@ namespace Mivotor.Torrerix.InstrumentMethod.Host
             string text = Normalize(expression);
             double value;
             if (!double.TryParse(text, NumberStyles.Float, CultureInfo.InvariantCulture, out value))
-                return new ExpressionException("'" + expression + "' is not a number.");
+                return Formula.IsFormula(text) ? null : new ExpressionException("'" + expression + "' is not a number.");
             if (value < numeric.Minimum || value > numeric.Maximum)
                 return new ExpressionException(string.Format(CultureInfo.InvariantCulture, "{0} is outside the range {1} to {2}.", value, numeric.Minimum, numeric.Maximum));
             return null;
@@ -599,7 +651,13 @@ namespace Mivotor.Torrerix.InstrumentMethod.Host
                 new StageDefinition("InitialExperiments", "Initial Experiments", 11, false),
                 new StageDefinition("Invariant", "Invariant Settings", 13, false),
                 new StageDefinition("Prepare", "Preparation", 12, false),
+                // Stages of the charged aerosol detector (050): its instrument settings, the conditioning
+                // (autozero) and the run settings of a transferred method.
+                new StageDefinition("InstrumentInitial", "Instrument Initial Settings", 7, false),
+                new StageDefinition("InitialConditions", "Initial Settings", 8, false),
+                new StageDefinition("Conditioning", "Conditioning", 14, false),
                 new StageDefinition("PreRun", "Pre-Run", 16, true),
+                new StageDefinition("StageRunSetting", "Run Settings", 17, false),
                 new StageDefinition("Equilibration", "Equilibration", 20, true),
                 new StageDefinition("DetectorInitial", "Detector Initial Conditions", 22, false),
                 new StageDefinition("EventAndEfc", "Events and Flow Control", 25, false),
@@ -615,6 +673,26 @@ namespace Mivotor.Torrerix.InstrumentMethod.Host
                 new StageDefinition("Detection", "Detection", 50, true),
                 new StageDefinition("PostRun", "Post-Run", 55, true),
                 new StageDefinition("Cleanup", "Cleanup", 60, true),
+                // Stages of the WPS-3000 sampler (004): settings written on commit, the flow path, the
+                // equilibration, exclusive access around the run, the injection and its events.
+                new StageDefinition("OnCommitOrIdle", "On Commit or Idle", 15, false),
+                new StageDefinition("EquilibrationInitial", "Equilibration Initial Conditions", 18, false),
+                new StageDefinition("FlowPath", "Flow Path", 19, false),
+                new StageDefinition("Misc", "Miscellaneous Settings", 21, false),
+                new StageDefinition("EaInject", "Exclusive Access", 27, false),
+                new StageDefinition("Before", "Before the Run", 27, false),
+                new StageDefinition("InjectInitial", "Injection", 29, true),
+                new StageDefinition("Event0", "Events at Injection", 32, true),
+                new StageDefinition("Timetable", "Timetable", 36, true),
+                new StageDefinition("EaRelease", "Exclusive Access Release", 56, false),
+                new StageDefinition("After", "After the Run", 57, false),
+                // Stages of the Calvetix modules (032).
+                new StageDefinition("InstrumentSetupMethod", "Instrument Setup Method", 6, false),
+                new StageDefinition("StartConditions", "Start Conditions", 10, false),
+                new StageDefinition("Protected", "Protected Settings", 13, false),
+                new StageDefinition("DeviceSpecific", "Device-Specific Parameters", 13, false),
+                new StageDefinition("Preconditioning", "Preconditioning", 19, false),
+                new StageDefinition("Inject", "Injection", 29, true),
             }, "Separation");
             MethodData = new MethodDataBlocks();
             ConstraintVerifier = new RuleVerifier();

@@ -89,7 +89,13 @@ namespace Mivotor.Torrerix.InstrumentMethod.Host
         /// <summary>The device element whose DriverID attribute names the driver.</summary>
         public HostSymbol FindDevice(string driverId)
         {
-            return m_ByElement.Values.FirstOrDefault(s => s.Kind == SymbolKind.Device && s.Element.GetAttribute("DriverID") == driverId);
+            return FindDevices(driverId).FirstOrDefault();
+        }
+
+        /// <summary>Every device published by the driver (each has the DriverID), in file order.</summary>
+        public IEnumerable<HostSymbol> FindDevices(string driverId)
+        {
+            return m_ByElement.Values.Where(s => s.Kind == SymbolKind.Device && s.Element.GetAttribute("DriverID") == driverId);
         }
 
         public ResolvePathResult ResolvePath(string path, ResolvePathOptions options)

@@ -60,6 +60,12 @@ namespace Mivotor.Torrerix.InstrumentMethod.Host
             if (changed)
                 InjectorSelectionChanged?.Invoke(this, EventArgs.Empty);
         }
+
+        /// <summary>Applies the selection again when an injector's page shows (the plug-ins hear PageAppear).</summary>
+        public void ApplyOnPageAppear()
+        {
+            OnApplyInjectorSelection?.Invoke(this, new InjectorSelectionChangeArgs(Ddk.DeviceSelectionChangeContext.PageAppear));
+        }
     }
 
     public class HostReadyForInjectDevice : IReadyForInjectDevice

@@ -70,6 +70,8 @@ namespace Syncfusion.Windows.Forms.Grid
         public GridBordersInfo Borders { get; private set; }
         public GridFontInfo Font { get; private set; }
         public BrushInfo Interior { get; set; }
+        public string CellTipText { get; set; }
+        public bool WrapText { get; set; }
         public GridVerticalAlignment VerticalAlignment { get; set; }
         public GridHorizontalAlignment HorizontalAlignment { get; set; }
 
@@ -124,7 +126,20 @@ namespace Syncfusion.Windows.Forms.Grid
         public GridStyleInfo StyleInfo { get; private set; }
     }
 
-    public class GridBaseStylesMap : List<GridBaseStyle> { }
+    public class GridBaseStylesMap : List<GridBaseStyle>
+    {
+        /// <summary>The base style of the name (added when first asked for).</summary>
+        public GridBaseStyle this[string name]
+        {
+            get
+            {
+                GridBaseStyle style = Find(s => s.Name == name);
+                if (style == null)
+                    Add(style = new GridBaseStyle { Name = name });
+                return style;
+            }
+        }
+    }
 
     public class GridColWidth
     {
@@ -165,6 +180,12 @@ namespace Syncfusion.Windows.Forms.Grid
         public static GridRangeInfo Row(int rowIndex)
         {
             return new GridRangeInfo(rowIndex, rowIndex);
+        }
+
+        /// <summary>All rows of the table.</summary>
+        public static GridRangeInfo Table()
+        {
+            return new GridRangeInfo(0, int.MaxValue);
         }
     }
 

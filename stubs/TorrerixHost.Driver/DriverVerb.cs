@@ -8,6 +8,7 @@
 //   ramp Device.Property start end minutes                   sendreceive <xml query>
 //   batchpreflight step; step… | step; step…                 (one method per sample)
 //   samplerun step; step…  (run of a sample: checked before it runs, "@minutes" before a step gives its time)
+//   instrument file  (the instrument's other devices, answered to RequestPropertyValue)
 // A step is "Device.Property=value" or "Device.Command [Name=value …]". Property changes, audit
 // messages and, at the end, the data points each channel received are printed.
 using System;
@@ -50,6 +51,8 @@ namespace TorrerixHost
             IDriver driver = (IDriver)Activator.CreateInstance(driverType);
             Ddk ddk = new Ddk(driver);
             ddk.AuditMessageAdded += entry => Print("audit " + entry);
+            ddk.SpectrumSaved += spectrum => Print(spectrum.ToString());
+            ddk.DiagnosticsRecorded += record => Print("diagnostics " + record);
             Print("Driver " + driverId + " (" + driverType.FullName + ")");
             ddk.InitDriver(File.ReadAllText(args[1]));
             Print("Symbol table:");
@@ -166,6 +169,10 @@ namespace TorrerixHost
                         double.Parse(words[3], CultureInfo.InvariantCulture));
                 case "sendreceive":
                     Print("  " + ddk.SendReceive(rest));
+                    return null;
+                case "instrument":
+                    // the other devices of the instrument, as RequestPropertyValue answers them
+                    ddk.LoadInstrumentFile(rest);
                     return null;
                 case "symbols":
                     lock (s_console)

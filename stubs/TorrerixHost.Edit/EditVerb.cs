@@ -51,7 +51,7 @@ namespace TorrerixHost
                         Console.Error.WriteLine("No editor plug-in of {0} serves a driver of {1}.", args[i], args[i + 1]);
                         return 1;
                     }
-                    session.LoadPlugIn(plugInType.FullName + ", " + assembly.Location, driverId);
+                    session.LoadPlugInPerDevice(plugInType.FullName + ", " + assembly.Location, driverId);
                     Console.WriteLine("Loaded {0} for driver {1} ({2} device model(s), {3} page(s), {4} wizard page(s)).",
                         plugInType.FullName, driverId, session.DeviceModels.Count(), session.EditorPages.Count(), session.WizardPages.Count());
                 }

@@ -3,6 +3,7 @@ namespace Mivotor.DDK.V2.WPS3000.EditorPlugIn.PulledLoop
     using Mivotor.Torrerix.DDK.V2.InstrumentMethodEditor;
     using Mivotor.DDK.V2.FractionCollection.Components;
     using Mivotor.DDK.V2.WPS3000.EditorPlugIn.Properties;
+    using Mivotor.DDK.V2.ACC3000.EditorPlugIn;
 
     /// <summary>
     /// Registers the sampler device model with its editor and wizard pages for one instrument

@@ -30,7 +30,7 @@ namespace Mivotor.DDK.V2.WPS3000.EditorPlugIn.SplitLoop
 
             // The shared state is read once here, so later changes to it are not seen by this
             // instance.
-            m_IsShared = PlugIn.IsDeviceShared(parentComponent.Symbol);
+            m_IsShared = global::Mivotor.DDK.V2.WPS3000.EditorPlugIn.PlugIn.IsDeviceShared(parentComponent.Symbol);
 
             m_ReleaseExclusiveAccessTimePositioner = null;
         }

@@ -14,7 +14,7 @@ namespace Mivotor.DDK.V2.WPS3000.EditorPlugIn.SplitLoop
     using Mivotor.Torrerix.DDK.V2.Symbols;
     using Mivotor.Torrerix.DDK.V2.Symbols.Client;
     using Mivotor.Torrerix.DDK.V2.Symbols.DataBinding;
-    using Properties;
+    using Mivotor.DDK.V2.WPS3000.EditorPlugIn.Properties;
 
     /// <summary>
     /// Page control for inject parameters.
@@ -1006,14 +1006,14 @@ namespace Mivotor.DDK.V2.WPS3000.EditorPlugIn.SplitLoop
         private double GetNormalizedFlow(double denormalizedFlow)
         {
             double normalizedFlow = denormalizedFlow;
-            // The conversion reads m_FlowSymbolValue and the unit of its property. normalizedFlow
-            // starts as the given flow, so whatever TryConvert leaves in it is returned.
+            // The conversion reads m_FlowSymbolValue and the unit of its property. TryConvert puts
+            // the converted flow in normalizedFlow, or the flow unconverted when the units differ.
             Common.PhysicalUnits.TryConvert(
                 Common.PhysicalUnits.FindForLocalizedName(
                     (this.m_FlowSymbolValue.Symbol as INumericProperty).DataType.DefaultUnit),
                 Common.PhysicalUnits.Unit.MicroliterPerMinute,
                 this.m_FlowSymbolValue.Value.Value,
-                ref normalizedFlow);
+                out normalizedFlow);
 
             return normalizedFlow;
         }

@@ -1,6 +1,7 @@
 using Mivotor.Torrerix.DDK.V2.InstrumentMethodEditor;
 using Mivotor.Torrerix.DDK.V2.InstrumentMethodEditor.Components;
 using Mivotor.DDK.V2.WPS3000.EditorPlugIn.Properties;
+using Mivotor.DDK.V2.ACC3000.EditorPlugIn;
 
 namespace Mivotor.DDK.V2.WPS3000.EditorPlugIn.SplitLoop
 {

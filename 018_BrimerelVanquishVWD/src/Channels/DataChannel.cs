@@ -466,9 +466,9 @@ namespace Brimerel.Vanquish.VWD.Channels
                     // message.
                     ParseErrorMessage.ParseMessage(cmd.Response,
                                                    m_CommLink.FirmwareErrorList,
-                                                   ref errorCode,
-                                                   ref errorMsg,
-                                                   ref level);
+                                                   out errorCode,
+                                                   out errorMsg,
+                                                   out level);
                     DDKDevice.AuditMessage(CE.AuditLevel.Error,
                                                   string.Format(Resources.ErrAcquisitionCommandIntensitySegment_F,
                                                                 what, errorCode));

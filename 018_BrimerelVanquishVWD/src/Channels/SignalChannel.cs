@@ -79,7 +79,7 @@ namespace Brimerel.Vanquish.VWD.Channels
       CmHelpers.UnitConversion uc = new CmHelpers.UnitConversion();
       // The UV model is limited to 750 nm and every other model to 900 nm. This bounds both
       // wavelength types below.
-      m_MaxWavelength = m_ModelSelectorModelType == ModelSelectorModelType.UV ? 750.0 : 900.0;
+      m_MaxWavelength = m_ModelSelectorModelType == ModelSelectorModelType.DualChannelDetector ? 750.0 : 900.0;
 
       m_minAUBL = -5;
       m_maxAUBL = 5;
@@ -108,7 +108,7 @@ namespace Brimerel.Vanquish.VWD.Channels
       }
 
 
-      if (m_ChannelType == VWD_ChannelTypes.Signal)
+      if (m_ChannelType == VWD_ChannelTypes.UV)
       {
         // Ideally, we would define this metadata in the XML instead of at runtime.
         // Only that would have required changes at lots of places, so decided for

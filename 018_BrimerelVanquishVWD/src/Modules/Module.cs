@@ -195,7 +195,7 @@ namespace Brimerel.Vanquish.VWD.Modules
         }
         #endregion
 
-        internal void AttachSymbolToPropertyQueue(VwdPropertyDouble property, string firmwareProtocolName, bool isReadOnly = true, bool excludeFromSymbolTable = false)
+        internal void AttachSymbolToPropertyQueue(VwdPropertyDouble property, string firmwareProtocolName, bool isReadOnly, bool excludeFromSymbolTable = false)
         {
             const int ignoreIndex = -1;
             // Passes factor 1 and ignoreErrorPackages false explicitly, matching the long

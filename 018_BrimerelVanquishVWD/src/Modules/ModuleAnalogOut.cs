@@ -129,7 +129,7 @@ namespace Brimerel.Vanquish.VWD.Modules
                 !Cfg.IsDACBoardConfigured(), 1, true);
             
             // Available
-            m_prop_AnalogOut_Available = new VwdPropertyInt(DDK, DDKMainDevice, "AnalogOut_Available", Resources.Empty,
+            m_prop_AnalogOut_Available = new VwdPropertyInt(DDK, DDKMainDevice, "AnalogOut_Available", string.Empty,
                 AuditLevel.Service, 0, 1, unitConversion.PhysUnitName(UnitConversion.PhysUnitEnum.Microvolts));
             // Index -1 is used here, unlike the per-channel properties above. The reply is handled
             // by PropAnalogOutAvailableOnValueResponseHandler, which reports board-configuration

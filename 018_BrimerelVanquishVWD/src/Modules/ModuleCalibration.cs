@@ -5,7 +5,7 @@ using Mivotor.Torrerix.DDK;
 using Mivotor.Torrerix.Symbols;
 using Brimerel.Vanquish.Utils;
 using Brimerel.Vanquish.VWD.Properties;
-using WvlValStatus = Brimerel.Vanquish.VWD.Modules.VanquishVWDUtils.WvlValStatus;
+using WvlValStatus = Brimerel.Vanquish.VWD.WvlValStatus;
 
 namespace Brimerel.Vanquish.VWD.Modules
 {
@@ -540,7 +540,7 @@ namespace Brimerel.Vanquish.VWD.Modules
       /// <summary>
       /// Logs a successful or failure message to the audit trail
       /// </summary>
-      internal void UpdateWavelengthValidationStatus(VanquishVWDUtils.WvlValStatus status)
+      internal void UpdateWavelengthValidationStatus(WvlValStatus status)
       {
          // The message is chosen from the value stored after the update. Null or any value other
          // than Passed and Failed writes no message.

@@ -99,13 +99,11 @@ namespace Brimerel.Vanquish.VWD.Modules
 			mPropertyPeakWidth.Update(0.02);
 			mPropertyPeakWidth.OnSetProperty += On_SetPeakWidth;
 
-			// Response time ranges from 0 to 20 s with a default of 1.0 s. It is polled every 1000
-			// ms, while the data rate is polled every 10 ms.
+			// Response time ranges from 0 to 20 s with a default of 1.0 s.
 			mPropertyResponseTime = new VwdPropertyDouble(DDK, DDKMainDevice, "ResponseTime", Resources.hidResponseTime,
 				AuditLevel.Advanced, 0, 20, 2,
 				unitConv.PhysUnitName(UnitConversion.PhysUnitEnum.Seconds));
-			AttachSymbolToPropertyQueue(mPropertyResponseTime, "ResponseTime", 0, false, false, timerMs: 1000,
-				isMethodParameter: false);
+			AttachSymbolToPropertyQueue(mPropertyResponseTime, "ResponseTime", 0, false, false);
 			mPropertyResponseTime.Property.Update(1.0);
 
 			double[] legalDcrs;
@@ -128,7 +126,7 @@ namespace Brimerel.Vanquish.VWD.Modules
 			mPropertyDcr.Property.Update(20.0);
 			mPropertyDcr.PreflightValueToUpdate += PropDcrOnPreflightValueToUpdate;
 
-			AttachSymbolToPropertyQueue(mPropertyDcr, "DataRate", -1, false, false, timerMs: 10, isMethodParameter: false);
+			AttachSymbolToPropertyQueue(mPropertyDcr, "DataRate", -1, false, false);
 
 			// Create an autozero command
 			mCommandAutozero = DDKDevice.CreateCommand("Autozero", Resources.hidAutozero);

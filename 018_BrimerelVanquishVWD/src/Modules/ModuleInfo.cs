@@ -7,7 +7,7 @@ using Brimerel.Vanquish.VWD.Properties;
 using ITypeString = Mivotor.Torrerix.Symbols.ITypeString;
 using IStringProperty = Mivotor.Torrerix.Symbols.IStringProperty;
 using CmHelpers;
-using CmHelpers.UnitConversion;
+using static CmHelpers.UnitConversion;
 using VanquishUtilities = Brimerel.Vanquish.Utils.VanquishUtilities;
 using ISymbol = Mivotor.Torrerix.Symbols.ISymbol;
 

@@ -153,13 +153,13 @@ namespace Brimerel.Vanquish.VWD.Modules
 
       m_prop_ScanSpeed = new VwdPropertyInt(DDK, DDKMainDevice,
                                             "ScanSpeed", Resources.hidScanSpeed, AuditLevel.HexValueE0,
-                                            (int)ScanSpeedMode.HighResolution, (int)ScanSpeedMode.Max);
+                                            (int)ScanSpeedMode.HighResolution, (int)ScanSpeedMode.Maximum);
       m_prop_ScanSpeed.Property.DataType.AddNamedValue("User", (int)ScanSpeedMode.User);
       m_prop_ScanSpeed.Property.DataType.AddNamedValue("HighResolution", (int)ScanSpeedMode.HighResolution);
       m_prop_ScanSpeed.Property.DataType.AddNamedValue("Slow", (int)ScanSpeedMode.Slow);
       m_prop_ScanSpeed.Property.DataType.AddNamedValue("Standard", (int)ScanSpeedMode.Standard);
       m_prop_ScanSpeed.Property.DataType.AddNamedValue("Fast", (int)ScanSpeedMode.Fast);
-      m_prop_ScanSpeed.Property.DataType.AddNamedValue("Maximum", (int)ScanSpeedMode.Max);
+      m_prop_ScanSpeed.Property.DataType.AddNamedValue("Maximum", (int)ScanSpeedMode.Maximum);
       // Only the named speed modes listed above can be set.
       m_prop_ScanSpeed.Property.DataType.NamedValuesOnly = true;
       m_prop_ScanSpeed.ValueResponseHandler += PropScanSpeedOnValueResponseCallback;
@@ -850,7 +850,7 @@ namespace Brimerel.Vanquish.VWD.Modules
     internal string SpeedToNamedValue()
     {
       // A null speed matches no mode and is reported as "User".
-      if (m_prop_ScanSpeed.Property.Value == (int)ScanSpeedMode.Max)
+      if (m_prop_ScanSpeed.Property.Value == (int)ScanSpeedMode.Maximum)
         return "Max";
       if (m_prop_ScanSpeed.Property.Value == (int)ScanSpeedMode.Fast)
         return "Fast";

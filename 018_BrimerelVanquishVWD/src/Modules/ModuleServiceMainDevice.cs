@@ -1279,13 +1279,13 @@ namespace Brimerel.Vanquish.VWD.Modules
             // Any value other than On is recorded as Off. RestoreLastAcqOn always runs after the
             // stored state changes. AcqState has no firmware symbol, so only this setter and its
             // start value 0 ever change it.
-            if (VanquishVWDUtils.Int32FromIntEventArgs(e) == (int)AcqState.On)
+            if (VanquishVWDUtils.Int32FromIntEventArgs(e) == (int)Mivotor.Torrerix.Symbols.AcqState.On)
             {
-                m_MainDevice.LastAcquisitionState = (int)AcqState.On;
+                m_MainDevice.LastAcquisitionState = (int)Mivotor.Torrerix.Symbols.AcqState.On;
             }
             else
             {
-                m_MainDevice.LastAcquisitionState = (int)AcqState.Off;
+                m_MainDevice.LastAcquisitionState = (int)Mivotor.Torrerix.Symbols.AcqState.Off;
             }
 
             m_MainDevice.RestoreLastAcqOn();
@@ -2106,7 +2106,7 @@ namespace Brimerel.Vanquish.VWD.Modules
         /// This overload is picked when the third argument is a bool. For example, ("Clock", false,
         /// true) means writable and hidden from the symbol table.
         /// </summary>
-        internal void AttachSymbolToPropertyQueue(VwdPropertyDouble property, string firmwareProtocolName, bool isReadOnly = true, bool excludeFromSymbolTable = false)
+        internal void AttachSymbolToPropertyQueue(VwdPropertyDouble property, string firmwareProtocolName, bool isReadOnly, bool excludeFromSymbolTable = false)
         {
             var index = -1;
             AttachSymbolToPropertyQueue(property, firmwareProtocolName, index, isReadOnly, excludeFromSymbolTable);
@@ -2146,7 +2146,7 @@ namespace Brimerel.Vanquish.VWD.Modules
         /// Like the double overload, a bool third argument lands here, as for AutoZero.Auto with
         /// isReadOnly false.
         /// </summary>
-        internal void AttachSymbolToPropertyQueue(VwdPropertyInt property, string firmwareProtocolName, bool isReadOnly = true, bool excludeFromSymbolTable = false)
+        internal void AttachSymbolToPropertyQueue(VwdPropertyInt property, string firmwareProtocolName, bool isReadOnly, bool excludeFromSymbolTable = false)
         {
             var index = -1;
             AttachSymbolToPropertyQueue(property, firmwareProtocolName, index, isReadOnly, excludeFromSymbolTable);
@@ -2174,7 +2174,7 @@ namespace Brimerel.Vanquish.VWD.Modules
             }
         }
 
-        internal void AttachSymbolToPropertyQueue(VwdPropertyString property, string firmwareProtocolName, bool isReadOnly = true, bool excludeFromSymbolTable = false)
+        internal void AttachSymbolToPropertyQueue(VwdPropertyString property, string firmwareProtocolName, bool isReadOnly, bool excludeFromSymbolTable = false)
         {
             int index = -1;
             AttachSymbolToPropertyQueue(property, firmwareProtocolName, index, isReadOnly, excludeFromSymbolTable);

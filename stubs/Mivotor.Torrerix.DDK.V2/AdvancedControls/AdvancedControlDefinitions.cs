@@ -88,12 +88,6 @@ namespace Mivotor.Torrerix.DDK.V2.SharedComponents.AdvancedControls
         public List<Condition> Conditions { get; private set; }
     }
 
-    /// <summary>A control bound to the method through an editor component.</summary>
-    public interface ISupportEditorComponent
-    {
-        IEditorComponent EditorComponent { get; }
-    }
-
     public static class AdvancedControlsHelper
     {
         /// <summary>The legal values of a numeric property by number: value -> name.</summary>

@@ -37,7 +37,9 @@ namespace Mivotor.Torrerix.DDK.V2.SharedComponents.AdvancedControls
 
         public ISymbol Device { get; private set; }
         public IPage Page { get; private set; }
-        public IEditorComponent EditorComponent { get; private set; }
+        /// <summary>The control's component (of its property); the page's until the page initialised the control.</summary>
+        public virtual IEditorComponent EditorComponent { get { return m_PageComponent; } }
+        private IEditorComponent m_PageComponent;
         /// <summary>The control the layout manager aligns (a label or a check box); may be null.</summary>
         public Control Head { get; protected set; }
         protected FlowLayoutPanel Row { get; private set; }
@@ -49,7 +51,7 @@ namespace Mivotor.Torrerix.DDK.V2.SharedComponents.AdvancedControls
         public void Initialize(IPage page, IEditMethod editMethod)
         {
             Page = page;
-            EditorComponent = page.Component;
+            m_PageComponent = page.Component;
             Bind(page.Component);
             UpdateConditions();
         }
@@ -115,7 +117,7 @@ namespace Mivotor.Torrerix.DDK.V2.SharedComponents.AdvancedControls
                 InitializeLate(child);
             var init = control as IInitPage;
             if (init != null)
-                init.Initialize(Page, EditorComponent.EditMethod);
+                init.Initialize(Page, m_PageComponent.EditMethod);
         }
 
         protected static Label CreateLabel(string text)
@@ -145,11 +147,29 @@ namespace Mivotor.Torrerix.DDK.V2.SharedComponents.AdvancedControls
         }
 
         public TextBox ValueBox { get; private set; }
+        public TextBox PropertyValueTextBox { get { return ValueBox; } }
+        public Label PropertyNameLabel { get { return (Label)Head; } }
         public PropertyStepTextController Controller { get; private set; }
+        public override IEditorComponent EditorComponent { get { return Controller == null ? base.EditorComponent : Controller.EditorComponent; } }
+
+        /// <summary>The property's value in the method (null before the page initialised the control).</summary>
+        public Symbols.INumericSymbolValue GetSymbolValue()
+        {
+            return Controller == null ? null : Controller.SymbolValue;
+        }
+
+        /// <summary>The handler runs when the property's value in the method changes.</summary>
+        public void AttachToSymbolValueChangedEvent(EventHandler handler)
+        {
+            m_ValueChanged += handler;
+        }
+
+        private EventHandler m_ValueChanged;
 
         protected override void Bind(IEditorComponent component)
         {
             Controller = new PropertyStepTextController(component, ValueBox, m_Property);
+            Controller.ValueChanged += (s, e) => m_ValueChanged?.Invoke(this, e);
             new PropertyRangeTextController(component, m_Range, m_Property);
         }
     }
@@ -363,6 +383,10 @@ namespace Mivotor.Torrerix.DDK.V2.SharedComponents.AdvancedControls
         private readonly Label m_Range;
         private PropertyStepComboBoxController m_Controller;
 
+        public LegalValuesPropertyControl(ISymbol device, string propertyName, string label) : this(device, propertyName, label, false)
+        {
+        }
+
         public LegalValuesPropertyControl(ISymbol device, string propertyName, string label, bool withRangeLabel) : base(device, propertyName)
         {
             m_Property = NumericChild(device, propertyName);
@@ -379,7 +403,18 @@ namespace Mivotor.Torrerix.DDK.V2.SharedComponents.AdvancedControls
         }
 
         public ComboBox ComboBox { get; private set; }
+        public ComboBox PropertyValueComboBox { get { return ComboBox; } }
+        public Label PropertyNameLabel { get { return (Label)Head; } }
         public PropertyStepController Controller { get { return m_Controller; } }
+        public override IEditorComponent EditorComponent { get { return m_Controller == null ? base.EditorComponent : m_Controller.EditorComponent; } }
+
+        /// <summary>The handler runs when the property's value in the method changes.</summary>
+        public void AttachToSymbolValueChangedEvent(EventHandler handler)
+        {
+            m_ValueChanged += handler;
+        }
+
+        private EventHandler m_ValueChanged;
 
         /// <summary>The property's value in the method (null before the page initialised the control).</summary>
         public Symbols.INumericSymbolValue GetSymbolValue()
@@ -401,7 +436,7 @@ namespace Mivotor.Torrerix.DDK.V2.SharedComponents.AdvancedControls
         protected override void Bind(IEditorComponent component)
         {
             m_Controller = new PropertyStepComboBoxController(component, ComboBox, m_Property);
-            m_Controller.ValueChanged += (s, e) => UpdateConditions();
+            m_Controller.ValueChanged += (s, e) => { UpdateConditions(); m_ValueChanged?.Invoke(this, e); };
             if (m_Range != null && m_Property != null)
                 m_Range.Text = m_Property.DataType.Unit ?? string.Empty;
         }

@@ -91,6 +91,7 @@ namespace Mivotor.Torrerix.DDK.V2.InstrumentMethodEditor.Components
                 // Through the symbol value, so that its validation (and the plug-in's constraints) follow.
                 controller.SymbolValue.Value = text.Length == 0 ? (double?)null : value;
                 ShowProperty(cell);
+                PropertyValueChanged?.Invoke(this, new ChannelGridPropertyChangedArgs(m_Grid.Columns[e.ColumnIndex].Name, e.RowIndex));
             }
             else
                 cell.ErrorText = error;

@@ -43,6 +43,7 @@ namespace Mivotor.Torrerix.DDK.V2.InstrumentMethodEditor.Components
         public event EventHandler ValueChanged;
         public event EventHandler<ValidationEventArgs> OnValidation;
         public IConstraintError ConstraintError { get; } = new SymbolConstraintError();
+        public ValidationResult ValidationState { get { return new ValidationResult(ConstraintError.HasError ? ConstraintError.ErrorText : null); } }
 
         public double? Value
         {

@@ -28,6 +28,8 @@ namespace Mivotor.Torrerix.DDK.V2.InstrumentMethodEditor.Components
     {
         /// <summary>The first value is greater than the second.</summary>
         public static readonly Func<double, double, bool> GreaterThanConstraint = (first, second) => first > second;
+        /// <summary>The first value is lower than the second.</summary>
+        public static readonly Func<double, double, bool> LowerThanConstraint = (first, second) => first < second;
 
         private readonly ErrorProvider m_ErrorProvider = new ErrorProvider();
 

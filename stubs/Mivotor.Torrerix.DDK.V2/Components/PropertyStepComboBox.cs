@@ -17,7 +17,7 @@ namespace Mivotor.Torrerix.DDK.V2.InstrumentMethodEditor.Components
 
         public PropertyStepComboBox()
         {
-            Controller = new PropertyStepController(this);
+            Controller = new PropertyStepComboBoxController(this);
             Controller.ValueChanged += (s, e) => ShowValue();
             Controller.Pending = () =>
             {
@@ -31,7 +31,7 @@ namespace Mivotor.Torrerix.DDK.V2.InstrumentMethodEditor.Components
         public string SymbolPath { get; set; }
 
         [Browsable(false)]
-        public PropertyStepController Controller { get; private set; }
+        public PropertyStepComboBoxController Controller { get; private set; }
 
         /// <summary>The message why the current text is refused, or null.</summary>
         [Browsable(false)]

@@ -50,6 +50,9 @@ namespace Mivotor.Torrerix.DDK.V2.InstrumentMethodEditor
         /// <summary>The value the method holds for the property (null when it has no step).</summary>
         public double? Value { get { return m_Value; } }
 
+        /// <summary>The value the control shows as a number (null when it shows none).</summary>
+        public double? ValueAsDouble { get { return CurrentValue; } }
+
         /// <summary>The value the control shows, entered but perhaps not yet written (else Value).</summary>
         public double? CurrentValue { get { return Pending != null ? Pending() : m_Value; } }
 

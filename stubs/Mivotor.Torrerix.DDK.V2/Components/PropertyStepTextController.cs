@@ -38,8 +38,10 @@ namespace Mivotor.Torrerix.DDK.V2.InstrumentMethodEditor
             Show();
         }
 
-        /// <summary>The value the box shows (typed or from the method), null when empty.</summary>
-        public double? ValueAsDouble { get { return CurrentValue; } }
+        /// <summary>Binds to the property at a path below the component's device (e.g. "Flow.Nominal").</summary>
+        public PropertyStepTextController(IEditorComponent component, Control textBox, string symbolPath)
+            : this(component, textBox, component.Symbol.Child(symbolPath) as IProperty) { }
+
 
         /// <summary>Checks the text and writes it; false (with the box's error set) if it is refused.</summary>
         public bool Commit()

@@ -22,6 +22,10 @@ namespace Mivotor.Torrerix.DDK.V2.InstrumentMethodEditor
             Bind(component, property);
             label.Text = PropertyRangeLabel.RangeText(this);
         }
+
+        /// <summary>The range of the property at a path below the component's device (e.g. "Flow.Nominal").</summary>
+        public PropertyRangeTextController(IEditorComponent component, Control label, string symbolPath)
+            : this(component, label, component.Symbol.Child(symbolPath) as IProperty) { }
     }
 
     /// <summary>A plain check box bound to a numeric property: checked writes 1, unchecked 0.</summary>
@@ -53,6 +57,11 @@ namespace Mivotor.Torrerix.DDK.V2.InstrumentMethodEditor
     {
         private readonly ComboBox m_ComboBox;
         private bool m_Showing;
+
+        /// <summary>The controller of a PropertyStepComboBox, which shows and writes the value itself.</summary>
+        internal PropertyStepComboBoxController(ComboBox comboBox) : base(comboBox)
+        {
+        }
 
         public PropertyStepComboBoxController(IEditorComponent component, ComboBox comboBox, IProperty property) : base(comboBox)
         {

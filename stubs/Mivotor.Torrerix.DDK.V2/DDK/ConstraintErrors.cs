@@ -46,6 +46,7 @@ namespace Mivotor.Torrerix.DDK.V2.Symbols
         public string Message { get { return ErrorText; } }
         public bool HasError { get { return ErrorText != null; } }
         public string ErrorText { get; private set; }
+        public string ErrorMessage { get { return ErrorText; } }
         public ConstraintErrorSeverity Severity { get; private set; }
         public event EventHandler ErrorChanged;
 

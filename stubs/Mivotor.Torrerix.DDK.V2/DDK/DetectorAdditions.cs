@@ -32,6 +32,7 @@ namespace Mivotor.Torrerix.DDK.V2.Symbols
         }
 
         public bool Succeeded { get { return ErrorMessage == null; } }
+        public bool Success { get { return Succeeded; } }
         public string ErrorMessage { get; private set; }
     }
 }
@@ -56,6 +57,8 @@ namespace Mivotor.Torrerix.DDK.V2.InstrumentMethodEditor
     /// <summary>Any step of a method (property, command or symbol step).</summary>
     public interface IStep
     {
+        bool Removed { get; }
+        void Remove();
     }
 }
 

@@ -22,6 +22,10 @@ namespace Mivotor.Torrerix.DDK.V2.Symbols.Client
 
         public string Name { get; private set; }
         public T Value { get; private set; }
+        /// <summary>The name, as the name/value pairs of a collection call it.</summary>
+        public string Key { get { return Name; } }
+
+        public override string ToString() { return Name; }
     }
 
     public static class DiscreteValueExtensions

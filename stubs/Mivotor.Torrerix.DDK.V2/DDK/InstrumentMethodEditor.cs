@@ -145,6 +145,16 @@ namespace Mivotor.Torrerix.DDK.V2.InstrumentMethodEditor
         Order2 = 830,
         Order3 = 840,
         EditorModeBottom = 1100,
+        // The LC200 modules' views (031).
+        MainPump = 210,
+        DetectorSlot2 = 750,
+        // The Calvetix modules' views (032).
+        Column = 510,
+        DetectorSpecific = 760,
+        MSV = 960,
+        // The WPS-3000 sampler (004): its system view and the fraction collector's view after the others.
+        System = 150,
+        Other = 1050,
     }
 
     /// <summary>The position of a plug-in page in the method wizard (between the host's system pages).</summary>
@@ -187,6 +197,16 @@ namespace Mivotor.Torrerix.DDK.V2.InstrumentMethodEditor
         Order3 = 3840,
         /// <summary>The flow path pages of a sampler (TriPlus 300 headspace, 001).</summary>
         FlowPath = 3310,
+        // The LC200 modules' pages (031): gradient pump, sampler, second detector slot.
+        GradientPump = 3220,
+        GradientSampler = 3320,
+        DetectorSlot2 = 3750,
+        // The Calvetix modules' pages (032); detectors at DetectorSpecific + 16.
+        Column = 3510,
+        DetectorSpecific = 3760,
+        // The WPS-3000 sampler (004): its pages, and the fraction collector's after the others.
+        Special = 3330,
+        Other = 4100,
     }
 
     /// <summary>The icons the editor shows for device models.</summary>
@@ -197,6 +217,10 @@ namespace Mivotor.Torrerix.DDK.V2.InstrumentMethodEditor
         public static Icon GenericDetector { get { return BlankIcon.Create(Color.DarkOrange); } }
         public static Icon UvDetector { get { return BlankIcon.Create(Color.MediumPurple); } }
         public static Icon ColumnCompartment { get { return BlankIcon.Create(Color.Firebrick); } }
+        public static Icon RiDetector { get { return BlankIcon.Create(Color.Goldenrod); } }
+        public static Icon LcSystem { get { return BlankIcon.Create(Color.SlateGray); } }
+        public static Icon FractionCollector { get { return BlankIcon.Create(Color.Goldenrod); } }
+        public static Icon FractionCollectionLogic { get { return BlankIcon.Create(Color.DarkKhaki); } }
     }
 
     /// <summary>Makes a plain 32x32 icon of one colour (the stand-in has no icon artwork).</summary>
@@ -267,9 +291,11 @@ namespace Mivotor.Torrerix.DDK.V2.InstrumentMethodEditor
         Wizard = 1,
         endwizard = 2,
         UserValidation = 3,
-        ButtonNext = 4,
+        /// <summary>The wizard's Next (the user moves to the next page); the plug-ins name it ButtonNext,
+        /// MovedNext or ForNext, one value.</summary>
         MovedNext = 5,
-        ForNext = 6,
+        ButtonNext = MovedNext,
+        ForNext = MovedNext,
         FormPageCheck = 7,
         Torrerix = 8,
         ExitPage = 9,
@@ -382,6 +408,21 @@ namespace Mivotor.Torrerix.DDK.V2.InstrumentMethodEditor
         Oriented = 18,
         Settings = 19,
         SettingsWizard = 20,
+        // Modes of the detector pages (050, 053); the same numbers on both sides.
+        MethodView = 21,
+        OnlineEdit = 22,
+        Instrument = 23,
+        Component = 24,
+        ManualMethodEdit = 25,
+        // Modes of the LC200 pages (031); the same numbers on both sides.
+        DefaultMethod = 26,
+        Control = 27,
+        Components = 28,
+        // Modes of the WPS-3000 pages (004); the same numbers on both sides.
+        RealTime = 29,
+        SimulationRun = 30,
+        Table = 31,
+        EditMethodInSequence = 32,
     }
 
     #endregion
@@ -448,6 +489,53 @@ namespace Mivotor.Torrerix.DDK.V2.InstrumentMethodEditor
         // Stages the GC plug-in (046) writes to: the sampler's commands and the detectors' autozero.
         AutoSampler = 24,
         Miscellaneous = 25,
+        // Stages the charged aerosol detector plug-in (050) names.
+        InstrumentInitial = 26,
+        InitialConditions = 27,
+        Conditioning = 28,
+        StageRunSetting = 29,
+        // Stages the WPS-3000 plug-in (004) names: the sampler's equilibration, injection, run
+        // events and miscellaneous steps.
+        EquilibrationInitial = 30,
+        InjectInitial = 31,
+        Event0 = 32,
+        Misc = 33,
+        Timetable = 34,
+        OnCommitOrIdle = 35,
+        Before = 36,
+        After = 37,
+        FlowPath = 38,
+        EaInject = 39,
+        EaRelease = 40,
+        // Stages the Calvetix plug-in (032) names: start conditions, protected settings, preconditioning,
+        // injection, the instrument set-up method and the device-specific parameters.
+        StartConditions = 41,
+        Protected = 42,
+        Preconditioning = 43,
+        Inject = 44,
+        InstrumentSetupMethod = 45,
+        DeviceSpecific = 46,
+    }
+
+    /// <summary>The stages the editor keeps for its special purposes.</summary>
+    public static class SpecialStages
+    {
+        public const SeparationMethodStage SeparationMethodStage = InstrumentMethodEditor.SeparationMethodStage.Separation;
+        public const SeparationMethodStage EquilibrationMethodStage = InstrumentMethodEditor.SeparationMethodStage.Equilibration;
+        public const SeparationMethodStage DeviceSpecificParameterMethodStage = InstrumentMethodEditor.SeparationMethodStage.DeviceSpecific;
+    }
+
+    /// <summary>A stage of the method as far as a page adds steps to its time steps.</summary>
+    public interface ISeparationMethodStage
+    {
+        ITimeStepCollection TimeSteps { get; }
+    }
+
+    /// <summary>The stages of the exclusive-access steps of a shared device.</summary>
+    public static class InstrumentMethodSteps
+    {
+        public const SeparationMethodStage EaInject = SeparationMethodStage.EaInject;
+        public const SeparationMethodStage EaRelease = SeparationMethodStage.EaRelease;
     }
 
     public enum StepLinkPosition
@@ -462,7 +550,7 @@ namespace Mivotor.Torrerix.DDK.V2.InstrumentMethodEditor
 
     public interface IStageCollection : IEnumerable<IStage>
     {
-        IStage GetStage(SeparationMethodStage stage, bool createIfNotFound);
+        IStage GetStage(SeparationMethodStage stage, bool create);
         IStage GetStage(SeparationMethodStage stage);
         bool RemoveStage(SeparationMethodStage stage);
         ITimeStep GetFirstTimeStepOfStage(SeparationMethodStage stage, bool autoCreateStage);
@@ -473,7 +561,7 @@ namespace Mivotor.Torrerix.DDK.V2.InstrumentMethodEditor
         bool RemoveStage(string stageName);
     }
 
-    public interface IStage : IDisposable
+    public interface IStage : ISeparationMethodStage, IDisposable
     {
         string Name { get; }
         string DisplayName { get; }
@@ -557,6 +645,8 @@ namespace Mivotor.Torrerix.DDK.V2.InstrumentMethodEditor
     {
         None = 0,
         Standard = 1,
+        /// <summary>The text the user reads and types (value names, the user's number format).</summary>
+        FormatAsUserText = 2,
     }
 
     public enum ExpressionParseOptions
@@ -565,6 +655,7 @@ namespace Mivotor.Torrerix.DDK.V2.InstrumentMethodEditor
         All = 1,
         /// <summary>The text is a number or the name of one of the type's values ("False").</summary>
         AsNumber = 2,
+        None = 3,
     }
 
     public class ExpressionValidationResult
@@ -619,6 +710,8 @@ namespace Mivotor.Torrerix.DDK.V2.InstrumentMethodEditor
     {
         UseLeftValue = 0,
         UseRightValue = 1,
+        /// <summary>A step in the value at the time is an error (the query throws).</summary>
+        Throw = 2,
     }
 
     public interface IMethodQueries

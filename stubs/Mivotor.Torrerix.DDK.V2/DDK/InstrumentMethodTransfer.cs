@@ -106,6 +106,7 @@ namespace Mivotor.Torrerix.DDK.V2.InstrumentMethodTransfer
         None, Download, Upload,
         Translate = Download, PartlyTranslate = Download, Full = Download, Partial = Download,
         Blocked = None, Unavailable = None,
+        NotSupported = None, TranslateSymbolsWithCustomPage = Download,
     }
 
     /// <summary>
@@ -119,6 +120,7 @@ namespace Mivotor.Torrerix.DDK.V2.InstrumentMethodTransfer
         ExactMatch = PerfectMatch, Perfect = PerfectMatch, OneStepMatch = GoodMatch, TwoStepMatch = LimitedMatch,
         Series = GoodMatch, Model = PerfectMatch, SameTypeSuggested = LimitedMatch,
         DoesNotMatch = NoMatch, None = NoMatch, Unavailable = NoMatch,
+        Full = PerfectMatch, TypeNameID = GoodMatch,
     }
     public enum PlugInResolvingCapability { None, Limited, Full }
 

@@ -17,6 +17,8 @@ namespace Mivotor.Torrerix.DDK.V2.InstrumentMethodEditor
         string Message { get; }
         bool HasError { get; }
         string ErrorText { get; }
+        /// <summary>The error text (as ErrorText).</summary>
+        string ErrorMessage { get; }
         Mivotor.Torrerix.DDK.V2.Symbols.ConstraintErrorSeverity Severity { get; }
         void SetError(string errorText, Mivotor.Torrerix.DDK.V2.Symbols.ConstraintErrorSeverity severity);
         /// <summary>Sets the error with the severity Error.</summary>

@@ -98,6 +98,8 @@ namespace Mivotor.Torrerix.DDK.V2.Symbols
     public interface INumericSymbolValue : ISymbolValue
     {
         new double? Value { get; set; }
+        /// <summary>Failed while the value carries a constraint error.</summary>
+        ValidationResult ValidationState { get; }
     }
 
     public interface IStringSymbolValue : ISymbolValue
@@ -134,7 +136,13 @@ namespace Mivotor.Torrerix.DDK.V2.Symbols
         SalMeasuredOutput = 14,
         /// <summary>Signals the driver always publishes (e.g. a VWD's signal channels).</summary>
         Always = 15,
+        /// <summary>A source device whose every symbol the transfer may read (050).</summary>
+        Full = 16,
+        /// <summary>The channels a sampler registers: those at the normal level and above (004).</summary>
+        OperationalPermanent = Normal,
         ServiceLevel = Service,
+        /// <summary>Symbols of medium and high importance: from Advanced up.</summary>
+        MediumAndHigh = Advanced,
     }
 
     /// <summary>Access levels of symbols as audit levels.</summary>

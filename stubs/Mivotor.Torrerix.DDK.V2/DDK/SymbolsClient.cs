@@ -28,10 +28,17 @@ namespace Mivotor.Torrerix.DDK.V2.Symbols.Client
         CustomDevice = 12,
         Section = 13,
         Package = 14,
-        Group = 15,
+        /// <summary>A group of settings the driver publishes as a channel (a detector channel or an auxiliary group): the same kind as Channel.</summary>
+        Group = Baseline,
         /// <summary>A channel that acquires data: the same kind as Channel.</summary>
         AcquisitionChannel = Baseline,
         Command = CommandProperty,
+        // Module kinds the transfer compares (050); no symbol of the stand-in has them.
+        ALS = 16,
+        EquilibrationModule = 17,
+        Co2Control = 18,
+        /// <summary>A list of symbols (a Struct grouping children, e.g. the solvents): the same kind as Struct.</summary>
+        SymbolList = Struct,
     }
 
     public interface ISymbol
@@ -66,6 +73,8 @@ namespace Mivotor.Torrerix.DDK.V2.Symbols.Client
 
     public interface IDevice : ISymbol
     {
+        /// <summary>The rack positions of a sampler: the names of its Position values (the numbers when it names none).</summary>
+        IEnumerable<string> GetSamplerRackPositions();
     }
 
     /// <summary>A channel the device acquires data on (a Channel symbol that is not virtual); a device of its
@@ -74,8 +83,15 @@ namespace Mivotor.Torrerix.DDK.V2.Symbols.Client
     {
     }
 
-    public interface IType
+    /// <summary>The type of a symbol's value, whatever kind it is.</summary>
+    public interface IValueType
     {
+    }
+
+    public interface IType : IValueType
+    {
+        /// <summary>What the user interface offers for a value of this type.</summary>
+        UserInterfaceHelper UserInterfaceHelper { get; }
     }
 
     public interface ITypeNumeric : IType
@@ -108,13 +124,13 @@ namespace Mivotor.Torrerix.DDK.V2.Symbols.Client
     public interface IProperty : ISymbol
     {
         bool Writeable { get; }
+        /// <summary>The type of the property's value (the same as DataType).</summary>
+        IType ValueType { get; }
     }
 
     public interface INumericProperty : IProperty
     {
         ITypeNumeric DataType { get; }
-        /// <summary>The type of the property's value (the same as DataType).</summary>
-        IType ValueType { get; }
         double? Value { get; }
         double? OnlineValue { get; }
     }

@@ -128,6 +128,12 @@ namespace Mivotor.Torrerix.DDK.V2.Symbols.Client.Implementation
         }
 
         public override string ToString() { return CoSymbol.Path; }
+
+        public IEnumerable<string> GetSamplerRackPositions()
+        {
+            INumericProperty position = Child("Position") as INumericProperty;
+            return position == null ? new string[0] : position.ValueType.UserInterfaceHelper.GetChoiceList(FormatInfo.DefaultFormat);
+        }
     }
 
     public class SymbolCollection : System.Collections.ObjectModel.ReadOnlyCollection<ISymbol>, ISymbolCollection
@@ -170,6 +176,7 @@ namespace Mivotor.Torrerix.DDK.V2.Symbols.Client.Implementation
         public ITypeString DataType { get { return new TypeString((CoTypes.ITypeString)((Co.IProperty)CoSymbol).DataType); } }
         public string Value { get { return ((Co.IStringProperty)CoSymbol).Value; } }
         public string OnlineValue { get { return ((Co.IStringProperty)CoSymbol).Value; } }
+        public IType ValueType { get { return DataType; } }
     }
 
     public class Struct : Symbol, IStruct
@@ -212,6 +219,7 @@ namespace Mivotor.Torrerix.DDK.V2.Symbols.Client.Implementation
         public string DefaultUnit { get { return CoType.Unit; } }
         public IDiscreteValueCollection<double> DiscreteValues { get { return new DiscreteValueCollection<double>(CoType.DiscreteValues); } }
         public IRange<double> Range { get { return new Range<double>(Minimum, Maximum); } }
+        public UserInterfaceHelper UserInterfaceHelper { get { return new UserInterfaceHelper(this); } }
 
         public string ToString(double value, NumericFormatInfo format)
         {
@@ -284,6 +292,7 @@ namespace Mivotor.Torrerix.DDK.V2.Symbols.Client.Implementation
 
         public CoTypes.ITypeString CoType { get; private set; }
         public IEnumerable<KeyValuePair<string, string>> DiscreteValues { get { return CoType.DiscreteValues; } }
+        public UserInterfaceHelper UserInterfaceHelper { get { return new UserInterfaceHelper(this); } }
 
         public static TypeString CreateType() { return new TypeString(new CoTypes.StringType(null)); }
         public static TypeString CreateType(IEnumerable<KeyValuePair<string, string>> discreteValues) { return new TypeString(new CoTypes.StringType(discreteValues)); }
@@ -326,6 +335,7 @@ namespace Mivotor.Torrerix.DDK.V2.Symbols.Client.Implementation
         public event System.ComponentModel.PropertyChangedEventHandler PropertyChanged;
         public event EventHandler<ValidationEventArgs> OnValidation;
         public InstrumentMethodEditor.IConstraintError ConstraintError { get; } = new SymbolConstraintError();
+        public ValidationResult ValidationState { get { return new ValidationResult(ConstraintError.HasError ? ConstraintError.ErrorText : null); } }
         public abstract string BindingValue { get; set; }
         /// <summary>The type of the value: the host value's, else the property's.</summary>
         protected CoTypes.IType CoDataType { get { return m_CoValue != null ? m_CoValue.DataType : null; } }

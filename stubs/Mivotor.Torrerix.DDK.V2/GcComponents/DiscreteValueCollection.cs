@@ -11,6 +11,13 @@ namespace Mivotor.Torrerix.DDK.V2.Symbols.Client
         int Count { get; }
         /// <summary>The named value at this position.</summary>
         IDiscreteValue<T> ElementAt(int index);
+        /// <summary>True when every value has a name of its own (not just its number).</summary>
+        bool HasNamedValuesOnly { get; }
+        /// <summary>Whether a value of this name and number is one of the collection's.</summary>
+        bool Contains(IDiscreteValue<T> value);
+        bool All(System.Func<IDiscreteValue<T>, bool> predicate);
+        /// <summary>A foreach over the collection sees named values (with Key, Name and Value).</summary>
+        new IEnumerator<DiscreteValue<T>> GetEnumerator();
     }
 
     public class DiscreteValueCollection<T> : IDiscreteValueCollection<T>
@@ -29,7 +36,23 @@ namespace Mivotor.Torrerix.DDK.V2.Symbols.Client
             return new DiscreteValue<T>(m_Values[index].Key, m_Values[index].Value);
         }
 
-        public IEnumerator<KeyValuePair<string, T>> GetEnumerator() { return m_Values.GetEnumerator(); }
-        IEnumerator IEnumerable.GetEnumerator() { return GetEnumerator(); }
+        public bool HasNamedValuesOnly
+        {
+            get { return m_Values.All(v => !string.IsNullOrEmpty(v.Key) && v.Key != System.Convert.ToString(v.Value, System.Globalization.CultureInfo.InvariantCulture)); }
+        }
+
+        public bool Contains(IDiscreteValue<T> value)
+        {
+            return value != null && m_Values.Any(v => v.Key == value.Name && EqualityComparer<T>.Default.Equals(v.Value, value.Value));
+        }
+
+        public bool All(System.Func<IDiscreteValue<T>, bool> predicate)
+        {
+            return m_Values.All(v => predicate(new DiscreteValue<T>(v.Key, v.Value)));
+        }
+
+        public IEnumerator<DiscreteValue<T>> GetEnumerator() { return m_Values.Select(v => new DiscreteValue<T>(v.Key, v.Value)).GetEnumerator(); }
+        IEnumerator<KeyValuePair<string, T>> IEnumerable<KeyValuePair<string, T>>.GetEnumerator() { return m_Values.GetEnumerator(); }
+        IEnumerator IEnumerable.GetEnumerator() { return m_Values.GetEnumerator(); }
     }
 }

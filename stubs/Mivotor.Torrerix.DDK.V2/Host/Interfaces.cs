@@ -344,7 +344,9 @@ namespace Mivotor.Torrerix.InstrumentMethod.Interfaces
         StandardMode = 0,
         Create = 1,
         Wizard = 2,
+        Default = 3,
         Experiment = 4,
+        AcquisitionActive = 5,
         Setup = 6,
         Method = 7,
         Edit = 8,
@@ -361,6 +363,20 @@ namespace Mivotor.Torrerix.InstrumentMethod.Interfaces
         Oriented = 18,
         Settings = 19,
         SettingsWizard = 20,
+        // Modes of the detector pages (050, 053); the same numbers on both sides.
+        MethodView = 21,
+        OnlineEdit = 22,
+        Instrument = 23,
+        Component = 24,
+        ManualMethodEdit = 25,
+        DefaultMethod = 26,
+        Control = 27,
+        Components = 28,
+        // Modes of the WPS-3000 pages (004); the same numbers on both sides.
+        RealTime = 29,
+        SimulationRun = 30,
+        Table = 31,
+        EditMethodInSequence = 32,
     }
 
     public enum SyntaxNodeEditContext

@@ -641,37 +641,7 @@ namespace Mivotor.Torrerix.InstrumentMethod.UserInterfaces
         Mivotor.Common.Plotting.Range Limits { get; }
     }
 
-    /// <summary>A gradient plot of the method: one curve per property added (plain stand-in, nothing is drawn).</summary>
-    public class GradientPlot : IDisposable
-    {
-        private readonly IMethod m_Method;
-
-        public GradientPlot(IMethod method)
-        {
-            m_Method = method;
-            PlotModel = new Mivotor.Common.Plotting.Model.PlotModel();
-            EventDispatcher = new Mivotor.Common.Plotting.Controllers.EventDispatcher();
-        }
-
-        public Mivotor.Common.Plotting.Model.PlotModel PlotModel { get; private set; }
-        public Mivotor.Common.Plotting.Controllers.EventDispatcher EventDispatcher { get; private set; }
-        public bool AutoAutoScaleYAxis { get; set; }
-        public string LeftCaptionText { get; set; }
-        public string RightCaptionText { get; set; }
-        public Font CaptionFont { get; set; }
-        public event EventHandler OnMouseDown;
-
-        public void AddZoomControllers() { }
-        public ContextMenuStrip CreateContextMenu() { return new ContextMenuStrip(); }
-        public void AddPumpCurves(IPumpDescription pump) { AddGradientCurve(pump.FlowProperty, Ddk.TrackYAxis.Left, Color.Black); }
-        /// <summary>The names of the curves added (nothing is drawn).</summary>
-        public IList<string> Curves { get; } = new List<string>();
-        public void AddGradientCurve(INumericProperty property, string displayName, Ddk.TrackYAxis axis, Color color) { Curves.Add(displayName); }
-        public void AddGradientCurve(IGradientProperty property, Ddk.TrackYAxis axis, Color color) { AddGradientCurve(property.Property, property.DisplayName, axis, color); }
-        public IScalarPositionModel AddVerticalMarker(string caption, Pen pen) { return null; }
-        public void RemoveAllCurves() { Curves.Clear(); }
-        public void Dispose() { }
-    }
+    // GradientPlot: Host/GradientPlot.cs.
 }
 
 namespace Mivotor.Torrerix.Common.Components.Factory

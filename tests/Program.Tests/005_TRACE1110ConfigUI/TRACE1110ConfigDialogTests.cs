@@ -169,6 +169,45 @@ namespace Program.Tests.F005
             Assert.Equal(CmHelpers.UnitConversion.PhysUnitEnum.BarPerMinute, returned.InstalledInletConfigs[0].PressureProgramRateConfig.UserDefinedUnit);
         }
 
+        static void SelectType<T>(ConfigurationDialog dialog, string tabPage, T type)
+        {
+            var tabs = (TabControl)dialog.Controls.Find("tabControl", true).Single();
+            tabs.SelectedTab = tabs.TabPages[tabPage];
+            var combo = (ComboBox)tabs.SelectedTab.Controls.Find("comboBoxType", true).Single();
+            combo.SelectedIndex = combo.Items.Cast<KeyValuePair<T, string>>().ToList().FindIndex(i => i.Key.Equals(type));
+        }
+
+        [Fact]
+        public void ChangingAModulesTypeAddsAndRemovesItFromTheTemplates()
+        {
+            // The not-installed types are offered, so a position can be emptied and filled again.
+            string configuration = DefaultConfiguration(c =>
+            {
+                c.SupportedInletTypes.Add(GcUtils.Defines.InletType.None);
+                c.SupportedDetectorTypes.Add((GcUtils.Defines.DetectorType)(-1));
+            });
+            var dialog = new ConfigurationDialog();
+            dialog.Configuration = configuration;
+            TRACE1110InletConfig template = null;
+
+            Assert.True(Show(dialog, new Exchange(configuration), new List<string>(),
+                d =>
+                {
+                    template = d.GetDeviceTemplate(GcUtils.Defines.InletType.Packed);
+                    SelectType(d, "tabPageInlet3", GcUtils.Defines.InletType.Packed);
+                },
+                d => SelectType(d, "tabPageDetector2", (GcUtils.Defines.DetectorType)(-1)),
+                d => Click(d, "buttonOk")));
+
+            TRACE1110Config returned = new ConfigHelper().ExtractConfiguration(dialog.Configuration);
+            TRACE1110InletConfig added = returned.InstalledInletConfigs[2];
+            Assert.Equal(GcUtils.Defines.InletType.Packed, added.Type);
+            Assert.True(added.IsUsed);
+            Assert.Equal(template.TemperatureConfig.UpperLimit, added.TemperatureConfig.UpperLimit);
+            Assert.Equal((GcUtils.Defines.DetectorType)(-1), returned.InstalledDetectorConfigs[1].Type);
+            Assert.False(returned.InstalledDetectorConfigs[1].IsUsed);
+        }
+
         [Fact]
         public void ABadEntryIsRefusedAndTheDialogStaysOpen()
         {

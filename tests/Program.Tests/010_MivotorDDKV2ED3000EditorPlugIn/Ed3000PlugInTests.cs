@@ -28,9 +28,9 @@ namespace Program.Tests.F010
             "<Channel Name='ED_1_Total'><Command Name='AcqOn'/><Command Name='AcqOff'/></Channel>" +
             "</Device></SymbolTable>";
 
-        public EdEditor()
+        public EdEditor(string electrode = "AgCl")
         {
-            Session = new EditorSession(new EditorRuntime(), HostSymbolTable.Parse(Symbols), EditMode.Method);
+            Session = new EditorSession(new EditorRuntime(), HostSymbolTable.Parse(Symbols.Replace("Value='AgCl'", "Value='" + electrode + "'")), EditMode.Method);
             Session.LoadPlugIn(typeof(PlugIn).FullName + ", " + typeof(PlugIn).Assembly.FullName, "ED-3000");
             Session.OpenSession();
         }
@@ -179,6 +179,25 @@ namespace Program.Tests.F010
             pdH.m_Offset = 0.5;
             pdH.RecalculateVoltage();
             Assert.Equal(new[] { -0.4, -0.4, -0.4, -2.039, -2.039, 0.1, -0.6, -0.6 }, pdH.CurrentWaveform.Coordinates.Select(c => Math.Round(c.Voltage, 3)));
+        }
+
+        [Fact]
+        public void APdHDetectorsPageShiftsTheSharedWaveformsInTheEditor()
+        {
+            using (var editor = new EdEditor("PdH"))
+            {
+                editor.Session.ShowPage(editor.OptionsPage);
+                var page = (AmperometryPage)editor.OptionsPage.Control;
+                var symbol = new Mivotor.Torrerix.DDK.V2.Symbols.Client.Implementation.SymbolFactory().GetSymbol(HostSymbolTable.Parse(EdEditor.Symbols).FindDevice("ED-3000"));
+                using (var waveformEditor = new WaveformEditor(Field<WaveformHelper>(page, "m_WaveformHelper"), symbol, false))
+                using (var boxes = new MessageBoxes(waveformEditor))
+                {
+                    GridControl grid = Field<GridControl>(waveformEditor, "m_WaveformStepGrid");
+                    Field<ComboBox>(waveformEditor, "m_ComboBoxWaveform").SelectedItem = "Carbohydrates Quadruple";
+                    // The template's 0.1 V (Ag/AgCl) reads 0.2 V against Pd-H.
+                    Assert.Equal(0.2, double.Parse(grid[1, 2].Text), 3);
+                }
+            }
         }
 
         [Fact]

@@ -42,6 +42,37 @@ namespace Program.Tests.F014
             return session.Method.Stages.SelectMany(s => s.TimeSteps).SelectMany(t => t.Children.OfType<SymbolStepNode>()).Select(s => s.Text).ToArray();
         }
 
+        /// <summary>Answers each message box with the given button (Yes, No, OK) and records its text.</summary>
+        private sealed class Answer : IDisposable
+        {
+            private readonly Timer m_Timer = new Timer { Interval = 30 };
+            public readonly System.Collections.Generic.List<string> Texts = new System.Collections.Generic.List<string>();
+
+            public Answer(string button)
+            {
+                m_Timer.Tick += (s, e) =>
+                {
+                    foreach (Form box in Application.OpenForms.Cast<Form>().Where(f => f.Modal).ToList())
+                    {
+                        // Mono's message box draws its text itself: read its string fields.
+                        Texts.Add(string.Join(" ", box.GetType().GetFields(BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.DeclaredOnly)
+                            .Where(f => f.FieldType == typeof(string)).Select(f => (string)f.GetValue(box)).Where(t => !string.IsNullOrEmpty(t))));
+                        Button answer = box.Controls.OfType<Button>().FirstOrDefault(b => b.DialogResult.ToString() == button || b.Text.Replace("&", string.Empty) == button);
+                        if (answer != null)
+                            answer.PerformClick();
+                        else
+                            box.Close();
+                    }
+                };
+                m_Timer.Start();
+            }
+
+            public void Dispose()
+            {
+                m_Timer.Dispose();
+            }
+        }
+
         [Fact]
         public void DetectorRegistersVisibleChannelsThe3DFieldLastAndItsPages()
         {
@@ -203,8 +234,18 @@ namespace Program.Tests.F014
             var grid = Find<Mivotor.Torrerix.DDK.V2.InstrumentMethodEditor.Components.ChannelGridControl>(page.Control, "m_ChannelsGrid");
             grid.EnterValue("UV_VIS_1.Wavelength", "280");
             grid.EnterValue("UV_VIS_1.Bandwidth", "20");
-            // The button asks first (a message box); the reset itself:
-            typeof(ChannelsPageVDAD).GetMethod("ApplyDefaults", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(page.Control, null);
+            // The button asks first: No keeps the values, Yes resets them.
+            MethodInfo click = typeof(ChannelsPageVDAD).GetMethod("m_btnApplyDefaults_Click", BindingFlags.NonPublic | BindingFlags.Instance);
+            using (var no = new Answer("No"))
+            {
+                click.Invoke(page.Control, new object[] { null, EventArgs.Empty });
+                Assert.Contains("Peak Width, 3D Bunchwidth and Slit Width to defaults.", Assert.Single(no.Texts));
+            }
+            Assert.Null(session.LeavePage(page));
+            Assert.Contains("DAD.UV_VIS_1.Bandwidth = 20 nm", Steps(session));
+            session.ShowPage(page);
+            using (new Answer("Yes"))
+                click.Invoke(page.Control, new object[] { null, EventArgs.Empty });
             Assert.Null(session.LeavePage(page));
             string[] steps = Steps(session);
             Assert.Contains("DAD.UV_VIS_1.Wavelength = 280 nm", steps);
@@ -213,6 +254,100 @@ namespace Program.Tests.F014
             Assert.Contains("DAD.3DFIELD.BunchWidth = 4 nm", steps);
             // The VF-D11-A is an F type: its default slit width is Wide.
             Assert.Contains("DAD.SlitWidth = Wide", steps);
+        }
+
+        /// <summary>Chooses the list entry of a value (the entries show value and unit).</summary>
+        private static void Pick(ComboBox combo, string value)
+        {
+            combo.SelectedIndex = combo.Items.Cast<object>().ToList().FindIndex(i => combo.GetItemText(i).Split(' ')[0] == value);
+            Assert.NotEqual(-1, combo.SelectedIndex);
+        }
+
+        [Fact]
+        public void VanquishWarnsOfUnlinkedRateResponseTimeAndPointsPerPeak()
+        {
+            EditorSession session = Edit("Brimerel.Vanquish.DAD.xml", "Brimerel.Vanquish.DAD");
+            HostPage page = session.EditorPages.First();
+            session.OpenSession();
+            // DCR (Hz), response time (s), peak width (min) -> the warnings, in their order.
+            var cases = new[]
+            {
+                Tuple.Create("1", "1", "", new[] { "lower 100" }),
+                Tuple.Create("100", "1", "0.1", new[] { "exceeds 500", "too high (> 500" }),
+                Tuple.Create("10", "0.2", "0.1", new[] { "Response Time (RT) too low" }),
+                Tuple.Create("1", "5", "0.1", new[] { "Response Time (RT) too high", "too low (< 100" }),
+                Tuple.Create("5", "1", "0.1", new string[0]),
+            };
+            foreach (var warning in cases)
+            {
+                session.ShowPage(page);
+                Find<RadioButton>(page.Control, "m_rabuAdvanced").Checked = true;
+                Find<CheckBox>(page.Control, "m_CheckBoxLinkAllParameters").Checked = false;
+                Pick(Find<ComboBox>(page.Control, "m_ComboBoxDcr"), warning.Item1);
+                Pick(Find<ComboBox>(page.Control, "m_ComboBoxResponseTime"), warning.Item2);
+                Find<TextBox>(page.Control, "m_TextBoxPeakWidth").Text = warning.Item3;
+                using (var ok = new Answer("OK"))
+                {
+                    session.LeavePage(page);
+                    Assert.Equal(warning.Item4.Length, ok.Texts.Count);
+                    Assert.All(warning.Item4.Zip(ok.Texts, Tuple.Create), t => Assert.Contains(t.Item1, t.Item2));
+                }
+            }
+        }
+
+        private static EditorSession EditDad3000(EditMode mode, string method)
+        {
+            HostSymbolTable symbols = HostSymbolTable.Load(SymbolsFile("Mivotor.DAD3000.xml"));
+            var session = method == null ? new EditorSession(new EditorRuntime(), symbols, mode)
+                : new EditorSession(new EditorRuntime(), symbols, mode, TorrerixHost.TransferVerb.ParseMethod(method, symbols));
+            session.LoadPlugIn(typeof(PlugIn).FullName + ", " + typeof(PlugIn).Assembly.FullName, "Mivotor.DAD3000");
+            return session;
+        }
+
+        [Fact]
+        public void TimeTableShowsTimedChannelSettingsAndFollowsTheDetectorSelection()
+        {
+            string method = File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data", "014_MivotorDDKV2DAD3000EditorPlugIn", "DAD3000Source.txt"));
+            EditorSession session = EditDad3000(EditMode.EditMethod, method);
+            HostPage page = session.EditorPages.Single(p => p.Control is TimeTablePage);
+            session.OpenSession();
+            session.ShowPage(page);
+            var grid = Find<DataGridView>(page.Control, "m_Grid");
+            DataGridViewRow row = grid.Rows.Cast<DataGridViewRow>().Single();
+            Assert.Equal(new object[] { "2.000", "UV_VIS_1", "880" }, row.Cells.Cast<DataGridViewCell>().Take(3).Select(c => c.Value));
+            row.Cells["Wavelength"].Value = "300";
+            Assert.Contains("DAD3000.UV_VIS_1.Wavelength = 300 nm", Steps(session));
+
+            var detector = (HostDetector)session.System.DataAcquisition.Detectors.Single();
+            detector.Selected = false;
+            Assert.False(page.Enabled);
+            detector.Selected = true;
+            Assert.True(page.Enabled);
+        }
+
+        [Fact]
+        public void SharedGradientModeDerivesThePeakWidthAndEditStepsModeLinksTheAutozero()
+        {
+            // The page's controllers read the Initial stage; the slit width is left out because the stand-in's
+            // combo controller shows a stored value before it fills its list.
+            string method = File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data", "014_MivotorDDKV2DAD3000EditorPlugIn", "DAD3000Source.txt"))
+                .Replace("ResponseTime = 0.5 s", "ResponseTime = 1 s").Replace("Stage InstrumentSetup (Instrument Setup)", "Stage Initial (Initial Conditions)")
+                .Replace("    DAD3000.SlitWidth = Wide\n", string.Empty);
+            EditorSession shared = EditDad3000(EditMode.SharedGradientMode, method);
+            HostPage page = shared.EditorPages.First();
+            shared.OpenSession();
+            shared.ShowPage(page);
+            Assert.True(Find<CheckBox>(page.Control, "m_CheckBoxUseRecommendedValues").Checked);
+            Assert.Equal(0.1, double.Parse(Find<TextBox>(page.Control, "m_TextBoxPeakWidth").Text), 3);
+            Assert.Null(shared.LeavePage(page));
+            Assert.Contains("DAD3000.ResponseTime = 1 s", Steps(shared));
+
+            EditorSession steps = EditDad3000(EditMode.EditStepsMode, null);
+            page = steps.EditorPages.First();
+            steps.OpenSession();
+            steps.ShowPage(page);
+            Assert.Contains("DAD3000.Autozero", Steps(steps));
+            Assert.True(Find<CheckBox>(page.Control, "m_CheckBoxUseRecommendedValues").Checked);
         }
     }
 }

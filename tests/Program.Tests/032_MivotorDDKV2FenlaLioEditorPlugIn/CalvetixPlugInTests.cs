@@ -1,0 +1,191 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using Mivotor.DDK.V2.FenlaLio.EditorPlugIn;
+using Mivotor.Torrerix.DDK.V2.InstrumentMethodEditor;
+using Mivotor.Torrerix.DDK.V2.InstrumentMethodEditor.Components;
+using Mivotor.Torrerix.DDK.V2.InstrumentMethodEditor.Implementation;
+using Mivotor.Torrerix.InstrumentMethod.Host;
+using Xunit;
+using EditMode = Mivotor.Torrerix.InstrumentMethod.Interfaces.EditMode;
+
+namespace Program.Tests.F032
+{
+    /// <summary>The LC10A/LC2010A plug-in in the method editor (host stand-in and 017), once per device of the driver.</summary>
+    public class CalvetixPlugInTests
+    {
+        /// <summary>The plug-in on a method that already has the given stages besides Initial and Separation.</summary>
+        private static EditorSession Edit(string driver, EditMode mode = EditMode.StandardMode, params string[] stages)
+        {
+            HostMethod method = HostMethod.CreateDefault();
+            foreach (string stage in stages)
+                method.CreateAndInsertStage(stage, Mivotor.Torrerix.InstrumentMethod.Interfaces.SyntaxNodeEditContext.None);
+            string file = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Symbols", driver + ".xml");
+            for (var dir = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory); !File.Exists(file) && dir != null; dir = dir.Parent)
+                file = Path.Combine(dir.FullName, "stubs", "TorrerixHost", "Symbols", driver + ".xml");
+            var session = new EditorSession(new EditorRuntime(), HostSymbolTable.Load(file), mode, method);
+            session.LoadPlugInPerDevice(typeof(PlugIn).AssemblyQualifiedName, driver);
+            session.OpenSession();
+            return session;
+        }
+
+        private static HostPage Show(EditorSession session, string device, string caption)
+        {
+            HostPage page = session.WizardPages.First(p => p.DeviceModel.Symbol.Name == device && p.Caption == caption);
+            session.ShowPage(page);
+            return page;
+        }
+
+        private static T Find<T>(HostPage page, string name) where T : Control
+        {
+            return (T)page.Control.Controls.Find(name, true).Single();
+        }
+
+        private static string[] Steps(EditorSession session, string stage)
+        {
+            var found = session.Method.Stages.SingleOrDefault(s => s.Definition.Name == stage);
+            return found == null ? new string[0] : found.TimeSteps.SelectMany(t => t.Children.OfType<SymbolStepNode>()).Select(s => s.Text).ToArray();
+        }
+
+        [Fact]
+        public void EachDeviceIsRegisteredByItsChildren()
+        {
+            EditorSession session = Edit("Mivotor.Calvetix.LC10A");
+            Assert.Equal("Pump", session.System.PumpSubsystem.Pumps.Cast<HostPumpDescription>().Single().DeviceSymbol.Path);
+            // Each device gets its own model and, as the code does, an (empty) LC system model.
+            Assert.Equal(new[] { "Pump", "Sampler", "UV", "ColumnOven", "System" }, session.DeviceModels.Select(m => m.Symbol.Name).Distinct());
+            Assert.Equal(new[] { "Instrument Properties", "Pump", "Selected Solvent", "Autosampler", "Column Oven", "Column Oven Valves [MSV]", "Valve", "Detector", "Detector" },
+                session.WizardPages.Select(p => p.Caption));
+            HostDetector uv = (HostDetector)session.System.DataAcquisition.Detectors.Single();
+            Assert.Equal(new[] { "UV_VIS_1", "UV_VIS_2" }, uv.Channels.Select(c => c.Name));
+            // LC2010A: a SIL30 sampler (AirGapVolume) with its purge page, an RI detector whose channels have a microRIU signal.
+            EditorSession lc2010 = Edit("Mivotor.Calvetix.LC2010A");
+            Assert.Equal(new[] { "Instrument Properties", "Purging" }, lc2010.WizardPages.Where(p => p.DeviceModel.Symbol.Name == "Sampler").Select(p => p.Caption));
+            Assert.Equal(new[] { "RI_1" }, ((HostDetector)lc2010.System.DataAcquisition.Detectors.Single()).Channels.Select(c => c.Name));
+        }
+
+        [Fact]
+        public void SamplerWizardFinishWritesStandardModeAndInject()
+        {
+            EditorSession session = Edit("Mivotor.Calvetix.LC10A", EditMode.Wizard);
+            HostPage page = Show(session, "Sampler", "Autosampler");
+            // Without ExcessVolume the purge time is edited.
+            Assert.False(Find<TextBox>(page, "m_TextBoxExcessVolume").Visible);
+            Assert.True(Find<TextBox>(page, "m_TextBoxPurgeTime").Visible);
+            session.CloseSession();
+            Assert.Equal(new[] { "Sampler.InjectMode = Standard" }, Steps(session, "Protected"));
+            Assert.Equal(new[] { "Sampler.Inject" }, Steps(session, "Run").Select(s => s.Split(' ')[0]));
+        }
+
+        [Fact]
+        public void PumpShowsTheCompressibilityLayoutItsSymbolsAllow()
+        {
+            HostPage perSolvent = Show(Edit("Mivotor.Calvetix.LC10A"), "Pump", "Instrument Properties");
+            Assert.True(Find<CheckBox>(perSolvent, "m_CheckBoxCompB").Visible);
+            Assert.False(Find<ComboBox>(perSolvent, "m_ComboBoxCompressibility").Visible);
+            HostPage common = Show(Edit("Mivotor.Calvetix.LC2010A"), "Pump", "Instrument Properties");
+            Assert.True(Find<CheckBox>(common, "m_CheckBoxCompressibility").Visible);
+            Assert.False(Find<CheckBox>(common, "m_CheckBoxCompB").Visible);
+        }
+
+        [Fact]
+        public void Sil30LoopInjectionEnablesTheFillFactor()
+        {
+            EditorSession session = Edit("Mivotor.Calvetix.LC2010A");
+            HostPage page = Show(session, "Sampler", "Instrument Properties");
+            var type = (PropertyStepController)Find<PropertyStepComboBox>(page, "m_ComboBoxLoopInjectionType").Controller;
+            type.SymbolValue.Value = 0;
+            Assert.False(Find<TextBox>(page, "m_TextBoxLoopFillFactor").Enabled);
+            type.SymbolValue.Value = 1;
+            Assert.True(Find<TextBox>(page, "m_TextBoxLoopFillFactor").Enabled);
+        }
+
+        [Fact]
+        public void RinsingSequenceAfterNoneMustStayNone()
+        {
+            EditorSession session = Edit("Mivotor.Calvetix.LC2010A");
+            HostPage page = Show(session, "Sampler", "Purging");
+            Func<string, PropertyStepController> slot = name => (PropertyStepController)Find<PropertyStepComboBox>(page, name).Controller;
+            slot("m_ComboBoxRinsingSequence1st").SymbolValue.Value = 32;
+            slot("m_ComboBoxRinsingSequence2nd").SymbolValue.Value = 1;
+            var error = ((Mivotor.Torrerix.DDK.V2.Symbols.ISupportConstraintError)slot("m_ComboBoxRinsingSequence2nd").SymbolValue).ConstraintError;
+            Assert.Equal("The rinsing sequence \"none\" needs a solvent parameter", error.ErrorText);
+            slot("m_ComboBoxRinsingSequence2nd").SymbolValue.Value = 32;
+            Assert.False(error.HasError);
+        }
+
+        [Fact]
+        public void UvWavelengthsInDifferentBandsAreMarked()
+        {
+            EditorSession session = Edit("Mivotor.Calvetix.LC10A");
+            HostPage page = Show(session, "UV", "Detector");
+            var grid = Find<ChannelGridControl>(page, "m_ChannelsGrid");
+            grid.Grid.Rows[0].Cells["Wavelength"].Value = "250";
+            grid.Grid.Rows[1].Cells["Wavelength"].Value = "450";
+            Assert.NotEqual(string.Empty, grid.Grid.Rows[0].Cells["Wavelength"].ErrorText);
+            Assert.NotEqual(string.Empty, grid.Grid.Rows[1].Cells["Wavelength"].ErrorText);
+            grid.Grid.Rows[1].Cells["Wavelength"].Value = "300";
+            Assert.Equal(string.Empty, grid.Grid.Rows[0].Cells["Wavelength"].ErrorText);
+        }
+
+        [Fact]
+        public void UvActivationKeepsAutozeroAndTheModeStep()
+        {
+            EditorSession session = Edit("Mivotor.Calvetix.LC10A", EditMode.StandardMode, "DeviceSpecific");
+            HostPage page = Show(session, "UV", "Detector");
+            var grid = Find<ChannelGridControl>(page, "m_ChannelsGrid");
+            grid.Grid.Rows[1].Cells[1].Value = true;
+            Assert.Equal(new[] { "UV.Autozero" }, Steps(session, "Equilibration"));
+            Assert.Equal(new[] { "UV.Mode = Single" }, Steps(session, "DeviceSpecific"));
+            grid.Grid.Rows[0].Cells[1].Value = true;
+            Assert.Equal(new[] { "UV.Mode = Dual" }, Steps(session, "DeviceSpecific"));
+            grid.Grid.Rows[0].Cells[1].Value = false;
+            Assert.Equal(new[] { "UV.Mode = Single" }, Steps(session, "DeviceSpecific"));
+            grid.Grid.Rows[1].Cells[1].Value = false;
+            Assert.Empty(Steps(session, "Equilibration"));
+        }
+
+        [Fact]
+        public void UvTimeTableRowIsCheckedAgainstTheOtherChannelInEffect()
+        {
+            EditorSession session = Edit("Mivotor.Calvetix.LC10A", EditMode.StandardMode, "InstrumentSetupMethod");
+            HostPage page = session.WizardPages.Last(p => p.Caption == "Detector");
+            session.ShowPage(page);
+            var grid = Find<ChannelTimeGridControl>(page, "m_ChannelTimeGrid");
+            grid.SetValue(Mivotor.Torrerix.DDK.V2.Symbols.MethodTime.FromMinutes(1), "UV_VIS_2", "Wavelength", 450);
+            grid.SetValue(Mivotor.Torrerix.DDK.V2.Symbols.MethodTime.FromMinutes(2), "UV_VIS_1", "Wavelength", 300);
+            grid.UpdateGrid();
+            grid.Grid.Rows[1].Cells["Wavelength"].Value = "250";
+            var rows = grid.GetRowValues();
+            Assert.Equal(new[] { "UV_VIS_2 1", "UV_VIS_1 2" }, rows.Select(r => r.Channel.Name + " " + r.Time.Minutes));
+            Assert.All(rows, r => Assert.True(((Mivotor.Torrerix.DDK.V2.Symbols.ISupportConstraintError)r.Values.Single()).ConstraintError.HasError));
+        }
+
+        [Fact]
+        public void ValveProgramsEditTheirValvesOverTime()
+        {
+            EditorSession session = Edit("Mivotor.Calvetix.LC10A");
+            var oven = Find<TimeGridControl>(Show(session, "ColumnOven", "Column Oven Valves [MSV]"), "m_TimeGrid");
+            Assert.Equal(new[] { "Time [min]", "Left Valve", "Right Valve" }, oven.Grid.Columns.Cast<DataGridViewColumn>().Select(c => c.HeaderText));
+            var system = Find<TimeGridControl>(Show(session, "System", "Valve"), "m_TimeGrid");
+            system.AddRow();
+            system.Grid.Rows[0].Cells[2].Value = "3";
+            Assert.Equal(new[] { "System.RotaryValveC = 0", "System.RotaryValveD = 3" }, Steps(session, "Separation"));
+        }
+
+        [Fact]
+        public void OvenNominalMustStayBelowTheUpperLimit()
+        {
+            EditorSession session = Edit("Mivotor.Calvetix.LC10A");
+            HostPage page = Show(session, "ColumnOven", "Column Oven");
+            Find<CheckBox>(page, "m_CheckBoxTempCtrl").Checked = true;
+            Find<TextBox>(page, "m_TextBoxTempNominal").Text = "90";
+            Find<TextBox>(page, "m_TextBoxTempUpperLimit").Text = "80";
+            Assert.Equal("The value {0} is out of range! Data range: 0 - 150 °C.", session.LeavePage(page));
+            Find<TextBox>(page, "m_TextBoxTempUpperLimit").Text = "100";
+            Assert.Null(session.LeavePage(page));
+            Assert.Contains("ColumnOven.Temperature.Nominal = 90.0 °C", Steps(session, "Initial"));
+        }
+    }
+}
