@@ -11,7 +11,6 @@ using Mivotor.Data;
 using Mivotor.DataAccess;
 using Mivotor.PhysicalUnits;
 using Brimerel.DataImport.AtlasImportPlugin.Properties;
-using Brimerel.DataImport.AtlasImportPlugin.Tools.AtlasReportTable;
 using Brimerel.DataImport.Utilities;
 using Brimerel.ImportFramework.BaseImportFramework;
 using Brimerel.ImportFramework.BaseImportFramework.Interfaces;

@@ -1,4 +1,4 @@
-using Mivotor.Common.PhysicalUnits;
+using static Mivotor.Common.PhysicalUnits;
 
 namespace Brimerel.DataImport.AtlasImportPlugin
 {
