@@ -8,6 +8,7 @@ using Mivotor.Torrerix.DDK;
 using Mivotor.Torrerix.DDK.HelpTopics;
 using RS232InputPortConfig;
 using TorrerixHost;
+using Program.Tests.Shared;
 using Xunit;
 
 namespace Program.Tests.F054
@@ -28,29 +29,9 @@ namespace Program.Tests.F054
             protected override string Answer(string request) { return request == "ListComPorts" ? "COM1#COM3#COM4" : base.Answer(request); }
         }
 
-        private static T C<T>(Form dlg, string name) where T : Control
-        {
-            return (T)dlg.Controls.Find(name, true).FirstOrDefault();
-        }
+        private static T C<T>(Form dlg, string name) where T : Control => DialogTestHelper.C<T>(dlg, name);
 
-        // Runs the host's call, which shows the dialog modally; once the dialog is up, act gets it
-        // (and presses OK or Cancel).
-        private static void WhileShown(Action hostCall, Action<Form> act)
-        {
-            Exception failure = null;
-            Timer timer = new Timer { Interval = 50 };
-            timer.Tick += (s, e) =>
-            {
-                Form dlg = Application.OpenForms.OfType<ConfigurationDialog>().FirstOrDefault(f => f.Visible);
-                if (dlg == null) return;
-                timer.Stop();
-                try { act(dlg); }
-                catch (Exception ex) { failure = ex; dlg.DialogResult = DialogResult.Cancel; }
-            };
-            timer.Start();
-            try { hostCall(); } finally { timer.Dispose(); }
-            if (failure != null) throw new Exception("Failed while the dialog was shown", failure);
-        }
+        private static void WhileShown(Action hostCall, Action<Form> act) => DialogTestHelper.WhileShown<ConfigurationDialog>(hostCall, act);
 
         private static IConfigurationPlugin Load(string demo, string port)
         {
