@@ -11,6 +11,7 @@ using Brimerel.DataImport.Utilities;
 using Brimerel.DataImport.Utilities.TypeExtensions;
 using Brimerel.DataImporter;
 using Brimerel.Informatics.CDS.Processing;
+using AtlasDataId = Brimerel.Informatics.CDS.Processing.AtlasDataId;
 using Brimerel.Informatics.CDS.Processing.AtlasWorkbookData;
 using Brimerel.Informatics.CDS.Processing.ReadAtlasWorkbookData;
 using LogonData = Mivotor.Torrerix.Common.UserManagement.Logon.LogonData;
@@ -94,6 +95,7 @@ namespace Brimerel.DataImport.AtlasImportPlugin
                 catch (Exception ex)
                 {
                     // If the file read failed, report the error so that the framework picks it up.
+                    wbData = null;
                     ImportEventArgs args = ImportEventArgs.ErrorOccurred(ex, false);
                     ImportHelper.RaiseImportEvent(this, args);
                 }

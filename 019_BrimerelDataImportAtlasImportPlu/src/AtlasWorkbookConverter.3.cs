@@ -312,7 +312,7 @@ namespace Brimerel.DataImport.AtlasImportPlugin
             cfs_calm_data calmEntry = methodData.CalmEntries;
 
             // Create custom fields that aren't explicitly converted by the converter, so that we can store them raw.
-            CustomFieldGenerator.CreateCustomFields(processingMethod.Components.CustomFieldCollection, m_Workbook,
+            CustomFieldGenerator.CreateCustomFields<cfs_calc_data>(processingMethod.Components.CustomFieldCollection, m_Workbook,
                                                     184614922u, m_VcalCustomFields);
 
             // This counts injections whose type value is 3 and is passed to every calibration

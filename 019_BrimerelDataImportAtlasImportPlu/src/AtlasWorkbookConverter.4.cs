@@ -5,6 +5,7 @@ using Mivotor.Torrerix.Data;
 using Brimerel.DataImport.Utilities;
 using Brimerel.Informatics.CDS;
 using Brimerel.Informatics.CDS.Processing;
+using CDSDataDefinitions = Brimerel.Informatics.CDS.Processing.CDSDataDefinitions;
 using Brimerel.ImportFramework.BaseImportFramework;
 namespace Brimerel.DataImport.AtlasImportPlugin
 {

@@ -16,6 +16,8 @@ namespace Brimerel.DataImport.AtlasImportPlugin
     using Brimerel.Informatics.CDS.Processing.CDSDataDefinitions;
     using Brimerel.Informatics.CDS.Processing.AtlasWorkbookData;
     using Brimerel.Informatics.CDS.Processing.ReadAtlasData;
+    using IComponent = Mivotor.Torrerix.Data.IComponent;
+    using CurveFitType = Brimerel.Informatics.CDS.Processing.CDSCurveFittingUtilities.CurveFitType;
 
     /// <summary>
     /// Converts Atlas workbook data into Torrerix processing method settings

@@ -22,6 +22,7 @@ namespace Brimerel.DataImport.AtlasImportPlugin {
 	using Brimerel.Informatics.CDS.Processing.CDSDataDefinitions;
 	using Brimerel.Informatics.CDS.Processing.CDSSignalAndChannelDataAccess;
 	using Brimerel.ImportFramework;
+	using ImportedResultsFramework = Brimerel.ImportFramework.ImportedResultsFramework;
 
 	/// <summary>
 	/// Class for supporting the conversion of a standard ATLAS Excel Chromatogram Report to a Torrerix 6.8 Data Set containing an Imported Fit Calibration Graph.

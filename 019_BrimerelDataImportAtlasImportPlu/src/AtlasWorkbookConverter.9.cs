@@ -23,6 +23,7 @@ using Brimerel.Informatics.CDS.Processing.CDSDataDefinitions;
 using Brimerel.Informatics.CDS.Processing.CDSDataProcessing;
 using Brimerel.Informatics.CDS.Processing.CDSTypes;
 using Brimerel.Informatics.CDS.Processing.ReadAtlasWorkbookData;
+using CurveFitType = Mivotor.Torrerix.Data.CurveFitType;
 
 namespace Brimerel.DataImport.AtlasImportPlugin
 {

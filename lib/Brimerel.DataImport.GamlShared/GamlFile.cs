@@ -43,7 +43,7 @@ namespace Brimerel.DataImport.GamlShared
                 Injection injection = new Injection((string)experiment.Attribute("name") ?? string.Empty);
                 injection.InjectTime.Value = GamlHelper.ReadCollectDate(experiment);
                 injection.Position.Value = GamlHelper.ReadParameter(experiment, "SamplePosition");
-                injection.Type.Value = ParseType(GamlHelper.ReadParameter(experiment, "SampleType"));
+                injection.Type.Value = (double?)ParseType(GamlHelper.ReadParameter(experiment, "SampleType"));
                 injection.ProcessingMethod = method;
                 foreach (XElement trace in Elements(experiment, "trace"))
                 {

@@ -16,7 +16,7 @@ namespace Brimerel.DataImport.Utilities
 {
     using Brimerel.DataImporter;
 
-    public class ImportEventArgs : EventArgs
+    public partial class ImportEventArgs : EventArgs
     {
         private ImportEventArgs(ImportEventKind kind, string message, Exception exception, bool isFatal)
         {

@@ -117,6 +117,11 @@ namespace Brimerel.DataImport.Utilities
             IDataItem item = Import(sources, parent, out requiresLock);
             if (item is ISequence sequence && sequence.Parent == null)
             {
+                // A sequence the plug-in left unnamed is named after the first file.
+                if (string.IsNullOrEmpty(sequence.Name))
+                {
+                    CheckName(sequence, Path.GetFileNameWithoutExtension(sources.FirstOrDefault() ?? string.Empty), Properties.Resources.ImportPluginBase_DefaultSequenceName, ItemTypeId.Sequence, parent);
+                }
                 sequence.Parent = parent;
             }
             return item;

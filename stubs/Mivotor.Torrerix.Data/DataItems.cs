@@ -36,7 +36,7 @@ namespace Mivotor.Torrerix.Data
     }
 
     /// <summary>A sequence: its injections and its processing methods.</summary>
-    public interface ISequence : IParentItem
+    public partial interface ISequence : IParentItem
     {
         IParentItem Parent { get; set; }
 
@@ -49,7 +49,7 @@ namespace Mivotor.Torrerix.Data
         bool DisplayingImportedResults { get; set; }
     }
 
-    public class Sequence : ISequence
+    public partial class Sequence : ISequence
     {
         private readonly InjectionList m_Injections = new InjectionList();
 
@@ -95,7 +95,7 @@ namespace Mivotor.Torrerix.Data
     }
 
     /// <summary>The injections of a sequence, in order. An injection joins or leaves it through its Parent.</summary>
-    public interface IInjectionList : IEnumerable<IInjection>
+    public partial interface IInjectionList : IEnumerable<IInjection>
     {
         int Count { get; }
 
@@ -104,7 +104,7 @@ namespace Mivotor.Torrerix.Data
         int IndexOf(IInjection injection);
     }
 
-    internal class InjectionList : IInjectionList
+    internal partial class InjectionList : IInjectionList
     {
         private readonly List<IInjection> m_Items = new List<IInjection>();
 
@@ -132,6 +132,9 @@ namespace Mivotor.Torrerix.Data.Common
         Folder,
         Sequence,
         Injection,
-        ProcessingMethod
+        ProcessingMethod,
+        Category,
+        Series,
+        LibrarySpectrum
     }
 }

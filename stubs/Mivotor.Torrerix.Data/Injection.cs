@@ -14,7 +14,7 @@ namespace Mivotor.Torrerix.Data
         Standard
     }
 
-    public interface IInjection : IDataItem
+    public partial interface IInjection : IDataItem
     {
         ISequence Parent { get; set; }
 
@@ -22,7 +22,7 @@ namespace Mivotor.Torrerix.Data
 
         TextProperty Position { get; }
 
-        DataProperty<InjectionType> Type { get; }
+        DataProperty<double> Type { get; }
 
         IList<ISignal> Signals { get; }
 
@@ -31,7 +31,7 @@ namespace Mivotor.Torrerix.Data
         IList<ImportedPeak> Peaks { get; }
     }
 
-    public class Injection : IInjection
+    public partial class Injection : IInjection
     {
         private ISequence m_Parent;
 
@@ -64,7 +64,7 @@ namespace Mivotor.Torrerix.Data
 
         public TextProperty Position { get; } = new TextProperty();
 
-        public DataProperty<InjectionType> Type { get; } = new DataProperty<InjectionType>();
+        public DataProperty<double> Type { get; } = new DataProperty<double>();
 
         public IList<ISignal> Signals { get; } = new List<ISignal>();
 
@@ -74,7 +74,7 @@ namespace Mivotor.Torrerix.Data
     }
 
     /// <summary>A value of an item that may be unset; two are equal when their values are.</summary>
-    public class DataProperty<T> where T : struct
+    public partial class DataProperty<T> where T : struct
     {
         public T? Value { get; set; }
 
@@ -86,7 +86,7 @@ namespace Mivotor.Torrerix.Data
     }
 
     /// <summary>A text value of an item; two are equal when their texts are.</summary>
-    public class TextProperty
+    public partial class TextProperty
     {
         public string Value { get; set; }
 
@@ -98,7 +98,7 @@ namespace Mivotor.Torrerix.Data
     }
 
     /// <summary>A recorded detector signal: its time axis (minutes) and values.</summary>
-    public interface ISignal
+    public partial interface ISignal
     {
         string Name { get; }
 
@@ -109,7 +109,7 @@ namespace Mivotor.Torrerix.Data
         double[] Values { get; }
     }
 
-    public class Signal : ISignal
+    public partial class Signal : ISignal
     {
         public Signal(string name, string unit, double[] times, double[] values)
         {

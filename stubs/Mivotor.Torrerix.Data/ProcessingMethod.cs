@@ -5,17 +5,17 @@ using System.Collections.Generic;
 
 namespace Mivotor.Torrerix.Data
 {
-    public interface IProcessingMethod : IDataItem
+    public partial interface IProcessingMethod : IDataItem
     {
         /// <summary>The sequence holding the method; setting it moves the method there, null detaches it.</summary>
         ISequence Parent { get; set; }
 
         ISequence Sequence { get; }
 
-        IList<IComponent> Components { get; }
+        IComponentCollection Components { get; }
     }
 
-    public class ProcessingMethod : IProcessingMethod
+    public partial class ProcessingMethod : IProcessingMethod
     {
         private ISequence m_Parent;
 
@@ -45,22 +45,22 @@ namespace Mivotor.Torrerix.Data
 
         public ISequence Sequence => m_Parent;
 
-        public IList<IComponent> Components { get; } = new List<IComponent>();
+        public IComponentCollection Components => m_Components ?? (m_Components = new ComponentCollection(this));
     }
 
     /// <summary>A component of a processing method.</summary>
-    public interface IComponent
+    public partial interface IComponent
     {
         DataProperty<double> RetentionTime { get; }
     }
 
     /// <summary>How a peak is identified: by its name.</summary>
-    public interface IPeakIdentification
+    public partial interface IPeakIdentification
     {
         TextProperty Name { get; }
     }
 
-    public class Component : IComponent, IPeakIdentification
+    public partial class Component : IComponent, IPeakIdentification
     {
         public Component(string name)
         {

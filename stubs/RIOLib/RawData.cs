@@ -42,6 +42,8 @@ namespace DS2KRIOLib
         void GetSpectra(string identifier, out IRawDataSpectra spectra);
 
         void Close();
+
+        void Close(string identifier);
     }
 
     internal sealed class RawDataPoints : IRawDataPoints
@@ -151,12 +153,26 @@ namespace DS2KRIOLib
 
         public void GetSpectra(string identifier, out IRawDataSpectra spectra)
         {
-            spectra = new RawDataSpectra(Opened(identifier).Spectra);
+            RawDataFile file = Opened(identifier);
+            if (file.Spectra.Count == 0)
+            {
+                throw new InvalidOperationException("The raw file holds no spectra for '" + identifier + "'.");
+            }
+            spectra = new RawDataSpectra(file.Spectra);
         }
 
         public void Close()
         {
             m_File = null;
+        }
+
+        /// <summary>Closes the file if it is the one the identifier names.</summary>
+        public void Close(string identifier)
+        {
+            if (m_File != null && m_File.Identifier == identifier)
+            {
+                m_File = null;
+            }
         }
 
         private RawDataFile Opened(string identifier)

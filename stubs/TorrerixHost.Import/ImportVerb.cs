@@ -99,7 +99,7 @@ namespace TorrerixHost
             for (int i = 0; i < sequence.Injections.Count; i++)
             {
                 IInjection injection = sequence.Injections[i];
-                Console.WriteLine(string.Format(c, "  {0}. '{1}' position {2}, type {3}, injected {4}", i + 1, injection.Name, injection.Position, injection.Type,
+                Console.WriteLine(string.Format(c, "  {0}. '{1}' position {2}, type {3}, injected {4}", i + 1, injection.Name, injection.Position, injection.Type.Value.HasValue ? ((InjectionType)injection.Type.Value.Value).ToString() : "",
                     injection.InjectTime.Value.HasValue ? injection.InjectTime.Value.Value.ToString("yyyy-MM-dd HH:mm:ss zzz", c) : "(none)"));
                 foreach (ISignal signal in injection.Signals)
                 {
@@ -112,6 +112,15 @@ namespace TorrerixHost
                     Console.WriteLine(string.Format(c, "     peak '{0}' on '{1}' at {2:0.###} min: area {3:0.###}, height {4:0.###}, amount {5:0.###}",
                         peak.Name, peak.Channel, peak.RetentionTime, peak.Area, peak.Height, peak.Amount));
                 }
+                foreach (SpectralField field in (injection as Injection)?.SpectralFields ?? new List<SpectralField>())
+                {
+                    Console.WriteLine(string.Format(c, "     spectral field '{0}': {1} spectra of {2} points", field.Metadata?.Name, field.Spectra.Count, field.Spectra.Sum(sp => sp.Value.Count)));
+                }
+                string values = string.Join(", ", injection.CustomFieldValues.Where(v => !string.IsNullOrEmpty(v.ToString())).Select(v => v.CustomField.ShortName + "=" + v));
+                if (values.Length > 0)
+                {
+                    Console.WriteLine("     custom fields: " + values);
+                }
                 if (injection.ProcessingMethod != null)
                 {
                     Console.WriteLine("     processing method '" + injection.ProcessingMethod.Name + "'");
@@ -121,6 +130,16 @@ namespace TorrerixHost
             {
                 Console.WriteLine("  Processing method '" + method.Name + "' components: " +
                     string.Join(", ", method.Components.Select(co => string.Format(c, "{0} ({1:0.###} min)", ((IPeakIdentification)co).Name.Value, co.RetentionTime.Value))));
+                if (method.PeakGroups.Count > 0 || method.SmartDetection.SmartDetectionSettings.Count > 0 || method.AtlasDetection.AtlasDetectionSettings.Count > 0)
+                {
+                    Console.WriteLine("    peak groups: " + string.Join(", ", method.PeakGroups.Select(g => g.Name.Value)) + "; smart detection: " +
+                        string.Join(", ", method.SmartDetection.SmartDetectionSettings.Select(d => string.Format(c, "{0} {1:0.###} at {2:0.###} min", d.ParameterName, d.ParameterValue.Value, d.RetentionTime.Value))) +
+                        "; detection settings: " + string.Join(", ", method.AtlasDetection.AtlasDetectionSettings.Select(d => string.Format(c, "{0} {1:0.###} at {2:0.###} min", d.ParameterName, d.ParameterValue.Value, d.RetentionTime.Value))));
+                }
+            }
+            foreach (IAssociatedFile file in sequence.AssociatedFiles)
+            {
+                Console.WriteLine(string.Format(c, "  Attached file '{0}' ({1} bytes): {2}", file.Name, file.Content.Length, file.Comment));
             }
         }
     }

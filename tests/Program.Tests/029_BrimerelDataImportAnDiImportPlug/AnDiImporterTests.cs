@@ -87,7 +87,7 @@ namespace Program.Tests.F029
             Assert.True(sequence.Imported);
             Assert.Equal(new[] { "Injection 1", "Standard 1", "Sample 1", "Sample 2" }, sequence.Injections.Select(i => i.Name));
             IInjection standard = sequence.Injections[1];
-            Assert.Equal(InjectionType.Standard, standard.Type.Value);
+            Assert.Equal((double)InjectionType.Standard, standard.Type.Value);
             Assert.Equal(new DateTimeOffset(2024, 3, 5, 10, 0, 0, TimeSpan.FromHours(1)), standard.InjectTime.Value);
             Assert.Equal(new[] { "UV 254 nm", "FLD Ex280 Em310" }, standard.Signals.Select(s => s.Name));
             ISignal uv = standard.Signals[0];

@@ -47,8 +47,9 @@ namespace Program.Tests.F038
             using (Pump4000Server server = Pump4000Server.Hpg("HPG3X00RS_Full.xml"))
             {
                 server.Ok(server.Ddk.RunCommand("Pump_Diagnostics.DegasserVacuum_StartTest", new string[0]));
-                Assert.True(server.WaitUntil(() => server.Int("Pump_Diagnostics.DegasserVacuum_TestResult") == 1), server.Audit);
-                Assert.Equal(1, server.Int("Pump_Diagnostics.DegasserVacuum_TestStage"));
+                // the result turns 1 just before the stage does (the reply sets both, one after the other)
+                Assert.True(server.WaitUntil(() => server.Int("Pump_Diagnostics.DegasserVacuum_TestResult") == 1
+                    && server.Int("Pump_Diagnostics.DegasserVacuum_TestStage") == 1), server.Audit);
                 // a second test cannot start while one runs
                 server.Ok(server.Ddk.RunCommand("Pump_Diagnostics.MixerFrit_StartTest", new[] { "Eluent=1" }));
                 Assert.True(server.Audited("Another test is currently running"), server.Audit);
