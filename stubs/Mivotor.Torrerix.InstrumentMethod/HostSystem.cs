@@ -61,9 +61,12 @@ namespace Mivotor.Torrerix.InstrumentMethod.Host
                 InjectorSelectionChanged?.Invoke(this, EventArgs.Empty);
         }
 
-        /// <summary>Applies the selection again when an injector's page shows (the plug-ins hear PageAppear).</summary>
+        /// <summary>Applies the selection again when an injector's page shows (the plug-ins hear PageAppear);
+        /// with no injector selected there is no selection to apply.</summary>
         public void ApplyOnPageAppear()
         {
+            if (m_SelectedInjectorIndex < 0)
+                return;
             OnApplyInjectorSelection?.Invoke(this, new InjectorSelectionChangeArgs(Ddk.DeviceSelectionChangeContext.PageAppear));
         }
     }

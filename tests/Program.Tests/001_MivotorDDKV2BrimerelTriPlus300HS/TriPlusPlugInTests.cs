@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Text.RegularExpressions;
 using System.Windows.Forms;
 using Mivotor.DDK.V2.Brimerel.TriPlus300HS.Editor;
 using Mivotor.Torrerix.DDK.V2.InstrumentMethodEditor.Components;
@@ -17,18 +18,23 @@ namespace Program.Tests.F001
     /// <summary>The TriPlus 300 headspace plug-in in the method editor (host stand-in and 017) on the host's symbols files.</summary>
     public class TriPlusPlugInTests
     {
-        /// <summary>The editor on the symbols file, the sampler applied as the injector (select) as the user does first.</summary>
-        private static EditorSession Edit(string symbols = "Brimerel.TriPlus300HS.xml", bool select = true)
+        /// <summary>The editor on the symbols file (its text changed by change, if given), the sampler applied as the injector (select) as the user does first.</summary>
+        private static EditorSession Edit(string symbols = "Brimerel.TriPlus300HS.xml", bool select = true, Func<string, string> change = null)
         {
             string file = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Symbols", symbols);
             for (var dir = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory); !File.Exists(file) && dir != null; dir = dir.Parent)
                 file = File.Exists(Path.Combine(dir.FullName, "stubs", "TorrerixHost", "Symbols", symbols)) ? Path.Combine(dir.FullName, "stubs", "TorrerixHost", "Symbols", symbols) : file;
-            var session = new EditorSession(new EditorRuntime(), HostSymbolTable.Load(file), EditMode.Wizard);
+            var session = new EditorSession(new EditorRuntime(), HostSymbolTable.Parse((change ?? (x => x))(File.ReadAllText(file))), EditMode.Wizard);
             session.LoadPlugIn(typeof(PlugIn).FullName + ", " + typeof(PlugIn).Assembly.FullName, "Brimerel.TriPlus300HS");
             session.OpenSession();
             if (select)
                 session.System.Injectors.Injectors.Select(0, Ddk.DeviceSelectionChangeContext.UserSelection);
             return session;
+        }
+
+        private static string Without(string xml, string element, string name)
+        {
+            return Regex.Replace(xml, "<" + element + " Name=\"" + name + "\".*?</" + element + ">", "", RegexOptions.Singleline);
         }
 
         private static HostPage Show(EditorSession session, string caption)
@@ -57,13 +63,22 @@ namespace Program.Tests.F001
             Assert.Equal(new[] { "Temperatures and Pressurization", "Loop and Injection", "Carrier Control", "Pressure/Flow Program", "GC Temperature Program", "Additional Options" },
                 pages.Select(p => p.Caption));
             Assert.IsType<CarrierControlHS>(pages[2].Control);
+            Assert.Equal(pages, ((HostEditorDeviceView)session.DeviceModels.Single().EditorDeviceViews.Single(v => ((HostEditorDeviceView)v).Order == Ddk.EditorViewOrder.Sampler)).Pages.Cast<HostPage>());
             Assert.All(pages, p => Assert.False(p.Enabled));
             Assert.Equal(new[] { "HS" }, session.System.Injectors.Injectors.Select(i => i.Symbol.Name));
+            // A page shown while no injector is selected stays disabled.
+            Show(session, "Loop and Injection");
+            Assert.False(pages[1].Enabled);
             session.System.Injectors.Injectors.Select(0, Ddk.DeviceSelectionChangeContext.UserSelection);
-            Assert.All(pages, p => Assert.True(p.Enabled));
+            Assert.All(pages, p => Assert.True(p.Enabled && p.Component.Enabled.Value));
             // GC and headspace control the carrier: the GC+HS page, no pressure/flow program.
             Assert.Equal(new[] { "Temperatures and Pressurization", "Loop and Injection", "Carrier Control", "GC Temperature Program", "Additional Options" },
                 Edit("Brimerel.TriPlus300HS-GCHS.xml", false).DeviceModels.Single().WizardPages.Cast<HostPage>().Select(p => p.Caption));
+            // No carrier control (NO or missing): neither carrier page nor program; HS without FlowMode: no pressure/flow program; no Temperature: no temperature program.
+            Func<string, string>[] changes = { x => x.Replace("Max=\"2\" Digits=\"0\" Value=\"1\"", "Max=\"2\" Digits=\"0\" Value=\"0\""),
+                x => Without(x, "NumericProperty", "CarrierGasControl"), x => Without(x, "NumericProperty", "FlowMode"), x => Without(x, "Struct", "Temperature") };
+            Assert.Equal(new[] { "Carrier Control, Pressure/Flow Program, GC Temperature Program", "Carrier Control, Pressure/Flow Program, GC Temperature Program", "Pressure/Flow Program", "GC Temperature Program" },
+                changes.Select(c => string.Join(", ", pages.Select(p => p.Caption).Except(Edit(select: false, change: c).DeviceModels.Single().WizardPages.Cast<HostPage>().Select(p => p.Caption)))));
         }
 
         [Fact]
@@ -101,6 +116,15 @@ namespace Program.Tests.F001
             Assert.Equal(new[] { "HS.Flow.Nominal = 4.0 ml/min" }, Steps(session, "Separation"));
             flow.ModeBox.SelectedItem = flow.Description.FindMode(RampTypes.R12_Nominal);
             Assert.Empty(Steps(session, "Initial"));
+            var pressure = page.Control.Controls.OfType<GcRampComponent>().Single().Editors.First(e => e.Description.Name == "Pressure");
+            pressure.ModeBox.SelectedItem = pressure.Description.FindMode(RampTypes.R13_ConstantValue);
+            pressure.StartBox.Text = "150";
+            // The temperature program has no mode property: its constant is one step.
+            var temperature = Show(session, "GC Temperature Program").Control.Controls.OfType<GcRampComponent>().Single().Editors.Single();
+            temperature.ModeBox.SelectedItem = temperature.Description.FindMode(RampTypes.R13_ConstantValue);
+            temperature.StartBox.Text = "60";
+            Assert.Equal(new[] { "HS.FlowMode = Constant pressure", "HS.CarrierCtrl = 1", "HS.Pressure.Nominal = 150 kPa", "HS.Temperature.Nominal = 60 °C" }, Steps(session, "Initial"));
+            Assert.Empty(Steps(session, "Separation"));
         }
 
         [Fact]
@@ -118,8 +142,13 @@ namespace Program.Tests.F001
             Assert.False(Find<PropertyStepCheckBox>(page, "mWaitForManifoldTemperatureReady").Enabled);
             Find<PropertyStepCheckBox>(temperatures, "m_ManifoldControlCheckbox").Checked = true;
             Assert.True(Find<PropertyStepCheckBox>(page, "mWaitForManifoldTemperatureReady").Enabled);
-            // Without a bar-code reader the box is hidden.
-            Assert.False(Find<PropertyStepCheckBox>(Show(Edit("Brimerel.TriPlus300HS-GCHS.xml"), "Additional Options"), "mBarcodeReadingCheckbox").Visible);
+            // Without a bar-code reader the box is hidden, and ticked it adds no step.
+            session = Edit(change: x => Without(x, "NumericProperty", "BarcodeReading"));
+            barcode = Find<PropertyStepCheckBox>(Show(session, "Additional Options"), "mBarcodeReadingCheckbox");
+            Assert.False(barcode.Visible);
+            click.Invoke(barcode, new object[] { EventArgs.Empty });
+            Assert.True(barcode.Checked);
+            Assert.DoesNotContain("HS.BarcodeReadErrorAction = Continue", Steps(session, "Initial"));
         }
     
         [Fact]
@@ -127,10 +156,19 @@ namespace Program.Tests.F001
         {
             var session = Edit();
             var page = Show(session, "Loop and Injection");
-            Find<PropertyStepComboBox>(page, "m_LoopFillModeCombobox").SelectedIndex = 2;
-            Assert.Equal(new[] { true, true, false }, new[] { "m_LoopPressureTextbox", "m_LoopRateTextbox", "m_LoopFillTimeTextbox" }.Select(n => Find<Control>(page, n).Enabled));
-            Find<PropertyStepComboBox>(page, "m_InjectionModeCombobox").SelectedIndex = 1;
-            Assert.Equal(new[] { true, true, false }, new[] { "m_VialVentingCheckbox", "m_PunctureCombobox", "m_InjectionNumberTextbox" }.Select(n => Find<Control>(page, n).Enabled));
+            // Fill mode 0: time, 1: pressure, 2: pressure and rate; injection mode 0: venting, 1: venting and puncture, 2: number of injections.
+            string[] fill = { "m_LoopPressureTextbox", "m_LoopRateTextbox", "m_LoopFillTimeTextbox" }, inject = { "m_VialVentingCheckbox", "m_PunctureCombobox", "m_InjectionNumberTextbox" };
+            bool[][] expectedFill = { new[] { false, false, true }, new[] { true, false, false }, new[] { true, true, false } };
+            bool[][] expectedInject = { new[] { true, false, false }, new[] { true, true, false }, new[] { false, false, true } };
+            for (int i = 0; i < 3; i++)
+            {
+                Find<PropertyStepComboBox>(page, "m_LoopFillModeCombobox").SelectedIndex = i;
+                Find<PropertyStepComboBox>(page, "m_InjectionModeCombobox").SelectedIndex = i;
+                Assert.Equal(expectedFill[i], fill.Select(n => Find<Control>(page, n).Enabled));
+                Assert.Equal(expectedInject[i], inject.Select(n => Find<Control>(page, n).Enabled));
+            }
+            Assert.Null(session.LeavePage(page));
+            Assert.Contains("HS.InjectionMode = Multiple headspace extraction", Steps(session, "Initial"));
         }
 
         [Fact]
@@ -138,9 +176,10 @@ namespace Program.Tests.F001
         {
             var session = Edit("Brimerel.TriPlus300HS-GCHS.xml");
             var page = Show(session, "Carrier Control");
-            Assert.False(Find<Control>(page, "m_txtInjectionFlow").Enabled);
+            string[] inputs = { "m_txtInjectionFlow", "m_txtInjectionTime", "m_txtShsFlow", "m_txtGcFlow", "m_txtGcPressure", "m_cboControlMode" };
+            Assert.All(inputs, n => Assert.False(Find<Control>(page, n).Enabled));
             Find<PropertyStepCheckBox>(page, "m_chkEnablePressureFlow").Checked = true;
-            Assert.True(Find<Control>(page, "m_txtInjectionFlow").Enabled);
+            Assert.All(inputs, n => Assert.True(Find<Control>(page, n).Enabled));
             Find<PropertyStepComboBox>(page, "m_cboControlMode").SelectedIndex = 1;
             Find<PropertyStepTextBox>(page, "m_txtGcFlow").Text = "1.5";
             Assert.Null(session.LeavePage(page));
@@ -150,9 +189,30 @@ namespace Program.Tests.F001
             Assert.False(Find<Control>(page, "m_txtGcFlow").Enabled);
             Assert.True(Find<Control>(page, "m_txtGcPressure").Enabled);
             Assert.DoesNotContain("HS.GCFlow = 1.5 ml/min", Steps(session, "Initial"));
-            // Column type 0: the column's dimensions, other types the maximum pressure.
+            // Column type 0: the column's dimensions, output and film, other types the maximum pressure.
+            string[] column = { "m_txtColumnDiameter", "m_txtColumnLength", "m_cboColumnOutput", "m_txtFilmThickness", "m_txtMaximumPressure" };
+            Find<PropertyStepComboBox>(page, "m_cboColumnType").SelectedIndex = 0;
+            Assert.Equal(new[] { true, true, true, true, false }, column.Select(n => Find<Control>(page, n).Enabled));
             Find<PropertyStepComboBox>(page, "m_cboColumnType").SelectedIndex = 1;
-            Assert.Equal(new[] { false, true }, new[] { "m_txtColumnDiameter", "m_txtMaximumPressure" }.Select(n => Find<Control>(page, n).Enabled));
+            Assert.Equal(new[] { false, false, false, false, true }, column.Select(n => Find<Control>(page, n).Enabled));
+        }
+
+        [Fact]
+        public void HeadspaceCarrierControlSwitchesThePressureFlowProgram()
+        {
+            var session = Edit();
+            var carrier = Show(session, "Carrier Control");
+            var program = Show(session, "Pressure/Flow Program");
+            var flow = program.Control.Controls.OfType<GcRampComponent>().Single().Editors.First(e => e.Description.Name == "Flow");
+            flow.ModeBox.SelectedItem = flow.Description.FindMode(RampTypes.R13_ConstantValue);
+            flow.StartBox.Text = "2";
+            Find<PropertyStepCheckBox>(carrier, "m_chkEnablePressureFlow").Checked = true;
+            Find<PropertyStepCheckBox>(carrier, "m_chkEnablePressureFlow").Checked = false;
+            Assert.False(program.Enabled);
+            Assert.DoesNotContain("HS.Flow.Nominal = 2.0 ml/min", Steps(session, "Initial"));
+            Find<PropertyStepCheckBox>(carrier, "m_chkEnablePressureFlow").Checked = true;
+            Assert.True(program.Enabled);
+            Assert.Contains("HS.Flow.Nominal = 2.0 ml/min", Steps(session, "Initial"));
         }
     }
 }

@@ -81,20 +81,19 @@ namespace Program.Tests.F031
             Lc200Editor.Find<CheckBox>(page, "checkBoVialVenting").Checked = true;
             Assert.Null(editor.Session.LeavePage(page));
             Assert.Equal(new[] { "Sampler.InjectMode = Partial loop", "Sampler.SampleHeight = 2.5 mm", "Sampler.VialVenting = On", "Sampler.WashCycles = 3" }, editor.Steps().OrderBy(s => s));
-            // The page follows every selection change; the component only a user's choice or the page appearing
-            // (showing it above, with no injector selected, took the sampler out of the method).
+            // The page follows every selection change; the component only a user's choice or the page appearing.
             var injectors = editor.Session.System.Injectors.Injectors;
+            injectors.Select(-1, DeviceSelectionChangeContext.UserSelection);
+            Assert.False(page.Enabled);
             Assert.False(page.Component.Enabled);
             injectors.Select(0, DeviceSelectionChangeContext.FromPageController);
             Assert.True(page.Enabled);
             Assert.False(page.Component.Enabled);
-            injectors.Select(0, DeviceSelectionChangeContext.UserSelection);
+            editor.Session.ShowPage(page);
             Assert.True(page.Component.Enabled);
             injectors.Select(-1, DeviceSelectionChangeContext.FromPageController);
             Assert.False(page.Enabled);
             Assert.True(page.Component.Enabled);
-            editor.Session.ShowPage(page);
-            Assert.False(page.Component.Enabled);
         }
 
         [Fact]
