@@ -99,8 +99,11 @@ namespace Mivotor.Torrerix.InstrumentMethod.Host
                 page.Initialize();
         }
 
+        /// <summary>Opens the device view session (once: the wizard opens it before it initialises its pages).</summary>
         public void OpenSession()
         {
+            if (EditMethod.IsDeviceViewSessionOpen)
+                return;
             EditMethod.SessionEnter();
             foreach (var component in EditMethod.Root.DepthFirst())
                 component.RaiseSessionEnter();

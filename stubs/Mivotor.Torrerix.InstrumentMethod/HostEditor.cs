@@ -100,8 +100,9 @@ namespace Mivotor.Torrerix.InstrumentMethod.Host
             yield return this;
         }
 
-        public void RaisePageEnter(Ddk.PageEventContext context) { PageEnterEvent?.Invoke(this, new PageEnterArgs(context, false)); }
-        public void RaisePageLeave(Ddk.PageEventContext context) { PageLeaveEvent?.Invoke(this, new PageLeaveArgs(context)); }
+        // A page's events reach the components below its component too (after the page's own handlers).
+        public void RaisePageEnter(Ddk.PageEventContext context) { PageEnterEvent?.Invoke(this, new PageEnterArgs(context, false)); foreach (HostComponent child in Children.OfType<HostComponent>().ToList()) child.RaisePageEnter(context); }
+        public void RaisePageLeave(Ddk.PageEventContext context) { PageLeaveEvent?.Invoke(this, new PageLeaveArgs(context)); foreach (HostComponent child in Children.OfType<HostComponent>().ToList()) child.RaisePageLeave(context); }
         public void RaisePageValidation(PageValidationArgs args) { PageValidationEvent?.Invoke(this, args); }
         public void RaiseSessionEnter() { DeviceViewSessionEnterEvent?.Invoke(this, EventArgs.Empty); }
         public void RaiseSessionLeave() { DeviceViewSessionLeaveEvent?.Invoke(this, EventArgs.Empty); }

@@ -4,7 +4,7 @@
 // when it is saved.
 //
 //   edit <plug-in assembly> <symbols.xml> [<plug-in assembly> <symbols.xml>]... [--driver ID] [--wizard] [--create|--experiment|--mode M] [--batch]
-//        [--set Path=Value]... [--select-injector N|none] [--inactive] [--screenshot file.png]
+//        [--set Path=Value]... [--select-injector N|none] [--inactive] [--start-run] [--screenshot file.png]
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -19,7 +19,7 @@ namespace TorrerixHost
 {
     public static class EditVerb
     {
-        private const string Usage = "usage: TorrerixHost edit <plug-in assembly> <symbols.xml> [<plug-in assembly> <symbols.xml>]... [--driver ID] [--wizard] [--create|--experiment|--mode M] [--batch] [--set Path=Value]... [--select-injector N|none] [--inactive] [--screenshot file.png] [--peak-width minutes]";
+        private const string Usage = "usage: TorrerixHost edit <plug-in assembly> <symbols.xml> [<plug-in assembly> <symbols.xml>]... [--driver ID] [--wizard] [--create|--experiment|--mode M] [--batch] [--set Path=Value]... [--select-injector N|none] [--inactive] [--start-run] [--screenshot file.png] [--peak-width minutes]";
 
         public static int Run(string[] args)
         {
@@ -55,14 +55,21 @@ namespace TorrerixHost
                     Console.WriteLine("Loaded {0} for driver {1} ({2} device model(s), {3} page(s), {4} wizard page(s)).",
                         plugInType.FullName, driverId, session.DeviceModels.Count(), session.EditorPages.Count(), session.WizardPages.Count());
                 }
-                // The wizard initialises every page before it starts (pages register injectors and steer later pages).
+                // The wizard initialises every page before it starts (pages register injectors and steer later pages),
+                // inside the open session (a page may write its defaults into the method).
                 if (options.Wizard)
+                {
+                    session.OpenSession();
                     session.InitializeWizardPages();
+                }
                 if (options.InjectorIndex.HasValue)
                     session.System.Injectors.Injectors.Select(options.InjectorIndex.Value, Mivotor.Torrerix.DDK.V2.InstrumentMethodEditor.DeviceSelectionChangeContext.UserSelection);
                 if (options.Inactive)
                     foreach (var model in session.DeviceModels)
                         ((HostComponent)model.Component).SetActive(false, true);
+                // As when a run starts: the pages registered in the mode the method was opened in, the method is now AcquisitionActive.
+                if (options.StartRun)
+                    session.EditMethod.Mode = EditMode.AcquisitionActive;
                 if (options.Batch)
                     return RunBatch(session, options);
                 Application.EnableVisualStyles();
@@ -120,6 +127,7 @@ namespace TorrerixHost
         private static int RunBatch(EditorSession session, Options options)
         {
             bool wizard = options.Wizard;
+            BatchMessageBoxes.Answer();
             session.OpenSession();
             var pending = options.Values.ToDictionary(v => v.Key, v => v.Value);
             // The next page is looked up after each page: a page may show or hide the pages after it (hidden ones are skipped).
@@ -229,6 +237,7 @@ namespace TorrerixHost
                         case "--batch": Batch = true; break;
                         case "--peak-width": PeakWidth = double.Parse(next ?? string.Empty, System.Globalization.CultureInfo.InvariantCulture); i++; break;
                         case "--inactive": Inactive = true; break;
+                        case "--start-run": StartRun = true; break;
                         case "--driver": DriverId = next; i++; break;
                         case "--screenshot": Screenshot = next; i++; break;
                         case "--select-injector":
@@ -253,6 +262,7 @@ namespace TorrerixHost
             public bool Batch { get; private set; }
             public double? PeakWidth { get; private set; }
             public bool Inactive { get; private set; }
+            public bool StartRun { get; private set; }
             public string DriverId { get; private set; }
             public string Screenshot { get; private set; }
             public int? InjectorIndex { get; private set; }

@@ -185,6 +185,9 @@ namespace Mivotor.Torrerix.DDK.V2.InstrumentMethodEditor.InternalComponents.Pump
                 ITandemContext tandem = support.TandemContext;
                 if (tandem == null || e.Failed)
                     return;
+                // The names typed on this page count (the controllers write them on the same event).
+                foreach (EluentNameController typed in eluentNameControllers())
+                    typed.Value = typed.TextBox.Text.Trim();
                 SolventNameConsistencyError error = tandem.CheckSolventNameConsistency().FirstOrDefault();
                 if (error != null)
                 {

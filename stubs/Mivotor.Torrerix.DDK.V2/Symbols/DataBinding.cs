@@ -1,5 +1,5 @@
 // Stand-in for the DDK V2 symbol data binding (namespace Mivotor.Torrerix.DDK.V2.Symbols.DataBinding):
-// binds a control's Text to a symbol value (its value as text, or the text of its constraint error) and
+// binds a control's Text to a symbol value (its value as text) and
 // shows a symbol value's constraint error beside a control.
 using System;
 using System.Windows.Forms;
@@ -11,11 +11,11 @@ namespace Mivotor.Torrerix.DDK.V2.Symbols.DataBinding
     {
         /// <summary>The value as text (BindingValue).</summary>
         Name = 0,
-        /// <summary>The text of the value's constraint error, empty without one.</summary>
+        /// <summary>The value as text too; its constraint error is shown as an error (by a SymbolValueErrorProvider beside the control).</summary>
         Error = 1,
     }
 
-    /// <summary>Binds the Text of a control to a symbol value; a typed text is written back (Name only).</summary>
+    /// <summary>Binds the Text of a control to a symbol value; a typed text is written back.</summary>
     public class SymbolValueTextBinding : Binding
     {
         public SymbolValueTextBinding(ISymbolValue symbolValue)
@@ -24,7 +24,7 @@ namespace Mivotor.Torrerix.DDK.V2.Symbols.DataBinding
         }
 
         public SymbolValueTextBinding(ISymbolValue symbolValue, UserInformationType type)
-            : base("Text", new Source(symbolValue, type), "Text", false, DataSourceUpdateMode.OnValidation)
+            : base("Text", new Source(symbolValue), "Text", false, DataSourceUpdateMode.OnValidation)
         {
             SymbolValue = symbolValue;
         }
@@ -35,12 +35,10 @@ namespace Mivotor.Torrerix.DDK.V2.Symbols.DataBinding
         private class Source
         {
             private readonly ISymbolValue m_Value;
-            private readonly UserInformationType m_Type;
 
-            public Source(ISymbolValue value, UserInformationType type)
+            public Source(ISymbolValue value)
             {
                 m_Value = value;
-                m_Type = type;
                 m_Value.ValueChanged += (s, e) => TextChanged?.Invoke(this, EventArgs.Empty);
                 m_Value.OnValidation += (s, e) => TextChanged?.Invoke(this, EventArgs.Empty);
             }
@@ -51,13 +49,11 @@ namespace Mivotor.Torrerix.DDK.V2.Symbols.DataBinding
             {
                 get
                 {
-                    if (m_Type == UserInformationType.Error)
-                        return m_Value.ConstraintError != null && m_Value.ConstraintError.HasError ? m_Value.ConstraintError.ErrorText : string.Empty;
                     return m_Value.BindingValue ?? string.Empty;
                 }
                 set
                 {
-                    if (m_Type == UserInformationType.Name && value != m_Value.BindingValue)
+                    if (value != m_Value.BindingValue)
                         m_Value.BindingValue = value;
                 }
             }

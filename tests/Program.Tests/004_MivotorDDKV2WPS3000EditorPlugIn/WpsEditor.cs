@@ -1,6 +1,8 @@
 using System;
 using System.IO;
+using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using System.Windows.Forms;
 using Mivotor.Torrerix.Common.DataTypes;
 using Mivotor.Torrerix.DDK.V2.Driver;
@@ -26,7 +28,7 @@ namespace Program.Tests.F004
     internal sealed class WpsEditor : IDisposable
     {
         private bool m_Open;
-        private const string Pump = "<Device Name='Pump' Type='pump' DriverID='Test.Pump'><NumericProperty Name='Flow' Min='0' Max='10' Digits='3' Unit='ml/min'/></Device></SymbolTable>";
+        private const string Pump = "<Device Name='Pump' Type='pump' DriverID='Test.Pump'><NumericProperty Name='Flow' Min='0' Max='10' Digits='3' Unit='ml/min'/><Struct Name='%B'><NumericProperty Name='Value' Min='0' Max='100' Digits='1'/></Struct></Device></SymbolTable>";
 
         public static string SymbolsFile(string name)
         {
@@ -48,13 +50,13 @@ namespace Program.Tests.F004
         public EditorSession Session { get; private set; }
         public HostPage[] Pages { get { return Session.EditorPages.ToArray(); } }
 
-        /// <summary>Adds a step for the property at the initial time of the stage, as if another page had set it.</summary>
-        public void Set(string path, string value, string stage = "Initial")
+        /// <summary>Adds a step for the property at the initial time of the stage (or at a time of the run), as if another page had set it.</summary>
+        public void Set(string path, string value, string stage = "Initial", double? minutes = null)
         {
             var symbol = (Mivotor.Torrerix.Common.Symbols.Interfaces.IProperty)Session.SymbolTable.ResolvePath(path, Mivotor.Torrerix.Common.Symbols.Xml.ResolvePathOptions.None).ResolvedSymbol;
             var step = (PropertyStepNode)Session.Method.CreateSymbolStep(symbol);
             step.ValueExpression.ValueAsConstantString = value;
-            ((StageNode)Session.Method.GetStage(stage, true, SyntaxNodeEditContext.None)).GetOrCreateTimeStepNode(MethodTime.Initial, false, SyntaxNodeEditContext.None).Children.Add(step);
+            ((StageNode)Session.Method.GetStage(stage, true, SyntaxNodeEditContext.None)).GetOrCreateTimeStepNode(minutes.HasValue ? MethodTime.FromMinutes(minutes.Value) : MethodTime.Initial, false, SyntaxNodeEditContext.None).Children.Add(step);
         }
 
         /// <summary>Opens the session and shows the page with this caption.</summary>
@@ -64,6 +66,8 @@ namespace Program.Tests.F004
             if (!m_Open)
                 Session.OpenSession();
             m_Open = true;
+            // As in the editor's window: the page's bindings write typed texts back.
+            page.Control.CreateControl();
             Session.ShowPage(page);
             return page;
         }
@@ -85,6 +89,32 @@ namespace Program.Tests.F004
         {
             foreach (var page in Pages)
                 page.Control.Dispose();
+        }
+    }
+
+    /// <summary>Answers each message box shown while it lives (Mono's message box form) and keeps its text.</summary>
+    internal sealed class MessageBoxes : IDisposable
+    {
+        private readonly Timer m_Timer = new Timer { Interval = 30 };
+
+        public MessageBoxes(DialogResult answer)
+        {
+            m_Timer.Tick += (s, e) =>
+            {
+                foreach (Form box in Application.OpenForms.Cast<Form>().Where(f => f.GetType().Name == "MessageBoxForm" && f.Visible).ToList())
+                {
+                    Texts.Add((string)box.GetType().GetField("msgbox_text", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(box));
+                    box.DialogResult = answer;
+                }
+            };
+            m_Timer.Start();
+        }
+
+        public List<string> Texts { get; } = new List<string>();
+
+        public void Dispose()
+        {
+            m_Timer.Dispose();
         }
     }
 }

@@ -1,3 +1,4 @@
+using System;
 using System.Linq;
 using System.Windows.Forms;
 using Mivotor.Torrerix.Common.DataTypes;
@@ -46,23 +47,89 @@ namespace Program.Tests.F004
             }
         }
 
+        /// <summary>The split-loop sampler with 20 µl, factor 2 and a pump at 1 ml/min; then its inject page with Bypass ticked.</summary>
+        private static HostPage Bypass(WpsEditor editor, double runTime = 10, Action<WpsEditor> method = null)
+        {
+            editor.Set("Pump.Flow", "1");
+            editor.Set("Sampler.MaxInjectVolume", "20");
+            editor.Set("Sampler.FlushOutFactor", "2");
+            editor.Set("Sampler.DispSpeed", "20");
+            editor.Set("Sampler.DispenseDelay", "0");
+            method?.Invoke(editor);
+            editor.Session.EditMethod.RuntimeEditor.CurrentRunTime = MethodTime.FromMinutes(runTime);
+            editor.Show("Sampler Settings");
+            var page = editor.Show("Inject Mode");
+            WpsEditor.Control<ComboBox>(page, "m_ComboBoxPumpDevice").SelectedItem = "Pump";
+            WpsEditor.Control<CheckBox>(page, "m_CheckBoxBypass").Checked = true;
+            return page;
+        }
+
         [Fact]
-        public void BypassProposesTheFlushTimeFromTheFlow()
+        public void BypassProposesTheFlushTimeFromTheFlowOfTheChosenPump()
         {
             using (var editor = new WpsEditor(Split))
             {
-                editor.Set("Pump.Flow", "1");
-                editor.Set("Sampler.PumpDevice", "Pump");
-                editor.Set("Sampler.MaxInjectVolume", "20");
-                editor.Set("Sampler.FlushOutFactor", "2");
-                editor.Set("Sampler.DispSpeed", "20");
-                editor.Set("Sampler.DispenseDelay", "0");
-                editor.Session.EditMethod.RuntimeEditor.CurrentRunTime = MethodTime.FromMinutes(10);
-                editor.Show("Sampler Settings");
-                var page = editor.Show("Inject Mode");
-                WpsEditor.Control<CheckBox>(page, "m_CheckBoxBypass").Checked = true;
+                var page = Bypass(editor);
                 Assert.Equal(string.Empty, WpsEditor.Control<Label>(page, "m_LabelBypassMessage").Text);
                 Assert.Equal("0.066", WpsEditor.Control<TextBox>(page, "m_TextBoxProposedTime").Text);
+                WpsEditor.Control<CheckBox>(page, "m_CheckBoxSyncWithPump").Checked = true;
+                Assert.Null(editor.Session.LeavePage(page));
+                Assert.Contains("Sampler.PumpDevice = Pump", editor.Steps("Initial"));
+                Assert.Contains("Sampler.SyncWithPump = On", editor.Steps("Initial"));
+            }
+        }
+
+        [Theory]
+        [InlineData(10, "Pump.Flow", "The flow of pump Pump is not constant")]
+        [InlineData(10, "Pump.%B.Value", "The solvent composition of pump Pump is not isocratic")]
+        [InlineData(0.05, null, "The time must lie between 0 and 0.05 min.")]
+        public void BypassWarnsOfAChangingFlowOrCompositionAndOfATimePastTheRun(double runTime, string changed, string warning)
+        {
+            using (var editor = new WpsEditor(Split))
+            {
+                var page = Bypass(editor, runTime, e => { if (changed != null) e.Set(changed, "2", "Separation", 0.05); });
+                Assert.Contains(warning, WpsEditor.Control<Label>(page, "m_LabelBypassMessage").Text);
+            }
+        }
+
+        [Fact]
+        public void SimulationRunLeavesTheValveToLoadAtTheProposalAndTheLoopWashFactor()
+        {
+            using (var editor = new WpsEditor(Split, EditMode.SimulationRun))
+            {
+                var page = Bypass(editor);
+                using (var boxes = new MessageBoxes(DialogResult.Cancel))
+                    Assert.NotNull(editor.Session.LeavePage(page));
+                using (var boxes = new MessageBoxes(DialogResult.OK))
+                {
+                    Assert.Null(editor.Session.LeavePage(page));
+                    Assert.Contains("loop wash factor becomes 1", boxes.Texts.First());
+                }
+                Assert.Contains("0.066: Sampler.InjectValveToLoad", editor.Steps("Separation"));
+                Assert.Equal(new[] { "Sampler.LoopWashFactor = 1.0" }, editor.Steps("FlowPath"));
+                editor.Show("Inject Mode");
+                WpsEditor.Control<CheckBox>(page, "m_CheckBoxBypass").Checked = false;
+                Assert.Null(editor.Session.LeavePage(page));
+                Assert.Equal(new[] { "Sampler.LoopWashFactor = 2.0" }, editor.Steps("FlowPath"));
+            }
+        }
+
+        [Fact]
+        public void RealTimeRefusesABypassTimeBelowTheMinimum()
+        {
+            using (var editor = new WpsEditor(Split, EditMode.RealTime))
+            {
+                var page = Bypass(editor);
+                Assert.Equal("minimum bypass time", WpsEditor.Control<Label>(page, "m_LabelProposedTime").Text);
+                var time = WpsEditor.Control<TextBox>(page, "m_TextBoxBypassTime");
+                time.Text = "0.05";
+                time.DataBindings[0].WriteValue();
+                Assert.Equal("The bypass time is shorter than the proposed time.", editor.Session.LeavePage(page));
+                WpsEditor.Control<Button>(page, "m_ButtonApplyBypassTime").PerformClick();
+                using (var boxes = new MessageBoxes(DialogResult.Yes))
+                    Assert.Null(editor.Session.LeavePage(page));
+                Assert.Contains("0.066: Sampler.InjectValveToLoad", editor.Steps("Separation"));
+                Assert.Equal(new[] { "Sampler.LoopWashFactor = 1.0" }, editor.Steps("FlowPath"));
             }
         }
     
@@ -93,11 +160,17 @@ namespace Program.Tests.F004
         }
     
         [Fact]
-        public void PulledLoopInjectModeEnablesItsFieldsAndLeavingSetsLoopWashFactor()
+        public void PulledLoopLowDispersionAndInjectModeEnableTheirFieldsAndLeavingSetsLoopWashFactor()
         {
             using (var editor = new WpsEditor(Pulled))
             {
+                var settings = editor.Show("Sampler Settings");
+                WpsEditor.Control<PropertyStepCheckBox>(settings, "m_PropertyStepCheckBoxLowDispersionMode").Checked = true;
+                Assert.True(WpsEditor.Control<PropertyStepTextBox>(settings, "m_PropertyStepTextBoxLdFlow").Enabled);
+                WpsEditor.Control<PropertyStepCheckBox>(settings, "m_PropertyStepCheckBoxLowDispersionMode").Checked = false;
+                Assert.False(WpsEditor.Control<PropertyStepTextBox>(settings, "m_PropertyStepTextBoxLdFactor").Enabled);
                 var page = editor.Show("Inject Mode");
+                WpsEditor.Control<ComboBox>(page, "m_ComboBoxPumpDevice").SelectedItem = "Pump";
                 var mode = WpsEditor.Control<ComboBox>(page, "comboBoxPropertyValue");
                 mode.SelectedIndex = 2;
                 Assert.True(WpsEditor.Control<PropertyStepTextBox>(page, "m_PropertyStepTextBoxLoopOverfill").Enabled);
@@ -108,6 +181,7 @@ namespace Program.Tests.F004
                 Assert.Null(editor.Session.LeavePage(page));
                 Assert.Equal(new[] { "Sampler.LoopWashFactor = 2.0" }, editor.Steps("EaInject"));
                 Assert.Contains("Sampler.InjectMode = µlPickup", editor.Steps("OnCommitOrIdle"));
+                Assert.Contains("Sampler.PumpDevice = Pump", editor.Steps("Initial"));
             }
         }
     
@@ -140,6 +214,35 @@ namespace Program.Tests.F004
             }
         }
     
+        [Fact]
+        public void NoInjectMarkerAndLeavingTheUserProgramWithUdpStepsAsk()
+        {
+            using (var editor = new WpsEditor(Split))
+            {
+                var mode = WpsEditor.Control<ComboBox>(editor.Show("Inject Mode"), "comboBoxPropertyValue");
+                mode.SelectedIndex = 0;
+                var program = editor.Show("User-Defined Program");
+                using (new MessageBoxes(DialogResult.No))
+                    Assert.NotNull(editor.Session.LeavePage(program));
+                using (var boxes = new MessageBoxes(DialogResult.Yes))
+                {
+                    Assert.Null(editor.Session.LeavePage(program));
+                    Assert.Contains("no UdpInject or UdpInjectMarker", boxes.Texts.First());
+                }
+                WpsEditor.Control<CommandListControl>(program, "m_CommandControl").AddStep("UdpInject");
+                editor.Show("Inject Mode");
+                using (var boxes = new MessageBoxes(DialogResult.No))
+                {
+                    mode.SelectedIndex = 1;
+                    Assert.Contains("Leaving the user program deletes them", boxes.Texts.First());
+                }
+                Assert.Equal(0, mode.SelectedIndex);
+                using (new MessageBoxes(DialogResult.Yes))
+                    mode.SelectedIndex = 1;
+                Assert.Equal(1, mode.SelectedIndex);
+            }
+        }
+
         [Fact]
         public void PagesFollowTheInjectorSelectionAndTheUserProgram()
         {

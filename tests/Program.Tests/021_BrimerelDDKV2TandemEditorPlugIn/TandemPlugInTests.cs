@@ -45,6 +45,9 @@ namespace Program.Tests.F021
             session.LoadPlugIn(typeof(PlugIn).FullName + ", " + typeof(PlugIn).Assembly.FullName, "Brimerel.SystemSolution.Tandem");
             session.LoadPlugIn(typeof(DdkPumpPlugIn).FullName + ", " + typeof(DdkPumpPlugIn).Assembly.FullName, "Brimerel.Vanquish.DualPump");
             session.OpenSession();
+            // As "edit --experiment --wizard" does: the wizard's pages (013's write their default gradients) initialised in the open session.
+            if (mode == EditMode.Experiment)
+                session.InitializeWizardPages();
             return session;
         }
 
