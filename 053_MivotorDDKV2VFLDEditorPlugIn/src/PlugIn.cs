@@ -146,7 +146,7 @@ namespace Mivotor.DDK.V2.VFLD.EditorPlugIn
       foreach (Symbols.ISymbol symbol in plugIn.Symbol.ChildrenOfType(Symbols.SymbolType.Channel))
       {
         // Show only unlocked properties
-        if (symbol.AuditLevel <= Symbols.AuditLevel.Locked)
+        if (symbol.AuditLevel <= Mivotor.Torrerix.DDK.V2.Symbols.AuditLevel.Locked)
         {
           continue;
         }

@@ -42,7 +42,12 @@ namespace Mivotor.Torrerix.InstrumentMethod.Host
         {
             var syntaxNode = (SyntaxNode)node;
             if (syntaxNode.Parent != null)
+            {
+                // A node moved within this collection: its removal shifts the later positions.
+                if (((SyntaxNode)syntaxNode.Parent).Children == this && m_Nodes.IndexOf(node) < index)
+                    index--;
                 ((SyntaxNode)syntaxNode.Parent).Children.Remove(syntaxNode);
+            }
             m_Nodes.Insert(index, node);
             syntaxNode.Attach(m_Owner);
             Raise(node, index, SyntaxNodeListModificationType.Inserted, SyntaxNodeListModificationType.Added);
@@ -693,6 +698,8 @@ namespace Mivotor.Torrerix.InstrumentMethod.Host
                 new StageDefinition("DeviceSpecific", "Device-Specific Parameters", 13, false),
                 new StageDefinition("Preconditioning", "Preconditioning", 19, false),
                 new StageDefinition("Inject", "Injection", 29, true),
+                // The fluorescence detector (053): its baseline behaviour before the acquisition.
+                new StageDefinition("PreAcquisition", "Pre-Acquisition", 27, false),
             }, "Separation");
             MethodData = new MethodDataBlocks();
             ConstraintVerifier = new RuleVerifier();

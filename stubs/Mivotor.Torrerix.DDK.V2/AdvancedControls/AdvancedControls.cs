@@ -166,6 +166,12 @@ namespace Mivotor.Torrerix.DDK.V2.SharedComponents.AdvancedControls
 
         private EventHandler m_ValueChanged;
 
+        /// <summary>The handler runs, with the name "Value", when the property's value in the method changes.</summary>
+        public void AttachToSymbolValueChangedEvent(System.ComponentModel.PropertyChangedEventHandler handler)
+        {
+            m_ValueChanged += (s, e) => handler(s, new System.ComponentModel.PropertyChangedEventArgs("Value"));
+        }
+
         protected override void Bind(IEditorComponent component)
         {
             Controller = new PropertyStepTextController(component, ValueBox, m_Property);

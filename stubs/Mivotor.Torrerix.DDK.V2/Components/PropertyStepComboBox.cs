@@ -33,6 +33,10 @@ namespace Mivotor.Torrerix.DDK.V2.InstrumentMethodEditor.Components
         [Browsable(false)]
         public PropertyStepComboBoxController Controller { get; private set; }
 
+        /// <summary>The box's own component: disabling it takes the property's step out of the method.</summary>
+        [Browsable(false)]
+        public IEditorComponent EditorComponent { get { return Controller.EditorComponent; } }
+
         /// <summary>The message why the current text is refused, or null.</summary>
         [Browsable(false)]
         public string ErrorMessage { get { return m_ErrorProvider.GetError(this) == string.Empty ? null : m_ErrorProvider.GetError(this); } }

@@ -44,6 +44,8 @@ namespace Mivotor.Torrerix.DDK.V2.InstrumentMethodEditor
         /// <summary>The property's value in the method as a symbol value: setting it checks and writes the step.</summary>
         public ControllerSymbolValue SymbolValue { get { return m_SymbolValue ?? (m_SymbolValue = new ControllerSymbolValue(this)); } }
         private ControllerSymbolValue m_SymbolValue;
+        /// <summary>Takes what the control shows into the method (ReadValue).</summary>
+        public SymbolValueBinding SymbolValueBinding { get { return new SymbolValueBinding(this); } }
         public INumericProperty Property { get; private set; }
         public bool IsBound { get { return Property != null; } }
 

@@ -26,7 +26,12 @@ namespace Mivotor.Torrerix.DDK.V2.InstrumentMethodEditor
             {
                 if (m_TextBox.Enabled && m_TextBox.Visible && !e.Failed && !Commit())
                     e.Fail(m_ErrorProvider.GetError(m_TextBox), m_TextBox);
+                // A value the plug-in marked with a constraint error keeps the page from being left.
+                else if (m_TextBox.Enabled && !e.Failed && SymbolValue.ConstraintError.HasError)
+                    e.Fail(SymbolValue.ConstraintError.ErrorText, m_TextBox);
             };
+            // A constraint error put on the value (by the value or by a plug-in's check) shows on the box.
+            SymbolValue.ConstraintError.ErrorChanged += (s, e) => m_ErrorProvider.SetError(m_TextBox, SymbolValue.ConstraintError.HasError ? SymbolValue.ConstraintError.ErrorText : string.Empty);
             m_TextBox.Validating += (s, e) => e.Cancel = component.EditMethod.IsDeviceViewSessionOpen && !Commit();
             // A text the plug-in sets in a disabled box (the user cannot type there, e.g. a recommended
             // value) is written at once; typed text is written when the box or the page is validated.
@@ -54,8 +59,9 @@ namespace Mivotor.Torrerix.DDK.V2.InstrumentMethodEditor
             if (error == null && !empty)
                 error = Check(value);
             m_ErrorProvider.SetError(m_TextBox, error ?? string.Empty);
+            // Through the symbol value, so that its validation (and the plug-in's checks) follow.
             if (error == null)
-                Write(empty ? (double?)null : value);
+                SymbolValue.Value = empty ? (double?)null : value;
             return error == null;
         }
 

@@ -22,8 +22,12 @@ namespace Mivotor.Torrerix.DDK.V2.InstrumentMethodEditor.Components
         protected override void OnPaint(PaintEventArgs e)
         {
             base.OnPaint(e);
+            // A heading, when the page gives one, stands before the line.
+            int start = string.IsNullOrEmpty(Text) ? 0 : TextRenderer.MeasureText(Text, Font).Width + 4;
+            if (start > 0)
+                TextRenderer.DrawText(e.Graphics, Text, Font, new Point(0, (Height - Font.Height) / 2), ForeColor);
             using (var pen = new Pen(m_LineColor))
-                e.Graphics.DrawLine(pen, 0, Height / 2, Width, Height / 2);
+                e.Graphics.DrawLine(pen, start, Height / 2, Width, Height / 2);
         }
     }
 }

@@ -74,8 +74,9 @@ namespace Mivotor.Torrerix.DDK.V2.InstrumentMethodEditor
             component.PageEnterEvent += (s, e) => Reload();
             m_ComboBox.SelectedIndexChanged += (s, e) =>
             {
-                if (!m_Showing && IsBound && m_ComboBox.SelectedIndex >= 0)
-                    Write(Property.DataType.DiscreteValues.ElementAt(m_ComboBox.SelectedIndex).Value);
+                double? value = !m_Showing && IsBound && m_ComboBox.SelectedIndex >= 0 ? ItemValue(m_ComboBox.SelectedIndex) : null;
+                if (value.HasValue)
+                    Write(value);
             };
             Show();
         }
@@ -83,9 +84,21 @@ namespace Mivotor.Torrerix.DDK.V2.InstrumentMethodEditor
         private void Show()
         {
             m_Showing = true;
-            var values = IsBound ? Property.DataType.DiscreteValues.Select(v => v.Value).ToList() : null;
-            m_ComboBox.SelectedIndex = Value.HasValue && values != null ? values.IndexOf(Value.Value) : -1;
+            int index = -1;
+            for (int i = 0; IsBound && Value.HasValue && i < m_ComboBox.Items.Count && index < 0; i++)
+                index = ItemValue(i) == Value.Value ? i : -1;
+            m_ComboBox.SelectedIndex = index;
             m_Showing = false;
+        }
+
+        /// <summary>The value of a list entry: its text read as a value name or number (a page may fill the
+        /// list itself, e.g. with preferred rates), else the legal value at its position.</summary>
+        private double? ItemValue(int index)
+        {
+            double? number;
+            if (Property.DataType.TryParse(m_ComboBox.GetItemText(m_ComboBox.Items[index]), out number, Symbols.NumericFormatInfo.DefaultFormat, false).Succeeded && number.HasValue)
+                return number;
+            return index < Property.DataType.DiscreteValues.Count ? Property.DataType.DiscreteValues.ElementAt(index).Value : (double?)null;
         }
     }
 

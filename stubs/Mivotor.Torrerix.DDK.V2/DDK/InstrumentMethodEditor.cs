@@ -155,6 +155,8 @@ namespace Mivotor.Torrerix.DDK.V2.InstrumentMethodEditor
         // The WPS-3000 sampler (004): its system view and the fraction collector's view after the others.
         System = 150,
         Other = 1050,
+        // The fluorescence detector's view (053), after the other detectors.
+        FluorescenceDetector = 780,
     }
 
     /// <summary>The position of a plug-in page in the method wizard (between the host's system pages).</summary>
@@ -207,6 +209,8 @@ namespace Mivotor.Torrerix.DDK.V2.InstrumentMethodEditor
         // The WPS-3000 sampler (004): its pages, and the fraction collector's after the others.
         Special = 3330,
         Other = 4100,
+        // The fluorescence detector's page (053), after the other detectors.
+        FluorescenceDetector = 3780,
     }
 
     /// <summary>The icons the editor shows for device models.</summary>
@@ -221,6 +225,7 @@ namespace Mivotor.Torrerix.DDK.V2.InstrumentMethodEditor
         public static Icon LcSystem { get { return BlankIcon.Create(Color.SlateGray); } }
         public static Icon FractionCollector { get { return BlankIcon.Create(Color.Goldenrod); } }
         public static Icon FractionCollectionLogic { get { return BlankIcon.Create(Color.DarkKhaki); } }
+        public static Icon FluorescenceDetector { get { return BlankIcon.Create(Color.DeepSkyBlue); } }
     }
 
     /// <summary>Makes a plain 32x32 icon of one colour (the stand-in has no icon artwork).</summary>
@@ -423,6 +428,10 @@ namespace Mivotor.Torrerix.DDK.V2.InstrumentMethodEditor
         SimulationRun = 30,
         Table = 31,
         EditMethodInSequence = 32,
+        // Modes of the FLD pages (053); the same numbers on both sides.
+        DirectMode = 33,
+        CompoundMode = 34,
+        IntegratedLc = 35,
     }
 
     #endregion
@@ -459,7 +468,9 @@ namespace Mivotor.Torrerix.DDK.V2.InstrumentMethodEditor
     {
         Undefined = 0,
         Initial = 1,
-        Equilibration = 2,
+        // The number plug-ins cast for the equilibration stage (032's RI page; its UV twin names
+        // SpecialStages.EquilibrationMethodStage); stages go by name, so only casts see it.
+        Equilibration = -10000,
         Separation = 3,
         Gradient = 4,
         Detection = 5,
@@ -515,6 +526,8 @@ namespace Mivotor.Torrerix.DDK.V2.InstrumentMethodEditor
         Inject = 44,
         InstrumentSetupMethod = 45,
         DeviceSpecific = 46,
+        // The stage the fluorescence detector (053) sets its baseline behaviour in before acquisition.
+        PreAcquisition = 47,
     }
 
     /// <summary>The stages the editor keeps for its special purposes.</summary>

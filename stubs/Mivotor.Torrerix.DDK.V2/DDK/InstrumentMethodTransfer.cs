@@ -107,6 +107,7 @@ namespace Mivotor.Torrerix.DDK.V2.InstrumentMethodTransfer
         Translate = Download, PartlyTranslate = Download, Full = Download, Partial = Download,
         Blocked = None, Unavailable = None,
         NotSupported = None, TranslateSymbolsWithCustomPage = Download,
+        Supported = Download,
     }
 
     /// <summary>
@@ -121,6 +122,7 @@ namespace Mivotor.Torrerix.DDK.V2.InstrumentMethodTransfer
         Series = GoodMatch, Model = PerfectMatch, SameTypeSuggested = LimitedMatch,
         DoesNotMatch = NoMatch, None = NoMatch, Unavailable = NoMatch,
         Full = PerfectMatch, TypeNameID = GoodMatch,
+        Medium = GoodMatch,
     }
     public enum PlugInResolvingCapability { None, Limited, Full }
 

@@ -143,6 +143,12 @@ namespace Mivotor.Torrerix.DDK.V2.Symbols
         ServiceLevel = Service,
         /// <summary>Symbols of medium and high importance: from Advanced up.</summary>
         MediumAndHigh = Advanced,
+        /// <summary>Locked symbols (053 skips channels at or below it); the key levels rank above it.</summary>
+        Locked = -25,
+        // Roles of a detector's channels (053): value, reference and system channels.
+        ValueKey = 17,
+        ReferenceKey = 18,
+        SystemKey = 19,
     }
 
     /// <summary>Access levels of symbols as audit levels.</summary>

@@ -377,6 +377,10 @@ namespace Mivotor.Torrerix.InstrumentMethod.Interfaces
         SimulationRun = 30,
         Table = 31,
         EditMethodInSequence = 32,
+        // Modes of the FLD pages (053); the same numbers on both sides.
+        DirectMode = 33,
+        CompoundMode = 34,
+        IntegratedLc = 35,
     }
 
     public enum SyntaxNodeEditContext
