@@ -14,7 +14,7 @@ namespace Norrato.TOFDS.Instrument
 	/// <summary>
 	/// BonanzaTDInstrument reflects the Bonanza Thermal Desorber
     /// </summary>
-    public partial class BonanzaTDInstrument : SpectralData
+    public partial class BonanzaTDInstrument : SpectralData.SpectralData
     {
         public partial class BonanzaVolatileData
             : VolatileData, IFormulaValueProvider

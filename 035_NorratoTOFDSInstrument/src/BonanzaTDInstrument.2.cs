@@ -10,7 +10,7 @@ using Norrato.TOFDS.Sequencing;
 
 namespace Norrato.TOFDS.Instrument
 {
-    public partial class BonanzaTDInstrument: SpectralData
+    public partial class BonanzaTDInstrument : SpectralData.SpectralData
     {
         /// <summary>
         /// Fills cfd with the caption, unit, type, limits and value lists for one sequence column.

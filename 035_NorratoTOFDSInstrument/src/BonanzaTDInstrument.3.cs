@@ -292,7 +292,7 @@ namespace Norrato.TOFDS.Instrument
             amInfo = null;
             try
             {
-                arrTypes = Norrato.TOFDS.Instrument.Preferences.InstrumentTypes;
+                arrTypes = Preferences.InstrumentTypes;
                 // Per-mode defaults are built only when this is the sole configured instrument
                 // type. Otherwise a single generic method is returned.
                 if (arrTypes.Length == 1 && arrTypes[0].FullName == "Norrato.TOFDS.Instrument.BonanzaTDInstrument")

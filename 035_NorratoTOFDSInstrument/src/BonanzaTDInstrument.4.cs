@@ -235,7 +235,7 @@ namespace Norrato.TOFDS.Instrument
             VolatileData pDV = null;
             // Passing null selects the branch that builds the object from the archive and applies
             // migration.
-            pDV = LoadMethod(null, objOldVData, archive, description);
+            pDV = LoadMethod((VolatileData)null, objOldVData, archive, description);
             return pDV;
         }
 

@@ -18,7 +18,7 @@ using Interop.SCHEMATICDISPLAYLib;
 
 namespace Norrato.TOFDS.Instrument
 {
-    public partial class BonanzaTDInstrument : SpectralData
+    public partial class BonanzaTDInstrument : SpectralData.SpectralData
     {
         // The System will call this function to obtain the first configuration page to display
         // The plugin may embed some of all of its settings within several controls

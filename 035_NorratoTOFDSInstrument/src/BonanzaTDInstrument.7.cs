@@ -9,7 +9,7 @@ using Norrato.TOFDS.GlobalObject;
 using Norrato.TOFDS.Instrument.BonanzaTD;
 using Norrato.TOFDS.TracerUtils;
 
-public partial class BonanzaTDInstrument : SpectralData
+public partial class BonanzaTDInstrument : SpectralData.SpectralData
 {
 
     public static string[] GetMethodVariables(VolatileData[] arrVD)

@@ -16,7 +16,7 @@ using System.Runtime.InteropServices;
 
 namespace Norrato.TOFDS.Instrument
 {
-    public partial class BonanzaTDInstrument : SpectralData
+    public partial class BonanzaTDInstrument : SpectralData.SpectralData
     {
         public partial class BonanzaVolatileData : VolatileData, IFormulaValueProvider
         {

@@ -23,7 +23,7 @@ namespace Norrato.TOFDS.Instrument
     /// <summary>
     /// This class is the implementation of the Bonanza TD instrument class.
     /// </summary>
-    public partial class BonanzaTDInstrument : SpectralData
+    public partial class BonanzaTDInstrument : SpectralData.SpectralData
     {
         /// <summary>
         /// BonanzaTD specific data used during the real-time operation of the instrument.
@@ -172,7 +172,7 @@ namespace Norrato.TOFDS.Instrument
                         xml = string.Concat(xml, "<XML>\r\n");
                         xml = string.Concat(xml, "  <Properties>\r\n");
                         xml = string.Concat(xml, "    <Type name=\"sequence\" version=\"0.0.1\" />\r\n");
-                        xml = string.Concat(xml, "    <Author>", FixXML((string)Norrato.TOFDS.GlobalObject.Preferences.GlobalSetting(GlobalConfigurableItems.CompanyName)), "</Author>\r\n");
+                        xml = string.Concat(xml, "    <Author>", FixXML((string)Norrato.TOFDS.Preferences.GlobalSetting(GlobalConfigurableItems.CompanyName)), "</Author>\r\n");
                         xml = string.Concat(xml, "    <Description></Description>\r\n");
                         // Local time in 24-hour format.
                         xml = string.Concat(xml, "    <DateCreated>", System.DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"), "</DateCreated>\r\n");
@@ -665,7 +665,7 @@ namespace Norrato.TOFDS.Instrument
                 if (null == this.localize)
                 {
                     this.localize = new Localize(BonanzaTDInstrument.OPT_BASE);
-                    this.localize.setLanguage(Norrato.TOFDS.GlobalObject.Preferences.Language);
+                    this.localize.setLanguage(Norrato.TOFDS.Preferences.Language);
                 }
                 if (null == this.m_options)
                 {
@@ -980,7 +980,7 @@ namespace Norrato.TOFDS.Instrument
                         {
                             // The global setting must be a string or null, because it is cast to
                             // String.
-                            s = (String)Norrato.TOFDS.GlobalObject.Preferences.GlobalSetting(sVarName);
+                            s = (String)Norrato.TOFDS.Preferences.GlobalSetting(sVarName);
                         }
                     }
                 }

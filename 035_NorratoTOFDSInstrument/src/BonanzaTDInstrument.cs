@@ -506,7 +506,7 @@ namespace Norrato.TOFDS.Instrument
                                 // earlier. On the first run, or for a module new to the options,
                                 // the configuration-changed prompt never appears. The first
                                 // mismatch asks once and ends the loop.
-                                if (options.GetFirmwareVersion(firmwareCheck.Instruments[indx].sName) != firmwareCheck.Instruments[indx].sRev)
+                                if (options.GetFirmwareVersion(firmwareCheck.Instruments[indx].sName) != firmwareCheck.Instruments[indx].Revision)
                                 {
                                     args = new object[] { };
                                     retVal = Localization.LocalizeMsgBox(null, MsgIds.ConfigChanged, MessageBoxButtons.YesNo, MessageBoxIcon.Warning, args) == DialogResult.Yes;
@@ -521,7 +521,7 @@ namespace Norrato.TOFDS.Instrument
                             // Update options with current info from processing engine...
                             for (indx = 0; indx < firmwareCheck.Instruments.Count; indx++)
                             {
-                                options.SetFirmwareVersion(firmwareCheck.Instruments[indx].sName, firmwareCheck.Instruments[indx].sRev);
+                                options.SetFirmwareVersion(firmwareCheck.Instruments[indx].sName, firmwareCheck.Instruments[indx].Revision);
                             }
                             reason = string.Empty;
                             if (firmwareCheck.FirmwareNotMatching() == true)
@@ -535,7 +535,7 @@ namespace Norrato.TOFDS.Instrument
                                         simulatedInstrument = true;
                                     }
                                     // Don't request update if the revision is '???'
-                                    if (string.Compare(firmwareCheck.Instruments[indx].sRev, "???", StringComparison.InvariantCultureIgnoreCase) == 0)
+                                    if (string.Compare(firmwareCheck.Instruments[indx].Revision, "???", StringComparison.InvariantCultureIgnoreCase) == 0)
                                     {
                                         simulatedInstrument = true;
                                     }
@@ -545,13 +545,13 @@ namespace Norrato.TOFDS.Instrument
                                         // compares lower than the file's, or when the module
                                         // reports no instrument name. Each such module adds one
                                         // localized line to reason.
-                                        if (firmwareCheck.CompareRevisions(firmwareCheck.Instruments[indx].sRev, firmwareCheck.Instruments[indx].dDate, firmwareCheck.Instruments[indx].sFileRev, firmwareCheck.Instruments[indx].dFileDate) < 0 || string.IsNullOrEmpty(firmwareCheck.Instruments[indx].sInstrumentName))
+                                        if (firmwareCheck.CompareRevisions(firmwareCheck.Instruments[indx].Revision, firmwareCheck.Instruments[indx].dDate, firmwareCheck.Instruments[indx].sFileRev, firmwareCheck.Instruments[indx].dFileDate) < 0 || string.IsNullOrEmpty(firmwareCheck.Instruments[indx].sInstrumentName))
                                         {
                                             Tracer.InfoFormat("{0} Ins: {1} ({2})  File: {3} ({4}) InstName: '{5}'",
-                                                new object[]{firmwareCheck.Instruments[indx].sName, firmwareCheck.Instruments[indx].sRev, 
+                                                new object[]{firmwareCheck.Instruments[indx].sName, firmwareCheck.Instruments[indx].Revision, 
                                                     firmwareCheck.Instruments[indx].dDate, firmwareCheck.Instruments[indx].sFileRev,
                                                     firmwareCheck.Instruments[indx].dFileDate, firmwareCheck.Instruments[indx].sInstrumentName});
-                                            args = new object[] { firmwareCheck.Instruments[indx].sTranslatedName, firmwareCheck.Instruments[indx].sRev, 
+                                            args = new object[] { firmwareCheck.Instruments[indx].sTranslatedName, firmwareCheck.Instruments[indx].Revision, 
                                                 firmwareCheck.Instruments[indx].sFileRev };
                                             reason = reason + Localization.LocalizeString(MsgIds.UpdateFirmwareVersion, args);
                                         }
@@ -583,7 +583,7 @@ namespace Norrato.TOFDS.Instrument
                         // Update options with current info from processing engine...
                         for (indx = 0; indx < firmwareCheck.Instruments.Count; indx++)
                         {
-                            options.SetFirmwareVersion(firmwareCheck.Instruments[indx].sName, firmwareCheck.Instruments[indx].sRev);
+                            options.SetFirmwareVersion(firmwareCheck.Instruments[indx].sName, firmwareCheck.Instruments[indx].Revision);
                         }
                     }
                 }

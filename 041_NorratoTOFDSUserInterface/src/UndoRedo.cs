@@ -101,6 +101,12 @@ namespace Norrato.TOFDS.UserInterface
             UndoRedoEvent = urEvent;
             IsUndo = bUndo;
         }
+
+        /// <summary>True for an undo.</summary>
+        public bool UndoMode { get { return IsUndo; } }
+
+        /// <summary>True for a redo.</summary>
+        public bool RedoMode { get { return !IsUndo; } }
     }
 
     public delegate void UndoRedoEventHandler(object sender, UndoRedoEventArgs e);

@@ -23,6 +23,23 @@ namespace Norrato.TOFDS.GlobalObject
         public virtual int Order { get { return 0; } }
 
         /// <summary>
+        /// The instrument class the page belongs to; the page is shown only when that instrument
+        /// is configured. Empty for application pages.
+        /// </summary>
+        public virtual string InstrumentConfigured { get { return string.Empty; } }
+
+        /// <summary>True when the page needs the sequencer, handed over by SetSequenceEngine.</summary>
+        public virtual bool UsesSequenceEngine { get { return false; } }
+
+        public virtual void SetSequenceEngine(Norrato.TOFDS.Sequencing.TOFDSSequencer seqEngine)
+        {
+            SequenceEngine = seqEngine;
+        }
+
+        /// <summary>The sequencer handed over by SetSequenceEngine, or null.</summary>
+        public Norrato.TOFDS.Sequencing.TOFDSSequencer SequenceEngine { get; private set; }
+
+        /// <summary>
         /// Binds a control to a setting and shows the stored value in it.
         /// </summary>
         public void AddConfigOption(Control control, Enum item, ConfigurationOptionType type)
@@ -41,9 +58,27 @@ namespace Norrato.TOFDS.GlobalObject
                 ConfigValueChanged(this, EventArgs.Empty);
         }
 
+        /// <summary>Raises ConfigValueChanged for a change a page's own handler saw.</summary>
+        protected void FireConfigValueChanged(object sender, EventArgs e)
+        {
+            if (ConfigValueChanged != null)
+                ConfigValueChanged(sender, e ?? EventArgs.Empty);
+        }
+
+        /// <summary>Puts the page's texts in the user's language.</summary>
+        protected void localizeStrings()
+        {
+            Localization.Localize(this);
+        }
+
+        protected void raise_ConfigValueChanged(object sender, EventArgs e)
+        {
+            FireConfigValueChanged(sender, e);
+        }
+
         private static string Stored(Enum item, ConfigurationOptionType type)
         {
-            return type == ConfigurationOptionType.Global ? Preferences.GlobalSetting(item) : UserManager.GetUserConfigValue(item);
+            return type != ConfigurationOptionType.User ? Preferences.GlobalSetting(item) : UserManager.GetUserConfigValue(item);
         }
 
         private static string ValueOf(Control control)
@@ -51,6 +86,14 @@ namespace Norrato.TOFDS.GlobalObject
             if (control is CheckBox)
                 return ((CheckBox)control).Checked ? "1" : "0";
             return control.Text;
+        }
+
+        /// <summary>A stored value as its control gives it back: a check box's "1"/"True" is "1", anything else "0".</summary>
+        private static string Comparable(Control control, string stored)
+        {
+            if (control is CheckBox)
+                return stored == "1" || string.Compare(stored, "true", StringComparison.OrdinalIgnoreCase) == 0 ? "1" : "0";
+            return stored ?? string.Empty;
         }
 
         private static void ShowValue(Control control, string value)
@@ -68,8 +111,7 @@ namespace Norrato.TOFDS.GlobalObject
             {
                 foreach (var option in m_options)
                 {
-                    if (ValueOf(option.Key) != (Stored(option.Value.Key, option.Value.Value) ?? string.Empty) &&
-                        !(option.Key is CheckBox && ValueOf(option.Key) == "0" && string.IsNullOrEmpty(Stored(option.Value.Key, option.Value.Value))))
+                    if (ValueOf(option.Key) != Comparable(option.Key, Stored(option.Value.Key, option.Value.Value)))
                         return true;
                 }
                 return false;
@@ -88,7 +130,7 @@ namespace Norrato.TOFDS.GlobalObject
         {
             foreach (var option in m_options)
             {
-                if (option.Value.Value == ConfigurationOptionType.Global)
+                if (option.Value.Value != ConfigurationOptionType.User)
                     Preferences.UpdateGlobalSetting(option.Value.Key, ValueOf(option.Key));
                 else
                     UserManager.SetUserConfigValue(option.Value.Key, ValueOf(option.Key));
@@ -107,10 +149,11 @@ namespace Norrato.TOFDS
     /// A method's settings: values by key and context (1 value, 2 minimum, 3 maximum…), the
     /// keys that are variables per sample type, and the events that tell its pages of changes.
     /// </summary>
-    public class VolatileData
+    public partial class VolatileData
     {
         private readonly Dictionary<string, object> m_values = new Dictionary<string, object>();
-        private readonly Dictionary<string, List<string>> m_Variables = new Dictionary<string, List<string>>();
+        /// <summary>The keys that are variables: entered per sample rather than fixed in the method.</summary>
+        protected List<string> m_Variables = new List<string>();
 
         public event MethodChangedEventHandler MethodChanged;
         public event MethodChangedEventHandler MethodReload;
@@ -126,7 +169,7 @@ namespace Norrato.TOFDS
             return context.ToString() + ":" + key;
         }
 
-        public string GetConfigValue(string key, string sDefault, int context)
+        public virtual string GetConfigValue(string key, string sDefault, int context)
         {
             object value;
             return m_values.TryGetValue(Slot(key, context), out value) && value != null ? value.ToString() : sDefault;
@@ -158,35 +201,29 @@ namespace Norrato.TOFDS
             return string.Empty;
         }
 
-        public string SetConfigValue(string key, string value, int context)
+        public virtual string SetConfigValue(string key, string value, int context)
         {
             return SetConfigValue(key, (object)value, context);
         }
 
-        /// <summary>Marks a key as a variable (unlocked) of the current sample type, or not.</summary>
-        public void Variable(string key, bool bVariable)
+        /// <summary>Marks a key as a variable (unlocked), or not.</summary>
+        public virtual void Variable(string key, bool bVariable)
         {
-            List<string> list;
-            if (!m_Variables.TryGetValue(SampleType ?? string.Empty, out list))
-                m_Variables[SampleType ?? string.Empty] = list = new List<string>();
-            if (bVariable && !list.Contains(key))
-                list.Add(key);
+            if (bVariable && !m_Variables.Contains(key))
+                m_Variables.Add(key);
             else if (!bVariable)
-                list.Remove(key);
+                m_Variables.Remove(key);
         }
 
-        /// <summary>The variable keys of a sample type; names of values are added to names.</summary>
+        /// <summary>The variable keys (for any sample type); their values are added to names.</summary>
         public List<string> Variables(string sampleType, Dictionary<string, string> names)
         {
-            List<string> list;
-            if (!m_Variables.TryGetValue(sampleType ?? string.Empty, out list))
-                return new List<string>();
             if (names != null)
             {
-                foreach (string key in list)
+                foreach (string key in m_Variables)
                     names[key] = GetConfigValue(key, string.Empty, 1);
             }
-            return new List<string>(list);
+            return new List<string>(m_Variables);
         }
 
         public void ClearVariables()

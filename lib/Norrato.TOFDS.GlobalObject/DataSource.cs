@@ -139,6 +139,9 @@ namespace Norrato.TOFDS
             Value = value;
             OriginalValue = originalValue;
         }
+
+        /// <summary>The value before the change (the instrument pages' name for OriginalValue).</summary>
+        public string OldValue { get { return OriginalValue; } }
     }
 
     public delegate void ValidationFailedEventHandler(object sender, ValidationFailedEventArgs e);

@@ -130,8 +130,11 @@ namespace Norrato.TOFDS.GlobalObject
         TimeInterval, TrueOrFalse, ValueList, Link, ReadOnly, Hidden,
     }
 
-    /// <summary>Where a configuration option is stored.</summary>
-    public enum ConfigurationOptionType { Global = 0, User = 1 }
+    /// <summary>
+    /// Where an option is kept: User in the user's settings, the others in the global settings
+    /// (Enum and BaseOption are the global settings pages list by their default values).
+    /// </summary>
+    public enum ConfigurationOptionType { Global = 0, User = 1, Enum = 2, BaseOption = 3 }
 
     /// <summary>Which chart a data source is asked for.</summary>
     public enum GetChartType

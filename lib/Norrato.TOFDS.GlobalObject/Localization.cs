@@ -144,18 +144,7 @@ namespace Norrato.TOFDS.GlobalObject
         /// </summary>
         public static string LocalizeString(this Enum id, params object[] args)
         {
-            string text = Text(id.GetType(), id.ToString());
-            if (args == null || args.Length == 0)
-                return text;
-            try
-            {
-                return string.Format(text, args);
-            }
-            catch (FormatException ex)
-            {
-                Tracer.Exception(ex);
-                return text;
-            }
+            return Format(Text(id.GetType(), id.ToString()), args);
         }
 
         /// <summary>
@@ -260,14 +249,65 @@ namespace Norrato.TOFDS.GlobalObject
             }
         }
 
+        /// <summary>
+        /// A text stored under a plain key (e.g. "labelOvenTemp_Text") in the calling
+        /// assembly's table, then the others; else the key in words. {0}… are filled from args.
+        /// </summary>
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        public static string LocalizeString(string key, params object[] args)
+        {
+            return Format(Lookup(Assembly.GetCallingAssembly(), key) ?? SplitWords(key ?? string.Empty), args);
+        }
+
+        /// <summary>A text stored under "Context_key", else as LocalizeString(key).</summary>
+        public static string LocalizeString(Type context, string key, params object[] args)
+        {
+            return Format(Lookup(context.Assembly, context.Name + "_" + key) ?? Lookup(context.Assembly, key) ?? SplitWords(key ?? string.Empty), args);
+        }
+
+        private static string Format(string text, object[] args)
+        {
+            if (args == null || args.Length == 0)
+                return text;
+            try
+            {
+                return string.Format(text, args);
+            }
+            catch (FormatException ex)
+            {
+                Tracer.Exception(ex);
+                return text;
+            }
+        }
+
+        public static DialogResult LocalizeMsgBox(IWin32Window owner, Enum message, params object[] args)
+        {
+            return Show(owner, LocalizeString(message, args), Application.ProductName, MessageBoxButtons.OK, MessageBoxIcon.None);
+        }
+
+        public static DialogResult LocalizeMsgBox(IWin32Window owner, Enum caption, Enum message)
+        {
+            return Show(owner, LocalizeString(message), LocalizeString(caption), MessageBoxButtons.OK, MessageBoxIcon.None);
+        }
+
+        public static DialogResult LocalizeMsgBox(IWin32Window owner, Enum message, MessageBoxButtons buttons, params object[] args)
+        {
+            return Show(owner, LocalizeString(message, args), Application.ProductName, buttons, MessageBoxIcon.None);
+        }
+
+        public static DialogResult LocalizeMsgBox(IWin32Window owner, Enum message, MessageBoxIcon icon, params object[] args)
+        {
+            return Show(owner, LocalizeString(message, args), Application.ProductName, MessageBoxButtons.OK, icon);
+        }
+
         public static DialogResult LocalizeMsgBox(IWin32Window owner, Enum message, MessageBoxIcon icon)
         {
             return LocalizeMsgBox(owner, message, MessageBoxButtons.OK, icon);
         }
 
-        public static DialogResult LocalizeMsgBox(IWin32Window owner, Enum message, MessageBoxButtons buttons, MessageBoxIcon icon)
+        public static DialogResult LocalizeMsgBox(IWin32Window owner, Enum message, MessageBoxButtons buttons, MessageBoxIcon icon, params object[] args)
         {
-            return Show(owner, LocalizeString(message), Application.ProductName, buttons, icon);
+            return Show(owner, LocalizeString(message, args), Application.ProductName, buttons, icon);
         }
 
         public static DialogResult LocalizeMsgBox(IWin32Window owner, Enum caption, Enum message, MessageBoxButtons buttons)

@@ -411,5 +411,15 @@ namespace Norrato.TOFDS.GlobalObject
         public int iLinkFlavour;
         public string[] sValues;
         public Units unit;
+        /// <summary>The column's title.</summary>
+        public string sCaption;
+        /// <summary>The limits of a numeric column.</summary>
+        public double dLowLimit;
+        public double dHighLimit;
+        /// <summary>The stored values of a list column, beside the displayed sValues.</summary>
+        public object[] oValues;
+        /// <summary>Assembly-qualified name of the ISequenceFieldValidator that checks the column, and its data.</summary>
+        public string ValidationObject;
+        public string ValidationData;
     }
 }

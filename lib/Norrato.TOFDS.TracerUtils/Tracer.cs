@@ -14,6 +14,11 @@ namespace Norrato.TOFDS.TracerUtils
             Trace.WriteLine(message, "Info");
         }
 
+        public static void Info(object message)
+        {
+            Trace.WriteLine(message, "Info");
+        }
+
         public static void InfoFormat(string format, params object[] args)
         {
             Info(string.Format(format, args));
@@ -22,6 +27,24 @@ namespace Norrato.TOFDS.TracerUtils
         public static void Warning(string message)
         {
             Trace.WriteLine(message, "Warning");
+        }
+
+        /// <summary>Marks the entry to the calling method (its name, from the stack).</summary>
+        public static void FunctionPrologue()
+        {
+            Trace.WriteLine(CallerName() + " >", "Function");
+        }
+
+        /// <summary>Marks the exit from the calling method.</summary>
+        public static void FunctionEpilogue()
+        {
+            Trace.WriteLine(CallerName() + " <", "Function");
+        }
+
+        private static string CallerName()
+        {
+            System.Reflection.MethodBase method = new StackFrame(2, false).GetMethod();
+            return method == null ? "?" : method.DeclaringType.Name + "." + method.Name;
         }
 
         public static void Exception(Exception ex)

@@ -8,24 +8,57 @@ using System.Globalization;
 namespace Norrato.TOFDS.GlobalObject
 {
     /// <summary>Edition of the application.</summary>
-    public enum ApplicationFlavour { Standard = 0, OEM = 1 }
+    public enum ApplicationFlavour { Standard = 0, OEM = 1, Production = 2, EtdLandry = 3, Standalone = 4 }
 
     /// <summary>Units of a report column.</summary>
     public enum Units { None = 0, Seconds, Minutes, Mass, Area, Height }
 
     /// <summary>Status of a data processing or instrument module.</summary>
-    public enum DPAStatus { Idle = 0, Ready, NotReady, Running, Busy, Error, Offline }
+    public enum DPAStatus
+    {
+        Idle = 0, Ready, NotReady, Running, Busy, Error, Offline,
+        // The instrument plug-ins' states (035): engine and queue states, then the sample
+        // cycle the application drives. DPA_DIAGNOSTIC is a flag added to any of them.
+        Unknown, Connecting, Active, Complete, Paused, Stopped, Fault, Queued, Preparing,
+        PresetsSet, OverlapArmed, PostAnalysisColdTrapHold, ConfigurationError, MethodError,
+        dpaStatusOffline, dpaHolding, STATUS_CLOSED, DPA_READY, DPA_HARDWARE_ERROR,
+        SAMPLE_PREPARING, SAMPLE_PRIMARY_DESORB, SAMPLE_READY_TO_ACQUIRE, SAMPLE_ACQUIRING,
+        SAMPLE_PREPARE_STOP,
+        DPA_DIAGNOSTIC = 0x1000
+    }
 
     /// <summary>A processing method offered for a file.</summary>
     public class MethodDefinition
     {
         public string m_desc;
         public string m_class;
+        /// <summary>The method's number among an instrument's default methods.</summary>
+        public int MethodIndex;
+        /// <summary>The method's top element: the class that runs it and its stored parameters.</summary>
+        public MethodElement m_root;
+
+        public MethodDefinition()
+        {
+        }
 
         public MethodDefinition(string desc, string cls)
         {
             m_desc = desc;
             m_class = cls;
+        }
+
+        /// <summary>One element of a method: its class, description and archived parameters.</summary>
+        public class MethodElement
+        {
+            public string className;
+            public string description;
+            public byte[] archiveParameters;
+            public int iDDId;
+
+            public MethodElement(string cls)
+            {
+                className = cls;
+            }
         }
     }
 
@@ -102,6 +135,9 @@ namespace Norrato.TOFDS.GlobalObject
         public object Value;
         public string Text;
 
+        /// <summary>The item's name: its value as text.</summary>
+        public string Name { get { return Value == null ? string.Empty : Value.ToString(); } }
+
         public ListItemHolder(object value, string text)
         {
             Value = value;
@@ -143,6 +179,22 @@ namespace Norrato.TOFDS.GlobalObject
         public string Unit;
         public double Actual;
         public double SetPoint;
+
+        public StatusDigestEntry()
+        {
+        }
+
+        /// <summary>An entry with its set point and actual value (double.MinValue when unknown).</summary>
+        public StatusDigestEntry(string instrument, string untranslatedInstrument, string name, string displayName, string unit, double setPoint, double actual)
+        {
+            Instrument = instrument;
+            UntranslatedInstrument = untranslatedInstrument;
+            Name = name;
+            DisplayName = displayName;
+            Unit = unit;
+            SetPoint = setPoint;
+            Actual = actual;
+        }
     }
 
     /// <summary>
@@ -172,6 +224,6 @@ namespace Norrato.TOFDS.GlobalObject
     /// <summary>Gives the limits a sequence field's value must keep.</summary>
     public interface ISequenceFieldValidator
     {
-        KeyValuePair<double, double> ValidationLimits(object validatorData, Dictionary<string, string> sampleValues);
+        KeyValuePair<double, double> ValidationLimits(string validatorData, Dictionary<string, string> sampleValues);
     }
 }

@@ -19,7 +19,7 @@ namespace Norrato.TOFDS
     /// <summary>
     /// The application's preferences.
     /// </summary>
-    public static class Preferences
+    public static partial class Preferences
     {
         private static readonly Dictionary<string, string> m_global = new Dictionary<string, string>();
         private static readonly Dictionary<string, MethodDefinition[]> m_fileMethods = new Dictionary<string, MethodDefinition[]>(StringComparer.OrdinalIgnoreCase);
@@ -43,10 +43,10 @@ namespace Norrato.TOFDS
             return path;
         }
 
-        /// <summary>Folders the application runs from.</summary>
+        /// <summary>Folders the application runs from (ApplicationFolder when it is set).</summary>
         public static string[] AppBasePath
         {
-            get { return new string[] { AppDomain.CurrentDomain.BaseDirectory }; }
+            get { return new string[] { string.IsNullOrEmpty(ApplicationFolder) ? AppDomain.CurrentDomain.BaseDirectory : ApplicationFolder }; }
         }
 
         public static ApplicationFlavour AppFlavour = ApplicationFlavour.Standard;

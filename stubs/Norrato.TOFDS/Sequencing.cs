@@ -24,6 +24,16 @@ namespace Norrato.TOFDS.Sequencing
         public Guid ProcessId;
         public string Queue = string.Empty;
         public List<string> Buttons = new List<string>();
+
+        public QueryUserEventArgs()
+        {
+        }
+
+        /// <summary>A question from an instrument; an empty text withdraws the current one.</summary>
+        public QueryUserEventArgs(string text)
+        {
+            Text = text ?? string.Empty;
+        }
     }
 
     public delegate void QueryUserEventHandler(object sender, QueryUserEventArgs e);

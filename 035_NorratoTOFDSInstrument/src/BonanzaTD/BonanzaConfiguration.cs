@@ -344,11 +344,11 @@ namespace Norrato.TOFDS.Instrument.BonanzaTD
                                 m_modes = new Dictionary<string, ModeConfigData>();
                                 m_modeNames = new Dictionary<string, string>();
 
-                                xmlClasses = m_docLocal.SelectNodes("Option");
+                                xmlClasses = m_docLocal.FirstChild.SelectNodes("Option");
                                 for (i = xmlClasses.Count - 1; 0 <= i; --i)
                                 {
                                     sKey = xmlClasses[i].Attributes.GetNamedItem("name").Value;
-                                    node1 = m_docMaster.SelectSingleNode("ConfigurationOptions/Option[@name = '" + sKey + "']");
+                                    node1 = m_docMaster.FirstChild.SelectSingleNode("ConfigurationOptions/Option[@name = '" + sKey + "']");
                                     if (null != node1)
                                     {
                                         node2 = node1.SelectSingleNode("Schematic");

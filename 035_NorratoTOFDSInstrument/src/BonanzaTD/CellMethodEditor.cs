@@ -55,7 +55,7 @@ namespace Norrato.TOFDS.Instrument.BonanzaTD
 
         #region Public properties
 
-        public virtual List<TriggerDefinition> AllTriggers { get { return ModeData.Instance().GetTriggerDefinitions(m_CurrentState); } }
+        public virtual List<TriggerDefinition> AllTriggers { get { return ModeData.Instance.GetTriggerDefinitions(m_CurrentState); } }
 
         public virtual BonanzaConfiguration Configuration
         {
@@ -104,17 +104,17 @@ namespace Norrato.TOFDS.Instrument.BonanzaTD
                 {
                     // Clearing first makes the list replace the state's triggers; an empty list
                     // leaves none. A null list throws in the loop after this clear.
-                    ModeData.Instance().ClearTriggers(m_CurrentState);
+                    ModeData.Instance.ClearTriggers(m_CurrentState);
                     foreach (TriggerDefinition _trig in _listTriggers)
                     {
-                        ModeData.Instance().UpdateTriggerNode(m_CurrentState, _trig.Name, _trig.Formula, _trig.Actions);
+                        ModeData.Instance.UpdateTriggerNode(m_CurrentState, _trig.Name, _trig.Formula, _trig.Actions);
                     }
                     // Handlers receive null EventArgs.
                     RaiseFunctionDataChangedEvent(this, null);
                 }
                 else  // global triggers
                 {
-                    ModeData.Instance().GlobalTriggers = _listTriggers;
+                    ModeData.Instance.GlobalTriggers = _listTriggers;
                     RaiseFunctionDataChangedEvent(this, null);
                 }
             }

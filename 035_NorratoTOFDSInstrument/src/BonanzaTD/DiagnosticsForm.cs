@@ -196,42 +196,6 @@ namespace Norrato.TOFDS.Instrument.BonanzaTD
         #endregion
 
         #region Designer Controls
-        System.Windows.Forms.TabControl tabDiagnostics;
-        System.Windows.Forms.TabPage tabPageSystemOverview;
-        System.Windows.Forms.GroupBox groupBoxInstrumentLog;
-        System.Windows.Forms.GroupBox groupBoxInstrumentId;
-        System.Windows.Forms.TabPage tabPageSchematic;
-        System.Windows.Forms.Button buttonClearInstrumentRuntime;
-        System.Windows.Forms.Button buttonClearInstrumentTopValve;
-        System.Windows.Forms.Button buttonClearInstrumentBottomValve;
-        System.Windows.Forms.Button buttonClearInstrumentTrapFires;
-        System.Windows.Forms.Button buttonResetLastMaintenance;
-        System.Windows.Forms.Label labelInstrumentOperationalHoursLabel;
-        System.Windows.Forms.Label labelInstrumentOperationalHours;
-        System.Windows.Forms.Label labelInstrumentTopValveOpsLabel;
-        System.Windows.Forms.Label labelInstrumentTopValveOps;
-        System.Windows.Forms.Label labelInstrumentBottomValveOpsLabel;
-        System.Windows.Forms.Label labelInstrumentBottomValveOps;
-        System.Windows.Forms.Label labelInstrumentTrapFiresLabel;
-        System.Windows.Forms.Label labelInstrumentTrapFires;
-        System.Windows.Forms.Label labelLastMaintenanceLabel;
-        System.Windows.Forms.Label labelLastMaintenance;
-        System.Windows.Forms.Label labelInstrumentSoftwareRevLabel;
-        System.Windows.Forms.Label labelInstrumentFirmwareRevLabel;
-        System.Windows.Forms.Label labelInstrumentSoftwareRev;
-        System.Windows.Forms.Label labelInstrumentFirmwareRev;
-        System.Windows.Forms.Label labelInstrumentSerial1;
-        System.Windows.Forms.Label labelInstrumentSerial1Label;
-        System.Windows.Forms.Label labelIOExpander;
-        System.Windows.Forms.ComboBox comboBoxInstrumentSelect;
-        System.Windows.Forms.Label labelInstrument;
-        System.Windows.Forms.Panel panelHeatedZones;
-        AxSCHEMATICDISPLAYLib.AxSchematicDisplay axSchematicDisplay;
-        System.Windows.Forms.Panel panelHydrogen;
-        System.Windows.Forms.Panel panelBackground;
-        System.Windows.Forms.ToolTip toolTips;
-        System.Windows.Forms.Timer ProgressTimer;
-        System.ComponentModel.IContainer components;
         #endregion
 
         #region Public Methods

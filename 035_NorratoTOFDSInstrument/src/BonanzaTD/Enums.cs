@@ -118,7 +118,8 @@ namespace Norrato.TOFDS.Instrument.BonanzaTD
     public enum AnchorSettings
     {
         None = 0,
-        Right = 1
+        Right = 1,
+        Left = 2
     }
 
     public enum ControlTypes

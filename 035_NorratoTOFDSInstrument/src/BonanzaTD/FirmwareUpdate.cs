@@ -159,7 +159,7 @@ namespace Norrato.TOFDS.Instrument.BonanzaTD
             InitializeComponent();
             Localization.Localize(this, toolTips);
 
-            m_currentConfig = new BonanzaConfiguration(_base, null, m_options.CreateLocalConfig(_config, out oldvalues));
+            m_currentConfig = new BonanzaConfiguration(_base, null, m_options.CreateLocalConfig(_config, ref oldvalues));
             m_methodEngine  = _meng;
 
             /* Hook onto the equipment update and firmware events

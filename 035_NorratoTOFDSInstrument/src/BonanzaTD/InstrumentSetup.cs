@@ -22,7 +22,7 @@ namespace Norrato.TOFDS.Instrument.BonanzaTD
     /// The intention of this form is to amalgamate all forms used in setting up the
     /// instrument.
     /// </summary>
-    public class InstrumentSetup : UserControl, IFormulaValueProvider
+    public partial class InstrumentSetup : UserControl, IFormulaValueProvider
     {
         /// <summary>
         /// Constructor
@@ -1902,7 +1902,7 @@ namespace Norrato.TOFDS.Instrument.BonanzaTD
                         objParam = m_objParamDisplay.findParam(args.Field);
                         if (objParam != null)
                         {
-                            if (objParam.ValidationType == ParamField.Validation.Bonanza)
+                            if (objParam.ValidationType == ValidationTypes.Range)
                             {
                                 if (objParam.ValueType == ValueTypes.Numeric)
                                 {

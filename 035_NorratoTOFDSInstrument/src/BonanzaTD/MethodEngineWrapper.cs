@@ -1549,8 +1549,9 @@ namespace Norrato.TOFDS.Instrument.BonanzaTD {
 			Tracer.FunctionPrologue();
 			try {
 				try {
-					// Equipment data is relayed to proxies before it is parsed here, and relay
-					// failures are ignored.
+					// Equipment data is passed to this instance's listeners and relayed to proxies
+					// before it is parsed here, and relay failures are ignored.
+					RaiseEquipmentUpdate(this, sCmd, sData);
 					InvokeFireEvent("EquipmentUpdate", new object[] { sCmd, sData });
 				} catch (Exception) {
 				}

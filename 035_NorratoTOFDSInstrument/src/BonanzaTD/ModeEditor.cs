@@ -3472,10 +3472,10 @@ namespace Norrato.TOFDS.Instrument.BonanzaTD
                 // 
                 // axSchematicDisplay
                 // 
-                ((System.Windows.Forms.AxHost)(this.axSchematicDisplay)).Enabled = true;
+                this.axSchematicDisplay.Enabled = true;
                 this.axSchematicDisplay.Location = new System.Drawing.Point(0, 0);
                 this.axSchematicDisplay.Name = "axSchematicDisplay";
-                ((System.Windows.Forms.AxHost)(this.axSchematicDisplay)).OcxState = ((System.Windows.Forms.AxHost.State)(resources.GetObject("axSchematicDisplay.OcxState")));
+                this.axSchematicDisplay.OcxState = ((System.Windows.Forms.AxHost.State)(resources.GetObject("axSchematicDisplay.OcxState")));
                 this.axSchematicDisplay.Size = new System.Drawing.Size(612, 209);
                 this.axSchematicDisplay.TabIndex = 0;
                 this.axSchematicDisplay.ComponentClicked += new AxSCHEMATICDISPLAYLib._DSchematicDisplayEvents_ComponentClickedEventHandler(this.OnSchematicComponentClick);

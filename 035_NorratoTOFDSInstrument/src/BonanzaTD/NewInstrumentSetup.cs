@@ -1591,7 +1591,7 @@ namespace Norrato.TOFDS.Instrument.BonanzaTD
                     // Fix for 0001052 ... Cannot move on to next device while it is errored...
                     if (m_mapDevicePorts[sPort] == sSavePort)
                     {
-                        List<KeyValuePair<string, Norrato.TOFDS.GlobalObject.DPAStatus>> obj = Norrato.TOFDS.GlobalObject.Preferences.GetStaticElement(m_instrumentClass).InstrumentStatusCode;
+                        List<KeyValuePair<string, Norrato.TOFDS.GlobalObject.DPAStatus>> obj = Norrato.TOFDS.Preferences.GetStaticElement(m_instrumentClass).InstrumentStatusCode;
                         int iPos;
                         for (iPos = 0; iPos < obj.Count; iPos++)
                         {
@@ -1741,7 +1741,7 @@ namespace Norrato.TOFDS.Instrument.BonanzaTD
                                         sSavePort = m_options.GetDevicePort(m_colControlledDevices[i]);
                                         if (m_mapDevicePorts[petDevPort] == sSavePort)
                                         {
-                                            List<KeyValuePair<string, Norrato.TOFDS.GlobalObject.DPAStatus>> obj = Norrato.TOFDS.GlobalObject.Preferences.GetStaticElement(m_instrumentClass).InstrumentStatusCode;
+                                            List<KeyValuePair<string, Norrato.TOFDS.GlobalObject.DPAStatus>> obj = Norrato.TOFDS.Preferences.GetStaticElement(m_instrumentClass).InstrumentStatusCode;
                                             int iPos;
                                             for (iPos = 0; iPos < obj.Count; iPos++)
                                             {

@@ -53,7 +53,7 @@ namespace Norrato.TOFDS.Instrument.BonanzaTD
             /// </summary>
             HorizontalAlignment m_valign;
             HorizontalAlignment m_halign;
-            String sText;
+            String sText = string.Empty;
             public override String Text
             {
                 get

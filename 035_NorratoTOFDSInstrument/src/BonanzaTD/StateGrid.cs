@@ -565,7 +565,7 @@ namespace Norrato.TOFDS.Instrument.BonanzaTD
         /// Rebuilds with the list and page from the last PopulateGrid; before the first call
         /// m_StateList is null and the rebuild fails inside PopulateGrid's catch.
         /// </summary>
-        public override void RebuildRequired(object _sender, EventArgs _e)
+        protected override void RebuildRequired(object _sender, EventArgs _e)
         {
             this.PopulateGrid(m_StateList, (int)m_ComponentType);
         }
@@ -720,7 +720,7 @@ namespace Norrato.TOFDS.Instrument.BonanzaTD
             dataGrid.Focus();
         }
 
-        public override void RebuildRequired(object _sender, EventArgs _e)
+        protected override void RebuildRequired(object _sender, EventArgs _e)
         {
             this.PopulateGrid(m_StateList, (int)m_ComponentType);
         }
@@ -910,7 +910,7 @@ namespace Norrato.TOFDS.Instrument.BonanzaTD
             #endregion
         }
 
-        public override void RebuildRequired(object _sender, EventArgs _e)
+        protected override void RebuildRequired(object _sender, EventArgs _e)
         {
             this.PopulateGrid(m_StateList, (int)m_ComponentType);
         }

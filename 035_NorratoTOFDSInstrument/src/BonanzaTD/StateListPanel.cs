@@ -4,6 +4,7 @@ using System.Drawing;
 using System.Collections.Generic;
 using System.Xml;
 using Norrato.TOFDS.GlobalObject;
+using Norrato.TOFDS.GlobalObject.Resource;
 using Norrato.TOFDS.UserInterface;
 using Norrato.TOFDS.TracerUtils;
 using Norrato.TOFDS.UserInterface.UserControls;

@@ -15,7 +15,7 @@ namespace Norrato.TOFDS.Instrument.BonanzaTD
     /// mode and writes each edited value back to m_objData. It also acts as the formula value
     /// provider, so conditions in the mode file can read method values.
     /// </summary>
-    public class TDMethod : UserControl, IFormulaValueProvider
+    public partial class TDMethod : UserControl, IFormulaValueProvider
     {
         private VolatileData m_objData = null;
         private bool m_bReadOnly = false;

@@ -80,7 +80,7 @@ namespace Norrato.TOFDS.Instrument.BonanzaTD
                 m_options = Options.GetOptions(sBase);
                 dict = null;
                 dict = null;
-                m_methodConfig = new BonanzaConfiguration(m_options.Base, m_options.CreateLocalConfig("", out dict));
+                m_methodConfig = new BonanzaConfiguration(m_options.Base, m_options.CreateLocalConfig("", ref dict));
                 m_contextMenu = new ContextMenuStrip();
                 InitializeComponent();
 

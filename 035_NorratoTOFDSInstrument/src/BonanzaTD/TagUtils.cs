@@ -11,7 +11,7 @@ namespace Norrato.TOFDS.Instrument.BonanzaTD
     /// Wraps one native tag object from MiTagUtils2.dll. The object is destroyed only through
     /// Dispose, so callers must dispose every instance.
     /// </summary>
-    public class TagUtils : IDisposable
+    public partial class TagUtils : IDisposable
     {
 
         public static String FIELD_DATA_START_ID = "DataStartID";

@@ -13,7 +13,7 @@ namespace Norrato.TOFDS.UserInterface.DataGridViewControls
     /// in the undo history, and cut, copy, paste and paste special use the clipboard with a
     /// marker that says the data came from a spreadsheet grid.
     /// </summary>
-    public class DataGridViewSpreadsheet : DataGridView
+    public partial class DataGridViewSpreadsheet : DataGridView
     {
         /// <summary>Clipboard format that marks a spreadsheet cut or copy ("Cut" or "Copy").</summary>
         public const string NorratoCutCopyFormat = "NorratoCutCopy";

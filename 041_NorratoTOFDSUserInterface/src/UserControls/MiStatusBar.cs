@@ -38,7 +38,16 @@ namespace Norrato.TOFDS.UserInterface.UserControls
             OK = 4,
             NotOK = 5,
             ClockOff = 6,
-            ClockOn = 7
+            ClockOn = 7,
+            // The names the instrument status bars use, for the icons that show their states: a
+            // zone heating up is still cool, one cooling down is still hot.
+            Normal = OK,
+            Inactive = TempOK,
+            HeatUp = TempCool,
+            Cool = TempHot,
+            NotReady = NotOK,
+            Running = ClockOn,
+            Stopped = ClockOff
         }
 
         public enum StatusBarStyle : int

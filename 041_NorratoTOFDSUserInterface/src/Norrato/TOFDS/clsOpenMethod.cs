@@ -36,7 +36,9 @@ namespace Norrato.TOFDS
       /// </summary>
       TemplatesOnly,
       UserOnly,
-      AllMethods
+      AllMethods,
+      // The method list of the standby settings page: all methods, as any value after the first two.
+      METH_LIST
     }
     /// <summary>
     /// These values serve both as localization keys and as the values of the sort combo items. None

@@ -1,0 +1,57 @@
+using System.Linq;
+using System.Windows.Forms;
+using System.Xml;
+using Norrato.TOFDS.Instrument;
+using Norrato.TOFDS.Instrument.BonanzaTD;
+using Xunit;
+
+namespace Program.Tests.F035
+{
+    public class ComponentTests
+    {
+        public ComponentTests() { Td.Init(); }
+
+        private static T Find<T>(Control c, string name) where T : Control
+        {
+            return c.Controls.Find(name, true).Cast<T>().Single();
+        }
+
+        [Fact]
+        public void ComponentSettingsWriteTheEditedValueBack()
+        {
+            XmlDocument doc = new XmlDocument();
+            doc.LoadXml("<Component name=\"Trap\"><Type>ColdTrap</Type><TargetTemp fwc=\"1\">30</TargetTemp><Fan fwc=\"1\" ro=\"1\">0</Fan></Component>");
+            Timer t = new Timer { Interval = 100 };
+            t.Tick += (s, a) =>
+            {
+                Form f = Application.OpenForms.OfType<ComponentSettingsForm>().FirstOrDefault();
+                if (f == null) return;
+                t.Stop();
+                Assert.Equal(-50m, Find<NumericUpDown>(f, "nudSetting").Minimum);
+                Find<NumericUpDown>(f, "nudSetting").Value = 200;
+                Find<Button>(f, "buttonOK").PerformClick();
+            };
+            t.Start();
+            Assert.Equal(DialogResult.OK, ComponentSettingsForm.ShowDialog(null, null, "", doc.DocumentElement, null, "Unity", BonanzaTDInstrument.OPT_BASE, false, "", false));
+            Assert.Equal("200", doc.SelectSingleNode("//TargetTemp").InnerText);
+        }
+
+        [Fact]
+        public void ModifyConfigAddsAndRemovesAnInstrument()
+        {
+            using (ModifyConfig dlg = new ModifyConfig(BonanzaTDInstrument.OPT_BASE))
+            {
+                dlg.Show();
+                dlg.Configuration = "<xml></xml>";
+                ListBox available = Find<ListBox>(dlg, "listBoxAvailableInstruments");
+                available.SelectedIndex = available.Items.Cast<object>().Select(o => o.ToString()).ToList().IndexOf("Unity");
+                Find<Button>(dlg, "buttonConfigureInstrument").PerformClick();
+                Assert.Equal("<xml><Option name=\"unity\" /></xml>", dlg.Configuration);
+                Assert.DoesNotContain("Unity", available.Items.Cast<object>().Select(o => o.ToString()));
+                Find<ListBox>(dlg, "listBoxConfiguredInstruments").SelectedIndex = 0;
+                Find<Button>(dlg, "buttonDeconfigureInstrument").PerformClick();
+                Assert.Equal("<xml></xml>", dlg.Configuration);
+            }
+        }
+    }
+}

@@ -1,0 +1,37 @@
+using System.Linq;
+using System.Windows.Forms;
+using Norrato.TOFDS.Instrument;
+using Norrato.TOFDS.UserInterface.UserControls;
+using Xunit;
+
+namespace Program.Tests.F035
+{
+    public class MenuTests
+    {
+        public MenuTests() { Td.Init(); }
+
+        [Fact]
+        public void ToolsMenuOpensTheLogExtractor()
+        {
+            MenuStrip menu = BonanzaTDInstrument.DPAMenu;
+            Assert.Contains("Diagnostics...", menu.Items.Cast<ToolStripItem>().Select(i => i.Text));
+            bool opened = false;
+            Timer timer = new Timer { Interval = 200 };
+            timer.Tick += (s, e) =>
+            {
+                foreach (Form f in Application.OpenForms.Cast<Form>().ToArray())
+                {
+                    if (f is LogExtractor)
+                    {
+                        opened = true;
+                        f.Close();
+                    }
+                }
+            };
+            timer.Start();
+            menu.Items.Cast<ToolStripItem>().Single(i => i.Text == "Extract logs...").PerformClick();
+            timer.Stop();
+            Assert.True(opened);
+        }
+    }
+}
