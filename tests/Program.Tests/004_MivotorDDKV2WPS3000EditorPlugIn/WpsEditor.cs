@@ -91,30 +91,4 @@ namespace Program.Tests.F004
                 page.Control.Dispose();
         }
     }
-
-    /// <summary>Answers each message box shown while it lives (Mono's message box form) and keeps its text.</summary>
-    internal sealed class MessageBoxes : IDisposable
-    {
-        private readonly Timer m_Timer = new Timer { Interval = 30 };
-
-        public MessageBoxes(DialogResult answer)
-        {
-            m_Timer.Tick += (s, e) =>
-            {
-                foreach (Form box in Application.OpenForms.Cast<Form>().Where(f => f.GetType().Name == "MessageBoxForm" && f.Visible).ToList())
-                {
-                    Texts.Add((string)box.GetType().GetField("msgbox_text", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(box));
-                    box.DialogResult = answer;
-                }
-            };
-            m_Timer.Start();
-        }
-
-        public List<string> Texts { get; } = new List<string>();
-
-        public void Dispose()
-        {
-            m_Timer.Dispose();
-        }
-    }
 }

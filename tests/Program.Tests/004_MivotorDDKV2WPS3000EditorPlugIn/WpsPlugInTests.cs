@@ -5,6 +5,7 @@ using Mivotor.Torrerix.Common.DataTypes;
 using Mivotor.Torrerix.DDK.V2.InstrumentMethodEditor.Components;
 using Mivotor.Torrerix.InstrumentMethod.Host;
 using Mivotor.Torrerix.InstrumentMethod.Interfaces;
+using Program.Tests.Shared;
 using Xunit;
 
 namespace Program.Tests.F004
@@ -98,9 +99,9 @@ namespace Program.Tests.F004
             using (var editor = new WpsEditor(Split, EditMode.SimulationRun))
             {
                 var page = Bypass(editor);
-                using (var boxes = new MessageBoxes(DialogResult.Cancel))
+                using (var boxes = new Answer("Cancel"))
                     Assert.NotNull(editor.Session.LeavePage(page));
-                using (var boxes = new MessageBoxes(DialogResult.OK))
+                using (var boxes = new Answer("OK"))
                 {
                     Assert.Null(editor.Session.LeavePage(page));
                     Assert.Contains("loop wash factor becomes 1", boxes.Texts.First());
@@ -126,7 +127,7 @@ namespace Program.Tests.F004
                 time.DataBindings[0].WriteValue();
                 Assert.Equal("The bypass time is shorter than the proposed time.", editor.Session.LeavePage(page));
                 WpsEditor.Control<Button>(page, "m_ButtonApplyBypassTime").PerformClick();
-                using (var boxes = new MessageBoxes(DialogResult.Yes))
+                using (var boxes = new Answer("Yes"))
                     Assert.Null(editor.Session.LeavePage(page));
                 Assert.Contains("0.066: Sampler.InjectValveToLoad", editor.Steps("Separation"));
                 Assert.Equal(new[] { "Sampler.LoopWashFactor = 1.0" }, editor.Steps("FlowPath"));
@@ -222,22 +223,22 @@ namespace Program.Tests.F004
                 var mode = WpsEditor.Control<ComboBox>(editor.Show("Inject Mode"), "comboBoxPropertyValue");
                 mode.SelectedIndex = 0;
                 var program = editor.Show("User-Defined Program");
-                using (new MessageBoxes(DialogResult.No))
+                using (new Answer("No"))
                     Assert.NotNull(editor.Session.LeavePage(program));
-                using (var boxes = new MessageBoxes(DialogResult.Yes))
+                using (var boxes = new Answer("Yes"))
                 {
                     Assert.Null(editor.Session.LeavePage(program));
                     Assert.Contains("no UdpInject or UdpInjectMarker", boxes.Texts.First());
                 }
                 WpsEditor.Control<CommandListControl>(program, "m_CommandControl").AddStep("UdpInject");
                 editor.Show("Inject Mode");
-                using (var boxes = new MessageBoxes(DialogResult.No))
+                using (var boxes = new Answer("No"))
                 {
                     mode.SelectedIndex = 1;
                     Assert.Contains("Leaving the user program deletes them", boxes.Texts.First());
                 }
                 Assert.Equal(0, mode.SelectedIndex);
-                using (new MessageBoxes(DialogResult.Yes))
+                using (new Answer("Yes"))
                     mode.SelectedIndex = 1;
                 Assert.Equal(1, mode.SelectedIndex);
             }

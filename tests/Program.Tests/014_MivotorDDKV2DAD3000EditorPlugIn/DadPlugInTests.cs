@@ -9,6 +9,7 @@ using Mivotor.Torrerix.DDK.V2.InstrumentMethodEditor.Implementation;
 using Mivotor.Torrerix.InstrumentMethod.Host;
 using Mivotor.Torrerix.InstrumentMethod.Interfaces;
 using Mivotor.Torrerix.InstrumentMethod.Interfaces.MethodTransfer;
+using Program.Tests.Shared;
 using Xunit;
 
 namespace Program.Tests.F014
@@ -40,37 +41,6 @@ namespace Program.Tests.F014
         private static string[] Steps(EditorSession session)
         {
             return session.Method.Stages.SelectMany(s => s.TimeSteps).SelectMany(t => t.Children.OfType<SymbolStepNode>()).Select(s => s.Text).ToArray();
-        }
-
-        /// <summary>Answers each message box with the given button (Yes, No, OK) and records its text.</summary>
-        private sealed class Answer : IDisposable
-        {
-            private readonly Timer m_Timer = new Timer { Interval = 30 };
-            public readonly System.Collections.Generic.List<string> Texts = new System.Collections.Generic.List<string>();
-
-            public Answer(string button)
-            {
-                m_Timer.Tick += (s, e) =>
-                {
-                    foreach (Form box in Application.OpenForms.Cast<Form>().Where(f => f.Modal).ToList())
-                    {
-                        // Mono's message box draws its text itself: read its string fields.
-                        Texts.Add(string.Join(" ", box.GetType().GetFields(BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.DeclaredOnly)
-                            .Where(f => f.FieldType == typeof(string)).Select(f => (string)f.GetValue(box)).Where(t => !string.IsNullOrEmpty(t))));
-                        Button answer = box.Controls.OfType<Button>().FirstOrDefault(b => b.DialogResult.ToString() == button || b.Text.Replace("&", string.Empty) == button);
-                        if (answer != null)
-                            answer.PerformClick();
-                        else
-                            box.Close();
-                    }
-                };
-                m_Timer.Start();
-            }
-
-            public void Dispose()
-            {
-                m_Timer.Dispose();
-            }
         }
 
         [Fact]

@@ -9,6 +9,7 @@ using Mivotor.Torrerix.DDK.V2.InstrumentMethodEditor.Implementation;
 using Mivotor.Torrerix.InstrumentMethod.Host;
 using Mivotor.Torrerix.InstrumentMethod.Interfaces;
 using Mivotor.Torrerix.InstrumentMethod.Interfaces.MethodTransfer;
+using Program.Tests.Shared;
 using Xunit;
 
 namespace Program.Tests.F053
@@ -55,33 +56,6 @@ namespace Program.Tests.F053
             Assert.True(Find<RadioButton>(page.Control, "m_rabuEasy").Checked);
             Assert.Equal(new[] { true, false, false, false }, grid.Grid.Rows.Cast<DataGridViewRow>().Select(r => r.Visible));
             Assert.Null(session.LeavePage(page));
-        }
-
-        /// <summary>Answers each message box with the given button and records its text.</summary>
-        private sealed class Answer : IDisposable
-        {
-            private readonly Timer m_Timer = new Timer { Interval = 30 };
-            public readonly System.Collections.Generic.List<string> Texts = new System.Collections.Generic.List<string>();
-
-            public Answer(string button)
-            {
-                m_Timer.Tick += (s, e) =>
-                {
-                    foreach (Form box in Application.OpenForms.Cast<Form>().Where(f => f.Modal).ToList())
-                    {
-                        // Mono's message box draws its text itself: read its string fields.
-                        Texts.Add(string.Join(" ", box.GetType().GetFields(BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.DeclaredOnly)
-                            .Where(f => f.FieldType == typeof(string)).Select(f => (string)f.GetValue(box)).Where(t => !string.IsNullOrEmpty(t))));
-                        box.Controls.OfType<Button>().First(b => b.DialogResult.ToString() == button || b.Text.Replace("&", string.Empty) == button).PerformClick();
-                    }
-                };
-                m_Timer.Start();
-            }
-
-            public void Dispose()
-            {
-                m_Timer.Dispose();
-            }
         }
 
         [Fact]
