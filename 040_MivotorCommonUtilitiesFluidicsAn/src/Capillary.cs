@@ -27,7 +27,7 @@ namespace Mivotor.Common.Utilities.FluidicsAnalyzer
       // fallback to id and length.
       if (capillaryNode.Attributes["volume"] != null)
       {
-        Volume = FluidicDescription.ParseValue(capillaryNode.Attributes["volume"], PhysicalUnits.Unit.Milliliter);
+        Volume = FluidicDescription.ParseValue(capillaryNode.Attributes["volume"], PhysicalUnits.Unit.MICROLITER);
       }
       else
       {
@@ -44,9 +44,9 @@ namespace Mivotor.Common.Utilities.FluidicsAnalyzer
 
         if (id.HasValue && length.HasValue)
         {
-          // This is a cylinder volume from two micrometre values. Id 100 and length 1000 give pi *
-          // 50^2 * 1000, about 7.85e6 cubic micrometres.
-          Volume = Math.PI * Math.Pow((id.Value / 2.0), 2) * length.Value;
+          // This is a cylinder volume from two micrometre values, in microliters (1e9 cubic
+          // micrometres). Id 100 and length 1000000 give pi * 50^2 * 1000000 / 1e9, about 7.85.
+          Volume = Math.PI * Math.Pow((id.Value / 2.0), 2) * length.Value / 1e9;
         }
       }
 

@@ -18,7 +18,7 @@ namespace Mivotor.Common.Utilities.FluidicsAnalyzer
       Volume = null;
       if (columnNode.Attributes["volume"] != null)
       {
-        Volume = FluidicDescription.ParseValue(columnNode.Attributes["volume"], PhysicalUnits.Unit.Milliliter);
+        Volume = FluidicDescription.ParseValue(columnNode.Attributes["volume"], PhysicalUnits.Unit.MICROLITER);
       }
 
       // First throws when no port has direction In or Out, and Both ports do not qualify. That

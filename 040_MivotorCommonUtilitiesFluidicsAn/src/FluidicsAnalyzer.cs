@@ -256,7 +256,7 @@ namespace Mivotor.Common.Utilities.FluidicsAnalyzer
     /// </summary>
     /// <param name="fromPort">Port to start.</param>
     /// <param name="toPort">Port to stop.</param>
-    /// <returns>Dead volume or <c>null</c> if path could not be determined (might also be a fixed volume by absence of valve positions and plunger info)</returns>
+    /// <returns>Dead volume in microliters or <c>null</c> if path could not be determined (might also be a fixed volume by absence of valve positions and plunger info)</returns>
     public double? CalculateVolume(IPort fromPort, IPort toPort)
     {
       // On success, pathParts holds the ports from fromPort to toPort in traversal order. This is

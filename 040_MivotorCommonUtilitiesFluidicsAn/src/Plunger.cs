@@ -19,7 +19,7 @@ namespace Mivotor.Common.Utilities.FluidicsAnalyzer
     public IPort OutPort { get; private set; }
 
     /// <summary>
-    /// Gets the constant volume of the plunger in ml.
+    /// Gets the constant volume of the plunger in microliters.
     /// </summary>
     public double? ConstantVolume { get; private set; }
 

@@ -68,15 +68,15 @@ namespace Program.Tests.F040
             Assert.Equal(25, composition[1].ConstantRatio);
             Assert.Equal(10, d.Splitters.Single().Ports.OfType<ISplitPort>().Last().ConstantRatio);
 
-            // Column and capillary volumes are read in ml, the others in µl.
-            Assert.Equal(1.2, d.Columns.Single().Volume.Value, 9);
+            // Every volume is read in µl; a value without a unit is taken as µl.
+            Assert.Equal(1200, d.Columns.Single().Volume.Value, 9);
             var capillaries = d.Capillaries.ToDictionary(c => c.Name);
-            Assert.Equal(0.01, capillaries["SamplerToUnion"].Volume.Value, 9);
-            Assert.Equal(0.02, capillaries["UnionToColumn"].Volume);
-            Assert.Equal(0.005, capillaries["ColumnToSplitter"].Volume);
+            Assert.Equal(10, capillaries["SamplerToUnion"].Volume.Value, 9);
+            Assert.Equal(20, capillaries["UnionToColumn"].Volume);
+            Assert.Equal(5, capillaries["ColumnToSplitter"].Volume);
             Assert.Equal(5, capillaries["Detector"].MaxUsageCount);
-            // id and length in µm: 0.25 mm and 100 mm.
-            Assert.Equal(Math.PI * 125 * 125 * 100000, capillaries["Draw"].Volume.Value, 3);
+            // id 0.25 mm and length 100 mm: pi * 0.125^2 * 100 mm³ = µl.
+            Assert.Equal(Math.PI * 0.125 * 0.125 * 100, capillaries["Draw"].Volume.Value, 9);
             Assert.Equal(0.5, d.GetInjectValve().Grooves["Load"][0].Volume.Value, 9);
             Assert.Equal(5, d.Plungers.Single().ConstantVolume);
 
@@ -138,8 +138,8 @@ namespace Program.Tests.F040
 
             // Without a position the inject valve blocks the flow.
             Assert.False(analyzer.HasPathBetween(pumpOut, column.InPort));
-            // Capillary, union, capillary, column, capillary: 0.01 + 0 + 0.02 + 1.2 + 0.005 ml.
-            Assert.Equal(1.235, analyzer.CalculateVolume(Port(d, "Sampler.InjectValve.Column"), Port(d, "Detector.Splitter.In")).Value, 9);
+            // Capillary, union, capillary, column, capillary: 10 + 0 + 20 + 1200 + 5 µl.
+            Assert.Equal(1235, analyzer.CalculateVolume(Port(d, "Sampler.InjectValve.Column"), Port(d, "Detector.Splitter.In")).Value, 9);
 
             // Position "1" is the enum value named Inject; the syringe holds 0.02 ml of liquid.
             var table = SymbolTable(Device("Sampler",
@@ -151,10 +151,13 @@ namespace Program.Tests.F040
             Assert.True(analyzer.HasPathBetween(pumpOut, column.InPort));
             Assert.True(analyzer.HasPathBetween(d.FlowUnits.Single(), d.Drains.Last()));
             var syringe = d.Plungers.Single();
-            Assert.Equal(25, analyzer.CalculateVolume(syringe.InPort, syringe.OutPort).Value, 9);
+            // The Draw capillary (id and length) from the wash, then the syringe: 5 µl constant + 20 µl of liquid.
+            Assert.Equal(Math.PI * 0.125 * 0.125 * 100 + 5 + 20, analyzer.CalculateVolume(d.Sources.Last().OutPort, syringe.OutPort).Value, 9);
 
             analyzer.SetValvePosition(valve, "Load");
-            Assert.Equal(0.5, analyzer.CalculateVolume(Port(d, "Sampler.InjectValve.Pump"), Port(d, "Sampler.InjectValve.Column")).Value, 9);
+            // Pump to detector outlet, all in µl: capillary 0.01 ml, Load groove 0.0005 ml, capillaries 10 µl and
+            // 0.02 ml, column 1200 µl, capillary 5, splitter 2 µl, capillary 0.001 ml, detector 0.013 mL.
+            Assert.Equal(10 + 0.5 + 10 + 20 + 1200 + 5 + 2 + 1 + 13, analyzer.CalculateVolume(pumpOut, d.Detectors.Single().OutPort).Value, 9);
             // The detector is fewer ports away than the drain behind the waste tee.
             Assert.Same(d.Detectors.Single().InPort, analyzer.NearestConnectedPort(pumpOut, new[] { d.Drains.Last().InPort, d.Detectors.Single().InPort }));
 
