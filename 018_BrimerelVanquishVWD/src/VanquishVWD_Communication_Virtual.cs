@@ -567,6 +567,46 @@ namespace Brimerel.Vanquish.VWD
             return false;
         }
 
+        /// <summary>
+        /// A reference (baseline) or sample scan is answered busy, then its points over Scan.Range
+        /// (0.1 nm), one per nm, in data packages of 20 points, then the OK. The simulated lamp
+        /// falls off with the wavelength, and only the sample scan sees a sample: 0.5 AU at 254 nm,
+        /// a Gaussian 10 nm wide. Frame time and checksum are sent as 0. Entries are big-endian:
+        /// time offset, wavelength, averaged points, channel 0 with 10 ms integration, measurement,
+        /// reference, absorbance x 1e8.
+        /// </summary>
+        private bool CheckForCommandScan(VanquishCommPackage cmd)
+        {
+            if (!cmd.ID.Equals("Run.ReferenceScan") && !cmd.ID.Equals("Run.Scan"))
+            {
+                return false;
+            }
+
+            SendBusy(cmd);
+            var range = FindDemoParameter("Scan.Range").CurrentValues;
+            var payload = new List<byte>();
+            for (var wavelength = int.Parse(range[0]); wavelength <= int.Parse(range[1]); wavelength += 10)
+            {
+                var absorbance = cmd.ID.Equals("Run.Scan") ? 0.5 * Math.Exp(-Math.Pow((wavelength - 2540) / 100.0, 2)) : 0.0;
+                var reference = (long)(4000000 * Math.Exp(-wavelength / 4000.0));
+                foreach (long field in new long[] { 0, wavelength, 1, 10 })
+                {
+                    payload.AddRange(new[] { (byte)(field >> 8), (byte)field });
+                }
+                foreach (long field in new[] { (long)(reference * Math.Pow(10, -absorbance)), reference, (long)(absorbance * 1e8) })
+                {
+                    payload.AddRange(new[] { (byte)(field >> 24), (byte)(field >> 16), (byte)(field >> 8), (byte)field });
+                }
+                if ((payload.Count == 20 * 20) || (wavelength + 10 > int.Parse(range[1])))
+                {
+                    SendUnsolicited("@ASC" + "00000000" + "0000" + Convert.ToBase64String(payload.ToArray()));
+                    payload.Clear();
+                }
+            }
+            SendOk(cmd);
+            return true;
+        }
+
         private bool CheckForCommandDiagnosticsAbort(VanquishCommPackage cmd)
         {
             if (!string.Equals(cmd.ID, "Diagnostics.Abort", StringComparison.Ordinal))
@@ -1073,6 +1113,8 @@ namespace Brimerel.Vanquish.VWD
             isHandled |= CheckForCommandRun(cmd);
 
             isHandled |= CheckForCommandStop(cmd);
+
+            isHandled |= CheckForCommandScan(cmd);
 
             isHandled |= CheckForCommandHold(cmd);
 
@@ -1825,7 +1867,7 @@ namespace Brimerel.Vanquish.VWD
             new VWDDemoParameter("Service", new[] { "*", "*", "\"\"", "*", "*", "*" }),
 
             new VWDDemoParameter("Digital.In.State", new[] { "1", "1" }),
-            new VWDDemoParameter("Digital.Out.State", new[] { "0", "0" }),
+            new VWDDemoParameter("Digital.Out", new[] { "0", "0" }),
 
             new VWDDemoParameter("BackupManagerCryptoVersion","1"),
             new VWDDemoParameter("BackupMemIsReplacementPart", "0"),

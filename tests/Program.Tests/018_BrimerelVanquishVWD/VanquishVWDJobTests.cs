@@ -24,6 +24,8 @@ namespace Program.Tests.F018
                 server.Ok(server.Ddk.WriteProperty("UV.Analog1_Range", "1"));
                 Assert.True(server.WaitUntil(() => server.Int("UV.Analog1_Range") == 1), "analog output range echoed");
                 Assert.Equal(1, server.Int("Input_1.State"));
+                server.Ok(server.Ddk.WriteProperty("Relay_1.State", "1"));
+                Assert.True(server.WaitUntil(() => server.Int("Relay_1.State") == 1), "relay switching echoed");
 
                 server.Ok(server.Ddk.RunCommand("UV.Autozero", new string[0]));
                 Assert.True(server.WaitUntil(() => server.Str("UV.NotReadyCauses") == "Autozero"), "not ready while the autozero runs");

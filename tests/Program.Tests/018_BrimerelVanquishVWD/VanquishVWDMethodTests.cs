@@ -88,6 +88,11 @@ namespace Program.Tests.F018
                 // 200 to 400 nm in steps of 0.5 nm, after smoothing
                 Assert.All(spectra, s => Assert.True(s.WavelengthMinimum == 2000 && s.WavelengthMaximum == 4000 && s.DataPoints.Length == 401));
                 Assert.Contains(new System.Collections.Generic.KeyValuePair<string, string>("SignalSource", "Reference"), spectra[0].MetaData);
+                // the virtual detector's scan data: lamp counts in both baselines, the sample's 0.5 AU (x 1e8) peak at 254 nm
+                Assert.All(spectra.Take(2), s => Assert.True(s.DataPoints.Min() > 0));
+                int[] absorption = spectra[2].DataPoints;
+                Assert.Equal(2540, spectra[2].WavelengthMinimum + 5 * Array.IndexOf(absorption, absorption.Max()));
+                Assert.InRange(absorption.Max(), 49000000, 51000000);
             }
         }
 
