@@ -631,7 +631,8 @@ namespace CmHelpers.ConstraintController
             {
                 return Format("{0}: AcqOn and AcqOff may be used only once.", m_Channel.Name);
             }
-            if (off.Count > 0 && (on.Count == 0 || off.Min() < on.Min()))
+            // an AcqOff alone stops an acquisition started before (e.g. manually)
+            if (off.Count > 0 && on.Count > 0 && off.Min() < on.Min())
             {
                 return Format("{0}: AcqOff comes before AcqOn.", m_Channel.Name);
             }

@@ -371,10 +371,13 @@ namespace Mivotor.Torrerix.DDK.Implementation
 {
     public partial class Ddk
     {
-        /// <summary>The run context of what the user does directly (a write or command outside a method).</summary>
+        /// <summary>
+        /// The run context of what the user does directly (a write, a command or a run outside a
+        /// sequence): the server checks it as a manual ready check right before it runs.
+        /// </summary>
         internal RunContext ManualRunContext()
         {
-            return new RunContext(false, Devices) { IsManual = true };
+            return new RunContext(true, Devices) { IsManual = true, IsPreExecCheck = true };
         }
     }
 }

@@ -147,7 +147,16 @@ namespace Mivotor.Torrerix.DDK.Implementation
                 if (!m_connected)
                 {
                     DisconnectRequested = false;
-                    Driver.Connect();
+                    try
+                    {
+                        Driver.Connect();
+                    }
+                    catch (Exception ex)
+                    {
+                        // the server reports a refused connect in the audit trail; the driver stays disconnected
+                        AddAuditMessage(null, AuditLevel.Error, ex.Message);
+                        return;
+                    }
                     m_connected = true;
                 }
             }
@@ -202,11 +211,13 @@ namespace Mivotor.Torrerix.DDK.Implementation
         }
 
         /// <summary>
-        /// Writes several "Device.Property=value" assignments as one step: each is checked and
-        /// handed to the driver, then one sync follows. Stops at the first error and returns it.
+        /// Writes several "Device.Property=value" assignments as one step: the server runs them as
+        /// a manual run (preflight, preflight handed to the run), hands each to the driver, then
+        /// one sync follows. Stops at the first error and returns it.
         /// </summary>
         public string WriteProperties(IEnumerable<string> assignments)
         {
+            List<string> steps = new List<string>();
             foreach (string assignment in assignments)
             {
                 int eq = assignment.IndexOf('=');
@@ -220,20 +231,23 @@ namespace Mivotor.Torrerix.DDK.Implementation
                 {
                     return property.Path + " is read-only";
                 }
-                SetPropertyEventArgs args;
-                IPropertyValue value;
-                string error;
-                if (!property.TryParse(assignment.Substring(eq + 1).Trim(), ManualRunContext(), out args, out value, out error))
-                {
-                    return property.Path + ": " + error;
-                }
+                steps.Add(path + "=" + assignment.Substring(eq + 1).Trim());
+            }
+            string error;
+            RunContext runContext = PreflightToRun(ManualRunContext(), steps, out error);
+            if (runContext == null)
+            {
+                return error;
+            }
+            foreach (PropertyAssignmentStep step in runContext.ProgramSteps)
+            {
                 try
                 {
-                    property.RaiseSet(args);
+                    ((PropertyBase)step.Property).RaiseSet(step.Arguments);
                 }
                 catch (Exception ex)
                 {
-                    return property.Path + ": " + ex.Message;
+                    return ((PropertyBase)step.Property).Path + ": " + ex.Message;
                 }
             }
             Sync();
@@ -241,7 +255,7 @@ namespace Mivotor.Torrerix.DDK.Implementation
         }
 
         /// <summary>
-        /// Runs a command with "Name=value" arguments. Returns an error text, or null.
+        /// Runs a command with "Name=value" arguments as a manual run. Returns an error text, or null.
         /// </summary>
         public string RunCommand(string path, IEnumerable<string> arguments)
         {
@@ -250,15 +264,16 @@ namespace Mivotor.Torrerix.DDK.Implementation
             {
                 return "no command " + path;
             }
-            Dictionary<IParameter, IParameterValue> values;
             string error;
-            if (!command.TryParseArguments(arguments, out values, out error))
+            RunContext runContext = PreflightToRun(ManualRunContext(), new[] { string.Join(" ", new[] { path }.Concat(arguments)) }, out error);
+            if (runContext == null)
             {
                 return error;
             }
+            CommandStep step = (CommandStep)runContext.ProgramSteps[0];
             try
             {
-                command.Raise(new CommandEventArgs(command, ManualRunContext(), new RetentionTime(0), values));
+                command.Raise(new CommandEventArgs(command, runContext, step.RetentionTime, step.Values));
             }
             catch (Exception ex)
             {
@@ -297,6 +312,11 @@ namespace Mivotor.Torrerix.DDK.Implementation
         {
             RunContext runContext = new RunContext(readyCheck, Devices);
             PrepareRunContext(runContext);
+            return Preflight(runContext, steps, out error);
+        }
+
+        private RunContext Preflight(RunContext runContext, IEnumerable<string> steps, out string error)
+        {
             PreflightEventArgs beginArgs = new PreflightEventArgs(runContext);
             foreach (Device device in Devices)
             {
@@ -377,21 +397,22 @@ namespace Mivotor.Torrerix.DDK.Implementation
 
         /// <summary>
         /// Runs a method: preflight, hands the preflight to the run, then executes the steps in
-        /// order. Returns an error text, or null.
+        /// order. Outside a sample (SampleRun) the user runs it directly: a manual run. Returns an
+        /// error text, or null.
         /// </summary>
         public string Run(IEnumerable<string> steps)
         {
             string error;
-            RunContext runContext = Preflight(false, steps, out error);
+            RunContext runContext = ManualRunContext();
+            if (SampleRun)
+            {
+                runContext = new RunContext(false, Devices);
+                PrepareRunContext(runContext);
+            }
+            runContext = PreflightToRun(runContext, steps, out error);
             if (runContext == null)
             {
                 return error;
-            }
-            runContext.IsExecution = true;
-            PreflightEventArgs args = new PreflightEventArgs(runContext);
-            foreach (Device device in Devices)
-            {
-                device.RaiseTransferPreflightToRun(args);
             }
             foreach (IProgramStep step in runContext.ProgramSteps)
             {
@@ -417,6 +438,25 @@ namespace Mivotor.Torrerix.DDK.Implementation
                 Sync();
             }
             return null;
+        }
+
+        /// <summary>
+        /// Checks steps right before they run and hands the preflight to the run. What the user
+        /// writes or commands directly runs so in a manual run context (ManualRunContext).
+        /// </summary>
+        private RunContext PreflightToRun(RunContext runContext, IEnumerable<string> steps, out string error)
+        {
+            if (Preflight(runContext, steps, out error) == null)
+            {
+                return null;
+            }
+            runContext.IsExecution = true;
+            PreflightEventArgs args = new PreflightEventArgs(runContext);
+            foreach (Device device in Devices)
+            {
+                device.RaiseTransferPreflightToRun(args);
+            }
+            return runContext;
         }
 
         /// <summary>Raises batch preflight end on every device for the given samples' methods.</summary>

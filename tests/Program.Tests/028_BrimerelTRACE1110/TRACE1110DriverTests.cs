@@ -175,6 +175,35 @@ namespace Program.Tests.F028
         }
 
         [Fact]
+        public void DirectWritesCommandsAndRunsReachTheGc()
+        {
+            var ddk = new Ddk(new TRACE1110Driver());
+            ddk.InitDriver(DefaultConfiguration());
+            ddk.ConnectDriver();
+            try
+            {
+                // A write outside a sequence is a manual run: its set point is downloaded (SETOVENTEMP),
+                // and the simulated oven reaches it.
+                Assert.Null(ddk.WriteProperty("GC.Temperature.Nominal", "180"));
+                Assert.True(WaitUntil(() => ((IDoubleProperty)ddk.FindProperty("GC.Temperature.Value")).Value == 180), "oven follows the direct write");
+                Assert.Null(ddk.Run(new[] { "GC.Temperature.Nominal=150" }));
+                Assert.True(WaitUntil(() => ((IDoubleProperty)ddk.FindProperty("GC.Temperature.Value")).Value == 150), "oven follows the direct run");
+
+                // FlameIgnite sends INITDETRCIG; the flame status is read back from the GC.
+                Assert.Null(ddk.RunCommand("FrontDetector.FlameIgnite", new string[0]));
+                Assert.True(WaitUntil(() => ((IIntProperty)ddk.FindProperty("FrontDetector.FlameStatus")).Value == 1), "flame status read back");
+
+                // Timed events run only with a method: the driver refuses them manually.
+                Assert.Null(ddk.RunCommand("TimedEvent1.On", new[] { "Duration=0.5" }));
+                Assert.Contains(ddk.AuditTrail, a => a.Text == Brimerel.TRACE1110.Properties.ErrorMessages.ManualExecutionOfTimeEventsIsNotSupported);
+            }
+            finally
+            {
+                ddk.ExitDriver();
+            }
+        }
+
+        [Fact]
         public void ServesTheConfigurationDialog()
         {
             var driver = new TRACE1110Driver();

@@ -65,9 +65,9 @@ namespace Program.Tests.F038
         {
             using (Pump4000Server server = Pump4000Server.Hpg("HPG3X00RS_WrongModel.xml", connect: false))
             {
-                Exception ex = Assert.ThrowsAny<Exception>(() => server.Ddk.ConnectDriver());
-                Assert.Contains("HPG3200RS", ex.Message);
-                Assert.Contains("HPG3400RS", ex.Message);
+                // the server reports the refused connect in the audit trail and leaves the driver disconnected
+                server.Ddk.ConnectDriver();
+                Assert.Contains(server.Ddk.AuditTrail, a => a.Level == AuditLevel.Error && a.Text.Contains("HPG3200RS") && a.Text.Contains("HPG3400RS"));
                 Assert.False(server.Ddk.IsConnected);
             }
         }
