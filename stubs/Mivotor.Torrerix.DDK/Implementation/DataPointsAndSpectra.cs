@@ -373,7 +373,7 @@ namespace Mivotor.Torrerix.DDK.Implementation
     {
         /// <summary>
         /// The run context of what the user does directly (a write, a command or a run outside a
-        /// sequence): the server checks it as a manual ready check right before it runs.
+        /// sequence): the server checks it right before it runs (a manual ready and pre-execution check).
         /// </summary>
         internal RunContext ManualRunContext()
         {

@@ -403,12 +403,8 @@ namespace Mivotor.Torrerix.DDK.Implementation
         public string Run(IEnumerable<string> steps)
         {
             string error;
-            RunContext runContext = ManualRunContext();
-            if (SampleRun)
-            {
-                runContext = new RunContext(false, Devices);
-                PrepareRunContext(runContext);
-            }
+            RunContext runContext = SampleRun ? new RunContext(false, Devices) : ManualRunContext();
+            PrepareRunContext(runContext);
             runContext = PreflightToRun(runContext, steps, out error);
             if (runContext == null)
             {
