@@ -126,37 +126,40 @@ namespace Program.Tests.F058
         [Fact]
         public void EluentGeneratorsAreRegisteredWithTheirPagesAndOnlyTheFirstGetsTheCrTc()
         {
-            Func<string, string> eg = name => "<Device Name='" + name + "'><Property Name='ModelNo' Type='String' Value='ICS-4000-EG'/>" +
+            // The shipped system's generator EG and a second one.
+            string eg2 = "<Device Name='EG2'><Property Name='ModelNo' Type='String' Value='ICS-4000-EG'/>" +
                 "<NumericProperty Name='Curve' Min='1' Max='9' Digits='0'/><NumericProperty Name='Concentration' Min='0.1' Max='100' Digits='2' Unit='mM'/></Device>";
-            using (var editor = new IcsEditor(change: xml => xml.Replace("<Channel Name=\"CD_1\">", eg("EG1") + eg("EG2") + "<Channel Name=\"CD_1\">")))
+            using (var editor = new IcsEditor(change: xml => xml.Replace("<Channel Name=\"CD_1\">", eg2 + "<Channel Name=\"CD_1\">")))
             {
-                Assert.Equal(new[] { "EG1", "EG2" }, editor.Session.System.PumpSubsystem.EluentGenerators.Select(g => g.DeviceSymbol.Name));
+                Assert.Equal(new[] { "EG", "EG2" }, editor.Session.System.PumpSubsystem.EluentGenerators.Select(g => g.DeviceSymbol.Name));
                 var model = editor.Model("Eluent Generator");
-                Assert.Equal(new[] { "EG1 Concentration", "EG1 Concentration Gradient", "EG2 Concentration", "EG2 Concentration Gradient" },
+                Assert.Equal(new[] { "EG Concentration", "EG Concentration Gradient", "EG2 Concentration", "EG2 Concentration Gradient" },
                     model.EditorDeviceViews.Cast<HostEditorDeviceView>().Single().Pages.Cast<HostPage>().Select(p => p.Caption));
                 Assert.DoesNotContain(editor.Session.DeviceModels.SelectMany(m => m.WizardPages.Cast<HostPage>()), p => p.Caption == "CR-TC");
-                var first = editor.Page("EG1 Concentration");
+                var first = editor.Page("EG Concentration");
                 editor.Session.ShowPage(first);
                 editor.Session.ShowPage(editor.Page("EG2 Concentration"));
                 Assert.Single(first.Control.Controls.Find("m_ValueCR_TC", true));
                 Assert.Empty(editor.Page("EG2 Concentration").Control.Controls.Find("m_ValueCR_TC", true));
                 editor.Enter(first, "Concentration=30");
-                Assert.Equal(new[] { "ICS.EG1.Concentration = 30.00 mM" }, editor.Steps("Initial"));
+                Assert.Equal(new[] { "ICS.EG.Concentration = 30.00 mM" }, editor.Steps("Initial"));
                 // The gradient: 50 mM at 5 min.
-                var gradient = editor.Page("EG1 Concentration Gradient");
+                var gradient = editor.Page("EG Concentration Gradient");
                 editor.Session.ShowPage(gradient);
                 var grid = ((Mivotor.DDK.V2.CommonPages.EGPage.ConcentrationGradientPage)gradient.Control).Grid;
                 grid.Rows[0].Cells[0].Value = "5";
                 grid.Rows[0].Cells[1].Value = "50";
-                Assert.Equal(new[] { "ICS.EG1.Concentration = 50.00 mM" }, editor.Steps("Separation"));
+                Assert.Equal(new[] { "ICS.EG.Concentration = 50.00 mM" }, editor.Steps("Separation"));
             }
         }
 
         [Fact]
         public void CrTcPageWritesItsStepAndReadsItBackInCurrentMode()
         {
+            // A system without eluent generator: the CR-TC has its own page.
+            Func<string, string> noEg = xml => System.Text.RegularExpressions.Regex.Replace(xml, "<Device Name=\"EG\">.*?</Device>", string.Empty, System.Text.RegularExpressions.RegexOptions.Singleline);
             HostMethod method;
-            using (var editor = new IcsEditor())
+            using (var editor = new IcsEditor(change: noEg))
             {
                 var page = editor.Page("CR-TC");
                 Assert.Equal("Continuously Regenerated Trap Column", editor.Session.DeviceModels.Single(m => m.EditorDeviceViews.Cast<HostEditorDeviceView>().Any(v => v.Pages.Contains(page))).DeviceName);
@@ -176,7 +179,7 @@ namespace Program.Tests.F058
                 Assert.Null(editor.Session.LeavePage(page));
                 method = editor.Session.Method;
             }
-            using (var editor = new IcsEditor(EditMode.Current, method: method))
+            using (var editor = new IcsEditor(EditMode.Current, noEg, method))
             {
                 var page = editor.Page("CR-TC");
                 editor.Session.ShowPage(page);
