@@ -99,6 +99,32 @@ namespace Program.Tests.F050
         }
 
         [Fact]
+        public void RateAndFilterArePickedFromTheValuesTheDriverLists()
+        {
+            // The Vanquish VF: the rate and the first channel's filter.
+            EditorSession session = Edit("Brimerel.Vanquish.CAD.xml", "Brimerel.Vanquish.CAD");
+            HostPage page = session.EditorPages.First();
+            session.OpenSession();
+            session.ShowPage(page);
+            Find<ComboBox>(page.Control, "coboDcr").SelectedItem = "20 Hz";
+            Find<ComboBox>(page.Control, "coboFilter").SelectedItem = "2 s";
+            Assert.Null(session.LeavePage(page));
+            session.CloseSession();
+            Assert.Contains("CAD.Data_Collection_Rate = 20 Hz", Steps(session));
+            Assert.Contains("CAD.CAD_1.FilterConstant = 2 s", Steps(session));
+
+            // The Corona ultra RS has no peak-width assistant: the list is the only way to the rate.
+            session = Edit("Mivotor.Corona.xml", "Mivotor.Corona");
+            page = session.EditorPages.First();
+            session.OpenSession();
+            session.ShowPage(page);
+            Find<ComboBox>(page.Control, "coboDcr").SelectedItem = "5 Hz";
+            Assert.Null(session.LeavePage(page));
+            session.CloseSession();
+            Assert.Contains("Corona.Data_Collection_Rate = 5 Hz", Steps(session));
+        }
+
+        [Fact]
         public void PeakWidthGivesRecommendedRateAndFilterWrittenAndLockedWhenUsedAndRefusesBadWidths()
         {
             EditorSession session = Edit("Brimerel.Vanquish.CAD.xml", "Brimerel.Vanquish.CAD", EditMode.MethodView);
@@ -125,8 +151,8 @@ namespace Program.Tests.F050
             Assert.Null(session.LeavePage(page));
             session.CloseSession();
             string[] steps = Steps(session);
-            Assert.Contains(steps, s => s.StartsWith("CAD.Data_Collection_Rate = 10.0"));
-            Assert.Contains(steps, s => s.StartsWith("CAD.CAD_1.FilterConstant = 1.0"));
+            Assert.Contains("CAD.Data_Collection_Rate = 10 Hz", steps);
+            Assert.Contains("CAD.CAD_1.FilterConstant = 1 s", steps);
             // Unchecked, the combos are editable again.
             session.OpenSession();
             session.ShowPage(page);
@@ -258,7 +284,7 @@ namespace Program.Tests.F050
             Assert.Contains("Action: Gain Range Nominal set to 20", text);
             string preRun = text.Substring(text.IndexOf("Stage PreRun", StringComparison.Ordinal));
             Assert.Contains("CAD.Evaporator_TemperatureNominal = 70 °C", preRun);
-            Assert.Contains("CAD.Data_Collection_Rate = 100.0 Hz", preRun);
+            Assert.Contains("CAD.Data_Collection_Rate = 100 Hz", preRun);
         }
 
         private class ForeignAction : Mivotor.Torrerix.DDK.V2.InstrumentMethodTransfer.IMethodTransferAction
