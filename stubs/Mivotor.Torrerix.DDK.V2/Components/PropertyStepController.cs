@@ -1,6 +1,7 @@
 // Stand-in for the DDK V2 editor components (PropertyStepController lives in namespace Mivotor.Torrerix.DDK.V2.InstrumentMethodEditor):
 // the binding of a page control to one property of the device. It reads the property's value from the
-// method's steps (the property step in the first time step of the Initial stage), writes an entered
+// method's steps (the property step in the first time step of the Initial stage, or of the stage the
+// device's driver names for its initial values: its InitialStage attribute), writes an entered
 // value back as that property step, refuses values outside the property's range and tells its
 // controllers (EnableController, MinMaxNominalController) when the value changes.
 using System;
@@ -121,7 +122,7 @@ namespace Mivotor.Torrerix.DDK.V2.InstrumentMethodEditor
             {
                 step = (IPropertyStep)m_EditMethod.CreateStep(Property, Component);
                 step.ValueExpression.ValueAsConstantDouble = value;
-                ITimeStep timeStep = m_EditMethod.Stages.GetFirstTimeStepOfStage(SeparationMethodStage.Initial, true);
+                ITimeStep timeStep = m_EditMethod.Stages.GetFirstTimeStepOfStage(InitialStage, true);
                 timeStep.SymbolSteps.Add(step);
             }
             m_EditMethod.SetModified();
@@ -142,11 +143,21 @@ namespace Mivotor.Torrerix.DDK.V2.InstrumentMethodEditor
                 ValueChanged?.Invoke(this, EventArgs.Empty);
         }
 
+        /// <summary>The stage of the initial values: the one the device's driver names (e.g. InstrumentSetup), else Initial.</summary>
+        private SeparationMethodStage InitialStage
+        {
+            get
+            {
+                string stage = Component == null || Component.Symbol == null ? null : Component.Symbol.GetAttribute("InitialStage");
+                return stage == null ? SeparationMethodStage.Initial : (SeparationMethodStage)Enum.Parse(typeof(SeparationMethodStage), stage);
+            }
+        }
+
         private IPropertyStep FindStep()
         {
             if (Property == null || m_EditMethod == null)
                 return null;
-            IStage stage = m_EditMethod.Stages.GetStage(SeparationMethodStage.Initial, false);
+            IStage stage = m_EditMethod.Stages.GetStage(InitialStage, false);
             if (stage == null || stage.TimeSteps.Count == 0)
                 return null;
             return stage.TimeSteps[0].SymbolSteps.OfType<IPropertyStep>().FirstOrDefault(s => s.Symbol == Property && !s.Removed);

@@ -140,6 +140,26 @@ namespace Program.Tests.F053
         }
 
         [Fact]
+        public void ChannelSettingsStayInInstrumentSetupAfterTheTimetableIsVisited()
+        {
+            EditorSession session = Edit(EditMode.Instrument);
+            HostPage page = session.WizardPages.Single(), timetable = session.EditorPages.Last();
+            session.OpenSession();
+            session.ShowPage(page);
+            var grid = Find<ChannelGridControl>(page.Control, "m_channelGridControl");
+            Assert.True(grid.EnterValue("Emission_1.ExWavelength", "300") && grid.EnterValue("Emission_1.EmWavelength", "400"));
+            Assert.Null(session.LeavePage(page));
+            session.ShowPage(timetable);
+            Assert.Null(session.LeavePage(timetable));
+            session.CloseSession();
+            string[] setup = session.Method.Stages.Single(s => s.Definition.Name == "InstrumentSetup").TimeSteps
+                .SelectMany(t => t.Children.OfType<SymbolStepNode>()).Select(s => s.Text).ToArray();
+            Assert.Contains("FLD.Emission_1.ExWavelength = 300 nm", setup);
+            Assert.Contains("FLD.Emission_1.EmWavelength = 400 nm", setup);
+            Assert.Contains("FLD.LampMode = LongLife", setup);
+        }
+
+        [Fact]
         public void ChannelChecksMarkTheFieldAtFaultAndALowRateWarns()
         {
             EditorSession session = Edit(EditMode.Instrument);
