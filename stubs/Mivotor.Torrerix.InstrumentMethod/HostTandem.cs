@@ -2,8 +2,8 @@
 // (key "Brimerel.Tandem"/"TandemContext") when the instrument has a Tandem system-solution device: the
 // analytical and the reconditioning pump, the void volume and the minimum purge time (all published by
 // the Tandem device), a virtual method whose gradient runs on a virtual pump (the analytical pump's
-// symbols), the split of that gradient onto the two pumps, and the consistency issues found by
-// comparing the solvent names the method gives the two pumps.
+// symbols: the method's gradient of that pump), the split of that gradient onto the two pumps, and the
+// consistency issues found by comparing the solvent names the method gives the two pumps.
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -41,7 +41,8 @@ namespace Mivotor.Torrerix.InstrumentMethod.Host
             m_Tandem = tandem;
             AnalyticalPump = PumpOf("AnalyticalPump", symbolTable);
             ReconditioningPump = PumpOf("ReconditioningPump", symbolTable);
-            m_VirtualMethod = new HostEditMethod(HostMethod.CreateDefault(), symbolTable, editMethod.Mode);
+            // The virtual gradient is the method's own gradient on the analytical pump, which the split divides.
+            m_VirtualMethod = editMethod;
             VirtualPumpDescription = new HostPumpDescription(AnalyticalPump);
             // The issues are found again whenever the method changes.
             editMethod.HostMethod.SyntaxNodeModified += (s, e) => UpdateConsistencyIssues();

@@ -175,7 +175,9 @@ namespace Mivotor.Torrerix.DDK.V2.InstrumentMethodEditor.InternalComponents.Pump
         }
     }
 
-    /// <summary>Keeps the solvent names of a Tandem set-up consistent: names differing between the pumps fail validation.</summary>
+    /// <summary>Under a Tandem set-up, writes the solvent names typed on the page, so the Tandem context's
+    /// consistency check sees them; names differing between the pumps do not refuse the page (the Tandem
+    /// plug-in reports them).</summary>
     public class PumpGeneralPageSystemSolutionSupport
     {
         public PumpGeneralPageSystemSolutionSupport(PumpSystemSolutionSupport support, IPage page, Func<IEnumerable<EluentNameController>> eluentNameControllers)
@@ -188,13 +190,6 @@ namespace Mivotor.Torrerix.DDK.V2.InstrumentMethodEditor.InternalComponents.Pump
                 // The names typed on this page count (the controllers write them on the same event).
                 foreach (EluentNameController typed in eluentNameControllers())
                     typed.Value = typed.TextBox.Text.Trim();
-                SolventNameConsistencyError error = tandem.CheckSolventNameConsistency().FirstOrDefault();
-                if (error != null)
-                {
-                    EluentNameController controller = eluentNameControllers().FirstOrDefault(c => c.SolventName == error.Channel);
-                    e.Fail(string.Format("The solvent names of {0} differ: {1} / {2}.", error.Channel, error.AnalyticalSolventName, error.ReconditioningSolventName),
-                        controller == null ? null : controller.TextBox);
-                }
             };
         }
     }

@@ -79,14 +79,6 @@ namespace Program.Tests.F021
             return session.Method.Stages.SelectMany(s => s.TimeSteps).SelectMany(t => t.Children.OfType<SymbolStepNode>().Select(s => t.Time.Minutes + ": " + s.Text)).ToArray();
         }
 
-        private static void AddInitialStep(EditorSession session, string path, string value)
-        {
-            var symbol = (IProperty)session.SymbolTable.ResolvePath(path, Mivotor.Torrerix.Common.Symbols.Xml.ResolvePathOptions.None).ResolvedSymbol;
-            var step = (PropertyStepNode)session.Method.CreateSymbolStep(symbol);
-            step.ValueExpression.ValueAsConstantString = value;
-            ((StageNode)session.Method.GetStage("Initial", true, SyntaxNodeEditContext.None)).GetOrCreateTimeStepNode(MethodTime.Initial, false, SyntaxNodeEditContext.None).Children.Add(step);
-        }
-
         [Fact]
         public void RegistersTheModelAndItsPagesByEditMode()
         {
@@ -155,11 +147,14 @@ namespace Program.Tests.F021
             session.ShowPage(preview);
             var list = Find<GridListControl>(check, "m_ConflictList");
             Assert.Equal(0, list.View.Rows.Count);
-            AddInitialStep(session, "Pump.Pump1.%B.Equate", "Methanol");
-            AddInitialStep(session, "Pump.Pump2.%B.Equate", "Acetonitrile");
+            // A solvent name typed on one pump's General Settings page: the page is left, the check lists the difference.
+            HostPage general = session.EditorPages.Single(p => p.Caption == "General Settings" && p.Component.Symbol.Name == "Pump1");
+            session.ShowPage(general);
+            Find<TextBox>(general, "m_EluentB").Text = "Methanol";
+            Assert.Null(session.LeavePage(general));
             Assert.Equal("Hardware Module Name", list.GetCellText(0, 1));
             Assert.Equal("Pump2", list.GetCellText(1, 1));
-            Assert.Equal("Solvent %B is 'Methanol' on the analytical pump Pump1 but 'Acetonitrile' on the reconditioning pump Pump2.", list.GetCellText(1, 2));
+            Assert.Equal("Solvent %B is 'Methanol' on the analytical pump Pump1 but '' on the reconditioning pump Pump2.", list.GetCellText(1, 2));
             // Editing: no check. A running method with open issues shows the dialog (its help asks for its topic) and fails.
             Assert.Null(session.LeavePage(preview));
             session.EditMethod.Mode = EditMode.AcquisitionActive;
@@ -185,20 +180,12 @@ namespace Program.Tests.F021
         public void SplitTimeGivenWithReturnBecomesBothPumpsGradients()
         {
             EditorSession session = Edit(EditMode.Experiment);
-            var context = Context(session);
-            // The virtual gradient: %B from 0 % at 0 min to 100 % at 10 min, 1 ml/min.
-            var virtualMethod = ((HostEditMethod)context.VirtualMethod).HostMethod;
-            var stage = (StageNode)virtualMethod.GetStage("Separation", true, SyntaxNodeEditContext.None);
-            foreach (var point in new[] { Tuple.Create(0.0, 0.0), Tuple.Create(10.0, 100.0) })
-            {
-                var timeStep = stage.GetOrCreateTimeStepNode(MethodTime.FromMinutes(point.Item1), false, SyntaxNodeEditContext.None);
-                foreach (var value in new[] { Tuple.Create("Flow.Nominal", 1.0), Tuple.Create("%B.Value", point.Item2) })
-                {
-                    var step = (PropertyStepNode)virtualMethod.CreateSymbolStep((IProperty)session.SymbolTable.ResolvePath("Pump.Pump1." + value.Item1, Mivotor.Torrerix.Common.Symbols.Xml.ResolvePathOptions.None).ResolvedSymbol);
-                    step.ValueExpression.ValueAsConstantDouble = value.Item2;
-                    timeStep.Children.Add(step);
-                }
-            }
+            // The virtual gradient is the analytical pump's: %B from 0 % at 0 min (the default row) to 100 % at 10 min, 1 ml/min.
+            HostPage pump = session.WizardPages.Single(p => p.Caption == "Flow/Gradient" && p.Component.Symbol.Name == "Pump1");
+            session.ShowPage(pump);
+            var gradient = Find<PumpGradientGridControl>(pump, "m_GradientGrid");
+            Assert.True(gradient.EnterValue("Pump1.Flow@10", "1") && gradient.EnterValue("Pump1.%B@10", "100"));
+            Assert.Null(session.LeavePage(pump));
             HostPage page = session.WizardPages.First();
             session.ShowPage(page);
             var box = Find<SplitPointTextBox>(page, "m_SplitPointTextBox");
