@@ -79,9 +79,12 @@ namespace Program.Tests.F050
             Assert.True(nebulizer.Enabled);
             nebulizer.Text = "20";
             Find<Control>(page.Control, "teboPowerFunction").Text = "1.5";
+            // No peak-width assistant: the rate is picked from the values the driver lists.
+            Find<ComboBox>(page.Control, "coboDcr").SelectedItem = "5 Hz";
             Assert.Null(session.LeavePage(page));
             session.CloseSession();
             string[] steps = Steps(session);
+            Assert.Contains("Corona.Data_Collection_Rate = 5 Hz", steps);
             Assert.Contains("Corona.Nebulizer_TempCtrl = On", steps);
             Assert.Contains(steps, s => s.StartsWith("Corona.Nebulizer_TemperatureNominal = 20"));
             Assert.Contains(steps, s => s.StartsWith("Corona.PowerFunction = 1.5"));
@@ -96,32 +99,6 @@ namespace Program.Tests.F050
             Assert.DoesNotContain("FilterConstant", columns);
             Assert.True(Find<Control>(page.Control, "coboEvaporatorTemperature").Visible);
             Assert.False(Find<Control>(page.Control, "chboControlNebulizer").Visible);
-        }
-
-        [Fact]
-        public void RateAndFilterArePickedFromTheValuesTheDriverLists()
-        {
-            // The Vanquish VF: the rate and the first channel's filter.
-            EditorSession session = Edit("Brimerel.Vanquish.CAD.xml", "Brimerel.Vanquish.CAD");
-            HostPage page = session.EditorPages.First();
-            session.OpenSession();
-            session.ShowPage(page);
-            Find<ComboBox>(page.Control, "coboDcr").SelectedItem = "20 Hz";
-            Find<ComboBox>(page.Control, "coboFilter").SelectedItem = "2 s";
-            Assert.Null(session.LeavePage(page));
-            session.CloseSession();
-            Assert.Contains("CAD.Data_Collection_Rate = 20 Hz", Steps(session));
-            Assert.Contains("CAD.CAD_1.FilterConstant = 2 s", Steps(session));
-
-            // The Corona ultra RS has no peak-width assistant: the list is the only way to the rate.
-            session = Edit("Mivotor.Corona.xml", "Mivotor.Corona");
-            page = session.EditorPages.First();
-            session.OpenSession();
-            session.ShowPage(page);
-            Find<ComboBox>(page.Control, "coboDcr").SelectedItem = "5 Hz";
-            Assert.Null(session.LeavePage(page));
-            session.CloseSession();
-            Assert.Contains("Corona.Data_Collection_Rate = 5 Hz", Steps(session));
         }
 
         [Fact]
@@ -158,6 +135,11 @@ namespace Program.Tests.F050
             session.ShowPage(page);
             useRecommended.Checked = false;
             Assert.True(Find<Control>(page.Control, "coboDcr").Enabled);
+            Find<ComboBox>(page.Control, "coboDcr").SelectedItem = "20 Hz";
+            Find<ComboBox>(page.Control, "coboFilter").SelectedItem = "2 s";
+            Assert.Null(session.LeavePage(page));
+            Assert.Contains("CAD.Data_Collection_Rate = 20 Hz", Steps(session));
+            Assert.Contains("CAD.CAD_1.FilterConstant = 2 s", Steps(session));
         }
 
         [Fact]

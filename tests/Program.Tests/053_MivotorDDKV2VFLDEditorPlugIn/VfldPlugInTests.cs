@@ -45,17 +45,26 @@ namespace Program.Tests.F053
         }
 
         [Fact]
-        public void GeneralPageOpensInEasyModeWithTheFirstChannelOnly()
+        public void GeneralPageOpensInEasyModeWithTheFirstChannelOnlyWhoseSettingsOutlastTheTimetable()
         {
             EditorSession session = Edit(EditMode.Instrument);
-            HostPage page = session.WizardPages.Single();
+            HostPage page = session.WizardPages.Single(), timetable = session.EditorPages.Last();
             Assert.Equal(new[] { "General Settings", "Time table" }, session.EditorPages.Select(p => p.Caption));
             session.OpenSession();
             session.ShowPage(page);
             var grid = Find<ChannelGridControl>(page.Control, "m_channelGridControl");
             Assert.True(Find<RadioButton>(page.Control, "m_rabuEasy").Checked);
             Assert.Equal(new[] { true, false, false, false }, grid.Grid.Rows.Cast<DataGridViewRow>().Select(r => r.Visible));
+            Assert.True(grid.EnterValue("Emission_1.ExWavelength", "300") && grid.EnterValue("Emission_1.EmWavelength", "400"));
             Assert.Null(session.LeavePage(page));
+            // As --batch does: the Time table is visited too; the channel settings stay in InstrumentSetup.
+            session.ShowPage(timetable);
+            Assert.Null(session.LeavePage(timetable));
+            string[] setup = session.Method.Stages.Single(s => s.Definition.Name == "InstrumentSetup").TimeSteps
+                .SelectMany(t => t.Children.OfType<SymbolStepNode>()).Select(s => s.Text).ToArray();
+            Assert.Contains("FLD.Emission_1.ExWavelength = 300 nm", setup);
+            Assert.Contains("FLD.Emission_1.EmWavelength = 400 nm", setup);
+            Assert.Contains("FLD.LampMode = LongLife", setup);
         }
 
         [Fact]
@@ -137,26 +146,6 @@ namespace Program.Tests.F053
             Assert.Null(session.LeavePage(page));
             Assert.Contains("FLD.Data_Collection_Rate.Nominal = 20.0 Hz", Steps(session));
             Assert.Equal(0, grid.ChannelsEditors[0].AcquisitionOnEditor.AcquisitionTimeValue.Value);
-        }
-
-        [Fact]
-        public void ChannelSettingsStayInInstrumentSetupAfterTheTimetableIsVisited()
-        {
-            EditorSession session = Edit(EditMode.Instrument);
-            HostPage page = session.WizardPages.Single(), timetable = session.EditorPages.Last();
-            session.OpenSession();
-            session.ShowPage(page);
-            var grid = Find<ChannelGridControl>(page.Control, "m_channelGridControl");
-            Assert.True(grid.EnterValue("Emission_1.ExWavelength", "300") && grid.EnterValue("Emission_1.EmWavelength", "400"));
-            Assert.Null(session.LeavePage(page));
-            session.ShowPage(timetable);
-            Assert.Null(session.LeavePage(timetable));
-            session.CloseSession();
-            string[] setup = session.Method.Stages.Single(s => s.Definition.Name == "InstrumentSetup").TimeSteps
-                .SelectMany(t => t.Children.OfType<SymbolStepNode>()).Select(s => s.Text).ToArray();
-            Assert.Contains("FLD.Emission_1.ExWavelength = 300 nm", setup);
-            Assert.Contains("FLD.Emission_1.EmWavelength = 400 nm", setup);
-            Assert.Contains("FLD.LampMode = LongLife", setup);
         }
 
         [Fact]
