@@ -79,9 +79,12 @@ namespace Program.Tests.F050
             Assert.True(nebulizer.Enabled);
             nebulizer.Text = "20";
             Find<Control>(page.Control, "teboPowerFunction").Text = "1.5";
+            // No peak-width assistant: the rate is picked from the values the driver lists.
+            Find<ComboBox>(page.Control, "coboDcr").SelectedItem = "5 Hz";
             Assert.Null(session.LeavePage(page));
             session.CloseSession();
             string[] steps = Steps(session);
+            Assert.Contains("Corona.Data_Collection_Rate = 5 Hz", steps);
             Assert.Contains("Corona.Nebulizer_TempCtrl = On", steps);
             Assert.Contains(steps, s => s.StartsWith("Corona.Nebulizer_TemperatureNominal = 20"));
             Assert.Contains(steps, s => s.StartsWith("Corona.PowerFunction = 1.5"));
@@ -125,13 +128,18 @@ namespace Program.Tests.F050
             Assert.Null(session.LeavePage(page));
             session.CloseSession();
             string[] steps = Steps(session);
-            Assert.Contains(steps, s => s.StartsWith("CAD.Data_Collection_Rate = 10.0"));
-            Assert.Contains(steps, s => s.StartsWith("CAD.CAD_1.FilterConstant = 1.0"));
+            Assert.Contains("CAD.Data_Collection_Rate = 10 Hz", steps);
+            Assert.Contains("CAD.CAD_1.FilterConstant = 1 s", steps);
             // Unchecked, the combos are editable again.
             session.OpenSession();
             session.ShowPage(page);
             useRecommended.Checked = false;
             Assert.True(Find<Control>(page.Control, "coboDcr").Enabled);
+            Find<ComboBox>(page.Control, "coboDcr").SelectedItem = "20 Hz";
+            Find<ComboBox>(page.Control, "coboFilter").SelectedItem = "2 s";
+            Assert.Null(session.LeavePage(page));
+            Assert.Contains("CAD.Data_Collection_Rate = 20 Hz", Steps(session));
+            Assert.Contains("CAD.CAD_1.FilterConstant = 2 s", Steps(session));
         }
 
         [Fact]
@@ -258,7 +266,7 @@ namespace Program.Tests.F050
             Assert.Contains("Action: Gain Range Nominal set to 20", text);
             string preRun = text.Substring(text.IndexOf("Stage PreRun", StringComparison.Ordinal));
             Assert.Contains("CAD.Evaporator_TemperatureNominal = 70 °C", preRun);
-            Assert.Contains("CAD.Data_Collection_Rate = 100.0 Hz", preRun);
+            Assert.Contains("CAD.Data_Collection_Rate = 100 Hz", preRun);
         }
 
         private class ForeignAction : Mivotor.Torrerix.DDK.V2.InstrumentMethodTransfer.IMethodTransferAction
