@@ -328,7 +328,7 @@ namespace Mivotor.Pump4000Driver
 			// returns null on NanoCap.
 			if( m_flowUnitType != EFlowHandlerType.NanoCap )
 			{
-				m_prop_MaxPressure = new Pump4000_ParameterInt( m_Driver.DDK, m_DDKServiceDevice, "MaxPressureUpperLimit", Resources.HID_MaxPressureUpperLimit, 0, 1000000, unitConvert.PhysUnitName( CmHelpers.UnitConversion.PhysUnitEnum.Pressure_bar ) );
+				m_prop_MaxPressure = new Pump4000_ParameterInt( m_Driver.DDK, m_DDKServiceDevice, "MaxPressureUpperLimit", Resources.HID_MaxPressureUpperLimit, 0, 1000000, unitConvert.PhysUnitName( CmHelpers.UnitConversion.PhysUnitEnum.Pump4000_kPa ) );
 				if( m_prop_MaxPressure != null )
 				{
 					m_prop_MaxPressure.InitSymbol( m_Driver, m_internalName + ".Pressure.UpperLimit.Max", AuditLevel.Off, true );

@@ -224,7 +224,12 @@ namespace Mivotor.Pump4000Communication
                 Set(flow + ".GradBCD", "0,0,0");
                 Set(flow + ".Pressure", "0");
                 Set(flow + ".Pressure.LowerLimit", "0");
-                Set(flow + ".Pressure.UpperLimit", (maxPressureKPa * 1000).ToString(CultureInfo.InvariantCulture));
+                // the upper limit (Pa) the server left set: the configured maximum, as far as the pump goes
+                string block = PumpBlock(Array.IndexOf(FlowIndices, f));
+                UnitConversion units = new UnitConversion();
+                double configuredPa = units.PhysUnitConvert(units.PhysUnitFindLatin(m_cfg.LimitParameter(block, "Pressure", "Unit", "bar")),
+                    UnitConversion.PhysUnitEnum.pascal, m_cfg.DoubleLimitParameter(block, "Pressure", "Maximum", 800));
+                Set(flow + ".Pressure.UpperLimit", ((int)Math.Round(Math.Min(configuredPa, maxPressureKPa * 1000.0))).ToString(CultureInfo.InvariantCulture));
                 Set(flow + ".Pressure.UpperLimit.Max", maxPressureKPa.ToString(CultureInfo.InvariantCulture));
                 Set(flow + ".MixerType", "1");
                 Set(flow + ".MaximumFlowRampUp", "0");

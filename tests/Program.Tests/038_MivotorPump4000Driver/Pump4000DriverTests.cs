@@ -100,6 +100,11 @@ namespace Program.Tests.F038
             using (Pump4000Server server = Pump4000Server.Hpg("HPG3X00RS_Footprint_psi.xml"))
             {
                 Assert.Equal("psi", ((DoubleProperty)server.Ddk.FindProperty("Pump.Pressure.UpperLimit")).Type.Unit);
+                // the pump's limits in the protocol's units: the upper limit (Pa) within the configured
+                // range, the maximum it allows in kPa
+                Assert.True(server.WaitUntil(() => server.Int("Pump_Service.MaxPressureUpperLimit") == 103400));
+                Assert.Equal("kPa", server.Ddk.FindProperty("Pump_Service.MaxPressureUpperLimit").Type.Unit);
+                Assert.InRange(server.Dbl("Pump.Pressure.UpperLimit").Value, 4999.9, 5000.0);
                 server.Ok(server.Ddk.WriteProperty("Pump.Pressure.UpperLimit", "3000"));
                 Assert.True(server.WaitUntil(() => Math.Abs(server.Dbl("Pump.Pressure.UpperLimit").Value - 3000.0) < 0.01));
 
