@@ -709,11 +709,12 @@ namespace HermesGCSimulator
 			m_params[Key(GroupMain, 0x09)] = new byte[] { 0, 0, (byte)DeviceID.SplitSplitlessFront, 0, (byte)DeviceID.FIDFront, 0 };
 			m_params[Key(GroupConfig, 0x90)] = new byte[] { 0x00, 0x00, 0x00, 0x50 };   // hardware: no backflush
 			m_params[Key(GroupConfig, 0x52)] = new byte[] { 0x01 };              // pressure units: bar
-			m_params[Key(GroupConfig, 0x20)] = new[] { (byte)CarrierGasType.Helium };
-			m_params[Key(GroupConfig + 1, 0x20)] = new[] { (byte)CarrierGasType.Helium };
-			m_params[Key(GroupConfig, 0x30)] = new[] { (byte)MakeupGasType.Nitrogen };
-			m_params[Key(GroupConfig + 1, 0x30)] = new[] { (byte)MakeupGasType.None };
-			m_params[Key(GroupConfig, 0x10)] = new[] { (byte)CryogenicsType.LiquidN2 };
+			// Gases in the GC's codes: carrier and makeup 0 none, 1 helium, 2 nitrogen; coolant 1 liquid N2.
+			m_params[Key(GroupConfig, 0x20)] = new byte[] { 1 };              // carrier: helium
+			m_params[Key(GroupConfig + 1, 0x20)] = new byte[] { 1 };
+			m_params[Key(GroupConfig, 0x30)] = new byte[] { 2 };              // makeup: nitrogen
+			m_params[Key(GroupConfig + 1, 0x30)] = new byte[] { 0 };
+			m_params[Key(GroupConfig, 0x10)] = new byte[] { 1 };              // oven cryogenics: liquid N2
 			foreach (byte id in new byte[] { 0x05, 0x60, 0x61, 0x62, 0x63, 0x64, 0x65 })
 				m_params[Key(GroupConfig, id)] = new byte[] { 0 };              // auto start, signals
 			m_params[Key(GroupMain, 0x54)] = new byte[] { 2, 0, 0, 0 };       // detector status: front on
@@ -733,7 +734,7 @@ namespace HermesGCSimulator
 			SetZone(GroupSslFront, 0xC1, Fixed(1.2, 3, 3));                   // column flow 1.2 mL/min
 			SetZone(GroupSslFront, 0x81, Fixed(50.0, 3, 3));                  // split flow
 			SetZone(GroupSslFront, 0xA1, Fixed(5.0, 3, 3));                   // purge flow
-			m_params[Key(GroupSslFront, 0x12)] = new[] { (byte)2 };           // carrier mode: pressure
+			m_params[Key(GroupSslFront, 0x12)] = new byte[] { 0 };            // carrier mode: constant (1: programmed)
 			SetZone(GroupFidFront, 0x11, Fixed(573.15, 3, 2));                // FID 300 °C
 			SetZone(GroupFidFront, 0x31, Fixed(35.0, 3, 3));                  // hydrogen
 			SetZone(GroupFidFront, 0x51, Fixed(350.0, 3, 3));                 // air

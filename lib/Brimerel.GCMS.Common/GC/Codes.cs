@@ -158,14 +158,18 @@ namespace Brimerel.GCMS.GC
 		TCDFront = 28,
 	}
 
-	/// <summary>The carrier control mode an inlet or aux carrier reports.</summary>
+	/// <summary>
+	/// The carrier control mode an inlet or aux carrier reports. The drivers show it by number
+	/// (0 unknown, 1 flow, 2 pressure); the GC's constant (0) and program (1) codes take the values
+	/// after unknown.
+	/// </summary>
 	public enum CarrierModeStatus
 	{
 		Unknown = 0,
 		Flow = 1,
 		Pressure = 2,
-		Constant = 3,
-		Program = 4,
+		Constant = Flow,
+		Program = Pressure,
 	}
 }
 

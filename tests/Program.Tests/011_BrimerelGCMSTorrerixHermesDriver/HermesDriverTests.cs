@@ -117,6 +117,7 @@ namespace Program.Tests.F011
 		{
 			Connect();
 			Assert.Equal("250 °C", Text("FrontInlet.Temperature"));
+			Assert.Equal("1 (Flow)", Text("FrontInlet.Carrier_Mode"));      // the GC's "constant" code
 			Assert.Equal("1 (Ready)", Text("GC.StateReady"));
 			Assert.All(m_ddk.Ports, p => Assert.True(((InputPort)p).State));    // the inject ports follow readiness
 			Assert.Equal("SIM-0001", Text("GC.SerialNumber_Main").Trim('"'));

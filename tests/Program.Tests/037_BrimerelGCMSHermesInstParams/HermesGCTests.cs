@@ -50,13 +50,15 @@ namespace Program.Tests.F037
 			Assert.True(m_gc.GetConfiguration(out config));
 			Assert.Equal(PressureUnits.BAR, config.PressureUnits);
 			Assert.Equal(CarrierGasType.Helium, config.Inlet[0].CarrierGasType);
+			Assert.Equal(MakeupGasType.Nitrogen, config.Detector[0].MakeupGasType);
+			Assert.Equal(CryogenicsType.LiquidN2, config.CryogenicsType);
 			config.PressureUnits = PressureUnits.PSI;
 			config.Detector[0].MakeupGasType = MakeupGasType.Helium;
 			Assert.True(m_gc.SendConfiguration(config));
 			HermesConfig again = new HermesConfig();
 			Assert.True(m_gc.UpdateConfiguration(again));
 			Assert.Equal(PressureUnits.PSI, again.PressureUnits);
-			Assert.Equal(MakeupGasType.Helium, again.Detector[0].MakeupGasType);
+			Assert.Equal(MakeupGasType.Nitrogen, again.Detector[0].MakeupGasType);   // an FID's makeup gas is not sent
 			Assert.Equal(m_sim.Port, again.TCPPort);
 		}
 
