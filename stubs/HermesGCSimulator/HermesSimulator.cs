@@ -740,6 +740,22 @@ namespace HermesGCSimulator
 			SetZone(GroupFidFront, 0x51, Fixed(350.0, 3, 3));                 // air
 			SetZone(GroupFidFront, 0x71, Fixed(40.0, 3, 3));                  // makeup
 			SetZone(0x70, 0x11, Fixed(323.15, 3, 2));                         // oven 50 °C
+			m_params[Key(GroupConfig, 0x01)] = Fixed(723.15, 3, 2);            // oven maximum 450 °C
+			// The GC's current method: the inlet's and detector's set points, each switched on, the
+			// flame lit.
+			foreach (byte group in new byte[] { 0x80, 0x82 })
+			{
+				for (byte id = 0x01; id <= 0x14; id++)
+				{
+					byte device, deviceID;
+					if (MethodToDevice(group, id, out device, out deviceID))
+					{
+						m_params[Key(group, id)] = m_params[Key(device, deviceID)];
+						m_params[Key(group, (byte)(id + 1))] = new byte[] { 1 };
+					}
+				}
+			}
+			m_params[Key(0x82, 0x30)] = new byte[] { 1 };
 			m_params[Key(0x70, 0x2A)] = Fixed(0.125, 2, 3);                    // oven power (fraction)
 			m_params[Key(0x70, 0x47)] = Fixed(0, 2, 3);                        // oven flap
 			for (byte column = GroupColumnFront; column <= GroupColumnFront + 1; column++)

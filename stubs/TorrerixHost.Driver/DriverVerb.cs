@@ -9,6 +9,8 @@
 //   batchpreflight step; step… | step; step…                 (one method per sample)
 //   samplerun step; step…  (run of a sample: checked before it runs, "@minutes" before a step gives its time)
 //   instrument file  (the instrument's other devices, answered to RequestPropertyValue)
+//   blob Key file  (a driver's data the instrument method holds, e.g. its method, for the next preflight or run)
+//   xmlrequest <xml>  (another program's XML service request to the driver)
 // A step is "Device.Property=value" or "Device.Command [Name=value …]". Property changes, audit
 // messages and, at the end, the data points each channel received are printed.
 using System;
@@ -169,6 +171,18 @@ namespace TorrerixHost
                         double.Parse(words[3], CultureInfo.InvariantCulture));
                 case "sendreceive":
                     Print("  " + ddk.SendReceive(rest));
+                    return null;
+                case "blob":
+                    // the driver's data stored with the instrument method (the method editor wrote it)
+                    if (words.Length != 2)
+                    {
+                        return "blob needs Key file";
+                    }
+                    ddk.MethodBlobs.Add(new BlobFE(words[0], File.ReadAllBytes(words[1])));
+                    return null;
+                case "xmlrequest":
+                    // the driver's answer: data-contract XML, empty when done, none when it failed
+                    Print("  " + (ddk.GenericXmlRequest(rest) ?? "(no answer)"));
                     return null;
                 case "instrument":
                     // the other devices of the instrument, as RequestPropertyValue answers them

@@ -3,6 +3,7 @@
 
 using System;
 using System.Globalization;
+using System.Runtime.Serialization;
 using Brimerel.GCMS.Data.PhysicalQuantity;
 using Brimerel.GCMS.GC;
 
@@ -10,6 +11,10 @@ namespace Brimerel.GCMS.Hermes
 {
 	/// <summary>A run log entry; the run time is sent in milliseconds.</summary>
 	[Serializable]
+	[KnownType(typeof(RunLogEvent)), KnownType(typeof(RunLogBoolean)), KnownType(typeof(RunLogInteger))]
+	[KnownType(typeof(RunLogTemperature)), KnownType(typeof(RunLogPressure)), KnownType(typeof(RunLogFlow))]
+	[KnownType(typeof(RunLogTemperatureRate)), KnownType(typeof(RunLogPressureRate)), KnownType(typeof(RunLogFlowRate))]
+	[KnownType(typeof(RunLogTime)), KnownType(typeof(RunLogPulseTime)), KnownType(typeof(RunLogCurrent)), KnownType(typeof(RunLogVoltage))]
 	public class RunLogEntry
 	{
 		public RunLogEntry(uint runTime, RunLogCode code)

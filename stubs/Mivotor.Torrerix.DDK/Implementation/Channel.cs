@@ -76,7 +76,8 @@ namespace Mivotor.Torrerix.DDK.Implementation
 
         public void UpdateData(int gapSteps, int[] data)
         {
-            double step = StepProperty.Value ?? 0.0;
+            // without a Step, the raw data are the time step apart (factor / divisor × 10 ms)
+            double step = StepProperty.Value ?? 0.01 * TimeStepFactorProperty.Value / TimeStepDivisorProperty.Value ?? 0.0;
             lock (m_dataLock)
             {
                 // data of a channel that does not acquire is not recorded

@@ -154,6 +154,7 @@ namespace Program.Tests.F011
 			m_ddk.SampleRun = true;
 
 			Assert.Null(m_ddk.Run(new[] { "FID.AcqOn" }));
+			Assert.DoesNotContain(m_ddk.AuditTrail, e => e.Level == AuditLevel.Serious);   // the GC's own method passes the checks
 			Assert.Contains(m_ddk.AuditTrail, e => e.ToString().Contains("Oven ramp 0") && e.ToString().Contains("75 °C"));
 			Assert.Equal(new byte[] { 0x00, 0x87, 0xFF }, m_sim.GetParam(0x70, 0x11)); // oven set point 348.15 K
 			Thread.Sleep(2500);
@@ -218,6 +219,9 @@ namespace Program.Tests.F011
 			Assert.Equal((byte)KeyPress.BackOvenStart, m_sim.LastKey);
 			Assert.Equal(string.Empty, ask(XmlRequest.RequestType.ZeroTCD, Location.Front));
 			Assert.Equal(string.Empty, ask(XmlRequest.RequestType.ZeroTCD, "not a location"));
+
+			m_sim.RemoteStart();    // a run logs the oven's start temperature
+			Assert.IsType<RunLogTemperature>(DataContractUtil.DeserializeString<RunLogEntry[]>(ask(XmlRequest.RequestType.GetRunLog, null))[0]);
 		}
 	}
 }
