@@ -141,7 +141,8 @@ namespace Mivotor.Torrerix.DDK.V2.InstrumentMethodEditor.InternalComponents.GcCo
         /// <summary>Replaces the steps this editor wrote by those of the chosen mode and values.</summary>
         public void WriteSteps()
         {
-            if (m_Loading || !m_Owner.IsActive)
+            // A grid emptied while the page is disposed (after the session closed) is no edit.
+            if (m_Loading || !m_Owner.IsActive || Disposing)
                 return;
             RemoveSteps();
             GcRampMode mode = SelectedMode;

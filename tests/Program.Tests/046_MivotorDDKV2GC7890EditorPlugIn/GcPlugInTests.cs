@@ -43,6 +43,11 @@ namespace Program.Tests.F046
                 ramp.ModeBox.SelectedIndex = 0;
                 Assert.Empty(editor.TimedSteps());
                 Assert.Equal(new[] { "GC.TempCtrl = On", "GC.Temperature.Nominal = 50.0 °C" }, editor.Steps("Initial"));
+                // The window closes: the session ends, then the page is disposed; the steps stay.
+                ramp.ModeBox.SelectedItem = ramp.Description.FindMode(RampTypes.TemperatureRamp);
+                editor.Session.CloseSession();
+                editor.Page("GC Oven").Control.Dispose();
+                Assert.Equal(new[] { "5: GC.Temperature.Nominal = 120.0 °C" }, editor.TimedSteps());
             }
         }
 
