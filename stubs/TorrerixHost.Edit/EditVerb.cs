@@ -62,6 +62,13 @@ namespace TorrerixHost
                     session.OpenSession();
                     session.InitializeWizardPages();
                 }
+                // The injectors are registered by their pages: the editor initialises its pages before one is selected.
+                else if (options.InjectorIndex.HasValue)
+                {
+                    session.OpenSession();
+                    foreach (var page in session.EditorPages.ToList())
+                        page.Initialize();
+                }
                 if (options.InjectorIndex.HasValue)
                     session.System.Injectors.Injectors.Select(options.InjectorIndex.Value, Mivotor.Torrerix.DDK.V2.InstrumentMethodEditor.DeviceSelectionChangeContext.UserSelection);
                 if (options.Inactive)

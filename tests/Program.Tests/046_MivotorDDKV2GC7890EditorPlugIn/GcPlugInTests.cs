@@ -3,6 +3,7 @@ using System.Windows.Forms;
 using Mivotor.Torrerix.DDK.V2.InstrumentMethodEditor.InternalComponents.GcComponents;
 using Mivotor.Torrerix.DDK.V2.InstrumentMethodEditor.InternalComponents.Grid.GcRampGrid;
 using Mivotor.Torrerix.InstrumentMethod.Host;
+using Program.Tests.Shared;
 using Xunit;
 using EditMode = Mivotor.Torrerix.InstrumentMethod.Interfaces.EditMode;
 
@@ -209,6 +210,16 @@ namespace Program.Tests.F046
                 editor.SelectInjector(-1);
                 Assert.False(editor.Page("FrontInjector").Enabled);
             }
+        }
+
+        [Fact]
+        public void BatchSelectsAnInjectorOfTheDeviceViewsRegisteredByTheirPages()
+        {
+            // Without the wizard the injector pages register the injectors when the editor initialises its pages.
+            string output;
+            Assert.Equal(0, EditHost.Run(typeof(Mivotor.DDK.V2.GC7890.EditorPlugIn.PlugIn), "Mivotor.Agilent.GC7890.xml", out output,
+                "--batch", "--select-injector", "0", "--set", "UseBCR=on"));
+            Assert.Contains("Log Message=GC.Tray.FrontInjector.BarCode", output);
         }
 
         /// <summary>Raises the control's Validating event; the error its page shows if it is cancelled, else null.</summary>
