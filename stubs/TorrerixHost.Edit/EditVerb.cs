@@ -147,10 +147,30 @@ namespace TorrerixHost
                 if (!page.Visible)
                     continue;
                 session.ShowPage(page);
+                // As in the window: a page its plug-in disabled takes no input.
+                page.Control.Enabled = page.Enabled;
                 Console.WriteLine("Page {0}", page);
-                foreach (var entry in pending.ToList())
-                    if (EnterValue(page.Control, entry.Key, entry.Value))
-                        pending.Remove(entry.Key);
+                // As a user: a value that enables a control lets the next value go into it.
+                bool entered = true;
+                while (entered)
+                {
+                    entered = false;
+                    foreach (var entry in pending.ToList())
+                    {
+                        bool? taken = EnterValue(page.Control, entry.Key, entry.Value);
+                        if (taken == false)
+                        {
+                            Console.WriteLine("Page {0} refused: {1} cannot be '{2}'.", page, entry.Key, entry.Value);
+                            session.CloseSession();
+                            return 1;
+                        }
+                        if (taken == true)
+                        {
+                            pending.Remove(entry.Key);
+                            entered = true;
+                        }
+                    }
+                }
                 string error = session.LeavePage(page);
                 if (error != null)
                 {
@@ -177,11 +197,15 @@ namespace TorrerixHost
             return pending.Count == 0 ? 0 : 1;
         }
 
-        /// <summary>Types the value into the control of the page bound to the symbol path.</summary>
-        internal static bool EnterValue(Control parent, string symbolPath, string value)
+        /// <summary>Types the value into the control of the page bound to the symbol path: true if it took it,
+        /// false if it cannot (not one of a list's values), null if no enabled, shown control edits the path.</summary>
+        internal static bool? EnterValue(Control parent, string symbolPath, string value)
         {
             foreach (Control control in parent.Controls)
             {
+                // A user types only into what shows and is enabled.
+                if (!control.Visible || !control.Enabled)
+                    continue;
                 var textBox = control as PropertyStepTextBox;
                 var checkBox = control as PropertyStepCheckBox;
                 if (textBox != null && textBox.SymbolPath == symbolPath)
@@ -204,23 +228,24 @@ namespace TorrerixHost
                 if (comboBox != null && comboBox.SymbolPath == symbolPath)
                 {
                     comboBox.Text = value;
-                    return true;
+                    return string.Equals(comboBox.Text, value, StringComparison.OrdinalIgnoreCase);
                 }
                 // The DDK's advanced controls name their boxes by property (tb_, co_, cb_ + the path below the device).
                 if ((control is TextBox || control is ComboBox) && (control.Name == "tb_" + symbolPath || control.Name == "co_" + symbolPath))
                 {
                     control.Text = value;
-                    return true;
+                    return string.Equals(control.Text, value, StringComparison.OrdinalIgnoreCase);
                 }
                 if (control is CheckBox && control.Name == "cb_" + symbolPath)
                 {
                     ((CheckBox)control).Checked = value == "1" || string.Equals(value, "on", StringComparison.OrdinalIgnoreCase);
                     return true;
                 }
-                if (EnterValue(control, symbolPath, value))
-                    return true;
+                bool? taken = EnterValue(control, symbolPath, value);
+                if (taken != null)
+                    return taken;
             }
-            return false;
+            return null;
         }
 
         private class Options

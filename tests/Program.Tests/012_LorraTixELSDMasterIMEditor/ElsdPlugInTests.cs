@@ -215,5 +215,23 @@ namespace Program.Tests.F012
                 Assert.Equal(true, editor.Model.Component.Enabled);
             }
         }
-    }
+    
+        [Fact]
+        public void BatchTypesNothingIntoTheHiddenExhaustTubeBoxOfModel1300()
+        {
+            string file = System.IO.Path.GetTempFileName();
+            string output;
+            try
+            {
+                System.IO.File.WriteAllText(file, System.IO.File.ReadAllText(Program.Tests.F004.WpsEditor.SymbolsFile("LorraTix.ELSD.xml")).Replace("Name=\"ModelNo\" Value=\"2300\"", "Name=\"ModelNo\" Value=\"1300\""));
+                Assert.Equal(1, Program.Tests.Shared.EditHost.Run(typeof(PlugInInitialization), file, out output, "--wizard", "--batch", "--set", "EtTemperature.Nominal=40"));
+            }
+            finally
+            {
+                System.IO.File.Delete(file);
+            }
+            Assert.Contains("No control on the pages edits EtTemperature.Nominal.", output);
+            Assert.DoesNotContain("EtTemperature.Nominal =", output);
+        }
+}
 }

@@ -5,6 +5,7 @@ using Mivotor.Torrerix.DDK.V2.InstrumentMethodEditor;
 using Mivotor.Torrerix.DDK.V2.InstrumentMethodEditor.Components;
 using Mivotor.Torrerix.DDK.V2.InstrumentMethodEditor.Implementation;
 using Mivotor.Torrerix.InstrumentMethod.Host;
+using Program.Tests.Shared;
 using Xunit;
 using EditMode = Mivotor.Torrerix.InstrumentMethod.Interfaces.EditMode;
 
@@ -90,5 +91,17 @@ namespace Program.Tests.F026
             Assert.Null(session.LeavePage(settings));
             Assert.Contains("FractionCollector.Mode = NotInUse", session.PrintMethod());
         }
-    }
+    
+        [Fact]
+        public void BatchTypesNothingIntoThePeakDetectionPageOfTimeBasedCollection()
+        {
+            // The page is disabled in TimeBased mode, as the window shows it: the threshold is reported, not written.
+            string output;
+            Assert.Equal(1, EditHost.Run(typeof(Mivotor.DDK.V2.FractionCollection.EditorPlugIn.PlugIn), "FCA_Multi.xml", out output,
+                "--batch", "--set", "Mode=TimeBased", "--set", "PeakStartThreshold=5"));
+            Assert.Contains("No control on the pages edits PeakStartThreshold.", output);
+            Assert.Contains("FractionCollector.Mode = TimeBased", output);
+            Assert.DoesNotContain("PeakStartThreshold =", output);
+        }
+}
 }

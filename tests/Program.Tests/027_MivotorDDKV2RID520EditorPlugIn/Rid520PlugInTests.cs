@@ -6,6 +6,7 @@ using Mivotor.Torrerix.DDK.V2.InstrumentMethodEditor;
 using Mivotor.Torrerix.DDK.V2.InstrumentMethodEditor.Components;
 using Mivotor.Torrerix.DDK.V2.InstrumentMethodEditor.Implementation;
 using Mivotor.Torrerix.InstrumentMethod.Host;
+using Program.Tests.Shared;
 using Xunit;
 
 namespace Program.Tests.F027
@@ -173,5 +174,13 @@ namespace Program.Tests.F027
                 Assert.Equal(true, editor.Model.Component.Enabled);
             }
         }
-    }
+    
+        [Fact]
+        public void BatchReportsAPolarityTheListDoesNotHave()
+        {
+            string output;
+            Assert.Equal(1, EditHost.Run(typeof(PlugIn), "ERC.RID520.xml", out output, "--batch", "--set", "Polarity=Sideways"));
+            Assert.Contains("refused: Polarity cannot be 'Sideways'.", output);
+        }
+}
 }
