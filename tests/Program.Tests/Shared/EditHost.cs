@@ -21,7 +21,13 @@ namespace Program.Tests.Shared
             Console.SetOut(writer);
             try
             {
-                return TorrerixHost.EditVerb.Run(args);
+                // On a thread of its own: the timer with which the batch answers message boxes ends with it.
+                int code = 0;
+                var thread = new System.Threading.Thread(() => code = TorrerixHost.EditVerb.Run(args));
+                thread.SetApartmentState(System.Threading.ApartmentState.STA);
+                thread.Start();
+                thread.Join();
+                return code;
             }
             finally
             {
