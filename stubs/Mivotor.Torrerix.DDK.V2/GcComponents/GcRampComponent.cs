@@ -159,7 +159,8 @@ namespace Mivotor.Torrerix.DDK.V2.InstrumentMethodEditor.InternalComponents.GcCo
             // A value mode writes nothing until its start value is entered.
             if (hasStart && TryParse(StartBox.Text, out start))
             {
-                if (d.ControlProperty != null)
+                // The control property once: another control (a check box, the other ramp) may have switched it on.
+                if (d.ControlProperty != null && !HasInitialStep(d.ControlProperty, 1))
                     AddStep(d.ControlProperty, 1, null);
                 AddStep(d.NominalProperty, start, null);
                 if (mode.HasSegments)
@@ -183,6 +184,12 @@ namespace Mivotor.Torrerix.DDK.V2.InstrumentMethodEditor.InternalComponents.GcCo
             m_Steps.Clear();
         }
 
+        private bool HasInitialStep(INumericProperty property, double value)
+        {
+            ITimeStep initial = EditMethod.Stages.GetFirstTimeStepOfStage(SeparationMethodStage.Initial, false);
+            return initial != null && initial.SymbolSteps.OfType<IPropertyStep>().Any(s => !s.Removed && s.Symbol == property && s.ValueExpression.ValueAsConstantDouble == value);
+        }
+
         private void AddStep(INumericProperty property, double value, double? minutes)
         {
             var step = (IPropertyStep)EditMethod.CreateStep(property, m_Owner.Component);
@@ -201,6 +208,7 @@ namespace Mivotor.Torrerix.DDK.V2.InstrumentMethodEditor.InternalComponents.GcCo
             GcRampDescription d = Description;
             ITimeStep initial = EditMethod.Stages.GetFirstTimeStepOfStage(SeparationMethodStage.Initial, false);
             double? start = null, control = null, modeValue = null;
+            ISymbolStep controlStep = null;
             var segments = new List<KeyValuePair<double, double>>();
             foreach (ITimeStep timeStep in EditMethod.Stages.GetAllTimeSteps())
             {
@@ -218,7 +226,11 @@ namespace Mivotor.Torrerix.DDK.V2.InstrumentMethodEditor.InternalComponents.GcCo
                             segments.Add(new KeyValuePair<double, double>(timeStep.Time.Minutes, value.Value));
                     }
                     else if (step.Symbol == d.ControlProperty && isInitial)
+                    {
                         control = value;
+                        controlStep = step;
+                        continue;
+                    }
                     else if (step.Symbol == d.ModeProperty && isInitial)
                         modeValue = value;
                     else
@@ -226,6 +238,10 @@ namespace Mivotor.Torrerix.DDK.V2.InstrumentMethodEditor.InternalComponents.GcCo
                     m_Steps.Add(step);
                 }
             }
+            // The control property is this editor's only with its value or switched off (disabled mode); switched on
+            // alone it belongs to another control (e.g. the carrier check box).
+            if (controlStep != null && (start != null || control == 0))
+                m_Steps.Add(controlStep);
             GcRampMode mode = null;
             if (segments.Count > 0)
                 mode = d.SupportedRampModes.FirstOrDefault(m => m.HasSegments && (modeValue == null || m.ModeValue == null || m.ModeValue == modeValue));

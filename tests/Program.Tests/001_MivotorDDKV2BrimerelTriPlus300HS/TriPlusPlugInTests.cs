@@ -128,6 +128,23 @@ namespace Program.Tests.F001
         }
 
         [Fact]
+        public void CarrierCheckBoxEnablesTheProgramPageWhoseRampsKeepItsStep()
+        {
+            var session = Edit();
+            var carrier = Show(session, "Carrier Control");
+            Find<PropertyStepCheckBox>(carrier, "m_chkEnablePressureFlow").Checked = true;
+            Assert.Null(session.LeavePage(carrier));
+            // The program page, first opened now, keeps the tick's step and writes it no second time.
+            var page = Show(session, "Pressure/Flow Program");
+            Assert.True(page.Enabled);
+            Assert.Equal(new[] { "HS.CarrierCtrl = 1" }, Steps(session, "Initial"));
+            var flow = page.Control.Controls.OfType<GcRampComponent>().Single().Editors.First(e => e.Description.Name == "Flow");
+            flow.ModeBox.SelectedItem = flow.Description.FindMode(RampTypes.R13_ConstantValue);
+            flow.StartBox.Text = "2";
+            Assert.Equal(new[] { "HS.CarrierCtrl = 1", "HS.FlowMode = Constant flow", "HS.Flow.Nominal = 2.0 ml/min" }, Steps(session, "Initial"));
+        }
+
+        [Fact]
         public void BarcodeReadingAddsTheErrorActionStepAndWaitOptionsFollowTheirControls()
         {
             var session = Edit();
