@@ -215,7 +215,7 @@ namespace Program.Tests.F012
                 Assert.Equal(true, editor.Model.Component.Enabled);
             }
         }
-    
+
         [Fact]
         public void BatchTypesNothingIntoTheHiddenExhaustTubeBoxOfModel1300()
         {
@@ -233,5 +233,5 @@ namespace Program.Tests.F012
             Assert.Contains("No control on the pages edits EtTemperature.Nominal.", output);
             Assert.DoesNotContain("EtTemperature.Nominal =", output);
         }
-}
+    }
 }

@@ -91,7 +91,7 @@ namespace Program.Tests.F026
             Assert.Null(session.LeavePage(settings));
             Assert.Contains("FractionCollector.Mode = NotInUse", session.PrintMethod());
         }
-    
+
         [Fact]
         public void BatchTypesNothingIntoThePeakDetectionPageOfTimeBasedCollection()
         {
@@ -103,5 +103,5 @@ namespace Program.Tests.F026
             Assert.Contains("FractionCollector.Mode = TimeBased", output);
             Assert.DoesNotContain("PeakStartThreshold =", output);
         }
-}
+    }
 }

@@ -174,7 +174,7 @@ namespace Program.Tests.F027
                 Assert.Equal(true, editor.Model.Component.Enabled);
             }
         }
-    
+
         [Fact]
         public void BatchReportsAPolarityTheListDoesNotHave()
         {
@@ -182,5 +182,5 @@ namespace Program.Tests.F027
             Assert.Equal(1, EditHost.Run(typeof(PlugIn), "ERC.RID520.xml", out output, "--batch", "--set", "Polarity=Sideways"));
             Assert.Contains("refused: Polarity cannot be 'Sideways'.", output);
         }
-}
+    }
 }
