@@ -3,6 +3,7 @@ using System.Windows.Forms;
 using Mivotor.Torrerix.DDK.V2.InstrumentMethodEditor.InternalComponents.GcComponents;
 using Mivotor.Torrerix.DDK.V2.InstrumentMethodEditor.InternalComponents.Grid.GcRampGrid;
 using Mivotor.Torrerix.InstrumentMethod.Host;
+using Program.Tests.Shared;
 using Xunit;
 using EditMode = Mivotor.Torrerix.InstrumentMethod.Interfaces.EditMode;
 
@@ -43,6 +44,11 @@ namespace Program.Tests.F046
                 ramp.ModeBox.SelectedIndex = 0;
                 Assert.Empty(editor.TimedSteps());
                 Assert.Equal(new[] { "GC.TempCtrl = On", "GC.Temperature.Nominal = 50.0 °C" }, editor.Steps("Initial"));
+                // The window closes: the session ends, then the page is disposed; the steps stay.
+                ramp.ModeBox.SelectedItem = ramp.Description.FindMode(RampTypes.TemperatureRamp);
+                editor.Session.CloseSession();
+                editor.Page("GC Oven").Control.Dispose();
+                Assert.Equal(new[] { "5: GC.Temperature.Nominal = 120.0 °C" }, editor.TimedSteps());
             }
         }
 
@@ -204,6 +210,16 @@ namespace Program.Tests.F046
                 editor.SelectInjector(-1);
                 Assert.False(editor.Page("FrontInjector").Enabled);
             }
+        }
+
+        [Fact]
+        public void BatchSelectsAnInjectorOfTheDeviceViewsRegisteredByTheirPages()
+        {
+            // Without the wizard the injector pages register the injectors when the editor initialises its pages.
+            string output;
+            Assert.Equal(0, EditHost.Run(typeof(Mivotor.DDK.V2.GC7890.EditorPlugIn.PlugIn), "Mivotor.Agilent.GC7890.xml", out output,
+                "--batch", "--select-injector", "0", "--set", "UseBCR=on"));
+            Assert.Contains("Log Message=GC.Tray.FrontInjector.BarCode", output);
         }
 
         /// <summary>Raises the control's Validating event; the error its page shows if it is cancelled, else null.</summary>
