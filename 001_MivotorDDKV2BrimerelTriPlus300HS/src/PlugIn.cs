@@ -172,7 +172,7 @@ namespace Mivotor.DDK.V2.Brimerel.TriPlus300HS.Editor
 			// All wizard pages of this device model are enabled or disabled together, by comparing
 			// the selected injector's symbol with this plug-in's symbol.
 			foreach (IPage page in m_DeviceModel.WizardPages)
-				page.Enabled = m_PlugIn.System.InjectorSubsystem.InjectorDevices.SelectedInjector.Symbol == m_PlugIn.Symbol;
+				page.Enabled = m_PlugIn.System.InjectorSubsystem.InjectorDevices.SelectedInjector != null && m_PlugIn.System.InjectorSubsystem.InjectorDevices.SelectedInjector.Symbol == m_PlugIn.Symbol;
 		}
 
 		#endregion

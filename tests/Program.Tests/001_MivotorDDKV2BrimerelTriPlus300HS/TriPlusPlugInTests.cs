@@ -71,6 +71,9 @@ namespace Program.Tests.F001
             Assert.False(pages[1].Enabled);
             session.System.Injectors.Injectors.Select(0, Ddk.DeviceSelectionChangeContext.UserSelection);
             Assert.All(pages, p => Assert.True(p.Enabled && p.Component.Enabled.Value));
+            // Clearing the selection ("(none)") disables them again.
+            session.System.Injectors.Injectors.Select(-1, Ddk.DeviceSelectionChangeContext.UserSelection);
+            Assert.All(pages, p => Assert.False(p.Enabled));
             // GC and headspace control the carrier: the GC+HS page, no pressure/flow program.
             Assert.Equal(new[] { "Temperatures and Pressurization", "Loop and Injection", "Carrier Control", "GC Temperature Program", "Additional Options" },
                 Edit("Brimerel.TriPlus300HS-GCHS.xml", false).DeviceModels.Single().WizardPages.Cast<HostPage>().Select(p => p.Caption));
