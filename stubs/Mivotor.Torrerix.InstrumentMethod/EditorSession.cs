@@ -18,7 +18,7 @@ namespace Mivotor.Torrerix.InstrumentMethod.Host
         private readonly List<HostEditorPlugIn> m_PlugIns = new List<HostEditorPlugIn>();
 
         public EditorSession(IEditorRuntime runtime, HostSymbolTable symbolTable, EditMode mode)
-            : this(runtime, symbolTable, mode, HostMethod.CreateDefault())
+            : this(runtime, symbolTable, mode, HostMethod.CreateDefault(mode == EditMode.Wizard || mode == EditMode.Create))
         {
         }
 
@@ -134,11 +134,19 @@ namespace Mivotor.Torrerix.InstrumentMethod.Host
         /// <summary>Validates and leaves the page in the context the editor names (ExitPage: the user leaves the editor).</summary>
         public string LeavePage(HostPage page, Ddk.PageEventContext context)
         {
+            string error = ValidatePage(page, context);
+            if (error == null)
+                page.Component.RaisePageLeave(context);
+            return error;
+        }
+
+        /// <summary>Validates the page in the context (UserValidation: the user saves the method); returns the failure message, or null.</summary>
+        public string ValidatePage(HostPage page, Ddk.PageEventContext context)
+        {
             var args = new PageValidationArgs(context);
             page.Component.RaisePageValidation(args);
             if (args.Failed)
                 return string.IsNullOrEmpty(args.ErrorMessage) ? "The page holds an invalid value." : args.ErrorMessage;
-            page.Component.RaisePageLeave(context);
             return null;
         }
 

@@ -243,7 +243,8 @@ namespace Mivotor.Torrerix.InstrumentMethod.Host
         }
     }
 
-    /// <summary>The method runtime of a session: the minimum run time follows the method's last time step.</summary>
+    /// <summary>The method runtime of a session: the minimum run time follows the method's last time step, the
+    /// current run time the method (its run time, at least its last time step).</summary>
     public class HostRuntimeEditor : IMethodRuntimeEditor
     {
         private readonly HostMethod m_Method;
@@ -255,15 +256,25 @@ namespace Mivotor.Torrerix.InstrumentMethod.Host
 
         public event EventHandler MinimumRunTimeChanged;
         public bool AllowRemoveExistingTimeSteps { get; set; }
-        public MethodTime CurrentRunTime { get; set; }
 
-        public MethodTime MinimumRunTime
+        /// <summary>A value below the minimum run time changes nothing.</summary>
+        public MethodTime CurrentRunTime
         {
             get
             {
                 var range = m_Method.GetRunTimeInfo().TimeTableRange;
                 return range.Valid ? range.To : MethodTime.FromMinutes(0);
             }
+            set
+            {
+                if (value >= MinimumRunTime)
+                    m_Method.RunTime = value;
+            }
+        }
+
+        public MethodTime MinimumRunTime
+        {
+            get { return m_Method.Stages.SelectMany(s => s.TimeSteps).Select(t => t.Time).Where(t => !t.IsInitial).DefaultIfEmpty(MethodTime.FromMinutes(0)).Max(); }
         }
     }
 

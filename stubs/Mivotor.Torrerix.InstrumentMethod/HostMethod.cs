@@ -784,17 +784,25 @@ namespace Mivotor.Torrerix.InstrumentMethod.Host
         public ISyntaxNode CreateConditional(NodeType nodeType) { return new ConditionNode(this, nodeType); }
         public IIfBlockNode CreateIfBlock() { return new ConditionNode(this, NodeType.IfBlock); }
 
+        /// <summary>The run time set for the method (the runtime editor's current run time); the run lasts at least to its last time step.</summary>
+        public MethodTime RunTime { get; set; }
+
         public IMethodRuntimeInfo GetRunTimeInfo()
         {
             var times = Stages.SelectMany(s => s.TimeSteps).Select(t => t.Time).Where(t => !t.IsInitial).ToList();
+            if (RunTime > MethodTime.FromMinutes(0))
+                times.Add(RunTime);
             return new MethodRuntimeInfo(times.Count == 0 ? new MethodTimeRange() : new MethodTimeRange(times.Min(), times.Max()));
         }
 
-        /// <summary>A new method: the Initial stage and the Separation stage, each with its first time step.</summary>
-        public static HostMethod CreateDefault()
+        /// <summary>A new method: the Initial stage and the Separation stage, each with its first time step; the wizard's
+        /// method also holds the initial conditions of the equilibration (EquilibrationInitial).</summary>
+        public static HostMethod CreateDefault(bool wizard = false)
         {
             var method = new HostMethod();
             method.CreateAndInsertStage("Initial", SyntaxNodeEditContext.None);
+            if (wizard)
+                method.CreateAndInsertStage("EquilibrationInitial", SyntaxNodeEditContext.None);
             method.CreateAndInsertStage("Separation", SyntaxNodeEditContext.None);
             method.Modified = false;
             return method;

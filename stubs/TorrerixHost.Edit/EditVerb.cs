@@ -4,7 +4,7 @@
 // when it is saved.
 //
 //   edit <plug-in assembly> <symbols.xml> [<plug-in assembly> <symbols.xml>]... [--driver ID] [--wizard] [--create|--experiment|--mode M] [--batch]
-//        [--set Path=Value]... [--select-injector N|none] [--inactive] [--start-run] [--screenshot file.png]
+//        [--set Path=Value]... [--select-injector N|none] [--inactive] [--start-run] [--run-time minutes] [--screenshot file.png]
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -19,7 +19,7 @@ namespace TorrerixHost
 {
     public static class EditVerb
     {
-        private const string Usage = "usage: TorrerixHost edit <plug-in assembly> <symbols.xml> [<plug-in assembly> <symbols.xml>]... [--driver ID] [--wizard] [--create|--experiment|--mode M] [--batch] [--set Path=Value]... [--select-injector N|none] [--inactive] [--start-run] [--screenshot file.png] [--peak-width minutes]";
+        private const string Usage = "usage: TorrerixHost edit <plug-in assembly> <symbols.xml> [<plug-in assembly> <symbols.xml>]... [--driver ID] [--wizard] [--create|--experiment|--mode M] [--batch] [--set Path=Value]... [--select-injector N|none] [--inactive] [--start-run] [--run-time minutes] [--screenshot file.png] [--peak-width minutes]";
 
         public static int Run(string[] args)
         {
@@ -41,6 +41,9 @@ namespace TorrerixHost
             {
                 HostSymbolTable symbols = LoadSymbols(Enumerable.Range(0, positional / 2).Select(i => args[2 * i + 1]).ToList());
                 var session = new EditorSession(new EditorRuntime(), symbols, options.Mode);
+                // The method's run time, as the user sets it in the editor (else the run ends at its last time step).
+                if (options.RunTime.HasValue)
+                    session.EditMethod.RuntimeEditor.CurrentRunTime = Mivotor.Torrerix.Common.DataTypes.MethodTime.FromMinutes(options.RunTime.Value);
                 for (int i = 0; i < positional; i += 2)
                 {
                     Assembly assembly = Assembly.LoadFrom(args[i]);
@@ -79,7 +82,8 @@ namespace TorrerixHost
             }
             catch (Exception ex)
             {
-                Console.Error.WriteLine("edit: " + ex);
+                // A missing file is refused with its message, as the other refusals are.
+                Console.Error.WriteLine("edit: " + (ex is System.IO.IOException ? ex.Message : ex.ToString()));
                 return 1;
             }
         }
@@ -144,7 +148,8 @@ namespace TorrerixHost
                 foreach (var entry in pending.ToList())
                     if (EnterValue(page.Control, entry.Key, entry.Value))
                         pending.Remove(entry.Key);
-                string error = session.LeavePage(page);
+                // Outside the wizard the page is validated for the user (as on Save), then left.
+                string error = (wizard ? null : session.ValidatePage(page, Mivotor.Torrerix.DDK.V2.InstrumentMethodEditor.PageEventContext.UserValidation)) ?? session.LeavePage(page);
                 if (error != null)
                 {
                     Console.WriteLine("Page {0} refused: {1}", page, error);
@@ -235,6 +240,7 @@ namespace TorrerixHost
                         // --mode Setup|Method|Edit|Current|...: the mode the editor opens the method in.
                         case "--mode": Mode = (EditMode)Enum.Parse(typeof(EditMode), next ?? string.Empty, true); i++; break;
                         case "--batch": Batch = true; break;
+                        case "--run-time": RunTime = double.Parse(next ?? string.Empty, System.Globalization.CultureInfo.InvariantCulture); i++; break;
                         case "--peak-width": PeakWidth = double.Parse(next ?? string.Empty, System.Globalization.CultureInfo.InvariantCulture); i++; break;
                         case "--inactive": Inactive = true; break;
                         case "--start-run": StartRun = true; break;
@@ -261,6 +267,7 @@ namespace TorrerixHost
             public bool Wizard { get; private set; }
             public bool Batch { get; private set; }
             public double? PeakWidth { get; private set; }
+            public double? RunTime { get; private set; }
             public bool Inactive { get; private set; }
             public bool StartRun { get; private set; }
             public string DriverId { get; private set; }

@@ -175,6 +175,13 @@ namespace TorrerixHost
             return error == null;
         }
 
+        private bool ValidateCurrent()
+        {
+            string error = m_Current == null ? null : m_Session.ValidatePage(m_Current, Ddk.PageEventContext.UserValidation);
+            m_Status.Text = error ?? string.Empty;
+            return error == null;
+        }
+
         private void Show(HostPage page)
         {
             m_Current = page;
@@ -209,7 +216,8 @@ namespace TorrerixHost
 
         private void Save()
         {
-            if (!m_Wizard && !LeaveCurrent(Ddk.PageEventContext.ExitPage))
+            // The editor validates the page for the user before it saves, then leaves it as on exit.
+            if (!m_Wizard && (!ValidateCurrent() || !LeaveCurrent(Ddk.PageEventContext.ExitPage)))
                 return;
             var result = m_Session.Save();
             m_Status.Text = string.Join(Environment.NewLine, result.Messages.Select(m => m.Severity + ": " + m.Message));

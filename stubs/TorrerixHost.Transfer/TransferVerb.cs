@@ -48,7 +48,8 @@ namespace TorrerixHost
             }
             catch (Exception ex)
             {
-                Console.Error.WriteLine("transfer: " + ex);
+                // A missing file is refused with its message, as the other refusals are.
+                Console.Error.WriteLine("transfer: " + (ex is IOException ? ex.Message : ex.ToString()));
                 return 1;
             }
         }

@@ -249,11 +249,16 @@ namespace Mivotor.Torrerix.InstrumentMethod.Host
             return number;
         }
 
-        /// <summary>Creates the method the host runs for the SmartX type: instrument start, end of a method set, or standby.</summary>
+        /// <summary>Creates the method the host runs for the SmartX type: instrument start, end of a method set, or standby.
+        /// A value the plug-in refused (an error on its node) stops it, as the settings dialog does: no step, the errors.</summary>
         public SmartXMethodResult CreateMethod(SmartXType type)
         {
-            return CreateMethod(type == SmartXType.Startup ? SmartXMethodType.StartInstrument
-                : type == SmartXType.Shutdown ? SmartXMethodType.EndMethodSet : SmartXMethodType.GotoStandby);
+            SmartXMethodType methodType = type == SmartXType.Startup ? SmartXMethodType.StartInstrument
+                : type == SmartXType.Shutdown ? SmartXMethodType.EndMethodSet : SmartXMethodType.GotoStandby;
+            var refused = Settings(type).RootNode.GetDepthFirstTreeEnumerable().OfType<SmartXValueNode>()
+                .Where(n => n.Value is ISymbolValueError && !string.IsNullOrEmpty(((ISymbolValueError)n.Value).ErrorText))
+                .Select(n => new MethodCheckResultItem(null, n.SettingsID, n.DisplayName + ": " + ((ISymbolValueError)n.Value).ErrorText)).ToList();
+            return refused.Count > 0 ? new SmartXMethodResult(methodType, new HostMethod(), refused) : CreateMethod(methodType);
         }
 
         /// <summary>Creates a method of the type: the tasks define their stages, then create the steps stage by stage.</summary>

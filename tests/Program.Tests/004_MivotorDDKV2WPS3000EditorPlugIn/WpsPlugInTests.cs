@@ -151,7 +151,6 @@ namespace Program.Tests.F004
                 Assert.True(fractionation.Enabled);
                 Assert.Null(editor.Session.LeavePage(settings));
                 // The wizard's method has an equilibration stage; the inject wash goes there.
-                editor.Session.Method.GetStage("EquilibrationInitial", true, SyntaxNodeEditContext.None);
                 editor.Session.CloseSession();
                 Assert.Equal(new[] { "Sampler.InjectWash = On" }, editor.Steps("EquilibrationInitial"));
                 Assert.Equal(new[] { "-0.1: Sampler.Drain" }, editor.Steps("InjectInitial"));

@@ -283,6 +283,10 @@ namespace Program.Tests.F010
                 Assert.Equal("A step with a retention of 0 already exists. Please use a different retention.", page.AddWaveform());
                 retention.Text = "5";
                 Assert.Equal("Selected retention higher than run time.", page.AddWaveform());
+                // The run time set in the editor is the method's: a retention up to it is taken.
+                editor.Session.EditMethod.RuntimeEditor.CurrentRunTime = Mivotor.Torrerix.Common.DataTypes.MethodTime.FromMinutes(10);
+                Assert.Null(page.AddWaveform());
+                Assert.Equal(16, editor.Steps("Separation").Length);
             }
         }
     }

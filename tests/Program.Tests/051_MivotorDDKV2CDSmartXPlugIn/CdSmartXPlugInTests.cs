@@ -1,4 +1,5 @@
 using System.Linq;
+using Mivotor.Torrerix.InstrumentMethod.Host;
 using Mivotor.Torrerix.InstrumentMethod.Interfaces.SmartX;
 using Program.Tests.F059;
 using Xunit;
@@ -61,7 +62,7 @@ namespace Program.Tests.F051
         }
 
         [Fact]
-        public void ADataRateNotInTheListIsMarked()
+        public void ADataRateNotInTheListIsMarkedAndNotWritten()
         {
             var host = Load();
             var rate = (SmartXValueNode)host.Node(SmartXType.Startup, "Data_Collection_Rate");
@@ -70,9 +71,13 @@ namespace Program.Tests.F051
             {
                 host.Session.SetSetting("Startup/D/Data_Collection_Rate=" + value);
                 Assert.Equal("Please select a value from list.", error.ErrorText);
+                SmartXMethodResult refused = host.Session.CreateMethod(SmartXType.Startup);
+                Assert.Equal("Data Rate: Please select a value from list.", refused.Errors.Single().Message);
+                Assert.Empty(refused.Steps("Off"));
             }
             host.Session.SetSetting("Startup/D/Data_Collection_Rate=5");
             Assert.Null(error.ErrorText);
+            Assert.Contains("D.Data_Collection_Rate = 5.0 Hz", host.Steps(SmartXType.Startup, "Off"));
         }
 
         [Fact]
