@@ -60,11 +60,11 @@ namespace Mivotor.Torrerix.DDK.V2.InstrumentMethodEditor.Components
             Controls.Add(m_Grid);
         }
 
-        /// <summary>Whether the user may switch the channels' acquisition on and off in the grid.</summary>
+        /// <summary>Whether the user may edit the acquisition-on time in the grid (channels are switched on and off in any case).</summary>
         public bool AcquisitionOnEnabled
         {
-            get { return !m_Grid.Columns[ActiveColumn].ReadOnly; }
-            set { m_Grid.Columns[ActiveColumn].ReadOnly = !value; }
+            get { return !m_Grid.Columns[OnColumn].ReadOnly; }
+            set { m_Grid.Columns[OnColumn].ReadOnly = !value; }
         }
 
         /// <summary>Whether the acquisition on and off times are shown (and can be edited).</summary>
