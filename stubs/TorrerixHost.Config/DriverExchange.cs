@@ -3,6 +3,7 @@
 // it the configuration, initialises it with the DDK stand-in and routes the dialog's send/receive
 // requests to the driver's IDriverSendReceive.OnSendReceive.
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -31,7 +32,16 @@ namespace TorrerixHost
             }
             IDriver driver = (IDriver)Activator.CreateInstance(driverType);
             m_Ddk = new Ddk(driver);
-            m_Ddk.InitDriver(configuration);
+            try
+            {
+                m_Ddk.InitDriver(configuration);
+            }
+            catch (Exception ex)
+            {
+                // As in the program, a driver that does not start with the stored configuration
+                // still answers its dialog, where the user mends the configuration.
+                Console.WriteLine("The driver did not start with this configuration: " + ex.Message);
+            }
             m_Driver = (IDriverSendReceive)driver;
         }
 
@@ -45,7 +55,8 @@ namespace TorrerixHost
 
         /// <summary>
         /// Plays the user for a start without a person at the screen: each message box is read
-        /// out and closed, and the first dialog with an OK (accept) button is accepted once shown.
+        /// out and closed, the first dialog with an OK (accept) button is accepted once shown,
+        /// and if it stays open (its checks refused OK) Cancel is pressed.
         /// </summary>
         public static void AcceptDialogs()
         {
@@ -53,19 +64,28 @@ namespace TorrerixHost
             var timer = new Timer { Interval = 500 };
             timer.Tick += (sender, e) =>
             {
-                foreach (Form form in Application.OpenForms.Cast<Form>().Where(f => f.Visible).ToList())
+                List<Form> forms = Application.OpenForms.Cast<Form>().Where(f => f.Visible).ToList();
+                bool boxShown = forms.Any(f => f.GetType().Name.Contains("MessageBox"));
+                foreach (Form form in forms)
                 {
-                    if (form.AcceptButton == null && form.GetType().Name.Contains("MessageBox"))
+                    // Mono's message box has an accept button too; it draws its text itself and keeps it in a field.
+                    if (form.GetType().Name.Contains("MessageBox"))
                     {
-                        string text = string.Join(" ", form.Controls.Cast<Control>().Select(c => c.Text).Where(t => !string.IsNullOrEmpty(t)));
-                        Console.WriteLine("Message: " + text);
+                        FieldInfo text = form.GetType().GetField("msgbox_text", BindingFlags.Instance | BindingFlags.NonPublic);
+                        Console.WriteLine("Message: " + (text == null ? form.Text : text.GetValue(form)));
                         form.Close();
                     }
                     else if (!accepted && form.AcceptButton is IButtonControl button)
                     {
                         accepted = true;
                         Console.WriteLine("OK pressed in \"" + form.Text + "\"");
-                        button.PerformClick();
+                        // Posted: a message box that OK opens runs its own loop, in which this timer must tick again.
+                        form.BeginInvoke((Action)button.PerformClick);
+                    }
+                    else if (accepted && !boxShown && form.CancelButton is IButtonControl cancel)
+                    {
+                        Console.WriteLine("OK refused: Cancel pressed in \"" + form.Text + "\"");
+                        cancel.PerformClick();
                     }
                 }
             };

@@ -229,6 +229,40 @@ namespace Program.Tests.F005
         }
 
         [Fact]
+        public void EachTabShowsItsControlWholeAndTheButtonsBelowThem()
+        {
+            string configuration = DefaultConfiguration();
+            var dialog = new ConfigurationDialog();
+            dialog.Configuration = configuration;
+            var outside = new List<string>();
+
+            Show(dialog, new Exchange(configuration), new List<string>(),
+                d =>
+                {
+                    var tabs = (TabControl)d.Controls.Find("tabControl", true).Single();
+                    foreach (TabPage page in tabs.TabPages)
+                    {
+                        tabs.SelectedTab = page;
+                        // The tab's control lies inside the page, and the fields of the control inside it.
+                        Control control = page.Controls[0];
+                        foreach (Control c in control.Controls.Cast<Control>().Where(c => c.Visible).Concat(new[] { control }))
+                        {
+                            if (!c.Parent.ClientRectangle.Contains(c.Bounds))
+                                outside.Add(page.Name + ": " + c.Name + " " + c.Bounds + " in " + c.Parent.ClientRectangle);
+                        }
+                    }
+                    foreach (Control c in d.Controls)
+                    {
+                        if (!d.ClientRectangle.Contains(c.Bounds) || c is Button && c.Top < tabs.Bottom)
+                            outside.Add(c.Name + " " + c.Bounds + " below " + tabs.Bounds + " in " + d.ClientRectangle);
+                    }
+                },
+                d => Click(d, "buttonCancel"));
+
+            Assert.True(outside.Count == 0, string.Join(Environment.NewLine, outside));
+        }
+
+        [Fact]
         public void HelpFollowsTheSelectedTab()
         {
             string configuration = DefaultConfiguration();
