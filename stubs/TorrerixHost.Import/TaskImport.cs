@@ -71,7 +71,7 @@ namespace TorrerixHost
         private static bool ShowPage(IImportControl page, List<string> actions)
         {
             Control control = page.ImportControl;
-            using (Form form = new Form { Text = "Import options", AutoSize = true, AutoSizeMode = AutoSizeMode.GrowAndShrink, StartPosition = FormStartPosition.CenterScreen })
+            using (Form form = new Form { Text = "Import options", StartPosition = FormStartPosition.CenterScreen })
             {
                 FlowLayoutPanel buttons = new FlowLayoutPanel { FlowDirection = FlowDirection.RightToLeft, Dock = DockStyle.Bottom, AutoSize = true };
                 Button cancel = new Button { Text = "Cancel", DialogResult = DialogResult.Cancel, CausesValidation = false };
@@ -79,7 +79,8 @@ namespace TorrerixHost
                 buttons.Controls.Add(cancel);
                 buttons.Controls.Add(ok);
                 control.Dock = DockStyle.Fill;
-                form.MinimumSize = new Size(control.Width + 16, control.Height + 80);
+                // The page keeps its own size; the button bar goes below it.
+                form.ClientSize = new Size(control.Width, control.Height + buttons.PreferredSize.Height);
                 form.Controls.Add(control);
                 form.Controls.Add(buttons);
                 form.AcceptButton = ok;
