@@ -102,6 +102,8 @@ namespace Norrato.TOFDS.Instrument.BonanzaTD
                             FieldFromXml(field, frame, iRow);
                         iRow++;
                     }
+                    // Outside edit mode a frame is as high as its settings ask: room for its rows.
+                    ((FrameSettings)frame.Tag).MinHeight = (iRow + 1) * 32;
                 }
             }
             if ((object)parent == (object)this)

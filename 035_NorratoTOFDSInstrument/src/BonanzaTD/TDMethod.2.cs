@@ -28,7 +28,8 @@ namespace Norrato.TOFDS.Instrument.BonanzaTD
                 InitializeComponent();
                 m_objParamDisplay = new DynamicParameterDisplay(this, m_options);
                 m_objParamDisplay.LocalizationSource = m_methodConfig.localize;
-                m_objParamDisplay.Dock = DockStyle.Fill;
+                // Docked on top: the display takes the height of its fields (Refresh), the panel scrolls.
+                m_objParamDisplay.Dock = DockStyle.Top;
                 m_objParamDisplay.ValueChanged += new DPDValueChangedEventHandler(OnValueChanged);
                 panelDynData.Controls.Add(m_objParamDisplay);
 
