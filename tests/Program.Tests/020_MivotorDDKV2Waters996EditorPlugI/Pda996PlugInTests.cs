@@ -133,6 +133,15 @@ namespace Program.Tests.F020
         }
 
         [Fact]
+        public void TheEditorValidatesTheChannelsPageForTheUser()
+        {
+            // The host raises UserValidation before it leaves the page: an active channel without a wavelength is refused.
+            string output;
+            Assert.Equal(1, Program.Tests.Shared.EditHost.Run(typeof(PlugIn), "PDA996.xml", out output, "--batch", "--set", "UV_VIS_1=on"));
+            Assert.Contains("refused: Recommended value: Wavelength", output);
+        }
+
+        [Fact]
         public void ValidationAsksForValuesAndAutozeroAndTimeTableFollowTheChannels()
         {
             using (var editor = new PdaEditor())
