@@ -241,7 +241,8 @@ namespace TorrerixHost
                     control.Text = value;
                     return string.Equals(control.Text, value, StringComparison.OrdinalIgnoreCase);
                 }
-                if (control is CheckBox && control.Name == "cb_" + symbolPath)
+                // A channel's activation box goes by the channel's name (as the channel grid's rows do).
+                if (control is CheckBox && (control.Name == "cb_" + symbolPath || DataAcquisitionComponent.ChannelOf((CheckBox)control) == symbolPath))
                 {
                     ((CheckBox)control).Checked = value == "1" || string.Equals(value, "on", StringComparison.OrdinalIgnoreCase);
                     return true;

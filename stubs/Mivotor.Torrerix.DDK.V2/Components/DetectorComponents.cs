@@ -1,7 +1,7 @@
 // Stand-in for the DDK V2 detector components: BasicDetectorComponent registers the device of a device
 // model as a detector of the system's data acquisition; DataAcquisitionComponent binds a check box to
 // the activation of one channel (its acquisition steps in the method) and two text boxes to the
-// channel's acquisition on and off times in minutes.
+// channel's acquisition on and off times in minutes (a user names the check box by its channel).
 using System;
 using System.ComponentModel;
 using System.Globalization;
@@ -37,6 +37,7 @@ namespace Mivotor.Torrerix.DDK.V2.InstrumentMethodEditor.Components
         private readonly TextBox m_AcquisitionOff;
         private readonly CheckBox m_Active;
         private readonly ErrorProvider m_ErrorProvider = new ErrorProvider();
+        private static readonly System.Runtime.CompilerServices.ConditionalWeakTable<CheckBox, IChannelEditor> s_Channels = new System.Runtime.CompilerServices.ConditionalWeakTable<CheckBox, IChannelEditor>();
         private bool m_Showing;
 
         public DataAcquisitionComponent(IEditorComponent component, IChannelDescription channel, TextBox acquisitionOn, TextBox acquisitionOff, CheckBox active)
@@ -45,6 +46,7 @@ namespace Mivotor.Torrerix.DDK.V2.InstrumentMethodEditor.Components
             m_AcquisitionOff = acquisitionOff;
             m_Active = active;
             ChannelEditor = channel.CreateChannelEditor(component);
+            s_Channels.Add(active, ChannelEditor);
             ChannelEditor.ActivatedChanged += (s, e) => Show();
             ChannelEditor.AcquisitionOnEditor.AcquisitionTimeValue.ValueChanged += (s, e) => Show();
             ChannelEditor.AcquisitionOffEditor.AcquisitionTimeValue.ValueChanged += (s, e) => Show();
@@ -60,6 +62,13 @@ namespace Mivotor.Torrerix.DDK.V2.InstrumentMethodEditor.Components
 
         public IChannelEditor ChannelEditor { get; private set; }
         public IChannelEditor Editor { get { return ChannelEditor; } }
+
+        /// <summary>The name of the channel the check box activates; null for another box.</summary>
+        public static string ChannelOf(CheckBox box)
+        {
+            IChannelEditor editor;
+            return s_Channels.TryGetValue(box, out editor) ? editor.Name : null;
+        }
 
         /// <summary>A constraint error on a time (set by the value or by the page) shows red on its box.</summary>
         private static void ShowConstraintError(IConstraintError error, TextBox box)

@@ -97,5 +97,15 @@ namespace Program.Tests.F031
             Assert.DoesNotContain(editor.Steps(), s => s.Contains("UV_VIS_1"));
             Assert.Contains(editor.Steps(), s => s.Contains("UV_VIS_2.Wavelength"));
         }
+
+        [Fact]
+        public void BatchUnticksAChannelByItsName()
+        {
+            // As the user unticks "Channel active" in the window: the channel's acquisition steps go.
+            string output;
+            Assert.Equal(0, Program.Tests.Shared.EditHost.Run(typeof(Mivotor.DDK.V2.GalleVan.LC200.EditorPlugIn.PELC200PlugIn), "Mivotor.GalleVan.LC200.UV.xml", out output, "--batch", "--set", "UV_VIS_1=off"));
+            Assert.DoesNotContain("UV_VIS_1.Acq", output);
+            Assert.Contains("UV.UV_VIS_2.AcqOff", output);
+        }
     }
 }
