@@ -9,12 +9,19 @@ namespace TorrerixHost
 {
     internal static class BatchMessageBoxes
     {
-        /// <summary>From now on, answers each message box shown (the timer ticks in the message box's own loop).</summary>
+        /// <summary>From now on, while this thread runs, answers each message box shown (the timer ticks in the message box's own loop).</summary>
         public static void Answer()
         {
             var timer = new Timer { Interval = 100 };
+            var batch = System.Threading.Thread.CurrentThread;
             timer.Tick += (sender, e) =>
             {
+                // Only while the batch's thread runs: Mono ticks the timer in any thread's message loop.
+                if (!batch.IsAlive)
+                {
+                    timer.Dispose();
+                    return;
+                }
                 foreach (Form box in Application.OpenForms.Cast<Form>().Where(f => f.Visible && f.GetType().Name.Contains("MessageBox")).ToList())
                 {
                     // Mono draws the text itself and keeps it in a field; the default button is the active control.

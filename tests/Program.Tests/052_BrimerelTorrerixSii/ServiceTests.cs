@@ -178,7 +178,8 @@ namespace Program.Tests.F052
             {
                 process = SiiCtrl.StartInstrumentConfiguration();
                 string log = Path.Combine(m_BinFolder.Path, "InstrumentConfiguration.log");
-                Assert.True(SiiLab.WaitFor(() => File.Exists(log)));
+                // The program creates its log, then writes its line: wait for the line.
+                Assert.True(SiiLab.WaitFor(() => File.Exists(log) && File.ReadAllText(log).Trim().Length > 0));
                 Assert.EndsWith("started with: /nologo /SII", File.ReadAllText(log).Trim());
                 Assert.True(process.EnableRaisingEvents);
             }
