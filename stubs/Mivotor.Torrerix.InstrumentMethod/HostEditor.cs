@@ -274,7 +274,7 @@ namespace Mivotor.Torrerix.InstrumentMethod.Host
 
         public MethodTime MinimumRunTime
         {
-            get { return m_Method.Stages.SelectMany(s => s.TimeSteps).Select(t => t.Time).Where(t => !t.IsInitial).DefaultIfEmpty(MethodTime.FromMinutes(0)).Max(); }
+            get { return m_Method.TimedStepTimes().DefaultIfEmpty(MethodTime.FromMinutes(0)).Max(); }
         }
     }
 

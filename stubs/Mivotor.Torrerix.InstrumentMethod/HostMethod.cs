@@ -787,9 +787,15 @@ namespace Mivotor.Torrerix.InstrumentMethod.Host
         /// <summary>The run time set for the method (the runtime editor's current run time); the run lasts at least to its last time step.</summary>
         public MethodTime RunTime { get; set; }
 
+        /// <summary>The times of the method's timed steps (those after the initial ones).</summary>
+        internal List<MethodTime> TimedStepTimes()
+        {
+            return Stages.SelectMany(s => s.TimeSteps).Select(t => t.Time).Where(t => !t.IsInitial).ToList();
+        }
+
         public IMethodRuntimeInfo GetRunTimeInfo()
         {
-            var times = Stages.SelectMany(s => s.TimeSteps).Select(t => t.Time).Where(t => !t.IsInitial).ToList();
+            var times = TimedStepTimes();
             if (RunTime > MethodTime.FromMinutes(0))
                 times.Add(RunTime);
             return new MethodRuntimeInfo(times.Count == 0 ? new MethodTimeRange() : new MethodTimeRange(times.Min(), times.Max()));
