@@ -37,8 +37,10 @@ namespace TorrerixHost
                 Console.Error.WriteLine("No class marked [DriverID] implements IConfigurationPlugin in " + assemblyPath);
                 return 1;
             }
-            string driverID = pluginType.GetCustomAttribute<DriverIDAttribute>().DriverID;
-            Console.WriteLine("Driver ID: " + driverID + " (" + pluginType.FullName + ")");
+            // A plug-in may serve several drivers; the dialog is opened for the first one it names.
+            string[] driverIDs = pluginType.GetCustomAttributes<DriverIDAttribute>().Select(a => a.DriverID).ToArray();
+            string driverID = driverIDs[0];
+            Console.WriteLine("Driver ID: " + string.Join(", ", driverIDs) + " (" + pluginType.FullName + ")");
             PrintIcon(pluginType, Path.GetDirectoryName(assemblyPath));
 
             IConfigurationPlugin plugin = (IConfigurationPlugin)Activator.CreateInstance(pluginType);
@@ -93,7 +95,7 @@ namespace TorrerixHost
         {
             return assembly.GetTypes().FirstOrDefault(t => !t.IsAbstract
                 && typeof(IConfigurationPlugin).IsAssignableFrom(t)
-                && t.GetCustomAttribute<DriverIDAttribute>() != null);
+                && t.IsDefined(typeof(DriverIDAttribute), false));
         }
 
         // The program shows the plug-in's custom icon in its driver list; here it is loaded and described.
