@@ -106,7 +106,8 @@ namespace TorrerixHost
             transfer.CollectActionsAndMessages();
             foreach (var message in transfer.Messages)
                 output.WriteLine("Message {0} {1}: {2}", message.AuditLevel, message.OwnerName, message.Message.Split('\n')[0].Trim());
-            foreach (var action in transfer.Actions)
+            // An action with an empty description is one the plug-in keeps from the user (hidden).
+            foreach (var action in transfer.Actions.Where(a => !string.IsNullOrEmpty(a.Description)))
                 output.WriteLine("Action: {0}", action.Description);
             int failed = 0;
             var results = transfer.Execute();

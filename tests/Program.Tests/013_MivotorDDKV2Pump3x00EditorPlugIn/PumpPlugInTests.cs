@@ -150,6 +150,8 @@ namespace Program.Tests.F013
             Assert.Contains("Translate BinaryPump.BinaryFlow.%B_Selector -> (dropped)", output);
             Assert.Contains("Translate BinaryPump.BinaryFlow.%A1_Equate -> (dropped)", output);
             Assert.Contains("Action: Separation: Update Pump1.%B to 0 % at 5 min; Update Pump1.%C to 40 % at 5 min; Update Pump1.%D to 0 % at 5 min", output);
+            // The zero %D the plug-in adds unseen (empty description) is not listed.
+            Assert.DoesNotContain("Action: \n", output.Replace("\r", string.Empty));
             string method = output.Substring(output.IndexOf("Instrument method", StringComparison.Ordinal));
             // Selector B1 (Methanol) runs on %B, B2 (Acetonitrile) on %C; at 5 min the gradient moves to %C.
             Assert.Contains("    Pump.Pump1.%B.Equate = Methanol", method);

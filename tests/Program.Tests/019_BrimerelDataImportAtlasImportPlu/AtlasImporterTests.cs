@@ -51,6 +51,21 @@ namespace Program.Tests.F019
             return (ISequence)m_Importer.ImportFiles(new[] { workbook }, new DataFolder("Imported"), out requiresLock);
         }
 
+        /// <summary>The "plain" workbook copied with each file's text edited (null leaves the file out).</summary>
+        private string CopyOfPlain(Func<string, string, string> edit)
+        {
+            Directory.CreateDirectory(m_Dir);
+            foreach (string file in Directory.GetFiles(Path.GetDirectoryName(Workbook("plain"))))
+            {
+                string text = edit(Path.GetFileName(file), File.ReadAllText(file));
+                if (text != null)
+                {
+                    File.WriteAllText(Path.Combine(m_Dir, Path.GetFileName(file)), text);
+                }
+            }
+            return Path.Combine(m_Dir, "assay.wbk");
+        }
+
         [Fact]
         public void ImportsWorkbookAsOneSequence()
         {
@@ -84,6 +99,19 @@ namespace Program.Tests.F019
             Assert.Equal(new object[] { "Caffeine", "UV 254", 2.5, 96.1 }, new object[] { peak.Name, peak.Channel, peak.RetentionTime, peak.Area });
             Assert.Equal(new[] { "assay.wbk", "notes.txt", "AtlasChangeHistory.csv", "AtlasAuditHistory.csv" }, sequence.AssociatedFiles.Select(f => f.Name));
             Assert.False(requiresLock);
+        }
+
+        [Fact]
+        public void SampleWithoutNameIsNamedByItsNumberAndAnIstdGroupWarns()
+        {
+            // Sample 2 loses its name and id; a peak group is marked as internal standard.
+            string workbook = CopyOfPlain((name, text) => name == "assay.inj.ana" ? text.Replace("Sample A,S-A", ",")
+                : name == "assay.calc.mth" ? text + "ASSAY,Impurities,,CM_GROUP,1,None,Own_Family,0,\n" : text);
+
+            ISequence sequence = Import(workbook, out _);
+
+            Assert.Equal("Sample 2 - Injection:1", sequence.Injections[1].Name);
+            Assert.Contains(m_Events, e => e.Kind == Brimerel.DataImporter.ImportEventKind.Warning && e.Message.StartsWith("The peak group 'Impurities' is marked as internal standard", StringComparison.Ordinal));
         }
 
         [Fact]
@@ -141,14 +169,9 @@ namespace Program.Tests.F019
         [Fact]
         public void WorkbookWithoutMethodEntriesIsCorrupt()
         {
-            string source = Path.GetDirectoryName(Workbook("plain"));
-            Directory.CreateDirectory(m_Dir);
-            foreach (string file in Directory.GetFiles(source).Where(f => !f.EndsWith(".method.mth")))
-            {
-                File.Copy(file, Path.Combine(m_Dir, Path.GetFileName(file)));
-            }
+            string workbook = CopyOfPlain((name, text) => name.EndsWith(".method.mth") ? null : text);
 
-            Assert.Null(m_Importer.ImportFiles(new[] { Path.Combine(m_Dir, "assay.wbk") }, new DataFolder("Imported"), out bool requiresLock));
+            Assert.Null(m_Importer.ImportFiles(new[] { workbook }, new DataFolder("Imported"), out bool requiresLock));
             ImportEventArgs error = Assert.Single(m_Events, e => e.Kind == Brimerel.DataImporter.ImportEventKind.Error);
             Assert.Equal("Update failed. Unexpected error reading data from workbook. The workbook maybe corrupt.", error.Message);
             Assert.False(requiresLock);

@@ -201,7 +201,7 @@ namespace Program.Tests.F032
             var grid = Find<ChannelGridControl>(page, "m_ChannelsGrid");
             grid.Grid.Rows[0].Cells[1].Value = true;
             grid.Grid.Rows[1].Cells[1].Value = true;
-            Assert.Equal("Recommended value", session.LeavePage(page));
+            Assert.Equal("Set a value for 'Wavelength' in every active channel.", session.LeavePage(page));
             grid.Grid.Rows[0].Cells["Wavelength"].Value = "250";
             grid.Grid.Rows[1].Cells["Wavelength"].Value = "300";
             response.Text = "1.00";

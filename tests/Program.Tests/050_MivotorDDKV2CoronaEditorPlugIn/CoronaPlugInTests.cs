@@ -245,7 +245,8 @@ namespace Program.Tests.F050
             // 60 °C matches no level: Next is refused until one is chosen.
             var output = new StringWriter();
             Assert.Equal(1, TorrerixHost.TransferVerb.Transfer(plugIn, target, source, method, output));
-            Assert.Contains("Page refused", output.ToString());
+            Assert.Contains("Page Evaporator Temperature: The method of VCAD (VH-D20-A) is transferred to CAD (VF-D20-A).", output.ToString());
+            Assert.Contains("Page refused: Choose an evaporator temperature level.", output.ToString());
             output = new StringWriter();
             Assert.Equal(0, TorrerixHost.TransferVerb.Transfer(plugIn, target, source, method, output, page =>
             {
