@@ -46,7 +46,16 @@ namespace TorrerixHost
                     session.EditMethod.RuntimeEditor.CurrentRunTime = Mivotor.Torrerix.Common.DataTypes.MethodTime.FromMinutes(options.RunTime.Value);
                 for (int i = 0; i < positional; i += 2)
                 {
-                    Assembly assembly = Assembly.LoadFrom(args[i]);
+                    Assembly assembly;
+                    try
+                    {
+                        assembly = Assembly.LoadFrom(args[i]);
+                    }
+                    catch (Exception ex) when (ex is System.IO.IOException || ex is BadImageFormatException)
+                    {
+                        Console.Error.WriteLine("edit: the plug-in file {0} {1}.", args[i], System.IO.File.Exists(args[i]) ? "is not an assembly" : "does not exist");
+                        return 1;
+                    }
                     Type plugInType;
                     string driverId;
                     if (!FindPlugIn(assembly, positional == 2 ? symbols : HostSymbolTable.Load(args[i + 1]), options.DriverId, out plugInType, out driverId))
@@ -71,6 +80,13 @@ namespace TorrerixHost
                     session.OpenSession();
                     foreach (var page in session.EditorPages.ToList())
                         page.Initialize();
+                }
+                var injectors = session.System.Injectors.Injectors;
+                if (options.InjectorIndex < -1 || options.InjectorIndex >= injectors.Count)
+                {
+                    Console.Error.WriteLine("--select-injector {0}: no such injector (the injectors: {1}).", options.InjectorIndex,
+                        string.Join(", ", injectors.Select((injector, index) => index + " " + injector).DefaultIfEmpty("none")));
+                    return 1;
                 }
                 if (options.InjectorIndex.HasValue)
                     session.System.Injectors.Injectors.Select(options.InjectorIndex.Value, Mivotor.Torrerix.DDK.V2.InstrumentMethodEditor.DeviceSelectionChangeContext.UserSelection);
