@@ -11,6 +11,14 @@ namespace Mivotor.Common.Plotting.Model
     public class PlotModel
     {
         public Renderable RootRenderable { get; set; }
+
+        /// <summary>Raised when what the plot shows has changed: its views draw it again.</summary>
+        public event EventHandler Invalidated;
+
+        public void Invalidate()
+        {
+            Invalidated?.Invoke(this, EventArgs.Empty);
+        }
     }
 
     public static class Defaults
@@ -397,9 +405,22 @@ namespace Mivotor.Common.Plotting.Views.Gdi
             get { return m_Plot; }
             set
             {
+                if (m_Plot != null)
+                {
+                    m_Plot.Invalidated -= OnPlotInvalidated;
+                }
                 m_Plot = value;
+                if (m_Plot != null)
+                {
+                    m_Plot.Invalidated += OnPlotInvalidated;
+                }
                 Invalidate();
             }
+        }
+
+        private void OnPlotInvalidated(object sender, EventArgs e)
+        {
+            Invalidate();
         }
 
         /// <summary>Draws the plot into a bitmap of the control's size (what the screen shows).</summary>

@@ -1,7 +1,8 @@
 // Stand-in for the editor's gradient plot (Mivotor.Torrerix.InstrumentMethod.UserInterfaces.GradientPlot):
 // a plot model (lib/Mivotor.Common.Plotting) with one curve per property added - its property steps in
-// the method's timed stages over the method time, read again each time the plot is drawn - vertical
-// markers with a caption at a position, and the view's mouse-down (through the plot's event dispatcher).
+// the method's timed stages over the method time, read again each time the plot is drawn (its views draw
+// it again whenever the method changes) - vertical markers with a caption at a position, and the view's
+// mouse-down (through the plot's event dispatcher).
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -31,6 +32,9 @@ namespace Mivotor.Torrerix.InstrumentMethod.UserInterfaces
             PlotModel = new PlotModel { RootRenderable = new RefreshingRenderable(this, m_Plot) };
             EventDispatcher = new Mivotor.Common.Plotting.Controllers.EventDispatcher();
             EventDispatcher.MouseDown += (s, e) => OnMouseDown?.Invoke(this, EventArgs.Empty);
+            // A step changed, added or removed in the method: the views draw the curves again.
+            m_Method.SyntaxNodeModified += OnMethodModified;
+            m_Method.SyntaxNodeListModified += OnMethodModified;
         }
 
         public Mivotor.Common.Plotting.Model.PlotModel PlotModel { get; private set; }
@@ -87,7 +91,16 @@ namespace Mivotor.Torrerix.InstrumentMethod.UserInterfaces
             m_Curves.Clear();
         }
 
-        public void Dispose() { }
+        public void Dispose()
+        {
+            m_Method.SyntaxNodeModified -= OnMethodModified;
+            m_Method.SyntaxNodeListModified -= OnMethodModified;
+        }
+
+        private void OnMethodModified(object sender, EventArgs e)
+        {
+            PlotModel.Invalidate();
+        }
 
         /// <summary>The time range of the timed steps (0 to the last step, at least 1 min).</summary>
         internal Range TimeRange

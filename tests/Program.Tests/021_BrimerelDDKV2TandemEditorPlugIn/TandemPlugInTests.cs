@@ -126,8 +126,15 @@ namespace Program.Tests.F021
             Assert.True(insert.Enabled);
             Assert.False(grid.Controls.Find("m_ButtonDeleteRow", true).Single().Enabled);
             int rows = table.ReadRows().Count;
+            // On screen, the plot is drawn again as soon as a row changes the method (not only when the page is entered again).
+            var form = new Form();
+            form.Controls.Add(page.Control);
+            form.Show();
+            int drawn = 0;
+            reconditioning.Viewer.Invalidated += (s, e) => drawn++;
             Click(insert);
             Assert.Equal(rows + 1, table.ReadRows().Count);
+            Assert.NotEqual(0, drawn);
             Assert.Contains("0: Pump.Pump2.Flow.Nominal = 0.000 ml/min", Steps(session));
             // The equilibration button adds the stage, and removes it again.
             Button eq = (Button)grid.Controls.Find("m_ButtonAddRemoveEqStage", true).Single();
@@ -135,6 +142,7 @@ namespace Program.Tests.F021
             Assert.Contains(session.Method.Stages, s => s.Definition.Name == "Equilibration");
             Click(eq);
             Assert.DoesNotContain(session.Method.Stages, s => s.Definition.Name == "Equilibration");
+            form.Dispose();
         }
 
         [Fact]
