@@ -177,10 +177,11 @@ namespace TorrerixHost
                     entered = false;
                     foreach (var entry in pending.ToList())
                     {
-                        bool? taken = EnterValue(page.Control, entry.Key, entry.Value);
+                        string refusal;
+                        bool? taken = EnterValue(page.Control, entry.Key, entry.Value, out refusal);
                         if (taken == false)
                         {
-                            Console.WriteLine("Page {0} refused: {1} cannot be '{2}'.", page, entry.Key, entry.Value);
+                            Console.WriteLine("Page {0} refused: {1}", page, refusal ?? string.Format("{0} cannot be '{1}'.", entry.Key, entry.Value));
                             session.CloseSession();
                             return 1;
                         }
@@ -219,9 +220,11 @@ namespace TorrerixHost
         }
 
         /// <summary>Types the value into the control of the page bound to the symbol path: true if it took it,
-        /// false if it cannot (not one of a list's values), null if no enabled, shown control edits the path.</summary>
-        internal static bool? EnterValue(Control parent, string symbolPath, string value)
+        /// false if it cannot (not one of a list's values; refusal: the control's message, if it gives one), null if no
+        /// enabled, shown control edits the path.</summary>
+        internal static bool? EnterValue(Control parent, string symbolPath, string value, out string refusal)
         {
+            refusal = null;
             foreach (Control control in parent.Controls)
             {
                 // A user types only into what shows and is enabled.
@@ -244,7 +247,10 @@ namespace TorrerixHost
                     return true;
                 var channelGrid = control as ChannelGridControl;
                 if (channelGrid != null && channelGrid.EnterValue(symbolPath, value))
-                    return true;
+                {
+                    refusal = channelGrid.Error;
+                    return refusal == null;
+                }
                 var comboBox = control as PropertyStepComboBox;
                 if (comboBox != null && comboBox.SymbolPath == symbolPath)
                 {
@@ -263,7 +269,7 @@ namespace TorrerixHost
                     ((CheckBox)control).Checked = value == "1" || string.Equals(value, "on", StringComparison.OrdinalIgnoreCase);
                     return true;
                 }
-                bool? taken = EnterValue(control, symbolPath, value);
+                bool? taken = EnterValue(control, symbolPath, value, out refusal);
                 if (taken != null)
                     return taken;
             }

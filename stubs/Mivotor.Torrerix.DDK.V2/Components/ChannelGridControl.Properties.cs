@@ -12,6 +12,9 @@ namespace Mivotor.Torrerix.DDK.V2.InstrumentMethodEditor.Components
     {
         private readonly Dictionary<DataGridViewCell, PropertyStepController> m_PropertyCells = new Dictionary<DataGridViewCell, PropertyStepController>();
 
+        /// <summary>Why the grid refused the value last typed into a property cell (out of range, not a number), or null.</summary>
+        public string Error { get; private set; }
+
         public void Init(IEditorComponent component, IEnumerable<IChannelDescription> channels, IList<string> propertyNames)
         {
             InitPropertyColumns(component, channels, propertyNames.Select(name => new ChannelGridColumnInfo(name, name)).ToList());
@@ -21,6 +24,7 @@ namespace Mivotor.Torrerix.DDK.V2.InstrumentMethodEditor.Components
         /// "Channel.Property" = number enters the property's cell. False if the grid has no such cell.</summary>
         public bool EnterValue(string path, string text)
         {
+            Error = null;
             string[] parts = path.Split(new[] { '.' }, 2);
             int row = m_Editors.FindIndex(editor => editor.Name == parts[0]);
             if (row < 0 || (parts.Length == 2 && !m_Grid.Columns.Contains(parts[1])))
@@ -94,7 +98,7 @@ namespace Mivotor.Torrerix.DDK.V2.InstrumentMethodEditor.Components
                 PropertyValueChanged?.Invoke(this, new ChannelGridPropertyChangedArgs(m_Grid.Columns[e.ColumnIndex].Name, e.RowIndex));
             }
             else
-                cell.ErrorText = error;
+                cell.ErrorText = Error = error;
         }
     }
 }

@@ -139,6 +139,9 @@ namespace Program.Tests.F020
             string output;
             Assert.Equal(1, Program.Tests.Shared.EditHost.Run(typeof(PlugIn), "PDA996.xml", out output, "--batch", "--set", "UV_VIS_1=on"));
             Assert.Contains("refused: Recommended value: Wavelength", output);
+            // A band the grid refuses (above the symbol's range) is refused with the grid's message, as the window marks its cell.
+            Assert.Equal(1, Program.Tests.Shared.EditHost.Run(typeof(PlugIn), "PDA996.xml", out output, "--batch", "--set", "UV_VIS_1=on", "--set", "UV_VIS_1.Wavelength=900"));
+            Assert.Contains("refused: Wavelength must be between", output);
         }
 
         [Fact]
