@@ -46,7 +46,16 @@ namespace TorrerixHost
                     session.EditMethod.RuntimeEditor.CurrentRunTime = Mivotor.Torrerix.Common.DataTypes.MethodTime.FromMinutes(options.RunTime.Value);
                 for (int i = 0; i < positional; i += 2)
                 {
-                    Assembly assembly = Assembly.LoadFrom(args[i]);
+                    Assembly assembly;
+                    try
+                    {
+                        assembly = Assembly.LoadFrom(args[i]);
+                    }
+                    catch (Exception ex) when (ex is System.IO.IOException || ex is BadImageFormatException)
+                    {
+                        Console.Error.WriteLine("edit: the plug-in file {0} {1}.", args[i], System.IO.File.Exists(args[i]) ? "is not an assembly" : "does not exist");
+                        return 1;
+                    }
                     Type plugInType;
                     string driverId;
                     if (!FindPlugIn(assembly, positional == 2 ? symbols : HostSymbolTable.Load(args[i + 1]), options.DriverId, out plugInType, out driverId))
@@ -71,6 +80,13 @@ namespace TorrerixHost
                     session.OpenSession();
                     foreach (var page in session.EditorPages.ToList())
                         page.Initialize();
+                }
+                var injectors = session.System.Injectors.Injectors;
+                if (options.InjectorIndex < -1 || options.InjectorIndex >= injectors.Count)
+                {
+                    Console.Error.WriteLine("--select-injector {0}: no such injector (the injectors: {1}).", options.InjectorIndex,
+                        string.Join(", ", injectors.Select((injector, index) => index + " " + injector).DefaultIfEmpty("none")));
+                    return 1;
                 }
                 if (options.InjectorIndex.HasValue)
                     session.System.Injectors.Injectors.Select(options.InjectorIndex.Value, Mivotor.Torrerix.DDK.V2.InstrumentMethodEditor.DeviceSelectionChangeContext.UserSelection);
@@ -161,10 +177,11 @@ namespace TorrerixHost
                     entered = false;
                     foreach (var entry in pending.ToList())
                     {
-                        bool? taken = EnterValue(page.Control, entry.Key, entry.Value);
+                        string refusal;
+                        bool? taken = EnterValue(page.Control, entry.Key, entry.Value, out refusal);
                         if (taken == false)
                         {
-                            Console.WriteLine("Page {0} refused: {1} cannot be '{2}'.", page, entry.Key, entry.Value);
+                            Console.WriteLine("Page {0} refused: {1}", page, refusal ?? string.Format("{0} cannot be '{1}'.", entry.Key, entry.Value));
                             session.CloseSession();
                             return 1;
                         }
@@ -203,9 +220,11 @@ namespace TorrerixHost
         }
 
         /// <summary>Types the value into the control of the page bound to the symbol path: true if it took it,
-        /// false if it cannot (not one of a list's values), null if no enabled, shown control edits the path.</summary>
-        internal static bool? EnterValue(Control parent, string symbolPath, string value)
+        /// false if it cannot (not one of a list's values; refusal: the control's message, if it gives one), null if no
+        /// enabled, shown control edits the path.</summary>
+        internal static bool? EnterValue(Control parent, string symbolPath, string value, out string refusal)
         {
+            refusal = null;
             foreach (Control control in parent.Controls)
             {
                 // A user types only into what shows and is enabled.
@@ -228,7 +247,10 @@ namespace TorrerixHost
                     return true;
                 var channelGrid = control as ChannelGridControl;
                 if (channelGrid != null && channelGrid.EnterValue(symbolPath, value))
-                    return true;
+                {
+                    refusal = channelGrid.Error;
+                    return refusal == null;
+                }
                 var comboBox = control as PropertyStepComboBox;
                 if (comboBox != null && comboBox.SymbolPath == symbolPath)
                 {
@@ -247,7 +269,7 @@ namespace TorrerixHost
                     ((CheckBox)control).Checked = value == "1" || string.Equals(value, "on", StringComparison.OrdinalIgnoreCase);
                     return true;
                 }
-                bool? taken = EnterValue(control, symbolPath, value);
+                bool? taken = EnterValue(control, symbolPath, value, out refusal);
                 if (taken != null)
                     return taken;
             }
