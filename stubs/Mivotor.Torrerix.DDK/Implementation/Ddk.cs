@@ -169,6 +169,7 @@ namespace Mivotor.Torrerix.DDK.Implementation
                 if (m_connected)
                 {
                     m_connected = false;
+                    Broadcast(Symbols.Broadcast.CommunicationClosing);
                     Driver.Disconnect();
                 }
             }
@@ -410,6 +411,11 @@ namespace Mivotor.Torrerix.DDK.Implementation
             {
                 return error;
             }
+            // a sample is prepared before its steps run and has started once they ran
+            if (SampleRun)
+            {
+                Broadcast(Symbols.Broadcast.Prepare);
+            }
             foreach (IProgramStep step in runContext.ProgramSteps)
             {
                 PropertyAssignmentStep assignment = step as PropertyAssignmentStep;
@@ -432,6 +438,10 @@ namespace Mivotor.Torrerix.DDK.Implementation
                     return ex.Message;
                 }
                 Sync();
+            }
+            if (SampleRun)
+            {
+                Broadcast(Symbols.Broadcast.StartRun);
             }
             return null;
         }

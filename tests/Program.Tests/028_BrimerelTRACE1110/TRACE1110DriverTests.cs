@@ -177,11 +177,15 @@ namespace Program.Tests.F028
         [Fact]
         public void DirectWritesCommandsAndRunsReachTheGc()
         {
-            var ddk = new Ddk(new TRACE1110Driver());
+            var driver = new TRACE1110Driver();
+            var ddk = new Ddk(driver);
             ddk.InitDriver(DefaultConfiguration());
             ddk.ConnectDriver();
             try
             {
+                // The GC in Cooling: the driver sets Ready, which the server broadcasts (not a Prepare).
+                ((IntProperty)ddk.FindProperty("GC.RunState")).Update((int)Brimerel.TRACE1110.Communication.Protocol.GCState.Cooling);
+                driver.UpdateBasedOnRunState();
                 // A write outside a sequence is a manual run: its set point is downloaded (SETOVENTEMP),
                 // and the simulated oven reaches it.
                 Assert.Null(ddk.WriteProperty("GC.Temperature.Nominal", "180"));
