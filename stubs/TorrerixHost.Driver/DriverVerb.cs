@@ -71,8 +71,10 @@ namespace TorrerixHost
 
             IEnumerable<string> commands = args.Length > 2 ? args.Skip(2) : ReadLines(Console.In);
             int failures = 0;
+            string lastLine = null;
             foreach (string line in commands.Select(c => c.Trim()).Where(c => c.Length > 0 && !c.StartsWith("#")))
             {
+                lastLine = line;
                 Print("> " + line);
                 string error;
                 try
@@ -90,7 +92,11 @@ namespace TorrerixHost
                 }
             }
 
-            PrintData(ddk);
+            // a script that ends with "data" has printed them already
+            if (!string.Equals(lastLine, "data", StringComparison.OrdinalIgnoreCase))
+            {
+                PrintData(ddk);
+            }
             Print("Disconnect");
             ddk.ExitDriver();
             return failures == 0 ? 0 : 1;
