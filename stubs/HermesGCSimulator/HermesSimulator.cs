@@ -48,7 +48,7 @@ namespace HermesGCSimulator
 			ParRunTime = 0x30, ParElapsed = 0x31, ParRemaining = 0x32, ParAcqFlags = 0x39, ParSignalLevel = 0x9B,
 			ParMaintZonesExt = 0x78, ParLeakPressure = 0x18, ParLeakDrop = 0x1A, ParLeakTimeout = 0x1C,
 			ParMeasuredFlow = 0x20, ParColumnCtrl = 0x24, ParColumnStatus = 0x25, ParPressureSet = 0x51,
-			ParPressureAct = 0x57;
+			ParPressureAct = 0x57, ParMethodCarrierMode = 0x10, ParCarrierModeStatus = 0x12;
 
 		// Column evaluation / leak check states
 		private const byte ColIdle = 0, ColEvalRunning = 1, ColWaitFlow = 8, ColLeakRunning = 9, ColLeakWaiting = 10,
@@ -605,6 +605,12 @@ namespace HermesGCSimulator
 				m_params[Key(device, deviceID)] = value;
 				m_params[Key(device, (byte)(deviceID + 6))] = value;
 			}
+
+			// The inlet's carrier mode status follows its method: constant flow is the GC's "constant"
+			// code (0), constant pressure and a pressure program its "programmed" code (1).
+			if ((group == 0x80 || group == 0x81) && id == ParMethodCarrierMode && value.Length > 0)
+				m_params[Key((byte)(GroupSslFront + group - 0x80), ParCarrierModeStatus)] =
+					new[] { (byte)((CarrierMode)value[0] == CarrierMode.ConstantFlow ? 0 : 1) };
 		}
 
 		/// <summary>Maps a method set point (inlet, detector or oven method) to its device's set point.</summary>
@@ -734,7 +740,6 @@ namespace HermesGCSimulator
 			SetZone(GroupSslFront, 0xC1, Fixed(1.2, 3, 3));                   // column flow 1.2 mL/min
 			SetZone(GroupSslFront, 0x81, Fixed(50.0, 3, 3));                  // split flow
 			SetZone(GroupSslFront, 0xA1, Fixed(5.0, 3, 3));                   // purge flow
-			m_params[Key(GroupSslFront, 0x12)] = new byte[] { 0 };            // carrier mode: constant (1: programmed)
 			SetZone(GroupFidFront, 0x11, Fixed(573.15, 3, 2));                // FID 300 °C
 			SetZone(GroupFidFront, 0x31, Fixed(35.0, 3, 3));                  // hydrogen
 			SetZone(GroupFidFront, 0x51, Fixed(350.0, 3, 3));                 // air
@@ -756,6 +761,8 @@ namespace HermesGCSimulator
 				}
 			}
 			m_params[Key(0x82, 0x30)] = new byte[] { 1 };
+			// The inlet's carrier mode: constant pressure (its status follows: programmed).
+			OnParamSet(0x80, ParMethodCarrierMode, m_params[Key(0x80, ParMethodCarrierMode)] = new[] { (byte)CarrierMode.ConstantPressure });
 			m_params[Key(0x70, 0x2A)] = Fixed(0.125, 2, 3);                    // oven power (fraction)
 			m_params[Key(0x70, 0x47)] = Fixed(0, 2, 3);                        // oven flap
 			for (byte column = GroupColumnFront; column <= GroupColumnFront + 1; column++)

@@ -161,7 +161,8 @@ namespace Brimerel.GCMS.GC
 	/// <summary>
 	/// The carrier control mode an inlet or aux carrier reports. The drivers show it by number
 	/// (0 unknown, 1 flow, 2 pressure); the GC's constant (0) and program (1) codes take the values
-	/// after unknown.
+	/// after unknown: "constant" is constant flow, "program" the pressure-controlled modes (constant
+	/// pressure or a pressure program).
 	/// </summary>
 	public enum CarrierModeStatus
 	{

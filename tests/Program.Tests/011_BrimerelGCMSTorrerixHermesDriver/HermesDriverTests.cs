@@ -117,7 +117,7 @@ namespace Program.Tests.F011
 		{
 			Connect();
 			Assert.Equal("250 °C", Text("FrontInlet.Temperature"));
-			Assert.Equal("1 (Flow)", Text("FrontInlet.Carrier_Mode"));      // the GC's "constant" code
+			Assert.Equal("2 (Pressure)", Text("FrontInlet.Carrier_Mode"));  // the GC's method: constant pressure
 			Assert.Equal("1 (Ready)", Text("GC.StateReady"));
 			Assert.All(m_ddk.Ports, p => Assert.True(((InputPort)p).State));    // the inject ports follow readiness
 			Assert.Equal("SIM-0001", Text("GC.SerialNumber_Main").Trim('"'));
@@ -150,6 +150,7 @@ namespace Program.Tests.F011
 				Assert.True(gc.GetMethod(out method));
 			}
 			method.Oven.Ramps[0].FinalValue = Temperature.FromCelsius(75);
+			method.Inlet[0].CarrierMode = CarrierMode.ConstantFlow;
 			m_ddk.MethodBlobs.Add(new BlobFE("Brimerel.TraceII.Method", InstrumentSettings<HermesMethod>.Serialize(method)));
 			m_ddk.SampleRun = true;
 
@@ -159,6 +160,7 @@ namespace Program.Tests.F011
 			Assert.Equal(new byte[] { 0x00, 0x87, 0xFF }, m_sim.GetParam(0x70, 0x11)); // oven set point 348.15 K
 			Thread.Sleep(2500);
 			Assert.Equal("Ready", Text("GC.Run_Status").Trim('"'));   // PrepRun was sent after the GC went to standby
+			Assert.Equal("1 (Flow)", Text("FrontInlet.Carrier_Mode"));      // the carrier mode status follows the method
 
 			m_sim.RemoteStart();
 			Thread.Sleep(3000);
