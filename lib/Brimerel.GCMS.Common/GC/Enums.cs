@@ -132,12 +132,12 @@ namespace Brimerel.GCMS.GC
 		Bar = BAR,
 	}
 
-	/// <summary>The carrier control mode of an inlet.</summary>
+	/// <summary>The carrier control mode of an inlet (the GC's codes, as InletMethod_CarrierMode gives them).</summary>
 	public enum CarrierMode
 	{
-		ConstantPressure = 0,
-		ConstantFlow = 1,
-		PressurePrograming = 2,
+		ConstantPressure = 1,
+		ConstantFlow = 2,
+		PressurePrograming = 3,
 		Pressure = ConstantPressure,
 		Flow = ConstantFlow,
 	}
