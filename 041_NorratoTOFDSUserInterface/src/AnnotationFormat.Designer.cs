@@ -64,7 +64,9 @@ namespace Norrato.TOFDS.UserInterface
             // radioButtonAlignRight
             // 
             this.radioButtonAlignRight.Appearance = System.Windows.Forms.Appearance.Button;
-            this.radioButtonAlignRight.ImageKey = "RightAlign.bmp";
+            // The buttons take their images by index: Mono paints a button's list image only from
+            // ImageIndex (by ImageKey it finds none and throws).
+            this.radioButtonAlignRight.ImageIndex = 4; // RightAlign.bmp
             this.radioButtonAlignRight.ImageList = this.imageList;
             this.radioButtonAlignRight.Location = new System.Drawing.Point(46, 0);
             this.radioButtonAlignRight.Name = "radioButtonAlignRight";
@@ -87,7 +89,7 @@ namespace Norrato.TOFDS.UserInterface
             // radioButtonAlignCentre
             // 
             this.radioButtonAlignCentre.Appearance = System.Windows.Forms.Appearance.Button;
-            this.radioButtonAlignCentre.ImageKey = "CentreAlign.bmp";
+            this.radioButtonAlignCentre.ImageIndex = 3; // CentreAlign.bmp
             this.radioButtonAlignCentre.ImageList = this.imageList;
             this.radioButtonAlignCentre.Location = new System.Drawing.Point(23, 0);
             this.radioButtonAlignCentre.Name = "radioButtonAlignCentre";
@@ -101,7 +103,7 @@ namespace Norrato.TOFDS.UserInterface
             // 
             this.radioButtonAlignLeft.Appearance = System.Windows.Forms.Appearance.Button;
             this.radioButtonAlignLeft.Checked = true;
-            this.radioButtonAlignLeft.ImageKey = "LeftAlign.bmp";
+            this.radioButtonAlignLeft.ImageIndex = 2; // LeftAlign.bmp
             this.radioButtonAlignLeft.ImageList = this.imageList;
             this.radioButtonAlignLeft.Location = new System.Drawing.Point(0, 0);
             this.radioButtonAlignLeft.Name = "radioButtonAlignLeft";
@@ -125,7 +127,7 @@ namespace Norrato.TOFDS.UserInterface
             // radioButtonMacroAlignRight
             // 
             this.radioButtonMacroAlignRight.Appearance = System.Windows.Forms.Appearance.Button;
-            this.radioButtonMacroAlignRight.ImageKey = "NumericAlignRight.bmp";
+            this.radioButtonMacroAlignRight.ImageIndex = 1; // NumericAlignRight.bmp
             this.radioButtonMacroAlignRight.ImageList = this.imageList;
             this.radioButtonMacroAlignRight.Location = new System.Drawing.Point(23, 0);
             this.radioButtonMacroAlignRight.Name = "radioButtonMacroAlignRight";
@@ -139,7 +141,7 @@ namespace Norrato.TOFDS.UserInterface
             // 
             this.radioButtonMacroAlignLeft.Appearance = System.Windows.Forms.Appearance.Button;
             this.radioButtonMacroAlignLeft.Checked = true;
-            this.radioButtonMacroAlignLeft.ImageKey = "NumericAlignLeft.bmp";
+            this.radioButtonMacroAlignLeft.ImageIndex = 0; // NumericAlignLeft.bmp
             this.radioButtonMacroAlignLeft.ImageList = this.imageList;
             this.radioButtonMacroAlignLeft.Location = new System.Drawing.Point(0, 0);
             this.radioButtonMacroAlignLeft.Name = "radioButtonMacroAlignLeft";

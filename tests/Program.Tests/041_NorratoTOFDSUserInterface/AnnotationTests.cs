@@ -25,6 +25,25 @@ namespace Program.Tests.F041
         }
 
         [Fact]
+        public void AnnotationFormatPaintsItsAlignmentButtons()
+        {
+            // Under Mono an exception in a control's paint goes to Application.ThreadException.
+            List<Exception> errors = new List<Exception>();
+            System.Threading.ThreadExceptionEventHandler handler = (s, e) => errors.Add(e.Exception);
+            Application.ThreadException += handler;
+            try
+            {
+                using (Form form = Ui.Host(new Norrato.TOFDS.UserInterface.AnnotationFormat(), 215, 178))
+                    form.Refresh();
+            }
+            finally
+            {
+                Application.ThreadException -= handler;
+            }
+            Assert.Empty(errors);
+        }
+
+        [Fact]
         public void RegionIsHitMovedAndTheMoveUndoneAndRedone()
         {
             Form form;
