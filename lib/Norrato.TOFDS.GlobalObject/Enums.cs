@@ -109,14 +109,14 @@ namespace Norrato.TOFDS.GlobalObject
     [Flags]
     public enum PeakMarkerFilters
     {
-        Selected = 1, Included = 2, Excluded = 4, Unspecified = 8, All = Selected | Included | Excluded | Unspecified,
+        None = 0, Selected = 1, Included = 2, Excluded = 4, Unspecified = 8, All = Selected | Included | Excluded | Unspecified,
     }
 
-    /// <summary>Which sub-peaks show markers (flags).</summary>
+    /// <summary>Which sub-peaks show markers, and (from 1024 on) what is drawn for them (flags).</summary>
     [Flags]
     public enum SubPeakMarkerFilters
     {
-        None = 0, Selected = 1, AllVisiblePeaks = 2, AllPeaks = 4, Markers = 8, Footprint = 16,
+        None = 0, Selected = 1, AllVisiblePeaks = 2, AllPeaks = 4, Markers = 1024, Footprint = 2048,
     }
 
 

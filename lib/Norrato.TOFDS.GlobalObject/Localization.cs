@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.Globalization;
+using System.Linq;
 using System.Reflection;
 using System.Resources;
 using System.Runtime.CompilerServices;
@@ -168,13 +169,15 @@ namespace Norrato.TOFDS.GlobalObject
         }
 
         /// <summary>
-        /// The display texts of an enum's values, one for each entry of Enum.GetValues and in
-        /// its order, so callers can index both arrays alike.
+        /// The display texts of an enum's values in the order of Enum.GetValues, one for each
+        /// value: a value with aliases, which Enum.GetValues lists once per name, gives one text,
+        /// so menus built from it list each value once and can tag items by position. For an
+        /// enum without aliases, callers can index this and Enum.GetValues alike.
         /// </summary>
         public static string[] AllEnumStrings(Type enumType)
         {
             List<string> texts = new List<string>();
-            foreach (object value in Enum.GetValues(enumType))
+            foreach (object value in Enum.GetValues(enumType).Cast<object>().Distinct())
                 texts.Add(EnumString((Enum)value));
             return texts.ToArray();
         }

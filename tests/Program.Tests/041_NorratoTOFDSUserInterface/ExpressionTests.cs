@@ -82,5 +82,33 @@ namespace Program.Tests.F041
                 Assert.Single(hidden);
             }
         }
+
+        [Fact]
+        public void AnnotationStyleAndSubPeakMenusListEachEntryOnce()
+        {
+            ChartToolStrip strip = new ChartToolStrip() { PeakData = true, AnnotationData = true };
+            using (Form form = Ui.Host(strip, 700, 80))
+            {
+                // A right click on the stencil button opens the style menu; on the sub-peak
+                // button, the filters with the markers and footprint below the separator.
+                Func<string, ContextMenuStrip> rightClick = name => Ui.ShownMenu(() =>
+                {
+                    MouseEventArgs right = new MouseEventArgs(MouseButtons.Right, 1, 5, 5, 0);
+                    Ui.Call(strip, "OnButtonMouseDown", strip.Items[name], right);
+                    Ui.Call(strip, "OnButtonMouseUp", strip.Items[name], right);
+                });
+                ContextMenuStrip menu = rightClick("toolStripButtonAnnotations");
+                List<ToolStripMenuItem> styles = menu.Items.OfType<ToolStripMenuItem>().Where(i => i.Tag is AnnotationStyle).ToList();
+                Assert.Equal(new[] { "Text", "Arrow", "Line", "Rectangle", "Rounded rectangle", "Polygon", "Circle", "Mesh" }, styles.Select(i => i.Text));
+                styles[6].PerformClick();
+                Assert.Equal(AnnotationStyle.AsCircle, strip.NextAnnotationStyle);
+                menu.Close();
+
+                menu = rightClick("toolStripButtonSubPeaks");
+                Assert.Equal("Selected peak|All visible peaks|All peaks|-|Markers|Footprint",
+                    string.Join("|", menu.Items.Cast<ToolStripItem>().Select(i => i is ToolStripSeparator ? "-" : i.Text)));
+                menu.Close();
+            }
+        }
     }
 }

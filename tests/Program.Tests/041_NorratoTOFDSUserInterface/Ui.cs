@@ -83,6 +83,42 @@ namespace Program.Tests.F041
             return lines;
         }
 
+        /// <summary>
+        /// Runs an action that opens a context menu (as a right click does) and returns the menu
+        /// once it has painted: the tool strip renderer sees every strip it paints.
+        /// </summary>
+        public static ContextMenuStrip ShownMenu(Action open)
+        {
+            ToolStripRenderer renderer = ToolStripManager.Renderer;
+            MenuCatcher catcher = new MenuCatcher();
+            ToolStripManager.Renderer = catcher;
+            try
+            {
+                open();
+                for (int i = 0; i < 100 && catcher.Menu == null; i++)
+                {
+                    Application.DoEvents();
+                    System.Threading.Thread.Sleep(10);
+                }
+            }
+            finally
+            {
+                ToolStripManager.Renderer = renderer;
+            }
+            return catcher.Menu;
+        }
+
+        private class MenuCatcher : ToolStripProfessionalRenderer
+        {
+            public ContextMenuStrip Menu;
+            protected override void OnRenderToolStripBackground(ToolStripRenderEventArgs e)
+            {
+                if (e.ToolStrip is ContextMenuStrip)
+                    Menu = (ContextMenuStrip)e.ToolStrip;
+                base.OnRenderToolStripBackground(e);
+            }
+        }
+
         private static IEnumerable<Form> EnumerateForms()
         {
             foreach (Form f in Application.OpenForms)
