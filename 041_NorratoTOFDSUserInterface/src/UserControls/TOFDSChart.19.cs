@@ -588,7 +588,9 @@ namespace Norrato.TOFDS.UserInterface.UserControls
             this.Size = new Size(194, 191);
             this.MouseMove += new MouseEventHandler(this.OnMouseMove);
             this.MouseDoubleClick += new MouseEventHandler(this.OnMouseDoubleClick);
-            this.MouseClick += new MouseEventHandler(this.OnMouseClick);
+            // The control's own click (base): this.MouseClick is the chart's event that OnMouseClick
+            // raises, so subscribing OnMouseClick to it recursed until the stack overflowed.
+            base.MouseClick += new MouseEventHandler(this.OnMouseClick);
             this.MouseDown += new MouseEventHandler(this.OnMouseDown);
             this.Resize += new EventHandler(this.OnWindowResize);
             this.MouseUp += new MouseEventHandler(this.OnMouseUp);

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Drawing;
+using System.Linq;
 using System.Windows.Forms;
 using System.Xml;
 using Norrato.TOFDS.GlobalObject;
@@ -20,6 +21,7 @@ namespace Program.Tests.F041
                 MouseEventArgs e = new MouseEventArgs(b, 1, x, y, 0);
                 if (what == "down") OnMouseDown(e);
                 else if (what == "move") OnMouseMove(e);
+                else if (what == "click") OnMouseClick(e);
                 else OnMouseUp(e);
                 Application.DoEvents();
             }
@@ -134,6 +136,26 @@ namespace Program.Tests.F041
                 chart.ZoomOut(true, true);
                 Assert.True(zooms.Count > n);
                 Assert.Equal(data.Width, zooms[zooms.Count - 1].Width, 3);
+            }
+        }
+
+        [Fact]
+        public void YScaleMenuListsEachScaleOnceAndSelectsIt()
+        {
+            Form form;
+            MouseChart chart = Show(new MouseChart(), out form);
+            using (form)
+            {
+                SyntheticSource source = new SyntheticSource();
+                chart.AddPointSource(source, source.GetChartFlavours()[0]);
+                Application.DoEvents();
+                // A right click on the Y axis opens the scale menu once the double-click wait is over.
+                ContextMenuStrip menu = Ui.ShownMenu(() => chart.Mouse("click", MouseButtons.Right, 5, 100));
+                Assert.Equal("Linear|Logarithmic|Relative (%)|-|Cancel",
+                    string.Join("|", menu.Items.Cast<ToolStripItem>().Select(i => i is ToolStripSeparator ? "-" : i.Text)));
+                menu.Items[1].PerformClick();
+                Assert.Equal(ScaleType.Logarithmic, chart.YScaleType);
+                menu.Close();
             }
         }
     }
