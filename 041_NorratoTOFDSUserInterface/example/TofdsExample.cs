@@ -1,9 +1,11 @@
 // Shows the TOFDS controls under Xvfb: a TOFDSChart with a synthetic chromatogram and an
-// inverted reference, a calibration chart, a status digest and the palette editor. The window
-// is saved to tofds-example.png and closes after three seconds.
+// inverted reference, a calibration chart, a status digest, the palette editor and, below, the
+// chart toolbar over a GCxGC heatmap with a loaded region beside the annotation format control.
+// The toolbar's sub-peak and annotation choices are printed. The window is saved to
+// tofds-example.png and closes after the given seconds (default three).
 // Build and run from the repository root:
 //   dotnet build -nr:false 041_NorratoTOFDSUserInterface/example/TofdsExample.csproj
-//   xvfb-run -a mono 041_NorratoTOFDSUserInterface/example/bin/Debug/net48/TofdsExample.exe
+//   xvfb-run -a mono 041_NorratoTOFDSUserInterface/example/bin/Debug/net48/TofdsExample.exe [seconds]
 using System;
 using System.Collections.Generic;
 using System.Drawing;
@@ -62,14 +64,19 @@ class Oven : IStatusDigest
 static class TofdsExample
 {
     [STAThread]
-    static void Main()
+    static void Main(string[] args)
     {
-        Form form = new Form() { Text = "TOFDS controls", Size = new Size(1100, 760) };
+        Form form = new Form() { Text = "TOFDS controls", Size = new Size(1100, 1010) };
         TOFDSChart chart = new TOFDSChart() { Location = new Point(0, 0), Size = new Size(700, 420) };
         CalibrationChart calibration = new CalibrationChart() { Location = new Point(0, 420), Size = new Size(700, 300) };
         StatusDigest digest = new StatusDigest() { Location = new Point(700, 0), Size = new Size(390, 250) };
         GradientPaletteSelect palette = new GradientPaletteSelect() { Location = new Point(700, 260), Size = new Size(390, 460) };
-        form.Controls.AddRange(new Control[] { chart, calibration, digest, palette });
+        ChartToolStrip strip = new ChartToolStrip() { Dock = DockStyle.None, AutoSize = false, Location = new Point(0, 725), Size = new Size(700, 25), PeakData = true, AnnotationData = true };
+        TOFDSChart heatmap = new TOFDSChart() { Location = new Point(0, 750), Size = new Size(700, 230) };
+        AnnotationFormat format = new AnnotationFormat() { Location = new Point(710, 750) };
+        strip.SubPeakMarkerFilterChanged += (s, e) => Console.WriteLine("Sub-peak filter: " + strip.SubPeakMarkerFilter);
+        strip.AnnotationStyleSelected += (s, e) => Console.WriteLine("Annotation style: " + (heatmap.NextAnnotationStyle = strip.NextAnnotationStyle).EnumString());
+        form.Controls.AddRange(new Control[] { chart, calibration, digest, palette, strip, heatmap, format });
         form.Show();
         Synthetic source = new Synthetic();
         ChartFlavour[] flavours = source.GetChartFlavours();
@@ -82,7 +89,15 @@ static class TofdsExample
         calibration.AppendValue(new PointF(100, 1010), "Level 3");
         calibration.SetFormula(0, 10);
         digest.AddDigest(new Oven());
-        DateTime until = DateTime.Now.AddSeconds(3);
+        heatmap.AddPointSource(source, flavours[0], new TOFDSChart.GCxGCSettings() { ModulationPeriod = 0.1f, CutInterval = 0.1f });
+        heatmap.ActivatePointSource(source, 0);
+        heatmap.DisplayMode = TOFDSChart.ChartDisplayModes.Heatmap;
+        System.Xml.XmlDocument stencil = new System.Xml.XmlDocument();
+        stencil.LoadXml("<File><Stencil><Points><Point id=\"1\">0.3, 0.2</Point><Point id=\"2\">0.5, 0.2</Point>" +
+            "<Point id=\"3\">0.5, 0.6</Point><Point id=\"4\">0.3, 0.6</Point></Points><ROI name=\"Region 1\" style=\"3\">" +
+            "<Border colour=\"FFFF0000\" fill=\"0\" style=\"0\" width=\"2\" /><Text vertical=\"0\">Peak area</Text><Points>1,2,3,4</Points></ROI></Stencil></File>");
+        heatmap.LoadAnnotations(stencil.DocumentElement);
+        DateTime until = DateTime.Now.AddSeconds(args.Length > 0 ? int.Parse(args[0]) : 3);
         while (DateTime.Now < until) { Application.DoEvents(); System.Threading.Thread.Sleep(20); }
         using (Bitmap shot = new Bitmap(form.ClientSize.Width, form.ClientSize.Height))
         {
@@ -90,7 +105,7 @@ static class TofdsExample
                 g.CopyFromScreen(form.PointToScreen(Point.Empty), Point.Empty, form.ClientSize);
             shot.Save("tofds-example.png");
         }
-        Console.WriteLine("Saved tofds-example.png");
+        Console.WriteLine("Saved tofds-example.png; Y scale: " + chart.YScaleType.EnumString());
         form.Close();
     }
 }
