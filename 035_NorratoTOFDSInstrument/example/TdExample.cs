@@ -1,7 +1,8 @@
 // Plays the TOFDS application around the Bonanza TD plug-in (035): points the preferences at
-// the folder holding the sample data files, creates the instrument on the simulated TD engine,
-// opens the connection setup, the status bar, the method page, the options pages and the
-// Diagnostics menu in one window, then runs one sample and prints what the engine received.
+// the folder holding the sample data files, creates the instrument on the simulated TD engine and
+// initialises it (the engine is open while the window is), opens the connection setup, the
+// status bar, the method page, the options pages and the Diagnostics menu in one window, then
+// runs one sample and prints what the engine received.
 // Usage: TdExample [seconds the window stays open, default 3]
 using System;
 using System.Collections.Generic;
@@ -34,6 +35,16 @@ internal static class TdExample
 
         Application.EnableVisualStyles();
         BonanzaTDInstrument instrument = new BonanzaTDInstrument(Preferences.SharedObjectIP);
+        // As in the application, the instrument connects before the user works in its windows:
+        // the plug-in's windows and menu jobs (firmware, diagnostics, direct control) reach its
+        // engine through the shared engine, which is open once the instrument's engine is.
+        instrument.InstrumentInitialize();
+        SimulatedTD engine = WaitFor(() => { lock (engines) return BonanzaTDInstrument.StaticDriver.IsOpen ? engines.Find(en => en.IsOpen) : null; });
+        if (engine == null)
+        {
+            Console.WriteLine("The engine did not open");
+            return 1;
+        }
         Form form = new Form { Text = "TOFDS - Bonanza TD", Width = 1000, Height = 720 };
         TabControl tabs = new TabControl { Dock = DockStyle.Fill };
         form.Controls.Add(tabs);
@@ -83,13 +94,6 @@ internal static class TdExample
         Application.Run(form);
 
         Console.WriteLine("Running one sample on the simulated TD:");
-        instrument.InstrumentInitialize();
-        SimulatedTD engine = WaitFor(() => { lock (engines) return engines.Find(en => en.IsOpen); });
-        if (engine == null)
-        {
-            Console.WriteLine("  the engine did not open");
-            return 1;
-        }
         instrument.InstrumentUploadMethod(method);
         DateTime start = DateTime.Now;
         PrepRunStatus prep = PrepRunStatus.psNone;

@@ -651,6 +651,10 @@ namespace Norrato.TOFDS.Instrument
                     iInfo = menu.Items.Count;
                     menu.Items.Add(Localization.LocalizeString(MsgIds.MenuSystemInfo),
                                    null, OnSystemInfo);
+
+                    iMode = menu.Items.Count;
+                    menu.Items.Add(Localization.LocalizeString(MsgIds.MenuModeEditor),
+                                   null, OnShowMethodEditor);
                     
                     // An item is checked when a form of its type is already open. Each index
                     // points at an item added from text, which is a ToolStripMenuItem, so the cast

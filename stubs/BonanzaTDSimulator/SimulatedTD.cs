@@ -1,8 +1,9 @@
 // Stands in for the Bonanza thermal desorber (TD) and the native TD method engine that talked
 // UDP and serial to it. The simulated engine answers from its own state: the configuration it
 // was opened with, the equipment status of each device, the sample queue and the states a
-// sample runs through, variables, direct commands, diagnostic states, log settings and
-// firmware flashing. It raises the status events the method-engine wrapper listens to:
+// sample runs through, variables, direct commands, diagnostic states, log settings, the
+// devices' identities and firmware flashing. It raises the status events the method-engine
+// wrapper listens to:
 //   Queue  ("Status", "Idle" | "Run [state]" | "Paused" | "Direct control")
 //   Method ("State", name) and ("QueryUser", prompt)
 //   Equipment ("set", "<Data>Device.Component.Field=value</Data>...")
@@ -55,6 +56,8 @@ namespace BonanzaTDSimulator
         private readonly AutoResetEvent m_step = new AutoResetEvent(false);
         private Thread m_runner;
 
+        /// <summary>The revision and build date of the firmware a device has before it is flashed.</summary>
+        public const string FactoryFirmware = "1.0.0,build date Jan 15 2025,time 09:00:00";
         /// <summary>Milliseconds a state lasts in the simulation.</summary>
         public int StateMilliseconds = 50;
         public string LogPath = string.Empty;
@@ -200,7 +203,7 @@ namespace BonanzaTDSimulator
             foreach (string device in Devices)
             {
                 sb.Append("<Data>").Append(device).Append("..SerialNumber=SIM-").Append(device).Append("</Data>");
-                sb.Append("<Data>").Append(device).Append("..FirmwareVersion=").Append(Direct(device, "FV", "1.0")).Append("</Data>");
+                sb.Append("<Data>").Append(device).Append("..FirmwareVersion=").Append(Direct(device, "FV", FactoryFirmware)).Append("</Data>");
             }
             RaiseEquipment("set", sb.ToString());
         }
@@ -231,6 +234,11 @@ namespace BonanzaTDSimulator
                 sReply = string.Empty;
                 return -2;
             }
+            if (string.IsNullOrEmpty(sDevice) && sCommand == "WakeupInstruments")
+            {
+                sReply = WakeupInstruments();
+                return 0;
+            }
             if (!Devices.Contains(sDevice))
             {
                 if (!m_anyDevice || string.IsNullOrEmpty(sDevice))
@@ -260,6 +268,24 @@ namespace BonanzaTDSimulator
                 sReply = Direct(sDevice, code, "0");
             }
             return 0;
+        }
+
+        /// <summary>
+        /// Wakes the devices up; each answers its identity (serial number, firmware revision with
+        /// its build date, instrument name) and its installed boards (as last set by "CB").
+        /// </summary>
+        private string WakeupInstruments()
+        {
+            StringBuilder sb = new StringBuilder();
+            foreach (string device in Devices)
+            {
+                sb.Append("<Device name=\"").Append(device).Append("\"><Identity>");
+                sb.Append("<SerialNumber id=\"primary\">SIM-").Append(device).Append("</SerialNumber>");
+                sb.Append("<FirmwareRevision>").Append(Direct(device, "FV", FactoryFirmware)).Append("</FirmwareRevision>");
+                sb.Append("<InstrumentName>Bonanza TD:").Append(device).Append("</InstrumentName></Identity>");
+                sb.Append("<Options><Boards>").Append(Direct(device, "CB", string.Empty)).Append("</Boards></Options></Device>");
+            }
+            return sb.ToString();
         }
 
         /// <summary>
@@ -386,30 +412,64 @@ namespace BonanzaTDSimulator
         }
 
         /// <summary>
-        /// Flashes a device's firmware from a file: progress 0..100 while it "writes", then 1
-        /// when the file could be read, 0 when not.
+        /// Flashes a device's firmware from an Intel HEX file (.h86): the records are checked, the
+        /// device state reports "Flashing n%" while the image is written, and the device then has
+        /// the revision and build date the image carries. The result is 1, or 0 when the file is
+        /// missing or not a valid Intel HEX image.
         /// </summary>
         public void FlashFirmware(string sDevice, string sFile)
         {
             Log(sDevice, "Flash " + Path.GetFileName(sFile ?? string.Empty));
-            new Thread(() =>
+            List<byte> image = ReadIntelHex(sFile);
+            if (image != null)
             {
-                FirmwareEventHandler h = FirmwareEvent;
-                bool ok = File.Exists(sFile);
-                if (ok)
+                for (int p = 0; p <= 100; p += 25)
                 {
-                    byte[] data = File.ReadAllBytes(sFile);
-                    lock (m_lock)
-                        m_direct[sDevice + ".FV"] = Path.GetFileNameWithoutExtension(sFile);
-                    for (int p = 0; p <= 100; p += 50)
-                    {
-                        if (h != null)
-                            h(sDevice, 100 + p);
-                    }
+                    SetStatus(sDevice + "..DeviceState", "Flashing " + p.ToString(CultureInfo.InvariantCulture) + "%");
+                    Thread.Sleep(StateMilliseconds);
                 }
-                if (h != null)
-                    h(sDevice, ok ? 1 : 0);
-            }) { IsBackground = true }.Start();
+                string text = Encoding.ASCII.GetString(image.ToArray());
+                string revision = System.Text.RegularExpressions.Regex.Match(text, "Firmware revision=([^\0]*)").Groups[1].Value;
+                string date = System.Text.RegularExpressions.Regex.Match(text, "(Jan|Feb|Mar|Apr|May|Jun|Jul|Aug|Sep|Oct|Nov|Dec) [0-9]{2} [0-9]{4}").Value;
+                string time = System.Text.RegularExpressions.Regex.Match(text, "[0-9]{2}:[0-9]{2}:[0-9]{2}").Value;
+                lock (m_lock)
+                    m_direct[sDevice + ".FV"] = revision + ",build date " + date + ",time " + time;
+                SetStatus(sDevice + "..DeviceState", "Ready");
+            }
+            FirmwareEventHandler h = FirmwareEvent;
+            if (h != null)
+                h(sDevice, image != null ? 1 : 0);
+        }
+
+        /// <summary>The data bytes of an Intel HEX file, or null when a record is malformed or its checksum wrong.</summary>
+        private static List<byte> ReadIntelHex(string sFile)
+        {
+            if (!File.Exists(sFile))
+                return null;
+            List<byte> image = new List<byte>();
+            foreach (string line in File.ReadAllLines(sFile))
+            {
+                string record = line.Trim();
+                if (record.Length == 0)
+                    continue;
+                if (record[0] != ':' || record.Length < 11 || record.Length % 2 == 0)
+                    return null;
+                byte[] bytes = new byte[(record.Length - 1) / 2];
+                int sum = 0;
+                for (int i = 0; i < bytes.Length; i++)
+                {
+                    if (!byte.TryParse(record.Substring(1 + 2 * i, 2), NumberStyles.HexNumber, CultureInfo.InvariantCulture, out bytes[i]))
+                        return null;
+                    sum += bytes[i];
+                }
+                if ((sum & 0xFF) != 0 || bytes[0] != bytes.Length - 5)
+                    return null;
+                if (bytes[3] == 1)
+                    return image;
+                if (bytes[3] == 0)
+                    image.AddRange(bytes.Skip(4).Take(bytes[0]));
+            }
+            return null;
         }
 
         /// <summary>The engine's settings document (log, schedule...).</summary>

@@ -2306,7 +2306,9 @@ namespace Norrato.TOFDS.Instrument.BonanzaTD {
 		private void OnFirmwareEvent(object sender, string sCmd, string sData) {
 			Tracer.FunctionPrologue();
 			try {
-				RaiseFirmwareUpdateEvent(sender, new FirmwareEventArgs(sCmd, sData));
+				FirmwareEventArgs args = new FirmwareEventArgs(sCmd, sData);
+				RaiseFirmwareUpdateEvent(sender, args);
+				InvokeFireEvent("FirmwareUpdateEvent", new object[] { args });
 			} catch (Exception ex) {
 				Tracer.Exception(ex);
 			}

@@ -1,6 +1,7 @@
 using System.Linq;
 using System.Windows.Forms;
 using Norrato.TOFDS.Instrument;
+using Norrato.TOFDS.Instrument.BonanzaTD;
 using Norrato.TOFDS.UserInterface.UserControls;
 using Xunit;
 
@@ -32,6 +33,16 @@ namespace Program.Tests.F035
             menu.Items.Cast<ToolStripItem>().Single(i => i.Text == "Extract logs...").PerformClick();
             timer.Stop();
             Assert.True(opened);
+        }
+
+        [Fact]
+        public void ModeEditorItemOpensTheModeEditor()
+        {
+            BonanzaTDInstrument.DPAMenu.Items.Cast<ToolStripItem>().Single(i => i.Text == "Mode editor...").PerformClick();
+            Form editor = Application.OpenForms.Cast<Form>().Single(f => f is ModeEditorForm);
+            // With the editor open, the menu checks its item.
+            Assert.True(BonanzaTDInstrument.DPAMenu.Items.Cast<ToolStripItem>().OfType<ToolStripMenuItem>().Single(i => i.Text == "Mode editor...").Checked);
+            editor.Dispose();
         }
     }
 }

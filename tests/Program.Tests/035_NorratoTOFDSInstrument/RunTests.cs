@@ -69,20 +69,35 @@ namespace Program.Tests.F035
         }
 
         [Fact]
-        public void FirmwareIsFlashedThroughTheEngine()
+        public void FirmwareDialogFromTheMenuShowsTheRevisionAndFlashesTheEngine()
         {
-            KeyValuePair<MethodEngineWrapper, SimulatedTD> e = Td.OpenEngine();
+            BonanzaTDInstrument instrument = new BonanzaTDInstrument(Preferences.SharedObjectIP);
+            instrument.InstrumentInitialize();
+            // The menu's jobs use the shared engine, open once the instrument's engine is.
+            IMethodEngineWrapper engine = BonanzaTDInstrument.StaticDriver;
+            Assert.True(Td.WaitUntil(() => engine.IsOpen));
+            string shown = null;
+            Timer timer = new Timer { Interval = 200 };
+            timer.Tick += (s, a) =>
+            {
+                foreach (FirmwareUpdate f in Application.OpenForms.OfType<FirmwareUpdate>().ToArray())
+                {
+                    timer.Stop();
+                    shown = f.Controls["lblFWRev0"].Text + " " + f.Instruments[0].dDate.ToString("yyyy-MM-dd HH:mm");
+                    f.Close();
+                }
+            };
+            timer.Start();
+            BonanzaTDInstrument.DPAMenu.Items.Cast<ToolStripItem>().Single(i => i.Text == "Update firmware...").PerformClick();
+            Assert.Equal("1.0.0 2025-01-15 09:00", shown);
+            // The dialog's Update flashes through the same engine and waits for its result.
             List<string> results = new List<string>();
-            e.Key.FirmwareUpdateEvent += (s, a) => { lock (results) results.Add(a.Command + "=" + a.Data); };
-            string file = Path.Combine(Path.GetTempPath(), "UnityFW-2.1.bin");
-            File.WriteAllBytes(file, new byte[] { 1, 2, 3 });
-            e.Key.FlashFirmware("Unity", file);
-            e.Key.FlashFirmware("Unity", file + ".missing");
-            Assert.True(Td.WaitUntil(() => { lock (results) return results.Count(r => r == "Unity=1" || r == "Unity=0") == 2; }));
-            Assert.Contains("Unity=1", results);
-            Assert.Contains("Unity=0", results);
-            Assert.Equal("UnityFW-2.1", e.Key.DirectExecute("Unity", "FV", false));
-            e.Key.Close();
+            engine.FirmwareUpdateEvent += (s, a) => results.Add(a.Command + "=" + a.Data);
+            engine.FlashFirmware("Unity", Path.Combine(Preferences.ApplicationFolder, "Firmware", "BonanzaTD-2.1.0.h86"));
+            engine.FlashFirmware("Unity", Path.Combine(Preferences.ApplicationFolder, "Modes", "Standard.xml"));
+            Assert.Equal(new[] { "Unity=1", "Unity=0" }, results.ToArray());
+            Assert.Equal("2.1.0,build date Mar 02 2026,time 14:05:00", engine.DirectExecute("Unity", "FV", false));
+            instrument.InstrumentClose();
         }
 
         [Fact]
