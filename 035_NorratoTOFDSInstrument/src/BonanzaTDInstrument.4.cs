@@ -586,6 +586,8 @@ namespace Norrato.TOFDS.Instrument
                                                           Options.GetOptions(sOptBase)
                                                                  .CreateLocalConfig("", ref tp));
 
+                    menu.Items.Add(Localization.LocalizeString(MsgIds.MenuViewStatusBar),
+                                   null, OnViewStatusBar);
                     // The trap conditioning item appears only when both the method file and the
                     // trap types file exist.
                     if (File.Exists(Path.Combine(Preferences.AppBasePath[0], "Methods\\Trap conditioning.xml")) && File.Exists(Preferences.AppDataPath("TrapTypes.xml")))

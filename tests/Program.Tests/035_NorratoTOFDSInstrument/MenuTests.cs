@@ -44,5 +44,17 @@ namespace Program.Tests.F035
             Assert.True(BonanzaTDInstrument.DPAMenu.Items.Cast<ToolStripItem>().OfType<ToolStripMenuItem>().Single(i => i.Text == "Mode editor...").Checked);
             editor.Dispose();
         }
+
+        [Fact]
+        public void StatusBarItemComesFirstAndOpensTheStatusBar()
+        {
+            ToolStripItem item = BonanzaTDInstrument.DPAMenu.Items[0];
+            item.PerformClick();
+            Form bar = Application.OpenForms.Cast<Form>().Single(f => f.GetType().Name == "StatusBarForm");
+            // With the status bar open, the menu checks its item (iOffset, the first).
+            Assert.True(((ToolStripMenuItem)BonanzaTDInstrument.DPAMenu.Items[0]).Checked);
+            Assert.Equal(item.Text, BonanzaTDInstrument.DPAMenu.Items[0].Text);
+            bar.Dispose();
+        }
     }
 }
