@@ -168,7 +168,12 @@ namespace TRACE1110ConfigUI
       string dataMember, IEnumerable<T> dataSource, KeyToValue<T> keyToValue)
     {
       // Old bindings are removed first, because adding a second binding for the same property
-      // throws.
+      // throws. Mono keeps a removed binding listening to the combo, so it is stopped first:
+      // else the new list's first selection below is written through it into the source.
+      foreach (Binding binding in combo.DataBindings)
+      {
+        binding.DataSourceUpdateMode = DataSourceUpdateMode.Never;
+      }
       combo.DataBindings.Clear();
 
       var tmp = new List<KeyValuePair<T, string>>();

@@ -135,8 +135,8 @@ namespace TRACE1110ConfigUI
                     }
 
                     // Bind to EPC controls
-                    checkBoxEPC.DataBindings.Add("CheckState", m_BindingSource, "HasEpc", true, DataSourceUpdateMode.OnPropertyChanged);
-                    checkBoxMethzerInstalled.DataBindings.Add("CheckState", m_BindingSource, "MethzerInstalled", true, DataSourceUpdateMode.OnPropertyChanged);
+                    checkBoxEPC.DataBindings.Add("Checked", m_BindingSource, "HasEpc", true, DataSourceUpdateMode.OnPropertyChanged);
+                    checkBoxMethzerInstalled.DataBindings.Add("Checked", m_BindingSource, "MethzerInstalled", true, DataSourceUpdateMode.OnPropertyChanged);
 
                     // Bind to flow controls
                     if (m_Config.MakeUpFlowConfig != null)
@@ -618,7 +618,7 @@ namespace TRACE1110ConfigUI
 
         /// <summary>
         /// The template clone replaces the whole entry in InstalledDetectorConfigs and keeps only
-        /// name, IsUsed and Location. EPC numbers, channel, gas types and limits all revert to
+        /// name, IsUsed, Location and Index. EPC numbers, channel, gas types and limits all revert to
         /// template values. Bind must then run, because m_Config and every binding still point at
         /// the discarded object.
         /// </summary>
@@ -637,6 +637,7 @@ namespace TRACE1110ConfigUI
                     newConfig.ModuleName = m_Config.ModuleName;
                     newConfig.IsUsed = m_Config.IsUsed;
                     newConfig.Location = m_Config.Location;
+                    newConfig.Index = m_Config.Index;
 
                     m_ConfigUi.Config.InstalledDetectorConfigs[m_DetectorIndex] = newConfig;
 

@@ -127,7 +127,7 @@ namespace TRACE1110ConfigUI
           numericUpDownMinimumTemperature.DataBindings.Add("Value", m_BindingSource, "TemperatureConfig.LowerLimit", true,
                                                            DataSourceUpdateMode.OnPropertyChanged);
 
-          checkBoxEPC.DataBindings.Add("CheckState", m_BindingSource, "HasEpc", true, DataSourceUpdateMode.OnPropertyChanged);
+          checkBoxEPC.DataBindings.Add("Checked", m_BindingSource, "HasEpc", true, DataSourceUpdateMode.OnPropertyChanged);
           
           BindComboBoxesInLowerSection();
 
@@ -405,10 +405,11 @@ namespace TRACE1110ConfigUI
         TRACE1110InletConfig clonedNewModule = newModule.Clone() as TRACE1110InletConfig;
         if (clonedNewModule != null)
         {
-          // Restore the prior config values for module name, *is used* and *location*.
+          // Restore the prior config values for module name, *is used*, *location* and *index*.
           clonedNewModule.ModuleName = m_Config.ModuleName;
           clonedNewModule.IsUsed = m_Config.IsUsed;
           clonedNewModule.Location = m_Config.Location;
+          clonedNewModule.Index = m_Config.Index;
 
           // Exchange new and current module-config.
           m_ConfigUi.Config.InstalledInletConfigs[m_InletIndex] = clonedNewModule;

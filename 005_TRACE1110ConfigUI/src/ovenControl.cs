@@ -61,7 +61,7 @@ namespace TRACE1110ConfigUI
       // NOTE: If updating the for references, then they must be removed in the
       // bind () function
       checkBoxUseCryo.DataBindings.Add (
-        "CheckState",
+        "Checked",
         m_BindingSource,
         "OvenConfig.HasCryogenics",
         true,

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
@@ -7,6 +8,7 @@ using Brimerel.TRACE1110;
 using Mivotor.Torrerix.DDK;
 using Mivotor.Torrerix.DDK.HelpTopics;
 using Mivotor.Torrerix.DDK.Implementation;
+using TorrerixHost;
 using TRACE1110ConfigUI;
 using TRACE1110Utils;
 using Xunit;
@@ -61,17 +63,26 @@ namespace Program.Tests.F005
         /// <summary>Runs the dialog; each step runs once the previous one is done and no message box is open.</summary>
         static bool Show(ConfigurationDialog dialog, Exchange exchange, List<string> messages, params Action<ConfigurationDialog>[] steps)
         {
+            bool accepted = false;
+            Show(() => accepted = dialog.ShowConfigurationDialog(exchange), messages, steps);
+            return accepted;
+        }
+
+        /// <summary>Runs the host's call, which shows the dialog, and plays the user in it.</summary>
+        static void Show(Action hostCall, List<string> messages, params Action<ConfigurationDialog>[] steps)
+        {
             int next = 0;
             var timer = new Timer { Interval = 300 };
             timer.Tick += (sender, e) =>
             {
+                ConfigurationDialog dialog = Application.OpenForms.OfType<ConfigurationDialog>().FirstOrDefault();
                 Form box = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f != dialog && f.Visible);
                 if (box != null)
                 {
                     messages.Add(string.Join("|", AllStrings(box)));
                     box.Close();
                 }
-                else if (dialog.Visible && next < steps.Length)
+                else if (dialog != null && dialog.Visible && next < steps.Length)
                 {
                     // Posted, so that a message box the step opens does not block this tick.
                     Action<ConfigurationDialog> step = steps[next++];
@@ -81,7 +92,7 @@ namespace Program.Tests.F005
             timer.Start();
             try
             {
-                return dialog.ShowConfigurationDialog(exchange);
+                hostCall();
             }
             finally
             {
@@ -197,15 +208,24 @@ namespace Program.Tests.F005
                     SelectType(d, "tabPageInlet3", GcUtils.Defines.InletType.Packed);
                 },
                 d => SelectType(d, "tabPageDetector2", (GcUtils.Defines.DetectorType)(-1)),
+                d =>
+                {
+                    var tabs = (TabControl)d.Controls.Find("tabControl", true).Single();
+                    tabs.SelectedTab = tabs.TabPages["tabPageOven"];
+                    ((NumericUpDown)tabs.SelectedTab.Controls.Find("numericUpDownMaximumTemperature", true).Single()).Value = 350;
+                },
                 d => Click(d, "buttonOk")));
 
             TRACE1110Config returned = new ConfigHelper().ExtractConfiguration(dialog.Configuration);
             TRACE1110InletConfig added = returned.InstalledInletConfigs[2];
             Assert.Equal(GcUtils.Defines.InletType.Packed, added.Type);
             Assert.True(added.IsUsed);
+            Assert.Equal(2, added.Index);
             Assert.Equal(template.TemperatureConfig.UpperLimit, added.TemperatureConfig.UpperLimit);
             Assert.Equal((GcUtils.Defines.DetectorType)(-1), returned.InstalledDetectorConfigs[1].Type);
             Assert.False(returned.InstalledDetectorConfigs[1].IsUsed);
+            Assert.Equal(1, returned.InstalledDetectorConfigs[1].Index);
+            Assert.Equal(350, returned.OvenConfig.TemperatureConfig.UpperLimit);
         }
 
         [Fact]
@@ -260,6 +280,52 @@ namespace Program.Tests.F005
                 d => Click(d, "buttonCancel"));
 
             Assert.True(outside.Count == 0, string.Join(Environment.NewLine, outside));
+        }
+
+        /// <summary>Runs the config verb with the driver on the configuration; returns the configuration it prints.</summary>
+        static string RunConfigVerb(string configuration, params Action<ConfigurationDialog>[] steps)
+        {
+            string file = Path.GetTempFileName();
+            File.WriteAllText(file, configuration);
+            TextWriter console = Console.Out;
+            var output = new StringWriter();
+            Console.SetOut(output);
+            try
+            {
+                Show(() => ConfigVerb.Run(new[] { typeof(ConfigurationDialog).Assembly.Location, file, "--driver", typeof(TRACE1110Driver).Assembly.Location }),
+                    new List<string>(), steps);
+            }
+            finally
+            {
+                Console.SetOut(console);
+                File.Delete(file);
+            }
+            string printed = output.ToString();
+            string heading = "Configuration:" + Environment.NewLine;
+            int start = printed.IndexOf(heading) + heading.Length;
+            return printed.Substring(start, printed.IndexOf(Environment.NewLine + "Configuration report:") - start);
+        }
+
+        [Fact]
+        public void ShowingEveryTabAndOkReturnsTheConfigurationUnchanged()
+        {
+            // The input is a configuration the dialog has returned once (OK on its first tab), so its own
+            // rules on OK (demo firmware, digits of the pressure unit) are applied; no serial port (demo mode).
+            string configuration = RunConfigVerb(DefaultConfiguration(c => c.SerialPort = string.Empty), d => Click(d, "buttonOk"));
+
+            string returned = RunConfigVerb(configuration,
+                d =>
+                {
+                    var tabs = (TabControl)d.Controls.Find("tabControl", true).Single();
+                    foreach (TabPage page in tabs.TabPages)
+                    {
+                        tabs.SelectedTab = page;
+                    }
+                },
+                d => Click(d, "buttonOk"));
+
+            Assert.Contains("<EPCNumber>EPC1</EPCNumber>", configuration);
+            Assert.Equal(configuration, returned);
         }
 
         [Fact]
