@@ -10,11 +10,12 @@ namespace TRACE1110Utils
     /// <summary>
     /// Auxiliary heaters (the driver's codes, CmHelpers.AuxTypeEnum): Aux1 heats for other
     /// methods, ECD1 to ECD4 heat the block of the detector whose number ends their name.
+    /// None is zero: the configuration dialog takes a zero heater type as an unused heater.
     /// </summary>
     public enum AuxHeater
     {
         Unknown = -2,
-        None = -1,
+        None = 0,
         Aux1 = 21,
         ECD1 = 22,
         ECD2 = 23,
