@@ -1151,6 +1151,14 @@ namespace Norrato.TOFDS.UserInterface
                         }
                         break;                        
 
+                    default:
+                        // Horizontal and Normal: the title bar stays at the top, mostly under
+                        // PanelLabel, and DDPanel fills the rest of the control below it.
+                        TitleBar.Top = 0;
+                        if( !IsUndocked ){
+                            DDPanel.Bounds = new Rectangle( 0, TitleBar.Height, sz.Width, sz.Height - TitleBar.Height );
+                        }
+                        break;
                 }
             }
 

@@ -1,3 +1,4 @@
+using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
 using Norrato.TOFDS.Instrument;
@@ -38,10 +39,18 @@ namespace Program.Tests.F035
         [Fact]
         public void ModeEditorItemOpensTheModeEditor()
         {
+            ModeTests.RememberStandardMode();
             BonanzaTDInstrument.DPAMenu.Items.Cast<ToolStripItem>().Single(i => i.Text == "Mode editor...").PerformClick();
             Form editor = Application.OpenForms.Cast<Form>().Single(f => f is ModeEditorForm);
             // With the editor open, the menu checks its item.
             Assert.True(BonanzaTDInstrument.DPAMenu.Items.Cast<ToolStripItem>().OfType<ToolStripMenuItem>().Single(i => i.Text == "Mode editor...").Checked);
+            // The State tab lists the mode's states inside the drop-down panel, below its title label.
+            ModeEditor modeEditor = ModeTests.Field<ModeEditor>(editor, "modeEditor");
+            Control states = ModeTests.Field<Control>(modeEditor, "ddpStates");
+            ListBox list = ModeTests.Field<ListBox>(ModeTests.Field<object>(modeEditor, "treeViewDataExplorer"), "m_stateListBox");
+            Rectangle shown = states.RectangleToClient(list.RectangleToScreen(list.ClientRectangle));
+            Assert.True(states.ClientRectangle.Contains(shown) && shown.Top >= states.Controls["PanelLabel"].Bottom, shown.ToString());
+            Assert.Equal(new[] { "Prepurge", "Desorb" }, list.Items.Cast<object>().Skip(1).Select(i => i.ToString()));
             editor.Dispose();
         }
 

@@ -14,17 +14,23 @@ namespace Program.Tests.F035
     {
         public ModeTests() { Td.Init(); }
 
-        private static T Field<T>(object o, string name)
+        internal static T Field<T>(object o, string name)
         {
             return (T)o.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(o);
         }
 
-        private static ModeEditorForm OpenMode()
+        /// <summary>Makes a copy of Standard.xml the mode file last opened, which the editor opens.</summary>
+        internal static void RememberStandardMode()
         {
             string file = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".xml");
             File.Copy(Path.Combine(Preferences.ApplicationFolder, "Modes", "Standard.xml"), file);
             using (RegistryKey key = Registry.CurrentUser.CreateSubKey(@"Software\Norrato International\TOFDS\Settings"))
                 key.SetValue("MRUBonanzaMode", file);
+        }
+
+        private static ModeEditorForm OpenMode()
+        {
+            RememberStandardMode();
             ModeEditorForm form = new ModeEditorForm(BonanzaTDInstrument.OPT_BASE);
             form.Show();
             Application.DoEvents();
