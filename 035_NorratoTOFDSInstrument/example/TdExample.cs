@@ -52,6 +52,8 @@ internal static class TdExample
         if (menu != null)
         {
             form.MainMenuStrip = menu;
+            // The plug-in's items are top-level items here: they wrap rather than run off the window.
+            menu.LayoutStyle = ToolStripLayoutStyle.Flow;
             form.Controls.Add(menu);
         }
         AddPage(tabs, "Connection", () => BonanzaTDInstrument.InstrumentConnectionSetup(form));
