@@ -1,12 +1,12 @@
 namespace Brimerel.Vanquish
 {
-    /// <summary>State of a wavelength (grating) calibration.</summary>
+    /// <summary>State of a wavelength (grating) calibration (the numbers of the WvlCalibStatus property).</summary>
     public enum GratingCalibrationStatus
     {
-        NotStarted = 0,
-        Running = 1,
-        Done = 2,
-        Failed = 3,
+        NotStarted = -1,
+        Running = 0,
+        Done = 1,
+        Failed = 2,
     }
 
     public enum OnOffState

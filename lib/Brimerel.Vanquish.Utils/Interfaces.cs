@@ -13,8 +13,8 @@ namespace Brimerel.Vanquish.Utils
     public enum ECommunicationResults
     {
         OK = 0, ok = 0, Success = 0, Successful = 0, eSuccess = 0, ComSuccessful = 0, CmdResult_Ok = 0, COMMUNICATION_OK = 0,
-        VERIFIED = 0, WriteSuccess = 0, StatusPackage = 0,
-        Busy = 1, parameter = 1, Ack = 1, WriteQueued = 1, Waiting = 1, ComStarted = 1, COMMAND_WATCH_IDLE = 1, received_response_string = 1,
+        VERIFIED = 0, WriteSuccess = 0,
+        Busy = 1, parameter = 1, StatusPackage = 1, Ack = 1, WriteQueued = 1, Waiting = 1, ComStarted = 1, COMMAND_WATCH_IDLE = 1, received_response_string = 1,
         Error = 2, error = 2, ERROR = 2, ERRORED = 2, eError = 2, Fail = 2, ComFailed = 2, ErrorMessage = 2, ErrorPackage = 2,
         FirmwareError = 2, error_message_response = 2, COMMUNICATION_ERROR = 2, COMMAND_WATCH_ERROR = 2, WriteError = 2,
         ConnectionTimeout = 3, timeout = 3, TIMEOUT = 3, COMMAND_WATCH_TIMEOUT = 3, NOT_ACKNOWLETGDED = 3,

@@ -109,10 +109,10 @@ namespace Mivotor.Torrerix.DDK.DiagnosticsV2
     /// <summary>The result of a diagnostics test (the numbers the server stores, as modules report them).</summary>
     public enum Result
     {
+        Failed = -1,
         Aborted = 0,
         Passed = 1,
         FailureOverridden = 2,
-        Failed = 3,
         OperationNotAllowed = 4,
     }
 

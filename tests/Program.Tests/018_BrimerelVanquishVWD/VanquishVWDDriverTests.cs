@@ -48,6 +48,7 @@ namespace Program.Tests.F018
                 }
             }
 
+            public Driver Driver => (Driver)typeof(VwdIDriverImp).GetField("m_CommonDriverClass", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(Ddk.Driver);
             public int? Int(string path) => ((IIntProperty)Ddk.FindProperty(path)).Value;
             public double? Dbl(string path) => ((IDoubleProperty)Ddk.FindProperty(path)).Value;
             public string Str(string path) => ((IStringProperty)Ddk.FindProperty(path)).Value;
@@ -107,6 +108,11 @@ namespace Program.Tests.F018
                 Assert.True(server.WaitUntil(() => server.Dbl("UV_Wellness.OperatingHours").HasValue));
                 Assert.Equal(222.83, server.Dbl("UV_Wellness.OperatingHours").Value, 2);
                 Assert.Equal(9, server.Int("UV_Wellness.UVLampIgnitions"));
+                Assert.Equal(1, server.Int("UV.WvlCalibStatus"));
+                // the detector reports its calibration status with the failed bit (0x80): Error
+                server.Driver.OnSendResponse(new Brimerel.Vanquish.Utils.VanquishCommPackage { Response = "~Grating.Status=130" });
+                Assert.Equal(2, server.Int("UV.WvlCalibStatus"));
+                Assert.True(server.Audited("Error: wavelength calibration failed."));
                 server.Ddk.DisconnectDriver();
                 Assert.True(server.Audited("DeviceState = Disconnected"));
             }

@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using System.Text;
 using System.Xml;
+using Brimerel.Vanquish.Communication;
 using Brimerel.Vanquish.Utils;
 using Brimerel.Vanquish.VWD;
 using Mivotor.Torrerix.DDK.DiagnosticsV2;
@@ -49,7 +50,52 @@ namespace Program.Tests.F018
                 Assert.True(server.WaitUntil(() => server.Int("UV_Diagnostics.Diagnostics_Progress") >= 20, 20));
                 server.Ok(server.Ddk.RunCommand("UV_Diagnostics.Diagnostics_Abort", new string[0]));
                 Assert.True(server.WaitUntil(() => server.Int("UV_Diagnostics.Grating_Motor_Test_Result") == (int)Result.Aborted, 20));
+
+                // the simulated firmware passes every test; a failing one reports the result -1
+                Assert.True(server.WaitUntil(() => !VanquishVWD_BusyState.GetSingletonInstance().IsBusy(BusyFlag.DiagnosticsInProgress)));
+                Driver driver = server.Driver;
+                typeof(Driver).GetField("m_Comm", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+                    .SetValue(driver, new FailingShutterTest(driver.Comm, driver));
+                server.Ok(server.Ddk.RunCommand("UV_Diagnostics.Shutter_Motor_Test_Run", new string[0]));
+                Assert.True(server.WaitUntil(() => server.Ddk.DiagnosticsRecords.Any(r => r.EndsWith(": result Failed"))));
+                Assert.Equal((int)Result.Failed, server.Int("UV_Diagnostics.Shutter_Motor_Test_Result"));
+                Assert.Equal(0, server.Int("UV_Diagnostics.Shutter_Motor_Test_Running"));
             }
+        }
+
+        /// <summary>The detector's link, except that the shutter test fails as the firmware answers it: busy, the status with the result -1, OK.</summary>
+        private sealed class FailingShutterTest : IVanquish_Communication
+        {
+            private readonly IVanquish_Communication m_Link;
+            private readonly IVanquish_DriverCallbacks m_Driver;
+
+            public FailingShutterTest(IVanquish_Communication link, IVanquish_DriverCallbacks driver)
+            {
+                m_Link = link;
+                m_Driver = driver;
+            }
+
+            public void Send(VanquishCommPackage cmd)
+            {
+                if (cmd.ID != "Diagnostics.Shutter")
+                {
+                    m_Link.Send(cmd);
+                    return;
+                }
+                m_Driver.OnSendResponse(new VanquishCommPackage(cmd) { Response = "Diagnostics.Shutter=." });
+                m_Driver.OnSendResponse(new VanquishCommPackage { Response = "~Diagnostics.Shutter.Status=-1,1700000000,0,user,1" });
+                cmd.Response = "Diagnostics.Shutter=OK";
+                m_Driver.OnSendResponse(cmd);
+            }
+
+            public void Attach(IVanquish_DriverCallbacks drv) => m_Link.Attach(drv);
+            public void Detach() => m_Link.Detach();
+            public void Connect() => m_Link.Connect();
+            public void Disconnect() => m_Link.Disconnect();
+            public ConnectedWith ConnectedWithInstance => m_Link.ConnectedWithInstance;
+            public EFirmwareDownloadStatus EFirmwareDownloadStatus => m_Link.EFirmwareDownloadStatus;
+            public string FirmwareVersionHexFile(string filename) => m_Link.FirmwareVersionHexFile(filename);
+            public void PerformDownload(string filename) => m_Link.PerformDownload(filename);
         }
 
         private static string Ask(Server server, string request)
@@ -106,8 +152,7 @@ namespace Program.Tests.F018
         {
             using (Server server = new Server(Config()))
             {
-                Driver driver = (Driver)typeof(VwdIDriverImp).GetField("m_CommonDriverClass", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(server.Ddk.Driver);
-                IVanquish_CommunicationLink link = driver.MainDevice;
+                IVanquish_CommunicationLink link = server.Driver.MainDevice;
                 bool ignored;
                 VwdParseErrorMessage.ParseAndWriteMessage(link, "~Err=!lamp,0,7042,\"Lamp cooling down. Code 7042.\"", out ignored);
                 Assert.False(ignored);

@@ -11,14 +11,19 @@ namespace Program.Tests.F018
     public class VanquishVWDMethodTests
     {
         [Fact]
-        public void LampSwitchesOffAfterTheDeviceAnswers()
+        public void LampSwitchesOffAndOnAfterTheDeviceAnswers()
         {
             using (Server server = new Server(Config()))
             {
                 server.Ok(server.Ddk.WriteProperty("UV.Visible_Lamp", "0"));
                 Assert.Equal("VIS lamp shutdown", server.Str("UV.NotReadyCauses"));
+                Assert.True(server.WaitUntil(() => server.Int("UV.Visible_Lamp") == -3), "Shutdown on the device's status package");
                 Assert.True(server.WaitUntil(() => server.Int("UV.Visible_Lamp") == 0 && server.Int("UV.Ready") == 1, 20));
                 Assert.Equal(1, server.Int("UV.UV_Lamp"));
+                server.Ok(server.Ddk.WriteProperty("UV.Visible_Lamp", "1"));
+                Assert.True(server.WaitUntil(() => server.Int("UV.Visible_Lamp") == -1), "Ignition on the device's status package");
+                Assert.True(server.Audited("The VIS lamp is igniting."));
+                Assert.True(server.WaitUntil(() => server.Int("UV.Visible_Lamp") == 1, 20));
             }
         }
 
@@ -83,6 +88,7 @@ namespace Program.Tests.F018
                 Assert.True(server.WaitUntil(() => server.Ddk.Spectra.Count == 2 && server.Int("UV.Ready") == 1));
                 server.Ok(server.Ddk.RunCommand("UV.Scan", new string[0]));
                 Assert.True(server.WaitUntil(() => server.Ddk.Spectra.Count == 3));
+                Assert.False(server.Audited("cannot scan grating"), "the detector is calibrated");
                 var spectra = server.Ddk.Spectra;
                 Assert.Equal(new[] { "baseline - r", "baseline - m", "absorption" }, spectra.Select(s => s.Name));
                 // 200 to 400 nm in steps of 0.5 nm, after smoothing
