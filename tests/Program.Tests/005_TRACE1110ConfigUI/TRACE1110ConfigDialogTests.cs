@@ -270,6 +270,14 @@ namespace Program.Tests.F005
                             if (!c.Parent.ClientRectangle.Contains(c.Bounds))
                                 outside.Add(page.Name + ": " + c.Name + " " + c.Bounds + " in " + c.Parent.ClientRectangle);
                         }
+                        // A label labelX shares its row with a field …X (on Heaters it heads the heater's column).
+                        foreach (Control label in control.Controls.OfType<Label>().Where(l => l.Visible))
+                        {
+                            Control[] fields = control.Controls.Cast<Control>().Where(f => f.Visible && !(f is Label)
+                                && f.Name.EndsWith(label.Name.Substring("label".Length), StringComparison.OrdinalIgnoreCase)).ToArray();
+                            if (fields.Length > 0 && !fields.Any(f => label.Top < f.Bottom && f.Top < label.Bottom || label.Left == f.Left && label.Bottom <= f.Top))
+                                outside.Add(page.Name + ": " + label.Name + " " + label.Bounds + " not beside " + fields[0].Name + " " + fields[0].Bounds);
+                        }
                     }
                     foreach (Control c in d.Controls)
                     {
