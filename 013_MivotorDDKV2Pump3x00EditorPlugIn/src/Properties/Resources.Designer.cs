@@ -81,7 +81,7 @@ namespace Mivotor.DDK.V2.Pump3x00.EditorPlugIn.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Equate flow rates to {0}.
+        ///   Looks up a localized string similar to Set the solvent name of {1} to &quot;{0}&quot;.
         /// </summary>
         internal static string TransferEquateSetting {
             get {
@@ -90,8 +90,7 @@ namespace Mivotor.DDK.V2.Pump3x00.EditorPlugIn.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to The flow in method &quot;{2}&quot; (flow A: {0} ml/min, flow B: {1} ml/min) exceeds the N1S pump maximum of 500 ml/min. Please modify the method to be compatible with the Ultimate 1G Pump.
-        ///Do you want to continue to transfer the lines for the Ultimate 1G Pump?.
+        ///   Looks up a localized string similar to The method&apos;s flow exceeds the maximum flow of the target pump.
         /// </summary>
         internal static string TransferFlowLimitExceeded {
             get {
@@ -145,7 +144,7 @@ namespace Mivotor.DDK.V2.Pump3x00.EditorPlugIn.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Change {0} solvents to binary.
+        ///   Looks up a localized string similar to The target pump has too few solvent channels: the method uses {0} solvents, the pump has {1}.
         /// </summary>
         internal static string TransferTooManySolvents {
             get {

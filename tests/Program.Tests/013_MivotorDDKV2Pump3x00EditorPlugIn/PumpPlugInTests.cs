@@ -150,6 +150,7 @@ namespace Program.Tests.F013
             Assert.Contains("Translate BinaryPump.BinaryFlow.%B_Selector -> (dropped)", output);
             Assert.Contains("Translate BinaryPump.BinaryFlow.%A1_Equate -> (dropped)", output);
             Assert.Contains("Action: Separation: Update Pump1.%B to 0 % at 5 min; Update Pump1.%C to 40 % at 5 min; Update Pump1.%D to 0 % at 5 min", output);
+            Assert.Contains("Action: Set the solvent name of %C to \"Acetonitrile\"", output);
             // The zero %D the plug-in adds unseen (empty description) is not listed.
             Assert.DoesNotContain("Action: \n", output.Replace("\r", string.Empty));
             string method = output.Substring(output.IndexOf("Instrument method", StringComparison.Ordinal));
@@ -187,8 +188,11 @@ namespace Program.Tests.F013
         public void TooManySolventsForTheTargetAreReportedAndNotTranslated()
         {
             int result;
-            string output = Transfer(null, "Brimerel.Vanquish.BinaryPump.xml", "BinarySource.txt", out result, WithoutSolventPart(s => string.Empty));
-            Assert.Contains("Message Warning Pump: Change 3 solvents to binary", output);
+            // The target's flow maximum below the method's 1 ml/min: the flow check runs all the same.
+            string output = Transfer(null, "Brimerel.Vanquish.BinaryPump.xml", "BinarySource.txt", out result,
+                WithoutSolventPart(s => string.Empty).Replace("Name=\"Nominal\" Min=\"0\" Max=\"10\"", "Name=\"Nominal\" Min=\"0\" Max=\"0.5\""));
+            Assert.Contains("Message Warning Pump: The target pump has too few solvent channels: the method uses 3 solvents, the pump has 1.", output);
+            Assert.Contains("Message Warning Pump: The method's flow exceeds the maximum flow of the target pump.", output);
             Assert.DoesNotContain("Update Pump1", output);
         }
 
