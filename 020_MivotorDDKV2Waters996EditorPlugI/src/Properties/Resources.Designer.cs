@@ -132,7 +132,7 @@ namespace Mivotor.DDK.V2.Waters996.EditorPlugIn.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Recommended value: {0}.
+        ///   Looks up a localized string similar to Set a value for &apos;{0}&apos; in every active channel..
         /// </summary>
         internal static string RecommendedValue {
             get {

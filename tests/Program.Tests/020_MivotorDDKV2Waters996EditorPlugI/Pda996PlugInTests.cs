@@ -138,7 +138,7 @@ namespace Program.Tests.F020
             // The host raises UserValidation before it leaves the page: an active channel without a wavelength is refused.
             string output;
             Assert.Equal(1, Program.Tests.Shared.EditHost.Run(typeof(PlugIn), "PDA996.xml", out output, "--batch", "--set", "UV_VIS_1=on"));
-            Assert.Contains("refused: Recommended value: Wavelength", output);
+            Assert.Contains("refused: Set a value for 'Wavelength' in every active channel.", output);
             // A band the grid refuses (above the symbol's range) is refused with the grid's message, as the window marks its cell.
             Assert.Equal(1, Program.Tests.Shared.EditHost.Run(typeof(PlugIn), "PDA996.xml", out output, "--batch", "--set", "UV_VIS_1=on", "--set", "UV_VIS_1.Wavelength=900"));
             Assert.Contains("refused: Wavelength must be between", output);
@@ -150,7 +150,7 @@ namespace Program.Tests.F020
             using (var editor = new PdaEditor())
             {
                 editor.Grid.EnterValue("UV_VIS_2", "on");
-                Assert.Equal("Recommended value: Wavelength", editor.Session.LeavePage(editor.ChannelsPage, PageEventContext.UserValidation));
+                Assert.Equal("Set a value for 'Wavelength' in every active channel.", editor.Session.LeavePage(editor.ChannelsPage, PageEventContext.UserValidation));
                 editor.Grid.EnterValue("UV_VIS_2.Wavelength", "280");
                 editor.Grid.EnterValue("UV_VIS_2.Bandwidth", "2.4");
                 Assert.Null(editor.Session.LeavePage(editor.ChannelsPage, PageEventContext.UserValidation));
