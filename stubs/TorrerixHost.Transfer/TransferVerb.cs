@@ -139,10 +139,9 @@ namespace TorrerixHost
                 next.Click += (s, e) =>
                 {
                     error = page.Next();
+                    // A refusal keeps the window open; the verb prints the last one when it closes.
                     if (error == null)
                         form.Close();
-                    else
-                        Console.WriteLine("Page refused: {0}", error);
                 };
                 form.Controls.Add(page.Control);
                 form.Controls.Add(description);

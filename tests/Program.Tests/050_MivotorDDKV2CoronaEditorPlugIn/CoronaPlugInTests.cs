@@ -242,11 +242,21 @@ namespace Program.Tests.F050
             string method = File.ReadAllText(DataFile("VcadHSource.txt"));
             string target = SymbolsFile("Brimerel.Vanquish.CAD.xml"), source = DataFile("VcadHSource.xml");
             string plugIn = typeof(PlugIn).Assembly.Location;
-            // 60 °C matches no level: Next is refused until one is chosen.
+            // 60 °C matches no level: Next is refused until one is chosen. The verb's window (--screenshot presses
+            // its Next) prints the refusal once.
+            TextWriter console = Console.Out;
             var output = new StringWriter();
-            Assert.Equal(1, TorrerixHost.TransferVerb.Transfer(plugIn, target, source, method, output));
+            Console.SetOut(output);
+            try
+            {
+                Assert.Equal(1, TorrerixHost.TransferVerb.Run(new[] { plugIn, target, source, DataFile("VcadHSource.txt"), "--screenshot", Path.GetTempFileName() }));
+            }
+            finally
+            {
+                Console.SetOut(console);
+            }
             Assert.Contains("Page Evaporator Temperature: The method of VCAD (VH-D20-A) is transferred to CAD (VF-D20-A).", output.ToString());
-            Assert.Contains("Page refused: Choose an evaporator temperature level.", output.ToString());
+            Assert.Single(output.ToString().Split('\n'), line => line.StartsWith("Page refused: Choose an evaporator temperature level.", StringComparison.Ordinal));
             output = new StringWriter();
             Assert.Equal(0, TorrerixHost.TransferVerb.Transfer(plugIn, target, source, method, output, page =>
             {
