@@ -351,7 +351,7 @@ namespace Brimerel.Informatics.CDS.Processing.CDSDataDefinitions
         public string description { get; set; }
         public string method_id { get; set; }
 
-        protected override IEnumerable<object> Values => new object[] { date, who, from, change, table_id, row, to_row, field, new_value, old_value, trans_data_id, trans_user_name, description, method_id };
+        protected override IEnumerable<object> Values => new object[] { date, who, from, change, table_id, row, to_row, this.field, new_value, old_value, trans_data_id, trans_user_name, description, method_id };
     }
 
     /// <summary>An audit event of the workbook.</summary>

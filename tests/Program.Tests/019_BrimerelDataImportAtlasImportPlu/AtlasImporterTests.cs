@@ -148,6 +148,8 @@ namespace Program.Tests.F019
             Assert.Equal(3, history.Length);
             Assert.All(history, path => Assert.True(File.Exists(path)));
             Assert.StartsWith("Date,User Name,Computer,Change", File.ReadAllLines(history[0])[0]);
+            // The changed field of the workbook's change history (sam_id) is written too.
+            Assert.Contains("sam_id", File.ReadAllLines(history[0])[1]);
             m_Importer.PostImport(sequence.Url);
             Assert.All(history, path => Assert.False(File.Exists(path)));
         }
