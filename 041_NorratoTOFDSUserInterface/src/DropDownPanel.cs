@@ -88,6 +88,9 @@ namespace Norrato.TOFDS.UserInterface
                 // so value is stored as given.
                 TitleBar.Checked = m_bPostSizing ? value : ! value;
                 OnTitleBarClick( null, new MouseEventArgs(MouseButtons.Left, 1, 0,0,0 ));
+                // The click layout has no case for these styles: SetSize places DDPanel below the title bar.
+                if( TitleBar.Style == DropDownPanelStyle.Horizontal || TitleBar.Style == DropDownPanelStyle.Normal )
+                    SetSize( Size );
             }
         }
 

@@ -2128,7 +2128,7 @@ namespace Norrato.TOFDS.Instrument.BonanzaTD
             // 
             // panelBackground
             // 
-            this.panelBackground.Size = new System.Drawing.Size(800, 120);
+            this.panelBackground.Size = new System.Drawing.Size(1115, 482);
             this.panelBackground.Location = new System.Drawing.Point(0, 0);
             this.panelBackground.Dock = System.Windows.Forms.DockStyle.Fill;
             this.panelBackground.Name = "panelBackground";

@@ -26,6 +26,9 @@ namespace Program.Tests.F035
             {
                 dc.Show();
                 Application.DoEvents();
+                // The status panel fits its background panel and its status grid fills it under the title bar.
+                Norrato.TOFDS.UserInterface.DropDownPanel status = Field<Norrato.TOFDS.UserInterface.DropDownPanel>(dc, "ddpCustomStatus");
+                Assert.True(status.Bottom <= Field<Control>(dc, "panelBackground").ClientSize.Height && status.Panel.Top == status.TitleBarSize && status.Panel.Bottom == status.Height, status.Bounds + " " + status.Panel.Bounds);
                 Field<AxSCHEMATICDISPLAYLib.AxSchematicDisplay>(dc, "axSchematicDisplay").OnComponentClicked("Unity", "Valve1");
                 Assert.Contains("<ValvePos>1</ValvePos>", e.Value.DiagnosticStateOf(0));
             }

@@ -61,6 +61,9 @@ namespace Program.Tests.F035
                 motors.SelectedTab = (TabPage)motors.Controls.Find("tabElev", false).Single();
                 Application.DoEvents();
                 ((Button)tab.Controls.Find("btnElevLower", true).Single()).PerformClick();
+                // System overview: the serial number and firmware revision the TD answered.
+                Options options = Options.GetOptions(BonanzaTDInstrument.OPT_BASE);
+                Assert.Equal(options.GetSerialNo("Unity") + " " + options.GetFirmwareRev("Unity"), form.Controls.Find("labelInstrumentSerial1", true).Single().Text + " " + form.Controls.Find("labelInstrumentFirmwareRev", true).Single().Text);
             }
             Assert.Contains("Unity: TL", e.Value.CommandLog);
             Assert.Contains("Unity: MM 2,-12,S", e.Value.CommandLog);
