@@ -669,9 +669,11 @@ namespace Norrato.TOFDS.Instrument.BonanzaTD
             }
 
             // Waits for started update threads to leave. The handler is removed first, so no new
-            // threads start during the wait.
+            // threads start during the wait. A thread inside Invoke needs this UI thread, so the
+            // pending invokes are run while waiting.
             while (m_iPendingInvoke > 0)
             {
+                Application.DoEvents();
                 Thread.Sleep(10);
             }
 
