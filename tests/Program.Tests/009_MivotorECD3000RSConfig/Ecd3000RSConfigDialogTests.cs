@@ -83,9 +83,21 @@ namespace Program.Tests.F009
             timer.Start();
             boxes.Start();
             DialogResult result;
-            try { result = dialog.ShowDialog(); } finally { timer.Dispose(); boxes.Dispose(); }
+            // Mono's WindowsFormsSynchronizationContext posts to the thread that made the process's
+            // first control, which in a test run need not be this one (the dialog's workers then never
+            // report back): they report to the dialog's own thread, as in the program.
+            SynchronizationContext context = SynchronizationContext.Current;
+            SynchronizationContext.SetSynchronizationContext(new DialogContext(dialog));
+            try { result = dialog.ShowDialog(); } finally { timer.Dispose(); boxes.Dispose(); SynchronizationContext.SetSynchronizationContext(context); }
             if (failure != null) throw new Exception("Failed while the dialog was shown", failure);
             return result;
+        }
+
+        private sealed class DialogContext : SynchronizationContext
+        {
+            private readonly Control m_Dialog;
+            public DialogContext(Control dialog) { m_Dialog = dialog; }
+            public override void Post(SendOrPostCallback d, object state) { m_Dialog.BeginInvoke(d, new[] { state }); }
         }
 
         private static Tuple<Func<bool>, Action> When(Func<bool> condition, Action action)
