@@ -36,6 +36,22 @@ namespace Program.Tests.F035
         }
 
         [Fact]
+        public void AToolClosesWhileAStatusUpdateWaitsForItsWindow()
+        {
+            ToolForm tool = new ToolForm(BonanzaTDInstrument.OPT_BASE, Preferences.SharedObjectIP, null, "");
+            Field<MethodEngineWrapper>(tool, "m_methodEngine").Open(false);
+            SimulatedTD td;
+            lock (Td.Engines) td = Td.Engines[Td.Engines.Count - 1];
+            tool.Show();
+            Application.DoEvents();
+            // The update's thread waits in Invoke for this thread, which does not pump meanwhile.
+            td.SetStatus("Unity.Oven.CurrentTemp", "50");
+            Assert.True(Td.WaitUntil(() => Field<int>(tool, "m_iPendingInvoke") > 0));
+            tool.Dispose();
+            Assert.Equal(0, Field<int>(tool, "m_iPendingInvoke"));
+        }
+
+        [Fact]
         public void ToolMethodAppliesTheStepClicked()
         {
             using (ToolForm tool = new ToolForm(BonanzaTDInstrument.OPT_BASE, Preferences.SharedObjectIP, null, ""))
