@@ -22,7 +22,7 @@ namespace Program.Tests.F018
                 Assert.Equal(1, server.Int("UV.UV_Lamp"));
                 server.Ok(server.Ddk.WriteProperty("UV.Visible_Lamp", "1"));
                 Assert.True(server.WaitUntil(() => server.Int("UV.Visible_Lamp") == -1), "Ignition on the device's status package");
-                Assert.True(server.Audited("The VIS lamp is igniting."));
+                Assert.True(server.WaitUntil(() => server.Audited("The VIS lamp is igniting.")));
                 Assert.True(server.WaitUntil(() => server.Int("UV.Visible_Lamp") == 1, 20));
             }
         }
