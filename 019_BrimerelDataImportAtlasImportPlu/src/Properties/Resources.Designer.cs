@@ -79,7 +79,7 @@ namespace Brimerel.DataImport.AtlasImportPlugin.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Attached a file named &apos;{0}&apos; that contains the results and/or workbook data to the Data Package..
+        ///   Looks up a localized string similar to Attached a file from the workbook folder &apos;{0}&apos; that contains the results and/or workbook data to the Data Package..
         /// </summary>
         internal static string AtlasWorkbookConverter_AttachedFileComment {
             get {
@@ -970,7 +970,7 @@ namespace Brimerel.DataImport.AtlasImportPlugin.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Method Import Failed: {0}.
+        ///   Looks up a localized string similar to Method Import Failed: sample {0}, injection {1}.
         /// </summary>
         internal static string InstrMethod_ImportMethodFailedFormat {
             get {
@@ -979,7 +979,7 @@ namespace Brimerel.DataImport.AtlasImportPlugin.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Named Method Import Failed: {0}.
+        ///   Looks up a localized string similar to Named Method Import Failed: {0}, sample {1}, injection {2}.
         /// </summary>
         internal static string InstrMethod_ImportNamedMethodFailedFormat {
             get {
@@ -988,7 +988,7 @@ namespace Brimerel.DataImport.AtlasImportPlugin.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Snapshot Import Failed: {0}.
+        ///   Looks up a localized string similar to Snapshot Import Failed: sample {0}, injection {1}.
         /// </summary>
         internal static string InstrMethod_ImportSnapshotFailedFormat {
             get {
@@ -1033,7 +1033,7 @@ namespace Brimerel.DataImport.AtlasImportPlugin.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to {0}_Snapshot.
+        ///   Looks up a localized string similar to {0}_Snapshot_Sample{1}_Injection{2}.
         /// </summary>
         internal static string InstrMethod_SnapshotFileNameFormat {
             get {
@@ -1042,7 +1042,7 @@ namespace Brimerel.DataImport.AtlasImportPlugin.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Snapshot Import Succeeded: {0}.
+        ///   Looks up a localized string similar to Snapshot Import Succeeded: sample {0}, injection {1}.
         /// </summary>
         internal static string InstrMethod_SnapshotImportSucceededFormat {
             get {
@@ -1141,7 +1141,7 @@ namespace Brimerel.DataImport.AtlasImportPlugin.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Failed to set the STD_ID &apos;{0}&apos; for peak &apos;{1}&apos;..
+        ///   Looks up a localized string similar to The concentration of STD_ID &apos;{1}&apos; for peak &apos;{0}&apos; exceeds the maximum of {2}; the maximum is used..
         /// </summary>
         internal static string UnableToSetStdID {
             get {
