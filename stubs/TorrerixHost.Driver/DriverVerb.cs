@@ -7,9 +7,11 @@
 //   symbols   data   connect   disconnect                    (# starts a comment)
 //   ramp Device.Property start end minutes                   sendreceive <xml query>
 //   batchpreflight step; step… | step; step…                 (one method per sample)
-//   samplerun step; step…  (run of a sample: checked before it runs, "@minutes" before a step gives its time)
+//   samplerun step; step…  (run of a sample: checked before it runs, "@minutes" before a step gives its time;
+//                           the sample ends, SampleEnd, with the session)
 //   instrument file  (the instrument's other devices, answered to RequestPropertyValue)
-//   blob Key file  (a driver's data the instrument method holds, e.g. its method, for the next preflight or run)
+//   blob Key file  (a driver's data the instrument method holds, e.g. its method, for the next preflight or run;
+//                   a blob of a Key there already replaces it)
 //   xmlrequest <xml>  (another program's XML service request to the driver)
 // A step is "Device.Property=value" or "Device.Command [Name=value …]". Property changes, audit
 // messages and, at the end, the data points each channel received are printed.
@@ -92,6 +94,12 @@ namespace TorrerixHost
                 }
             }
 
+            // a sample's run ends with the session
+            if (ddk.SampleRun)
+            {
+                Print("Sample end");
+                ddk.Broadcast(Broadcast.SampleEnd);
+            }
             // a script that ends with "data" has printed them already
             if (!string.Equals(lastLine, "data", StringComparison.OrdinalIgnoreCase))
             {
@@ -184,6 +192,8 @@ namespace TorrerixHost
                     {
                         return "blob needs Key file";
                     }
+                    // a blob of a key the method holds already replaces it
+                    ddk.MethodBlobs.Remove(ddk.MethodBlobs.FirstOrDefault(b => b.Key() == words[0]));
                     ddk.MethodBlobs.Add(new BlobFE(words[0], File.ReadAllBytes(words[1])));
                     return null;
                 case "xmlrequest":
