@@ -115,6 +115,18 @@ namespace Program.Tests.F019
         }
 
         [Fact]
+        public void SnapshotsOfOneMethodAreAttachedUnderTheirSampleAndInjection()
+        {
+            string workbook = CopyOfPlain((name, text) => text);
+            File.WriteAllText(Path.Combine(m_Dir, "ASSAY.cfsml"), "<cfsml>method ASSAY</cfsml>");
+            File.WriteAllText(Path.Combine(m_Dir, "assay.instrmth.ana"), "method_id,snapshot_type,sam_no,sam_inj_no,cfsml_file\nASSAY,1,1,1,ASSAY.cfsml\nASSAY,1,2,1,ASSAY.cfsml\n");
+
+            ISequence sequence = Import(workbook, out _);
+
+            Assert.Equal(new[] { "ASSAY_Snapshot_Sample1_Injection1", "ASSAY_Snapshot_Sample2_Injection1" }, sequence.AssociatedFiles.Select(f => f.Name).Where(n => n.StartsWith("ASSAY_", StringComparison.Ordinal)));
+        }
+
+        [Fact]
         public void ImportsSpectraOfThe3DChannel()
         {
             Injection injection = (Injection)Import(Workbook("raw3d"), out _).Injections[0];
