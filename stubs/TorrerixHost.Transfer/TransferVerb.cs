@@ -7,7 +7,7 @@
 //
 // A transfer page the plug-in gives is initialised and entered; without --window its Next is pressed at
 // once, with --window it shows in a window until the user presses Next (--screenshot saves the window
-// first and presses Next itself).
+// first and presses Next itself). A hidden page (or one whose control is hidden) is neither shown nor pressed.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -94,9 +94,10 @@ namespace TorrerixHost
             HostMethodTransferPage devicePage = transfer.CreateDevicePage();
             if (devicePage != null)
             {
-                output.WriteLine("Page {0}{1}: {2}", devicePage.Title, devicePage.Visible ? string.Empty : " (hidden)", devicePage.Description);
-                // A hidden page is passed by the wizard: its Next is pressed without showing it.
-                string error = showPage != null && devicePage.Visible ? showPage(devicePage) : devicePage.Next();
+                bool hidden = !devicePage.Visible || !devicePage.Control.Visible;
+                output.WriteLine("Page {0}{1}: {2}", devicePage.Title, hidden ? " (hidden)" : string.Empty, devicePage.Description);
+                // A hidden page (or one whose control the plug-in hid) is passed by the wizard: neither shown nor its Next pressed.
+                string error = hidden ? null : showPage != null ? showPage(devicePage) : devicePage.Next();
                 if (error != null)
                 {
                     output.WriteLine("Page refused: {0}", error);
