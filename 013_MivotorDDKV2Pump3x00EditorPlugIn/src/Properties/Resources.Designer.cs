@@ -48,12 +48,10 @@ namespace Mivotor.DDK.V2.Pump3x00.EditorPlugIn.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Method contains instruments which are incompatible with the one you are transfering to.
-        ///First apply the &quot;{0}&quot; label to the corresponding instrument in the Instrument Setup method, Editor tab then 
-        ///press &quot;{1}&quot; button to verify how the Agilent system will be configured.
-        ///For Standard/High-Pressure Gradients, look under Modules-&gt;System Components.
-        ///For Isocratic/Binary/Ternary/Quaternary Pumps, 
-        ///look under Modules-&gt;System Components-&gt;Solvent Inlet Manager.
+        ///   Looks up a localized string similar to The pumps of the method&apos;s instrument do not match the pumps of the instrument you are transferring to.
+        ///The source and the target do not have one pump each: each source pump is mapped to the target pump in the same position
+        ///(or to the only target pump), and the other target pumps are offered as alternatives.
+        ///Check the target pump chosen for each source pump and the flow and gradient settings it receives.
         ///If you are unsure and need help, please contact support..
         /// </summary>
         internal static string IncompatibilityPumpDevices {

@@ -435,7 +435,7 @@ namespace Mivotor.DDK.V2.DAD3000.EditorPlugIn.Properties
         }
 
         /// <summary>
-        /// Looks up a localized string similar to Your method contains one or more wavelength above 400 nm. Visible-Light Lamp is supported with a minimum wavelength of 330 nm, please verify that your system is configured with a Visible-Light Lamp..
+        /// Looks up a localized string similar to Your method contains one or more wavelengths at or below 345 nm, but the target detector is configured with the visible lamp and no UV lamp. Please verify that your system is configured with a UV lamp..
         /// </summary>
         internal static string Warn_WavelengthRangeNoVisLampConfigured
         {

@@ -137,7 +137,7 @@ namespace Program.Tests.F013
             int result;
             string output = Transfer("Brimerel.Vanquish.DualPump.xml", "Mivotor.PumpLPG3X00RS.xml", "LPGSource.txt", out result);
             // An LPG source into the dual (DGP) target is one step away.
-            Assert.Contains("Target of LPGPump.LPGFlow: Pump.Pump1 (GoodMatch); alternatives Pump.Pump2; warning: Method contains instruments which are incompatible", output);
+            Assert.Contains("Target of LPGPump.LPGFlow: Pump.Pump1 (GoodMatch); alternatives Pump.Pump2; warning: The pumps of the method's instrument do not match", output);
         }
 
         [Fact]
