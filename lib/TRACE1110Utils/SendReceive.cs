@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Resources;
 using System.Text;
 using System.Xml;
 using System.Xml.Serialization;
@@ -26,14 +27,16 @@ namespace TRACE1110Utils
         public List<string> DemoFileNames { get; set; }
         public List<string> ComPorts { get; set; }
 
-        /// <summary>The id of the error (the name of the dialog's message text); empty when none.</summary>
+        /// <summary>The id of the error (the name of its text in ErrorMessages.resx); empty when none.</summary>
         public string ErrorId { get; set; }
 
-        /// <summary>The error as the dialog reads it: the same value as ErrorId.</summary>
+        static readonly ResourceManager s_ErrorMessages = new ResourceManager("TRACE1110Utils.ErrorMessages", typeof(SendReceiveRequest).Assembly);
+
+        /// <summary>The error as the dialog shows it: the text for ErrorId (ErrorMessages.resx), else the id itself.</summary>
         [XmlIgnore]
         public string ErrorMessage
         {
-            get { return ErrorId; }
+            get { return (ErrorId == null ? null : s_ErrorMessages.GetString(ErrorId)) ?? ErrorId; }
             set { ErrorId = value; }
         }
     }
