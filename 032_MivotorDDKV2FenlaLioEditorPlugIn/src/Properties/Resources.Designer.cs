@@ -102,7 +102,7 @@ namespace Mivotor.DDK.V2.FenlaLio.EditorPlugIn.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to                 The value {0} is out of range! Data range: 0 ÀĂÁ150 °C..
+        ///   Looks up a localized string similar to The nominal temperature must be lower than the upper temperature limit..
         /// </summary>
         internal static string ErrorTemperatureLimit {
             get {

@@ -97,7 +97,7 @@ namespace Mivotor.DDK.V2.Corona.EditorPlugIn.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to &apos;{0}&apos; has no active channel..
+        ///   Looks up a localized string similar to The first channel is not active. Switch it on (Active) on the Channel Settings page to add lines to the time table..
         /// </summary>
         internal static string Err_NoActiveChannel {
             get {
@@ -179,7 +179,7 @@ namespace Mivotor.DDK.V2.Corona.EditorPlugIn.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to High (300 to 600).
+        ///   Looks up a localized string similar to High (70 °C).
         /// </summary>
         internal static string MethodTransferEvaporatorTemperatureNominalOptionHigh {
             get {
@@ -188,7 +188,7 @@ namespace Mivotor.DDK.V2.Corona.EditorPlugIn.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Low (Ambient to 300).
+        ///   Looks up a localized string similar to Low (35 °C).
         /// </summary>
         internal static string MethodTransferEvaporatorTemperatureNominalOptionLow {
             get {
@@ -197,7 +197,7 @@ namespace Mivotor.DDK.V2.Corona.EditorPlugIn.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Medium (150 to 300).
+        ///   Looks up a localized string similar to Medium (50 °C).
         /// </summary>
         internal static string MethodTransferEvaporatorTemperatureNominalOptionMid {
             get {

@@ -316,7 +316,7 @@ namespace Program.Tests.F032
             Find<CheckBox>(page, "m_CheckBoxTempCtrl").Checked = true;
             Find<TextBox>(page, "m_TextBoxTempNominal").Text = "90";
             Find<TextBox>(page, "m_TextBoxTempUpperLimit").Text = "80";
-            Assert.Equal("The value {0} is out of range! Data range: 0 - 150 °C.", session.LeavePage(page));
+            Assert.Equal("The nominal temperature must be lower than the upper temperature limit.", session.LeavePage(page));
             Find<TextBox>(page, "m_TextBoxTempUpperLimit").Text = "100";
             Assert.Null(session.LeavePage(page));
             Assert.Contains("ColumnOven.Temperature.Nominal = 90.0 °C", Steps(session, "Initial"));

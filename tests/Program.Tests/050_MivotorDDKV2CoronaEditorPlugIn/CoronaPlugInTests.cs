@@ -179,7 +179,7 @@ namespace Program.Tests.F050
             var grid = Find<ChannelTimeGridControl>(table.Control, "m_ChannelTimeGridControl");
             var errors = (ErrorProvider)typeof(TimetablePage).GetField("m_ErrorProvider", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(table.Control);
             Click(table.Control, "buAppendLine_Click");
-            Assert.Contains("has no active channel", errors.GetError(grid));
+            Assert.StartsWith("The first channel is not active.", errors.GetError(grid));
             Assert.Empty(grid.ReadRows());
             channelGrid.EnterValue("CAD_1", "on");
             Click(table.Control, "buAppendLine_Click");
