@@ -84,7 +84,7 @@ namespace TorrerixHost
                 var injectors = session.System.Injectors.Injectors;
                 if (options.InjectorIndex < -1 || options.InjectorIndex >= injectors.Count)
                 {
-                    Console.Error.WriteLine("--select-injector {0}: no such injector (the injectors: {1}).", options.InjectorIndex,
+                    Console.Error.WriteLine("--select-injector {0}: no such injector (the injectors: {1}).", options.InjectorText,
                         string.Join(", ", injectors.Select((injector, index) => index + " " + injector).DefaultIfEmpty("none")));
                     return 1;
                 }
@@ -302,7 +302,10 @@ namespace TorrerixHost
                         case "--driver": DriverId = next; i++; break;
                         case "--screenshot": Screenshot = next; i++; break;
                         case "--select-injector":
-                            InjectorIndex = next == "none" ? -1 : int.Parse(next ?? "0");
+                            // Not a number: an index no injector has (refused with the injectors there are).
+                            int index;
+                            InjectorText = next;
+                            InjectorIndex = next == "none" ? -1 : int.TryParse(next, out index) ? index : int.MinValue;
                             i++;
                             break;
                         case "--set":
@@ -328,6 +331,7 @@ namespace TorrerixHost
             public string DriverId { get; private set; }
             public string Screenshot { get; private set; }
             public int? InjectorIndex { get; private set; }
+            public string InjectorText { get; private set; }
             public List<KeyValuePair<string, string>> Values { get; private set; }
             public string Error { get; private set; }
         }
