@@ -16,7 +16,7 @@ namespace CmHelpers
             None = 0, puGeneral = 0, Undefined = 0, Invalid = 0, UNKNOWN = 0,
             // pressure
             Bar = 1, BAR = 1, bar = 1, Pressure_bar = 1, Pump4000_bar = 1, enumUnit_bar = 1, const_unitBar = 1,
-            UNIT_BaseBAR = 1, UNIT_BasePRESSURE = 1, PhysUnit_Bar = 1,
+            UNIT_BaseBAR = 1, UNIT_BasePRESSURE = 1, PhysUnit_Bar = 1, PA = 1,
             PSI = 2, Pump4000_psi = 2, Psi = 2, psi = 2, PhysUnit_Psi = 2,
             MPa = 3, ePhysUnitMPa = 3,
             Pump4000_kPa = 4, kPa = 4, PhysUnit_KiloPascal = 4,
@@ -24,7 +24,7 @@ namespace CmHelpers
             BarPerMinute = 6, PhysUnit_barPerMin = 6,
             PsiPerMinute = 7, PhysUnit_psiPerMin = 7,
             kPaPerMinute = 8, PhysUnit_kPaPerMin = 8,
-            Pa = 5, PA = 5, pascal = 5, enumUnit_Pa = 5,
+            Pa = 5, pascal = 5, enumUnit_Pa = 5,
             // flow
             MilliLiterPerMin = 10, PhysUnitMilliLiterPerMinute = 10, Pump4000_ml_per_min = 10, VolumeFlow_ml_min = 10,
             Pump4000_ul_per_min = 11, Flow_muL_P_Min = 11, Phys_flow_uL = 11, Microlitre = 11,

@@ -221,7 +221,8 @@ namespace Mivotor.Torrerix.DDK.Implementation
         /// <summary>Answers from this server's symbols, later on a pool thread as the server does.</summary>
         public void RequestPropertyValue(string instrumentName, string deviceName, string propertyName, RequestPropertyValueCallback callback)
         {
-            PropertyBase property = FindProperty(deviceName + "." + propertyName);
+            // a sub-device (a pump's Pressure) answers with its Value
+            PropertyBase property = FindProperty(deviceName + "." + propertyName) ?? FindProperty(deviceName + "." + propertyName + ".Value");
             string value = null;
             string unit = null;
             if (property != null)

@@ -101,6 +101,22 @@ namespace Program.Tests.F038
         }
 
         [Fact]
+        public void ActiveColumnRecordsThePressureInBarAndWarnsAboveItsMaximum()
+        {
+            string configuration = Pump4000Server.Configuration("NCS3500RS_Default.xml").Replace("USBAddress=\"\"", "USBAddress=\"column-pressure-test\"");
+            using (Pump4000Server server = new Pump4000Server(new NcsWithConfiguration(configuration)))
+            {
+                Assert.True(server.WaitUntil(() => server.Str("Column_A.ColumnSerialNo") == ""), server.Audit);
+                server.Ok(server.Ddk.WriteProperties(new[] { "Column_A.Pressure_UpperLimit=250", "Column_A.ActiveColumn=1" }));
+                // 300 nl/min at 20 %B: about 301 bar on the nano pump, the column's pressure device
+                server.Ok(server.Ddk.WriteProperties(new[] { "NanoPump.Flow=300", "NanoPump.%B=20" }));
+                Assert.True(server.WaitUntil(() => server.Dbl("Column_A.Pressure_Max") > 0), server.Audit);
+                Assert.InRange(server.Dbl("Column_A.Pressure_Max").Value, 290.0, 310.0);
+                Assert.True(server.WaitUntil(() => server.Audited("exceeded the column's maximum of 250")), server.Audit);
+            }
+        }
+
+        [Fact]
         public void RelaysInputsAndPortsForOtherDrivers()
         {
             string configuration = Pump4000Server.Configuration("HPG3X00RS_Full.xml").Replace("DebugMode=\"false\"", "DebugMode=\"true\"");
