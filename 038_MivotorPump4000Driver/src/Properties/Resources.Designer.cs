@@ -6527,7 +6527,7 @@ namespace Mivotor.Pump4000Driver.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to WARNING: Flow Splitter chipcard format for this version not possible. Check version first and/or re-select version if necessary (version: {0} - errcode: {1}).
+        ///   Looks up a localized string similar to WARNING: Flow Splitter chipcard format for this version not possible. Check version first and/or re-select version if necessary.
         /// </summary>
         internal static string Warn_Pf_ChipCardFormat {
             get {
