@@ -1,6 +1,7 @@
 using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
+using Norrato.TOFDS;
 using Norrato.TOFDS.Instrument;
 using Norrato.TOFDS.Instrument.BonanzaTD;
 using Norrato.TOFDS.UserInterface.UserControls;
@@ -52,6 +53,21 @@ namespace Program.Tests.F035
             Assert.True(states.ClientRectangle.Contains(shown) && shown.Top >= states.Controls["PanelLabel"].Bottom, shown.ToString());
             Assert.Equal(new[] { "Prepurge", "Desorb" }, list.Items.Cast<object>().Skip(1).Select(i => i.ToString()));
             editor.Dispose();
+        }
+
+        [Fact]
+        public void DirectControlItemOpensDirectControl()
+        {
+            // The item is there because the sample configuration has a tool (a StateSelect tool);
+            // the window opens while the application's TD is idle.
+            BonanzaTDInstrument instrument = new BonanzaTDInstrument(Preferences.SharedObjectIP);
+            instrument.InstrumentInitialize();
+            Assert.True(Td.WaitUntil(() => BonanzaTDInstrument.StaticDriver.IsOpen && ((MethodEngineWrapper)BonanzaTDInstrument.StaticDriver).QueueStatus == "Idle"));
+            BonanzaTDInstrument.DPAMenu.Items.Cast<ToolStripItem>().Single(i => i.Text == "Direct control...").PerformClick();
+            Form direct = Application.OpenForms.Cast<Form>().Single(f => f is DirectControl);
+            direct.Close();
+            direct.Dispose();
+            instrument.InstrumentClose();
         }
 
         [Fact]
