@@ -98,6 +98,7 @@ namespace Program.Tests.F019
             ImportedPeak peak = Assert.Single(sample.Peaks);
             Assert.Equal(new object[] { "Caffeine", "UV 254", 2.5, 96.1 }, new object[] { peak.Name, peak.Channel, peak.RetentionTime, peak.Area });
             Assert.Equal(new[] { "assay.wbk", "notes.txt", "AtlasChangeHistory.csv", "AtlasAuditHistory.csv" }, sequence.AssociatedFiles.Select(f => f.Name));
+            Assert.StartsWith("Attached a file with the Change History from the workbook folder '" + Path.GetDirectoryName(Workbook("plain")) + "'.", sequence.AssociatedFiles.Single(f => f.Name == "AtlasChangeHistory.csv").Comment);
             Assert.False(requiresLock);
         }
 
@@ -124,6 +125,7 @@ namespace Program.Tests.F019
             ISequence sequence = Import(workbook, out _);
 
             Assert.Equal(new[] { "ASSAY_Snapshot_Sample1_Injection1", "ASSAY_Snapshot_Sample2_Injection1" }, sequence.AssociatedFiles.Select(f => f.Name).Where(n => n.StartsWith("ASSAY_", StringComparison.Ordinal)));
+            Assert.Equal("Instrument method from the workbook folder '" + m_Dir + "'.", sequence.AssociatedFiles.Single(f => f.Name == "ASSAY_Snapshot_Sample1_Injection1").Comment);
         }
 
         [Fact]
