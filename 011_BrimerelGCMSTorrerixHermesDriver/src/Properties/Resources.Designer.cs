@@ -420,7 +420,7 @@ namespace Brimerel.GCMS.Torrerix.Hermes.Driver.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Creation of device with id: {0} failed: {1}.
+        ///   Looks up a localized string similar to Creation of device with id: {0} failed..
         /// </summary>
         internal static string Error_CreateDeviceFailed {
             get {

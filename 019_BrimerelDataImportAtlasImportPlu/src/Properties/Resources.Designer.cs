@@ -88,7 +88,7 @@ namespace Brimerel.DataImport.AtlasImportPlugin.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Attached a file with the {0} from the workbook folder &apos;{1}&apos;. This file has Brimerel Scientific internal debug and/or repair information..
+        ///   Looks up a localized string similar to Attached a file named &apos;{0}&apos;. This file has Brimerel Scientific internal debug and/or repair information..
         /// </summary>
         internal static string AtlasWorkbookConverter_AttachedGeneratedFileComment {
             get {
@@ -151,7 +151,7 @@ namespace Brimerel.DataImport.AtlasImportPlugin.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Error: Can not create a temporary file for the {0} in the folder &apos;{1}&apos;..
+        ///   Looks up a localized string similar to Error: Can not create a temporary file named &apos;{0}&apos;..
         /// </summary>
         internal static string AtlasWorkbookConverter_TempFileCreationError {
             get {
@@ -943,7 +943,7 @@ namespace Brimerel.DataImport.AtlasImportPlugin.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Instrument method from the workbook folder &apos;{0}&apos;..
+        ///   Looks up a localized string similar to {0} in Window.
         /// </summary>
         internal static string InstrMethod_CommentFormat {
             get {
