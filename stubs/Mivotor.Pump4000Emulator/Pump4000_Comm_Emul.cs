@@ -264,10 +264,11 @@ namespace Mivotor.Pump4000Communication
             Set("RearSealWashStatus", "1");
             if (m_variant == "NCS_35")
             {
-                Set("Oven.Temperature", "300");
-                Set("Oven.Temperature.Nominal", "300");
-                Set("Oven.Temperature.LowerLimit", "50");
-                Set("Oven.Temperature.UpperLimit", "800");
+                // temperatures in thousandths of a degree
+                Set("Oven.Temperature", "30000");
+                Set("Oven.Temperature.Nominal", "30000");
+                Set("Oven.Temperature.LowerLimit", "5000");
+                Set("Oven.Temperature.UpperLimit", "80000");
                 Set("Oven.TempCtrlOn", "0");
                 Set("Oven.TempReady", "1");
                 Set("Oven.DoorClosed", "1");

@@ -73,6 +73,20 @@ namespace Program.Tests.F038
         }
 
         [Fact]
+        public void ColumnOvenShowsItsTemperatureAndLimitsInDegrees()
+        {
+            using (Pump4000Server server = Pump4000Server.Ncs())
+            {
+                // the pump sends thousandths of a degree: a 30 °C oven, limits 5..80 °C
+                Assert.True(server.WaitUntil(() => server.Dbl("ColumnOven.Temperature.Value") == 30.0), server.Audit);
+                Assert.Equal(5.0, server.Dbl("ColumnOven.Temperature.LowerLimit"));
+                Assert.Equal(80.0, server.Dbl("ColumnOven.Temperature.UpperLimit"));
+                server.Ok(server.Ddk.WriteProperty("ColumnOven.Temperature.Nominal", "40"));
+                Assert.True(server.WaitUntil(() => server.Dbl("ColumnOven.Temperature.Nominal") == 40.0), server.Audit);
+            }
+        }
+
+        [Fact]
         public void FlowAndGradientRampsAreFollowedByThePump()
         {
             using (Pump4000Server server = Pump4000Server.Hpg())
