@@ -1528,7 +1528,7 @@ namespace Mivotor.Pump4000Driver.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to HID_AbortCalibration.
+        ///   Looks up a localized string similar to Abort Calibration.
         /// </summary>
         internal static string HID_AbortCalibration {
             get {
@@ -1537,7 +1537,7 @@ namespace Mivotor.Pump4000Driver.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to HID_AcqState.
+        ///   Looks up a localized string similar to Acquisition State.
         /// </summary>
         internal static string HID_AcqState {
             get {
@@ -1591,7 +1591,7 @@ namespace Mivotor.Pump4000Driver.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to HID_Average.
+        ///   Looks up a localized string similar to Average Value.
         /// </summary>
         internal static string HID_Average {
             get {
@@ -1690,7 +1690,7 @@ namespace Mivotor.Pump4000Driver.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to HID_CalibrationStoreGMUC.
+        ///   Looks up a localized string similar to Store calibration results in GMUC.
         /// </summary>
         internal static string HID_CalibrationStoreGMUC {
             get {
@@ -2023,7 +2023,7 @@ namespace Mivotor.Pump4000Driver.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to HID_ColPressureMax.
+        ///   Looks up a localized string similar to Recorded Max. Pressure.
         /// </summary>
         internal static string HID_ColPressureMax {
             get {
@@ -2428,7 +2428,7 @@ namespace Mivotor.Pump4000Driver.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to HID_Diagnostics.
+        ///   Looks up a localized string similar to Diagnostics.
         /// </summary>
         internal static string HID_Diagnostics {
             get {
@@ -2671,7 +2671,7 @@ namespace Mivotor.Pump4000Driver.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to HID_DisableRegulationTime.
+        ///   Looks up a localized string similar to Disable Regulation Time.
         /// </summary>
         internal static string HID_DisableRegulationTime {
             get {
@@ -2763,7 +2763,7 @@ namespace Mivotor.Pump4000Driver.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to HID_EquilibrationTime.
+        ///   Looks up a localized string similar to Equilibration Time.
         /// </summary>
         internal static string HID_EquilibrationTime {
             get {
@@ -2772,7 +2772,7 @@ namespace Mivotor.Pump4000Driver.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to HID_Fan.
+        ///   Looks up a localized string similar to Fan.
         /// </summary>
         internal static string HID_Fan {
             get {
@@ -2781,7 +2781,7 @@ namespace Mivotor.Pump4000Driver.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to HID_FanSpeed.
+        ///   Looks up a localized string similar to Fan Speed.
         /// </summary>
         internal static string HID_FanSpeed {
             get {
@@ -2898,7 +2898,7 @@ namespace Mivotor.Pump4000Driver.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to HID_FlowUnitWellnessDevice.
+        ///   Looks up a localized string similar to Flow Unit Wellness.
         /// </summary>
         internal static string HID_FlowUnitWellnessDevice {
             get {
@@ -2925,7 +2925,7 @@ namespace Mivotor.Pump4000Driver.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to HID_GasCalibrationExponentFactor.
+        ///   Looks up a localized string similar to Gas Calibration Exponent Factor.
         /// </summary>
         internal static string HID_GasCalibrationExponentFactor {
             get {
@@ -2988,7 +2988,7 @@ namespace Mivotor.Pump4000Driver.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to HID_InAlarmState.
+        ///   Looks up a localized string similar to Alarm State.
         /// </summary>
         internal static string HID_InAlarmState {
             get {
@@ -3060,7 +3060,7 @@ namespace Mivotor.Pump4000Driver.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to HID_InternalFlowmeterType.
+        ///   Looks up a localized string similar to Flowmeter Board Revision.
         /// </summary>
         internal static string HID_InternalFlowmeterType {
             get {
@@ -3132,7 +3132,7 @@ namespace Mivotor.Pump4000Driver.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to HID_LeakAlarmMode.
+        ///   Looks up a localized string similar to Leak Alarm Mode.
         /// </summary>
         internal static string HID_LeakAlarmMode {
             get {
@@ -3159,7 +3159,7 @@ namespace Mivotor.Pump4000Driver.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to HID_LeakDetectionMode.
+        ///   Looks up a localized string similar to Leak Detection Sensitivity.
         /// </summary>
         internal static string HID_LeakDetectionMode {
             get {
@@ -3177,7 +3177,7 @@ namespace Mivotor.Pump4000Driver.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to HID_LeakSensorMode.
+        ///   Looks up a localized string similar to Leak Sensor Mode.
         /// </summary>
         internal static string HID_LeakSensorMode {
             get {
@@ -3222,7 +3222,7 @@ namespace Mivotor.Pump4000Driver.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to HID_MainboardInstallable.
+        ///   Looks up a localized string similar to Mainboard Installable.
         /// </summary>
         internal static string HID_MainboardInstallable {
             get {
@@ -3250,7 +3250,7 @@ namespace Mivotor.Pump4000Driver.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to HID_MainOvenServiceDevice.
+        ///   Looks up a localized string similar to Oven Service.
         /// </summary>
         internal static string HID_MainOvenServiceDevice {
             get {
@@ -3259,7 +3259,7 @@ namespace Mivotor.Pump4000Driver.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to HID_MainServiceDevice.
+        ///   Looks up a localized string similar to Pump Service.
         /// </summary>
         internal static string HID_MainServiceDevice {
             get {
@@ -3268,7 +3268,7 @@ namespace Mivotor.Pump4000Driver.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to HID_MainWellnessDevice.
+        ///   Looks up a localized string similar to Pump Wellness.
         /// </summary>
         internal static string HID_MainWellnessDevice {
             get {
@@ -3313,7 +3313,7 @@ namespace Mivotor.Pump4000Driver.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to HID_MepID.
+        ///   Looks up a localized string similar to MEP ID.
         /// </summary>
         internal static string HID_MepID {
             get {
@@ -3358,7 +3358,7 @@ namespace Mivotor.Pump4000Driver.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to HID_MoveToChangePosition.
+        ///   Looks up a localized string similar to Move to Change Pos.
         /// </summary>
         internal static string HID_MoveToChangePosition {
             get {
@@ -3493,7 +3493,7 @@ namespace Mivotor.Pump4000Driver.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to HID_NanoWorkingPistonPos.
+        ///   Looks up a localized string similar to Work. Piston Pos. (Nano).
         /// </summary>
         internal static string HID_NanoWorkingPistonPos {
             get {
@@ -3511,7 +3511,7 @@ namespace Mivotor.Pump4000Driver.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to HID_NeedsAutozero.
+        ///   Looks up a localized string similar to Autozero Required.
         /// </summary>
         internal static string HID_NeedsAutozero {
             get {
@@ -3538,7 +3538,7 @@ namespace Mivotor.Pump4000Driver.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to HID_OutputPower_D.
+        ///   Looks up a localized string similar to Output Power (D Part).
         /// </summary>
         internal static string HID_OutputPower_D {
             get {
@@ -3547,7 +3547,7 @@ namespace Mivotor.Pump4000Driver.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to HID_OutputPower_I.
+        ///   Looks up a localized string similar to Output Power (I Part).
         /// </summary>
         internal static string HID_OutputPower_I {
             get {
@@ -3556,7 +3556,7 @@ namespace Mivotor.Pump4000Driver.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to HID_OutputPower_P.
+        ///   Looks up a localized string similar to Output Power (P Part).
         /// </summary>
         internal static string HID_OutputPower_P {
             get {
@@ -3583,7 +3583,7 @@ namespace Mivotor.Pump4000Driver.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to HID_OvenMainDevice.
+        ///   Looks up a localized string similar to Column Oven.
         /// </summary>
         internal static string HID_OvenMainDevice {
             get {
@@ -3592,7 +3592,7 @@ namespace Mivotor.Pump4000Driver.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to HID_OvenRelativePower.
+        ///   Looks up a localized string similar to Relative Heating Power.
         /// </summary>
         internal static string HID_OvenRelativePower {
             get {
@@ -3610,7 +3610,7 @@ namespace Mivotor.Pump4000Driver.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to HID_OvenWellnessDevice.
+        ///   Looks up a localized string similar to Oven Wellness.
         /// </summary>
         internal static string HID_OvenWellnessDevice {
             get {
@@ -3619,7 +3619,7 @@ namespace Mivotor.Pump4000Driver.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to HID_OvenWorkload.
+        ///   Looks up a localized string similar to Heating Workload.
         /// </summary>
         internal static string HID_OvenWorkload {
             get {
@@ -3763,7 +3763,7 @@ namespace Mivotor.Pump4000Driver.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to HID_ProductId.
+        ///   Looks up a localized string similar to Product Id.
         /// </summary>
         internal static string HID_ProductId {
             get {
@@ -4078,7 +4078,7 @@ namespace Mivotor.Pump4000Driver.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to HID_SelfTest.
+        ///   Looks up a localized string similar to Self Test.
         /// </summary>
         internal static string HID_SelfTest {
             get {
@@ -4087,7 +4087,7 @@ namespace Mivotor.Pump4000Driver.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to HID_SelfTestPassed.
+        ///   Looks up a localized string similar to Self Test Passed.
         /// </summary>
         internal static string HID_SelfTestPassed {
             get {
@@ -4105,7 +4105,7 @@ namespace Mivotor.Pump4000Driver.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to HID_SendSerialNumber.
+        ///   Looks up a localized string similar to Set Serial Number.
         /// </summary>
         internal static string HID_SendSerialNumber {
             get {
@@ -4186,7 +4186,7 @@ namespace Mivotor.Pump4000Driver.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to HID_Standby.
+        ///   Looks up a localized string similar to Standby Mode.
         /// </summary>
         internal static string HID_Standby {
             get {
@@ -4195,7 +4195,7 @@ namespace Mivotor.Pump4000Driver.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to HID_StandbyHours.
+        ///   Looks up a localized string similar to Standby Hours.
         /// </summary>
         internal static string HID_StandbyHours {
             get {
@@ -4240,7 +4240,7 @@ namespace Mivotor.Pump4000Driver.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to HID_sValue.
+        ///   Looks up a localized string similar to S Value.
         /// </summary>
         internal static string HID_sValue {
             get {
@@ -4276,7 +4276,7 @@ namespace Mivotor.Pump4000Driver.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to HID_TempReady.
+        ///   Looks up a localized string similar to Temp Ready.
         /// </summary>
         internal static string HID_TempReady {
             get {
@@ -5537,7 +5537,7 @@ namespace Mivotor.Pump4000Driver.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Pf_Warn_CalibrateWP_Classic.
+        ///   Looks up a localized string similar to WARNING: function &apos;Calibrate&apos; calibrates the working piston&apos;s pressure sensor to the equilibration piston&apos;s pressure value..
         /// </summary>
         internal static string Pf_Warn_CalibrateWP_Classic {
             get {
@@ -6428,7 +6428,7 @@ namespace Mivotor.Pump4000Driver.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to UnknownError.
+        ///   Looks up a localized string similar to unknown error.
         /// </summary>
         internal static string UnknownError {
             get {
@@ -6437,7 +6437,7 @@ namespace Mivotor.Pump4000Driver.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to UnknownResponse.
+        ///   Looks up a localized string similar to unknown response from the pump.
         /// </summary>
         internal static string UnknownResponse {
             get {
@@ -6590,7 +6590,7 @@ namespace Mivotor.Pump4000Driver.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Warn_StopPurgeFlowmeter.
+        ///   Looks up a localized string similar to Warning: Purging of the flowmeter has stopped..
         /// </summary>
         internal static string Warn_StopPurgeFlowmeter {
             get {

@@ -39,6 +39,12 @@ namespace Program.Tests.F038
                 Assert.Null(nano.Ddk.FindDevice("Column_C"));
                 Assert.NotNull(nano.Ddk.FindCommand("NanoPump_Diagnostics.DetermineViscosity_StartTest"));
                 Assert.Equal("nl/min", ((DoubleProperty)nano.Ddk.FindProperty("NanoPump.Flow")).Type.Unit);
+                // help texts are texts, not resource keys
+                foreach (Pump4000Server server in new[] { full, nano })
+                {
+                    Assert.DoesNotContain(server.Ddk.Devices.SelectMany(d => new[] { d.HelpText }.Concat(d.Properties.Select(p => p.HelpText)).Concat(d.Commands.Select(c => c.HelpText))),
+                        text => text != null && text.StartsWith("HID_"));
+                }
             }
         }
 
