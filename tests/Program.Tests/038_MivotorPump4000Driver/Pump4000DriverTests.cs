@@ -39,6 +39,12 @@ namespace Program.Tests.F038
                 Assert.Null(nano.Ddk.FindDevice("Column_C"));
                 Assert.NotNull(nano.Ddk.FindCommand("NanoPump_Diagnostics.DetermineViscosity_StartTest"));
                 Assert.Equal("nl/min", ((DoubleProperty)nano.Ddk.FindProperty("NanoPump.Flow")).Type.Unit);
+                // help texts are texts, not resource keys
+                foreach (Pump4000Server server in new[] { full, nano })
+                {
+                    Assert.DoesNotContain(server.Ddk.Devices.SelectMany(d => new[] { d.HelpText }.Concat(d.Properties.Select(p => p.HelpText)).Concat(d.Commands.Select(c => c.HelpText))),
+                        text => text != null && text.StartsWith("HID_"));
+                }
             }
         }
 
@@ -69,6 +75,20 @@ namespace Program.Tests.F038
                 server.Ddk.ConnectDriver();
                 Assert.Contains(server.Ddk.AuditTrail, a => a.Level == AuditLevel.Error && a.Text.Contains("HPG3200RS") && a.Text.Contains("HPG3400RS"));
                 Assert.False(server.Ddk.IsConnected);
+            }
+        }
+
+        [Fact]
+        public void ColumnOvenShowsItsTemperatureAndLimitsInDegrees()
+        {
+            using (Pump4000Server server = Pump4000Server.Ncs())
+            {
+                // the pump sends thousandths of a degree: a 30 °C oven, limits 5..80 °C
+                Assert.True(server.WaitUntil(() => server.Dbl("ColumnOven.Temperature.Value") == 30.0), server.Audit);
+                Assert.Equal(5.0, server.Dbl("ColumnOven.Temperature.LowerLimit"));
+                Assert.Equal(80.0, server.Dbl("ColumnOven.Temperature.UpperLimit"));
+                server.Ok(server.Ddk.WriteProperty("ColumnOven.Temperature.Nominal", "40"));
+                Assert.True(server.WaitUntil(() => server.Dbl("ColumnOven.Temperature.Nominal") == 40.0), server.Audit);
             }
         }
 
