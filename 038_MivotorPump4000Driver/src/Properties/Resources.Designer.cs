@@ -1528,7 +1528,7 @@ namespace Mivotor.Pump4000Driver.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Abort Calibration.
+        ///   Looks up a localized string similar to HID_AbortCalibration.
         /// </summary>
         internal static string HID_AbortCalibration {
             get {
@@ -1537,7 +1537,7 @@ namespace Mivotor.Pump4000Driver.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Acquisition State.
+        ///   Looks up a localized string similar to HID_AcqState.
         /// </summary>
         internal static string HID_AcqState {
             get {
@@ -1591,7 +1591,7 @@ namespace Mivotor.Pump4000Driver.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Average Value.
+        ///   Looks up a localized string similar to HID_Average.
         /// </summary>
         internal static string HID_Average {
             get {
@@ -1690,7 +1690,7 @@ namespace Mivotor.Pump4000Driver.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Store calibration results in GMUC.
+        ///   Looks up a localized string similar to HID_CalibrationStoreGMUC.
         /// </summary>
         internal static string HID_CalibrationStoreGMUC {
             get {
@@ -2023,7 +2023,7 @@ namespace Mivotor.Pump4000Driver.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Recorded Max. Pressure.
+        ///   Looks up a localized string similar to HID_ColPressureMax.
         /// </summary>
         internal static string HID_ColPressureMax {
             get {
@@ -2428,7 +2428,7 @@ namespace Mivotor.Pump4000Driver.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Diagnostics.
+        ///   Looks up a localized string similar to HID_Diagnostics.
         /// </summary>
         internal static string HID_Diagnostics {
             get {
@@ -2671,7 +2671,7 @@ namespace Mivotor.Pump4000Driver.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Disable Regulation Time.
+        ///   Looks up a localized string similar to HID_DisableRegulationTime.
         /// </summary>
         internal static string HID_DisableRegulationTime {
             get {
@@ -2763,7 +2763,7 @@ namespace Mivotor.Pump4000Driver.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Equilibration Time.
+        ///   Looks up a localized string similar to HID_EquilibrationTime.
         /// </summary>
         internal static string HID_EquilibrationTime {
             get {
@@ -2772,7 +2772,7 @@ namespace Mivotor.Pump4000Driver.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Fan.
+        ///   Looks up a localized string similar to HID_Fan.
         /// </summary>
         internal static string HID_Fan {
             get {
@@ -2781,7 +2781,7 @@ namespace Mivotor.Pump4000Driver.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Fan Speed.
+        ///   Looks up a localized string similar to HID_FanSpeed.
         /// </summary>
         internal static string HID_FanSpeed {
             get {
@@ -2898,7 +2898,7 @@ namespace Mivotor.Pump4000Driver.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Flow Unit Wellness.
+        ///   Looks up a localized string similar to HID_FlowUnitWellnessDevice.
         /// </summary>
         internal static string HID_FlowUnitWellnessDevice {
             get {
@@ -2925,7 +2925,7 @@ namespace Mivotor.Pump4000Driver.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Gas Calibration Exponent Factor.
+        ///   Looks up a localized string similar to HID_GasCalibrationExponentFactor.
         /// </summary>
         internal static string HID_GasCalibrationExponentFactor {
             get {
@@ -2988,7 +2988,7 @@ namespace Mivotor.Pump4000Driver.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Alarm State.
+        ///   Looks up a localized string similar to HID_InAlarmState.
         /// </summary>
         internal static string HID_InAlarmState {
             get {
@@ -3060,7 +3060,7 @@ namespace Mivotor.Pump4000Driver.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Flowmeter Board Revision.
+        ///   Looks up a localized string similar to HID_InternalFlowmeterType.
         /// </summary>
         internal static string HID_InternalFlowmeterType {
             get {
@@ -3132,7 +3132,7 @@ namespace Mivotor.Pump4000Driver.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Leak Alarm Mode.
+        ///   Looks up a localized string similar to HID_LeakAlarmMode.
         /// </summary>
         internal static string HID_LeakAlarmMode {
             get {
@@ -3159,7 +3159,7 @@ namespace Mivotor.Pump4000Driver.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Leak Detection Sensitivity.
+        ///   Looks up a localized string similar to HID_LeakDetectionMode.
         /// </summary>
         internal static string HID_LeakDetectionMode {
             get {
@@ -3177,7 +3177,7 @@ namespace Mivotor.Pump4000Driver.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Leak Sensor Mode.
+        ///   Looks up a localized string similar to HID_LeakSensorMode.
         /// </summary>
         internal static string HID_LeakSensorMode {
             get {
@@ -3222,7 +3222,7 @@ namespace Mivotor.Pump4000Driver.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Mainboard Installable.
+        ///   Looks up a localized string similar to HID_MainboardInstallable.
         /// </summary>
         internal static string HID_MainboardInstallable {
             get {
@@ -3250,7 +3250,7 @@ namespace Mivotor.Pump4000Driver.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Oven Service.
+        ///   Looks up a localized string similar to HID_MainOvenServiceDevice.
         /// </summary>
         internal static string HID_MainOvenServiceDevice {
             get {
@@ -3259,7 +3259,7 @@ namespace Mivotor.Pump4000Driver.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Pump Service.
+        ///   Looks up a localized string similar to HID_MainServiceDevice.
         /// </summary>
         internal static string HID_MainServiceDevice {
             get {
@@ -3268,7 +3268,7 @@ namespace Mivotor.Pump4000Driver.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Pump Wellness.
+        ///   Looks up a localized string similar to HID_MainWellnessDevice.
         /// </summary>
         internal static string HID_MainWellnessDevice {
             get {
@@ -3313,7 +3313,7 @@ namespace Mivotor.Pump4000Driver.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to MEP ID.
+        ///   Looks up a localized string similar to HID_MepID.
         /// </summary>
         internal static string HID_MepID {
             get {
@@ -3358,7 +3358,7 @@ namespace Mivotor.Pump4000Driver.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Move to Change Pos.
+        ///   Looks up a localized string similar to HID_MoveToChangePosition.
         /// </summary>
         internal static string HID_MoveToChangePosition {
             get {
@@ -3493,7 +3493,7 @@ namespace Mivotor.Pump4000Driver.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Work. Piston Pos. (Nano).
+        ///   Looks up a localized string similar to HID_NanoWorkingPistonPos.
         /// </summary>
         internal static string HID_NanoWorkingPistonPos {
             get {
@@ -3511,7 +3511,7 @@ namespace Mivotor.Pump4000Driver.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Autozero Required.
+        ///   Looks up a localized string similar to HID_NeedsAutozero.
         /// </summary>
         internal static string HID_NeedsAutozero {
             get {
@@ -3538,7 +3538,7 @@ namespace Mivotor.Pump4000Driver.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Output Power (D Part).
+        ///   Looks up a localized string similar to HID_OutputPower_D.
         /// </summary>
         internal static string HID_OutputPower_D {
             get {
@@ -3547,7 +3547,7 @@ namespace Mivotor.Pump4000Driver.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Output Power (I Part).
+        ///   Looks up a localized string similar to HID_OutputPower_I.
         /// </summary>
         internal static string HID_OutputPower_I {
             get {
@@ -3556,7 +3556,7 @@ namespace Mivotor.Pump4000Driver.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Output Power (P Part).
+        ///   Looks up a localized string similar to HID_OutputPower_P.
         /// </summary>
         internal static string HID_OutputPower_P {
             get {
@@ -3583,7 +3583,7 @@ namespace Mivotor.Pump4000Driver.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Column Oven.
+        ///   Looks up a localized string similar to HID_OvenMainDevice.
         /// </summary>
         internal static string HID_OvenMainDevice {
             get {
@@ -3592,7 +3592,7 @@ namespace Mivotor.Pump4000Driver.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Relative Heating Power.
+        ///   Looks up a localized string similar to HID_OvenRelativePower.
         /// </summary>
         internal static string HID_OvenRelativePower {
             get {
@@ -3610,7 +3610,7 @@ namespace Mivotor.Pump4000Driver.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Oven Wellness.
+        ///   Looks up a localized string similar to HID_OvenWellnessDevice.
         /// </summary>
         internal static string HID_OvenWellnessDevice {
             get {
@@ -3619,7 +3619,7 @@ namespace Mivotor.Pump4000Driver.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Heating Workload.
+        ///   Looks up a localized string similar to HID_OvenWorkload.
         /// </summary>
         internal static string HID_OvenWorkload {
             get {
@@ -3763,7 +3763,7 @@ namespace Mivotor.Pump4000Driver.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Product Id.
+        ///   Looks up a localized string similar to HID_ProductId.
         /// </summary>
         internal static string HID_ProductId {
             get {
@@ -4078,7 +4078,7 @@ namespace Mivotor.Pump4000Driver.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Self Test.
+        ///   Looks up a localized string similar to HID_SelfTest.
         /// </summary>
         internal static string HID_SelfTest {
             get {
@@ -4087,7 +4087,7 @@ namespace Mivotor.Pump4000Driver.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Self Test Passed.
+        ///   Looks up a localized string similar to HID_SelfTestPassed.
         /// </summary>
         internal static string HID_SelfTestPassed {
             get {
@@ -4105,7 +4105,7 @@ namespace Mivotor.Pump4000Driver.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Set Serial Number.
+        ///   Looks up a localized string similar to HID_SendSerialNumber.
         /// </summary>
         internal static string HID_SendSerialNumber {
             get {
@@ -4186,7 +4186,7 @@ namespace Mivotor.Pump4000Driver.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Standby Mode.
+        ///   Looks up a localized string similar to HID_Standby.
         /// </summary>
         internal static string HID_Standby {
             get {
@@ -4195,7 +4195,7 @@ namespace Mivotor.Pump4000Driver.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Standby Hours.
+        ///   Looks up a localized string similar to HID_StandbyHours.
         /// </summary>
         internal static string HID_StandbyHours {
             get {
@@ -4240,7 +4240,7 @@ namespace Mivotor.Pump4000Driver.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to S Value.
+        ///   Looks up a localized string similar to HID_sValue.
         /// </summary>
         internal static string HID_sValue {
             get {
@@ -4276,7 +4276,7 @@ namespace Mivotor.Pump4000Driver.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Temp Ready.
+        ///   Looks up a localized string similar to HID_TempReady.
         /// </summary>
         internal static string HID_TempReady {
             get {
@@ -5537,7 +5537,7 @@ namespace Mivotor.Pump4000Driver.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to WARNING: function &apos;Calibrate&apos; calibrates the working piston&apos;s pressure sensor to the equilibration piston&apos;s pressure value..
+        ///   Looks up a localized string similar to Pf_Warn_CalibrateWP_Classic.
         /// </summary>
         internal static string Pf_Warn_CalibrateWP_Classic {
             get {
@@ -6428,7 +6428,7 @@ namespace Mivotor.Pump4000Driver.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to unknown error.
+        ///   Looks up a localized string similar to UnknownError.
         /// </summary>
         internal static string UnknownError {
             get {
@@ -6437,7 +6437,7 @@ namespace Mivotor.Pump4000Driver.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to unknown response from the pump.
+        ///   Looks up a localized string similar to UnknownResponse.
         /// </summary>
         internal static string UnknownResponse {
             get {
@@ -6590,7 +6590,7 @@ namespace Mivotor.Pump4000Driver.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Warning: Purging of the flowmeter has stopped..
+        ///   Looks up a localized string similar to Warn_StopPurgeFlowmeter.
         /// </summary>
         internal static string Warn_StopPurgeFlowmeter {
             get {
