@@ -17,25 +17,18 @@ namespace CmHelpers
             return runContext.ProgramSteps;
         }
 
-        /// <summary>The symbol's path from below the given device (e.g. "Inlet1.Temperature.Nominal").</summary>
+        /// <summary>
+        /// The symbol's path as the user writes it in a step (e.g. "Inlet1.Temperature.Nominal"): the name of the
+        /// device it belongs to and its own. A device's owner is no part of it, and a structure is named "Device.Struct".
+        /// </summary>
         public static string BuildQualifiedSymbolName(ISymbol symbol, IDevice root)
         {
             if (symbol == null)
             {
                 return string.Empty;
             }
-            var names = new List<string> { symbol.Name };
-            IDevice device = OwnerOf(symbol);
-            while (device != null && device != root)
-            {
-                names.Insert(0, device.Name);
-                device = device.Owner;
-            }
-            if (device == root && root != null)
-            {
-                names.Insert(0, root.Name);
-            }
-            return string.Join(".", names);
+            IDevice device = symbol is IDevice ? null : OwnerOf(symbol);
+            return device != null ? device.Name + "." + symbol.Name : symbol.Name;
         }
 
         /// <summary>The device a property, command or device belongs to.</summary>

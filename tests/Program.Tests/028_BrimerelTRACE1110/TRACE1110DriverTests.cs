@@ -147,6 +147,19 @@ namespace Program.Tests.F028
         }
 
         [Fact]
+        public void PreflightMessagesNameTheSymbolsAsTheStepsDo()
+        {
+            var ddk = new Ddk(new TRACE1110Driver());
+            ddk.InitDriver(DefaultConfiguration());
+            string error;
+            ddk.Preflight(false, new[] { "BackDetector.AcqOn", "@-1 FrontInlet.Pressure.Nominal=150" }, out error);
+            var texts = ddk.AuditTrail.Select(a => a.Text).ToList();
+            Assert.Contains("FrontInlet.Pressure.Nominal cannot be set at a negative time.", texts);
+            Assert.Contains("BackDetector.AcqOn is used without BackDetector.Data_Collection_Rate.", texts);
+            Assert.Contains("BackDetector.AcqOn is used without GC.Temperature.Nominal.", texts);
+        }
+
+        [Fact]
         public void DownloadedMethodRunsAndTheDemoFileDeliversDataPoints()
         {
             var ddk = new Ddk(new TRACE1110Driver());
