@@ -88,7 +88,7 @@ namespace TorrerixHost
                 output.WriteLine("Target of {0}: {1} ({2}){3}{4}", answer.SourceDevice.Path,
                     string.IsNullOrEmpty(answer.DefaultTargetDevicePath) ? "none" : answer.DefaultTargetDevicePath, answer.MatchLevel,
                     answer.MatchingTargetDevicePaths.Count == 0 ? string.Empty : "; alternatives " + string.Join(", ", answer.MatchingTargetDevicePaths),
-                    string.IsNullOrEmpty(answer.IncompatibilityWarning) ? string.Empty : "; warning: " + answer.IncompatibilityWarning.Split('\n')[0].Trim());
+                    string.IsNullOrEmpty(answer.IncompatibilityWarning) ? string.Empty : "; warning: " + string.Join(output.NewLine + "    ", answer.IncompatibilityWarning.Split('\n').Select(l => l.Trim())));
             }
             transfer.TranslateSymbols();
             HostMethodTransferPage devicePage = transfer.CreateDevicePage();

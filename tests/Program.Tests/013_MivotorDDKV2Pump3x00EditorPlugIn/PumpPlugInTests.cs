@@ -138,6 +138,8 @@ namespace Program.Tests.F013
             string output = Transfer("Brimerel.Vanquish.DualPump.xml", "Mivotor.PumpLPG3X00RS.xml", "LPGSource.txt", out result);
             // An LPG source into the dual (DGP) target is one step away.
             Assert.Contains("Target of LPGPump.LPGFlow: Pump.Pump1 (GoodMatch); alternatives Pump.Pump2; warning: The pumps of the method's instrument do not match", output);
+            // The whole warning: its later lines (how the pumps are mapped) follow indented.
+            Assert.Contains("transferring to." + Environment.NewLine + "    The source and the target do not have one pump each", output);
         }
 
         [Fact]
