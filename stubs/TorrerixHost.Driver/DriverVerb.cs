@@ -192,9 +192,10 @@ namespace TorrerixHost
                     {
                         return "blob needs Key file";
                     }
-                    // a blob of a key the method holds already replaces it
+                    // a blob of a key the method holds already replaces it (once the file is read)
+                    BlobFE blob = new BlobFE(words[0], File.ReadAllBytes(words[1]));
                     ddk.MethodBlobs.Remove(ddk.MethodBlobs.FirstOrDefault(b => b.Key() == words[0]));
-                    ddk.MethodBlobs.Add(new BlobFE(words[0], File.ReadAllBytes(words[1])));
+                    ddk.MethodBlobs.Add(blob);
                     return null;
                 case "xmlrequest":
                     // the driver's answer: data-contract XML, empty when done, none when it failed

@@ -172,6 +172,37 @@ namespace Program.Tests.F011
 		}
 
 		[Fact]
+		public void BlobOfAMissingFileKeepsTheMethodGiven()
+		{
+			HermesMethod method;
+			using (HermesGC gc = new HermesGC())
+			{
+				gc.Connect(IPAddress.Loopback, m_sim.Port, TimeSpan.FromSeconds(2));
+				Assert.True(gc.GetMethod(out method));
+			}
+			method.Oven.Ramps[0].FinalValue = Temperature.FromCelsius(75);
+			string blob = System.IO.Path.GetTempFileName(), config = System.IO.Path.GetTempFileName();
+			System.IO.File.WriteAllBytes(blob, InstrumentSettings<HermesMethod>.Serialize(method));
+			System.IO.File.WriteAllText(config, Config());
+			var output = new System.IO.StringWriter();
+			System.IO.TextWriter console = Console.Out;
+			Console.SetOut(output);
+			try
+			{
+				// The server stand-in's commands: the missing file is an error, the method given before stays.
+				Assert.Equal(1, TorrerixHost.DriverVerb.Run(new[] { typeof(HermesDriver).Assembly.Location, config,
+					"blob Brimerel.TraceII.Method " + blob, "blob Brimerel.TraceII.Method nosuch.xml", "samplerun FID.AcqOn" }));
+			}
+			finally
+			{
+				Console.SetOut(console);
+			}
+			Assert.Contains("error: Could not find file", output.ToString());
+			Assert.Contains("Oven ramp 0: 0 °C/min to 75 °C", output.ToString());
+			Assert.DoesNotContain("Unable to read current method", output.ToString());
+		}
+
+		[Fact]
 		public void ConfigurationDialogRequests()
 		{
 			Init();
