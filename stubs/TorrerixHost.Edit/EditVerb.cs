@@ -37,6 +37,11 @@ namespace TorrerixHost
                 Console.Error.WriteLine(Usage);
                 return 2;
             }
+            if (options.Refusal != null)
+            {
+                Console.Error.WriteLine(options.Refusal);
+                return 1;
+            }
             try
             {
                 HostSymbolTable symbols = LoadSymbols(Enumerable.Range(0, positional / 2).Select(i => args[2 * i + 1]).ToList());
@@ -293,10 +298,16 @@ namespace TorrerixHost
                         case "--create": Mode = EditMode.Create; break;
                         case "--experiment": Mode = EditMode.Experiment; break;
                         // --mode Setup|Method|Edit|Current|...: the mode the editor opens the method in.
-                        case "--mode": Mode = (EditMode)Enum.Parse(typeof(EditMode), next ?? string.Empty, true); i++; break;
+                        case "--mode":
+                            EditMode mode;
+                            if (!Enum.TryParse(next, true, out mode))
+                                Refusal = "--mode " + next + ": no such mode (the modes: " + string.Join(", ", Enum.GetNames(typeof(EditMode))) + ").";
+                            Mode = mode;
+                            i++;
+                            break;
                         case "--batch": Batch = true; break;
-                        case "--run-time": RunTime = double.Parse(next ?? string.Empty, System.Globalization.CultureInfo.InvariantCulture); i++; break;
-                        case "--peak-width": PeakWidth = double.Parse(next ?? string.Empty, System.Globalization.CultureInfo.InvariantCulture); i++; break;
+                        case "--run-time": RunTime = Minutes(arg, next); i++; break;
+                        case "--peak-width": PeakWidth = Minutes(arg, next); i++; break;
                         case "--inactive": Inactive = true; break;
                         case "--start-run": StartRun = true; break;
                         case "--driver": DriverId = next; i++; break;
@@ -321,6 +332,17 @@ namespace TorrerixHost
                 }
             }
 
+            /// <summary>The minutes the option gives; not a number: none, and the option is refused.</summary>
+            private double? Minutes(string option, string text)
+            {
+                double value;
+                if (double.TryParse(text, System.Globalization.NumberStyles.Float | System.Globalization.NumberStyles.AllowThousands,
+                    System.Globalization.CultureInfo.InvariantCulture, out value))
+                    return value;
+                Refusal = option + " " + text + ": not a number of minutes.";
+                return null;
+            }
+
             public EditMode Mode { get; private set; }
             public bool Wizard { get; private set; }
             public bool Batch { get; private set; }
@@ -334,6 +356,8 @@ namespace TorrerixHost
             public string InjectorText { get; private set; }
             public List<KeyValuePair<string, string>> Values { get; private set; }
             public string Error { get; private set; }
+            /// <summary>An option given a value it does not take (refused, exit 1).</summary>
+            public string Refusal { get; private set; }
         }
     }
 }

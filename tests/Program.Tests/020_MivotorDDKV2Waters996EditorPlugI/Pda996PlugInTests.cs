@@ -145,6 +145,28 @@ namespace Program.Tests.F020
         }
 
         [Fact]
+        public void OptionValuesTheEditorDoesNotTakeAreRefused()
+        {
+            // Not a number of minutes, or no such edit mode: refused with a message, exit 1.
+            TextWriter error = Console.Error;
+            var refusals = new StringWriter();
+            Console.SetError(refusals);
+            try
+            {
+                string output;
+                foreach (string option in new[] { "--run-time", "--peak-width", "--mode" })
+                    Assert.Equal(1, Program.Tests.Shared.EditHost.Run(typeof(PlugIn), "PDA996.xml", out output, "--batch", option, "abc"));
+            }
+            finally
+            {
+                Console.SetError(error);
+            }
+            Assert.Contains("--run-time abc: not a number of minutes.", refusals.ToString());
+            Assert.Contains("--peak-width abc: not a number of minutes.", refusals.ToString());
+            Assert.Contains("--mode abc: no such mode (the modes: StandardMode, Create,", refusals.ToString());
+        }
+
+        [Fact]
         public void ValidationAsksForValuesAndAutozeroAndTimeTableFollowTheChannels()
         {
             using (var editor = new PdaEditor())
