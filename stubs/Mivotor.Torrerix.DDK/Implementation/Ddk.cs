@@ -369,6 +369,11 @@ namespace Mivotor.Torrerix.DDK.Implementation
             {
                 PropertyAssignmentStep assignment = step as PropertyAssignmentStep;
                 CommandStep commandStep = step as CommandStep;
+                // a method's step is checked at its time in the method (direct control has none)
+                if (!runContext.IsManual)
+                {
+                    runContext.ProgramTime = step.RetentionTime;
+                }
                 if (assignment != null)
                 {
                     ((PropertyBase)assignment.Property).RaisePreflightSet(assignment.Arguments);
@@ -378,6 +383,12 @@ namespace Mivotor.Torrerix.DDK.Implementation
                     ((Command)commandStep.Command).RaisePreflight(
                         new CommandEventArgs(commandStep.Command, runContext, commandStep.RetentionTime, commandStep.Values));
                 }
+            }
+            // the preflight's end and the run see the method's end: its latest step time (0 without one)
+            if (!runContext.IsManual)
+            {
+                runContext.ProgramTime = new RetentionTime(
+                    runContext.ProgramSteps.Select(s => s.RetentionTime.HundredthSeconds).Concat(new[] { 0 }).Max());
             }
             PreflightEventArgs preflightArgs = new PreflightEventArgs(runContext);
             foreach (Device device in Devices)

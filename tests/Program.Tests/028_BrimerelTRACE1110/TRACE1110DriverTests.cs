@@ -175,6 +175,27 @@ namespace Program.Tests.F028
         }
 
         [Fact]
+        public void ASampleRunOfAOneMinuteMethodKeepsTheGcRunningThroughIt()
+        {
+            var ddk = new Ddk(new TRACE1110Driver());
+            ddk.InitDriver(DefaultConfiguration());
+            ddk.ConnectDriver();
+            try
+            {
+                // The method ends at 1 min (its timed event step): the demo run lasts that minute.
+                ddk.SampleRun = true;
+                Assert.Null(ddk.Run(new[] { "GC.Temperature.Nominal=100", "@1 TimedEvent1.State=0" }));
+                ddk.Broadcast(Broadcast.Run);
+                Assert.True(WaitUntil(() => ((IIntProperty)ddk.FindProperty("GC.RunState")).Value
+                    == (int)Brimerel.TRACE1110.Communication.Protocol.GCState.Running), "the GC runs the method");
+            }
+            finally
+            {
+                ddk.ExitDriver();
+            }
+        }
+
+        [Fact]
         public void DirectWritesCommandsAndRunsReachTheGc()
         {
             var driver = new TRACE1110Driver();
