@@ -40,7 +40,7 @@ namespace Mivotor.Torrerix.DDK.Implementation
         public IParameterValue ParameterValue(IParameter parameter)
         {
             IParameterValue value;
-            return m_values.TryGetValue(parameter, out value) ? value : null;
+            return parameter != null && m_values.TryGetValue(parameter, out value) ? value : null;
         }
     }
 

@@ -147,14 +147,14 @@ namespace Program.Tests.F020
         [Fact]
         public void OptionValuesTheEditorDoesNotTakeAreRefused()
         {
-            // Not a number of minutes, or no such edit mode: refused with a message, exit 1.
+            // Not a number of minutes, no such edit mode or injector: refused with a message, exit 1.
             TextWriter error = Console.Error;
             var refusals = new StringWriter();
             Console.SetError(refusals);
             try
             {
                 string output;
-                foreach (string option in new[] { "--run-time", "--peak-width", "--mode" })
+                foreach (string option in new[] { "--run-time", "--peak-width", "--mode", "--select-injector" })
                     Assert.Equal(1, Program.Tests.Shared.EditHost.Run(typeof(PlugIn), "PDA996.xml", out output, "--batch", option, "abc"));
             }
             finally
@@ -164,6 +164,7 @@ namespace Program.Tests.F020
             Assert.Contains("--run-time abc: not a number of minutes.", refusals.ToString());
             Assert.Contains("--peak-width abc: not a number of minutes.", refusals.ToString());
             Assert.Contains("--mode abc: no such mode (the modes: StandardMode, Create,", refusals.ToString());
+            Assert.Contains("--select-injector abc: no such injector (the injectors: none).", refusals.ToString());
         }
 
         [Fact]

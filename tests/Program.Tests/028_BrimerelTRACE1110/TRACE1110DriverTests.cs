@@ -195,9 +195,9 @@ namespace Program.Tests.F028
             ddk.ConnectDriver();
             try
             {
-                // The method ends at 1 min (its timed event step): the demo run lasts that minute.
+                // The method ends at 1 min (its timed event step, an Off without parameters): the demo run lasts that minute.
                 ddk.SampleRun = true;
-                Assert.Null(ddk.Run(new[] { "GC.Temperature.Nominal=100", "@1 TimedEvent1.State=0" }));
+                Assert.Null(ddk.Run(new[] { "GC.Temperature.Nominal=100", "@1 TimedEvent1.Off" }));
                 ddk.Broadcast(Broadcast.Run);
                 Assert.True(WaitUntil(() => ((IIntProperty)ddk.FindProperty("GC.RunState")).Value
                     == (int)Brimerel.TRACE1110.Communication.Protocol.GCState.Running), "the GC runs the method");
