@@ -388,6 +388,16 @@ namespace Mivotor.Pump4000Communication
             string value = eq >= 0 ? line.Substring(eq + 1) : null;
             lock (m_lock)
             {
+                if (value == null && (id == "StartLimitedTestOperation" || id == "RearSealWashPumpChanged"))
+                {
+                    // commands without a value that the pump does at once
+                    return new[] { id + "=OK" };
+                }
+                if (value == null && (id.StartsWith("Flm.CalibrateWP") || id.StartsWith("Flm.Autozero")))
+                {
+                    // calibrations and autozeros without a value: long commands, confirmed with OK when done
+                    value = "OK";
+                }
                 if (value == null)
                 {
                     string known;
@@ -398,7 +408,8 @@ namespace Mivotor.Pump4000Communication
                     return new[] { ChipCard(id, value) };
                 }
                 if (id.EndsWith("Selftest") || id.EndsWith("Purge") || id.EndsWith("ChangePistons") || id.EndsWith("PistonsChanged") ||
-                    id.EndsWith("CalibrateFlow") || id.EndsWith("AutozeroFlow") || id.EndsWith("SetPressureZero"))
+                    id.EndsWith("CalibrateFlow") || id.EndsWith("AutozeroFlow") || id.EndsWith("SetPressureZero") ||
+                    id.StartsWith("Flm.CalibrateWP") || id.EndsWith("AutozeroAll"))
                 {
                     m_values[id] = value;
                     // the pump works on it for a moment, then reports it done

@@ -68,6 +68,23 @@ namespace Program.Tests.F038
         }
 
         [Fact]
+        public void CommandsWithoutAValueAreTakenByThePump()
+        {
+            using (Pump4000Server server = Pump4000Server.Ncs())
+            {
+                // done at once: the driver reports only a refusal
+                server.Ok(server.Ddk.RunCommand("NCS_Service.StartLimitedTestOperation", new string[0]));
+                server.Ok(server.Ddk.RunCommand("NCS_Service.RearSealWashPumpChanged", new string[0]));
+                // long commands: busy, then done
+                server.Ok(server.Ddk.RunCommand("NanoPump_Wellness_LeftBlock.CalibrateWP", new string[0]));
+                Assert.True(server.WaitUntil(() => server.Audited("WP position finished (code left)")), server.Audit);
+                server.Ok(server.Ddk.RunCommand("NanoPump.AutozeroAll", new string[0]));
+                Assert.True(server.WaitUntil(() => server.Audited("Autozero all pressure sensors successful")), server.Audit);
+                Assert.False(server.Audited("Unknown parameter"), server.Audit);
+            }
+        }
+
+        [Fact]
         public void ServiceDataMepAndTheServiceCode()
         {
             using (Pump4000Server server = Pump4000Server.Hpg())
