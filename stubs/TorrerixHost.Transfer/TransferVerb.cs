@@ -48,8 +48,8 @@ namespace TorrerixHost
             }
             catch (Exception ex)
             {
-                // A missing file is refused with its message, as the other refusals are.
-                Console.Error.WriteLine("transfer: " + (ex is IOException ? ex.Message : ex.ToString()));
+                // A missing file and the verb's own refusals (thrown here) are refused with their message.
+                Console.Error.WriteLine("transfer: " + (ex is IOException || ex is ArgumentException && ex.TargetSite?.DeclaringType == typeof(TransferVerb) ? ex.Message : ex.ToString()));
                 return 1;
             }
         }
@@ -197,7 +197,7 @@ namespace TorrerixHost
                 }
                 else if (timeStep != null && (match = Regex.Match(line, @"^    (\S+)(?: = (.*))?$")).Success)
                 {
-                    ISymbol symbol = symbols.ResolvePath(match.Groups[1].Value, Mivotor.Torrerix.Common.Symbols.Xml.ResolvePathOptions.None).ResolvedSymbol;
+                    ISymbol symbol = symbols.ResolvePath(match.Groups[1].Value, Mivotor.Torrerix.Common.Symbols.Xml.ResolvePathOptions.None)?.ResolvedSymbol;
                     if (symbol == null)
                         throw new ArgumentException("The source symbols have no " + match.Groups[1].Value + ".");
                     var step = method.CreateSymbolStep(symbol);

@@ -49,6 +49,25 @@ namespace Program.Tests.F013
             return output.ToString();
         }
 
+        /// <summary>The transfer verb started with these files (the method's text written to one); what it printed as refusal.</summary>
+        private static string Refused(string target, string source, string method, out int result)
+        {
+            string methodFile = Path.GetTempFileName();
+            File.WriteAllText(methodFile, method);
+            TextWriter error = Console.Error;
+            var refusals = new StringWriter();
+            Console.SetError(refusals);
+            try
+            {
+                result = TorrerixHost.TransferVerb.Run(new[] { typeof(DdkPumpPlugIn).Assembly.Location, SymbolsFile(target), SymbolsFile(source), methodFile });
+            }
+            finally
+            {
+                Console.SetError(error);
+            }
+            return refusals.ToString();
+        }
+
         private static string[] Steps(EditorSession session)
         {
             return session.Method.Stages.SelectMany(s => s.TimeSteps).SelectMany(t => t.Children.OfType<SymbolStepNode>()).Select(s => s.Text).ToArray();
@@ -209,6 +228,26 @@ namespace Program.Tests.F013
                 .Replace("Brimerel.Vanquish.QuaternaryPump", "Mivotor.PumpLPG3X00RS")), EditMode.StandardMode);
             HostEditorPlugIn ultimatePlugIn = ultimate.LoadPlugIn(typeof(DdkPumpPlugIn).FullName + ", " + typeof(DdkPumpPlugIn).Assembly.FullName, "Mivotor.PumpLPG3X00RS");
             Assert.Equal(TranslationCapability.None, new TransferSession(ultimate, ultimatePlugIn, ultimatePlugIn.Symbol, "Brimerel.Vanquish.BinaryPump").QueryCapability());
+        }
+
+        [Fact]
+        public void ASourceDeviceNamedLikeATargetDeviceIsRefusedOnOneLine()
+        {
+            int result;
+            // The target's symbols as the source too: its device Pump has the name of the target's.
+            string error = Refused("Brimerel.Vanquish.QuaternaryPump.xml", "Brimerel.Vanquish.QuaternaryPump.xml", SourceMethod("LPGSource.txt"), out result);
+            Assert.Equal(1, result);
+            Assert.Equal("transfer: The source device Pump has the name of a target device." + Environment.NewLine, error);
+        }
+
+        [Fact]
+        public void ASourceMethodNamingASymbolTheSourceLacksIsRefusedOnOneLine()
+        {
+            int result;
+            string error = Refused("Brimerel.Vanquish.QuaternaryPump.xml", "Mivotor.PumpLPG3X00RS.xml",
+                SourceMethod("LPGSource.txt").Replace("Pressure.LowerLimit", "Pressure.LowestLimit"), out result);
+            Assert.Equal(1, result);
+            Assert.Equal("transfer: The source symbols have no LPGPump.LPGFlow.Pressure.LowestLimit." + Environment.NewLine, error);
         }
     }
 }
