@@ -49,7 +49,15 @@ namespace TorrerixHost
                 string original;
                 if (files.Length == 2)
                 {
-                    original = File.ReadAllText(files[1]);
+                    try
+                    {
+                        original = File.ReadAllText(files[1]);
+                    }
+                    catch (IOException ex)
+                    {
+                        Console.Error.WriteLine("error: " + ex.Message);
+                        return 1;
+                    }
                     plugin.Configuration = original;
                 }
                 else

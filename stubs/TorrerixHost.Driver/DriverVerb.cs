@@ -58,7 +58,16 @@ namespace TorrerixHost
             ddk.SpectrumSaved += spectrum => Print(spectrum.ToString());
             ddk.DiagnosticsRecorded += record => Print("diagnostics " + record);
             Print("Driver " + driverId + " (" + driverType.FullName + ")");
-            ddk.InitDriver(File.ReadAllText(args[1]));
+            try
+            {
+                ddk.InitDriver(File.ReadAllText(args[1]));
+            }
+            catch (Exception ex)
+            {
+                // a configuration file that cannot be read or that the driver's Init refuses
+                Print("error: " + ex.Message);
+                return 1;
+            }
             Print("Symbol table:");
             lock (s_console)
             {

@@ -272,5 +272,25 @@ namespace Program.Tests.F028
             driver.OnSendReceive(ddk, helper.Serialize(new SendReceiveRequest { RequestType = SendReceiveRequestType.Unknown }), out none);
             Assert.True(string.IsNullOrEmpty(none));
         }
+
+        [Fact]
+        public void TheServerRefusesTwoModulesOfOneNameInOneLine()
+        {
+            string file = Path.GetTempFileName();
+            File.WriteAllText(file, Edit(c => c.InstalledDetectorConfigs[1].ModuleName = c.InstalledDetectorConfigs[0].ModuleName));
+            var output = new StringWriter();
+            TextWriter console = Console.Out;
+            Console.SetOut(output);
+            try
+            {
+                Assert.Equal(1, TorrerixHost.DriverVerb.Run(new[] { typeof(TRACE1110Driver).Assembly.Location, file }));
+            }
+            finally
+            {
+                Console.SetOut(console);
+                File.Delete(file);
+            }
+            Assert.Equal("error: a device FrontDetector exists already", output.ToString().Trim().Split('\n').Last().Trim());
+        }
     }
 }
