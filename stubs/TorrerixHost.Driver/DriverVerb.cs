@@ -147,7 +147,8 @@ namespace TorrerixHost
                     bool ready = words.Length > 0 && words[0].Equals("ready", StringComparison.OrdinalIgnoreCase);
                     int before = ddk.AuditTrail.Count;
                     string error;
-                    if (ddk.Preflight(ready, Steps(ready ? rest.Substring(5) : rest), out error) == null)
+                    // a plain preflight checks the method (semantic check), "ready" is the ready check
+                    if (ddk.Preflight(ready, Steps(ready ? rest.Substring(5) : rest), out error, !ready) == null)
                     {
                         return error;
                     }

@@ -307,11 +307,11 @@ namespace Mivotor.Torrerix.DDK.Implementation
         /// Checks an instrument method given as steps ("Device.Property=value" or
         /// "Device.Command [Name=value …]"): raises the preflight events of each step, then
         /// preflight sync and preflight end on every device. Returns null (with the error) when a
-        /// step is not understood.
+        /// step is not understood. A semantic check is the check of the method itself.
         /// </summary>
-        public RunContext Preflight(bool readyCheck, IEnumerable<string> steps, out string error)
+        public RunContext Preflight(bool readyCheck, IEnumerable<string> steps, out string error, bool semanticCheck = false)
         {
-            RunContext runContext = new RunContext(readyCheck, Devices);
+            RunContext runContext = new RunContext(readyCheck, Devices) { IsSemanticCheck = semanticCheck };
             PrepareRunContext(runContext);
             return Preflight(runContext, steps, out error);
         }

@@ -147,6 +147,31 @@ namespace Program.Tests.F028
         }
 
         [Fact]
+        public void TheServersMethodCheckRefusesATimedEventLongerThanTheRun()
+        {
+            string config = Path.GetTempFileName();
+            File.WriteAllText(config, DefaultConfiguration());
+            var output = new StringWriter();
+            TextWriter console = Console.Out;
+            Console.SetOut(output);
+            try
+            {
+                // A plain preflight is the semantic check: 120 s from 0.5 min outlasts the 1-min method.
+                Assert.Equal(0, TorrerixHost.DriverVerb.Run(new[] { typeof(TRACE1110Driver).Assembly.Location, config,
+                    "preflight @0.5 TimedEvent1.On Duration=120; @1 TimedEvent1.Off", "preflight @0.5 TimedEvent1.On Duration=20; @1 TimedEvent1.Off" }));
+            }
+            finally
+            {
+                Console.SetOut(console);
+                File.Delete(config);
+            }
+            string text = output.ToString();
+            Assert.Contains("audit [Error] TimedEvent1: " + string.Format(Brimerel.TRACE1110.Properties.ErrorMessages.TimedEventDurationMustBeSmallerAsRuntime, "TimedEvent1.On")
+                + Environment.NewLine + "preflight: 1 message(s)" + Environment.NewLine + "> preflight @0.5 TimedEvent1.On Duration=20", text);
+            Assert.Contains("Duration=20; @1 TimedEvent1.Off" + Environment.NewLine + "preflight: 0 message(s)", text);
+        }
+
+        [Fact]
         public void PreflightMessagesNameTheSymbolsAsTheStepsDo()
         {
             var ddk = new Ddk(new TRACE1110Driver());
