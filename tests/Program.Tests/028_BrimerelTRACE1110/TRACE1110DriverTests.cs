@@ -172,6 +172,17 @@ namespace Program.Tests.F028
         }
 
         [Fact]
+        public void TheTimedEventsDurationIsListedInSeconds()
+        {
+            var ddk = new Ddk(new TRACE1110Driver());
+            ddk.InitDriver(DefaultConfiguration());
+            var table = new StringWriter();
+            ddk.WriteSymbolTable(table);
+            // The driver reads the Duration as seconds (30 s from 1.5 min ends at 2.0 min).
+            Assert.Contains("On(Duration : Double 0..999.99 (2 decimals) s)", table.ToString());
+        }
+
+        [Fact]
         public void PreflightMessagesNameTheSymbolsAsTheStepsDo()
         {
             var ddk = new Ddk(new TRACE1110Driver());
