@@ -388,12 +388,13 @@ namespace Mivotor.Pump4000Communication
             string value = eq >= 0 ? line.Substring(eq + 1) : null;
             lock (m_lock)
             {
-                if (value == null && (id == "StartLimitedTestOperation" || id == "RearSealWashPumpChanged"))
+                if (value == null && (id == "StartLimitedTestOperation" || id == "RearSealWashPumpChanged" ||
+                    id == "Display.ClearAllErrors" || id == "Service.Lock" || id.EndsWith("AbortModalCommand")))
                 {
                     // commands without a value that the pump does at once
                     return new[] { id + "=OK" };
                 }
-                if (value == null && (id.StartsWith("Flm.CalibrateWP") || id.StartsWith("Flm.Autozero")))
+                if (value == null && (id.StartsWith("Flm.CalibrateWP") || id.StartsWith("Flm.Autozero") || id == "Flm.PrepareFlowCalibration"))
                 {
                     // calibrations and autozeros without a value: long commands, confirmed with OK when done
                     value = "OK";
@@ -409,7 +410,7 @@ namespace Mivotor.Pump4000Communication
                 }
                 if (id.EndsWith("Selftest") || id.EndsWith("Purge") || id.EndsWith("ChangePistons") || id.EndsWith("PistonsChanged") ||
                     id.EndsWith("CalibrateFlow") || id.EndsWith("AutozeroFlow") || id.EndsWith("SetPressureZero") ||
-                    id.StartsWith("Flm.CalibrateWP") || id.EndsWith("AutozeroAll"))
+                    id.StartsWith("Flm.CalibrateWP") || id.EndsWith("AutozeroAll") || id.EndsWith("PrepareFlowCalibration"))
                 {
                     m_values[id] = value;
                     // the pump works on it for a moment, then reports it done
