@@ -33,6 +33,26 @@ namespace Program.Tests.F028
             return helper.SetConfiguration(null, config);
         }
 
+        /// <summary>The server (the driver verb) started with this configuration and commands: what it printed.</summary>
+        static string DriverVerbOutput(string configuration, out int result, params string[] commands)
+        {
+            string file = Path.GetTempFileName();
+            File.WriteAllText(file, configuration);
+            var output = new StringWriter();
+            TextWriter console = Console.Out;
+            Console.SetOut(output);
+            try
+            {
+                result = TorrerixHost.DriverVerb.Run(new[] { typeof(TRACE1110Driver).Assembly.Location, file }.Concat(commands).ToArray());
+            }
+            finally
+            {
+                Console.SetOut(console);
+                File.Delete(file);
+            }
+            return output.ToString();
+        }
+
         static bool WaitUntil(Func<bool> condition, double seconds = 8)
         {
             DateTime end = DateTime.Now.AddSeconds(seconds);
@@ -149,23 +169,11 @@ namespace Program.Tests.F028
         [Fact]
         public void TheServersMethodCheckRefusesATimedEventLongerThanTheRun()
         {
-            string config = Path.GetTempFileName();
-            File.WriteAllText(config, DefaultConfiguration());
-            var output = new StringWriter();
-            TextWriter console = Console.Out;
-            Console.SetOut(output);
-            try
-            {
-                // A plain preflight is the semantic check: 120 s from 0.5 min outlasts the 1-min method.
-                Assert.Equal(0, TorrerixHost.DriverVerb.Run(new[] { typeof(TRACE1110Driver).Assembly.Location, config,
-                    "preflight @0.5 TimedEvent1.On Duration=120; @1 TimedEvent1.Off", "preflight @0.5 TimedEvent1.On Duration=20; @1 TimedEvent1.Off" }));
-            }
-            finally
-            {
-                Console.SetOut(console);
-                File.Delete(config);
-            }
-            string text = output.ToString();
+            int result;
+            // A plain preflight is the semantic check: 120 s from 0.5 min outlasts the 1-min method.
+            string text = DriverVerbOutput(DefaultConfiguration(), out result,
+                "preflight @0.5 TimedEvent1.On Duration=120; @1 TimedEvent1.Off", "preflight @0.5 TimedEvent1.On Duration=20; @1 TimedEvent1.Off");
+            Assert.Equal(0, result);
             Assert.Contains("audit [Error] TimedEvent1: " + string.Format(Brimerel.TRACE1110.Properties.ErrorMessages.TimedEventDurationMustBeSmallerAsRuntime, "TimedEvent1.On")
                 + Environment.NewLine + "preflight: 1 message(s)" + Environment.NewLine + "> preflight @0.5 TimedEvent1.On Duration=20", text);
             Assert.Contains("Duration=20; @1 TimedEvent1.Off" + Environment.NewLine + "preflight: 0 message(s)", text);
@@ -312,21 +320,10 @@ namespace Program.Tests.F028
         [Fact]
         public void TheServerRefusesTwoModulesOfOneNameInOneLine()
         {
-            string file = Path.GetTempFileName();
-            File.WriteAllText(file, Edit(c => c.InstalledDetectorConfigs[1].ModuleName = c.InstalledDetectorConfigs[0].ModuleName));
-            var output = new StringWriter();
-            TextWriter console = Console.Out;
-            Console.SetOut(output);
-            try
-            {
-                Assert.Equal(1, TorrerixHost.DriverVerb.Run(new[] { typeof(TRACE1110Driver).Assembly.Location, file }));
-            }
-            finally
-            {
-                Console.SetOut(console);
-                File.Delete(file);
-            }
-            Assert.Equal("error: a device FrontDetector exists already", output.ToString().Trim().Split('\n').Last().Trim());
+            int result;
+            string output = DriverVerbOutput(Edit(c => c.InstalledDetectorConfigs[1].ModuleName = c.InstalledDetectorConfigs[0].ModuleName), out result);
+            Assert.Equal(1, result);
+            Assert.Equal("error: a device FrontDetector exists already", output.Trim().Split('\n').Last().Trim());
         }
     }
 }
