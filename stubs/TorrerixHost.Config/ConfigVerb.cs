@@ -52,13 +52,14 @@ namespace TorrerixHost
                     try
                     {
                         original = File.ReadAllText(files[1]);
+                        plugin.Configuration = original;
                     }
-                    catch (IOException ex)
+                    catch (Exception ex)
                     {
+                        // a file that cannot be read or that the plug-in refuses
                         Console.Error.WriteLine("error: " + ex.Message);
                         return 1;
                     }
-                    plugin.Configuration = original;
                 }
                 else
                 {

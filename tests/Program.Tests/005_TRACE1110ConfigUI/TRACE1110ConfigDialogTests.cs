@@ -337,6 +337,26 @@ namespace Program.Tests.F005
         }
 
         [Fact]
+        public void AConfigurationThePlugInRefusesEndsTheConfigVerbOnOneLine()
+        {
+            string file = Path.GetTempFileName();
+            File.WriteAllText(file, "<?xml version=\"1.0\"?><Other/>");
+            TextWriter error = Console.Error;
+            var printed = new StringWriter();
+            Console.SetError(printed);
+            try
+            {
+                Assert.Equal(1, ConfigVerb.Run(new[] { typeof(ConfigurationDialog).Assembly.Location, file }));
+            }
+            finally
+            {
+                Console.SetError(error);
+                File.Delete(file);
+            }
+            Assert.Equal("error: The configuration holds no TRACE1110Config element." + Environment.NewLine, printed.ToString());
+        }
+
+        [Fact]
         public void HelpFollowsTheSelectedTab()
         {
             string configuration = DefaultConfiguration();
