@@ -52,7 +52,7 @@ namespace Mivotor.Torrerix.InstrumentMethod.Host
         private IDevice PumpOf(string name, HostSymbolTable symbolTable)
         {
             var path = m_Tandem.Child(name) as IStringProperty;
-            ISymbol pump = path == null || path.Value == null ? null : symbolTable.ResolvePath(path.Value, Mivotor.Torrerix.Common.Symbols.Xml.ResolvePathOptions.None).ResolvedSymbol;
+            ISymbol pump = path == null || path.Value == null ? null : symbolTable.ResolvePath(path.Value, Mivotor.Torrerix.Common.Symbols.Xml.ResolvePathOptions.None)?.ResolvedSymbol;
             if (!(pump is IDevice))
                 throw new InvalidOperationException("The Tandem device names no pump device as " + name + ".");
             return (IDevice)pump;

@@ -110,8 +110,8 @@ namespace TorrerixHost
             }
             catch (Exception ex)
             {
-                // A missing file is refused with its message, as the other refusals are.
-                Console.Error.WriteLine("edit: " + (ex is System.IO.IOException ? ex.Message : ex.ToString()));
+                // A missing file, or a Tandem device naming no pump device (the Tandem context's refusal), is refused with its message, as the other refusals are.
+                Console.Error.WriteLine("edit: " + (ex is System.IO.IOException || (ex is InvalidOperationException && ex.TargetSite.DeclaringType == typeof(HostTandemContext)) ? ex.Message : ex.ToString()));
                 return 1;
             }
         }

@@ -215,5 +215,26 @@ namespace Program.Tests.F021
             Assert.StartsWith("The split time is not a number.", error.Text);
             Assert.Equal(steps, Steps(session));
         }
+
+        [Fact]
+        public void EditRefusesATandemDeviceNamingAMissingPump()
+        {
+            string file = Path.GetTempFileName(), output;
+            TextWriter error = Console.Error;
+            var refusals = new StringWriter();
+            Console.SetError(refusals);
+            try
+            {
+                File.WriteAllText(file, File.ReadAllText(SymbolsFile("Brimerel.SystemSolution.Tandem.xml")).Replace("\"Pump.Pump1\"", "\"Pump.Pump9\""));
+                Assert.Equal(1, Program.Tests.Shared.EditHost.Run(typeof(PlugIn), file, out output,
+                    typeof(DdkPumpPlugIn).Assembly.Location, SymbolsFile("Brimerel.Vanquish.DualPump.xml"), "--mode", "Default", "--batch"));
+            }
+            finally
+            {
+                Console.SetError(error);
+                File.Delete(file);
+            }
+            Assert.Equal("edit: The Tandem device names no pump device as AnalyticalPump." + Environment.NewLine, refusals.ToString());
+        }
     }
 }
