@@ -191,6 +191,17 @@ namespace Program.Tests.F028
         }
 
         [Fact]
+        public void OnlyTheFlameDetectorIsWarnedThatTheMethodDoesNotIgniteTheFlame()
+        {
+            int result;
+            // FrontDetector is an FID, BackDetector a TCD: only the FID has FlameIgnite (and FlameStatus, H2Flow, AirFlow).
+            string text = DriverVerbOutput(DefaultConfiguration(), out result, "preflight FrontDetector.AcqOn; BackDetector.AcqOn");
+            string warning = Brimerel.TRACE1110.Properties.Resources.Warning_FlameIgniteMissing;
+            Assert.Contains("audit [Warning] FrontDetector: " + warning, text);
+            Assert.DoesNotContain("audit [Warning] BackDetector: " + warning, text);
+        }
+
+        [Fact]
         public void PreflightMessagesNameTheSymbolsAsTheStepsDo()
         {
             var ddk = new Ddk(new TRACE1110Driver());
