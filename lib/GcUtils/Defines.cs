@@ -21,7 +21,8 @@ namespace GcUtils.Defines
     /// <summary>
     /// Detector types. The values are the driver's type codes (CmHelpers.AuxTypeEnum), into
     /// which the protocol turns the firmware's detector codes; -1 is no detector. The other names
-    /// of one detector share its code.
+    /// of one detector share its code; their order makes a value print (under Mono) as the short
+    /// name the driver's symbol conditions compare with (FID, TCD, ECD, NPD, FPD, PID, DID).
     /// </summary>
     public enum DetectorType
     {
@@ -30,8 +31,8 @@ namespace GcUtils.Defines
         TCD = 2, ThermalConductivityDetector = 2, TraceDetectorTCDSupported = 2,
         TraceDetectorECDSupported = 3, ECD = 3,
         TraceDetectorNPDSupported = 4, NPD = 4, NitrogenPhosphorus = 4,
-        FPD = 5, PulsedFlamePhotometricDetector = 5, TraceDetectorFPDSupported = 5,
-        PID = 6, TraceDetectorPIDSupported = 6,
+        TraceDetectorFPDSupported = 5, PulsedFlamePhotometricDetector = 5, FPD = 5,
+        TraceDetectorPIDSupported = 6, PID = 6,
         DID = 7, TraceDetectorDIDSupported = 7,
         MassSelective = 8, TraceDetectorMSSupported = 8, MS = 8,
         MZ = 9, Meth = 9, METHZER = 9, MTHZ = 9, Methanizer = 9, TraceDetectorMethaniserSupported = 9,

@@ -199,6 +199,9 @@ namespace Program.Tests.F028
             string warning = Brimerel.TRACE1110.Properties.Resources.Warning_FlameIgniteMissing;
             Assert.Contains("audit [Warning] FrontDetector: " + warning, text);
             Assert.DoesNotContain("audit [Warning] BackDetector: " + warning, text);
+            // An FPD has a flame too: the conditions name it as its type prints.
+            text = DriverVerbOutput(Edit(c => c.InstalledDetectorConfigs[1].Type = DetectorType.FPD), out result, "preflight BackDetector.AcqOn");
+            Assert.Contains("audit [Warning] BackDetector: " + warning, text);
         }
 
         [Fact]
