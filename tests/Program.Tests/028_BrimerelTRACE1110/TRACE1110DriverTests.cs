@@ -202,6 +202,31 @@ namespace Program.Tests.F028
             // An FPD has a flame too: the conditions name it as its type prints.
             text = DriverVerbOutput(Edit(c => c.InstalledDetectorConfigs[1].Type = DetectorType.FPD), out result, "preflight BackDetector.AcqOn");
             Assert.Contains("audit [Warning] BackDetector: " + warning, text);
+            // The FID's utility channel is its air flow, not an air bottom flow.
+            text = DriverVerbOutput(DefaultConfiguration(), out result, "preflight @1 FrontDetector.FlameIgnite");
+            Assert.Contains("audit [Warning] FrontDetector: " + Brimerel.TRACE1110.Properties.Resources.Warning_AirFlowSetToOffButFlameIgnite, text);
+            Assert.DoesNotContain(Brimerel.TRACE1110.Properties.Resources.Warning_AirBottomFlowSetToOffButFlameIgnite, text);
+        }
+
+        [Fact]
+        public void TheUtilityChannelIsTheRefFlowOfATcdAndTheAirBottomFlowOfAnFpd()
+        {
+            int result;
+            string text = DriverVerbOutput(DefaultConfiguration(), out result);
+            Assert.Contains("Device BackDetector.RefFlow ", text);
+            Assert.DoesNotContain("Device FrontDetector.RefFlow ", text);
+            Assert.DoesNotContain("AirBottomFlow (in ", text);
+            text = DriverVerbOutput(Edit(c =>
+            {
+                c.InstalledDetectorConfigs[1].Type = DetectorType.FPD;
+                c.InstalledDetectorConfigs[1].UtilEPCNumber = EPCNumber.EPC7;
+                c.InstalledDetectorConfigs[1].AirCellEPCNumber = EPCNumber.EPC8;
+            }), out result);
+            Assert.Contains("Device BackDetector.AirBottomFlow ", text);
+            Assert.DoesNotContain("Device BackDetector.RefFlow ", text);
+            Assert.Contains("RefFlowEPC : Int 0..10 = 7 ", text);
+            Assert.Contains("AirBottomFlowEPC : Int 0..10 = 7 ", text);
+            Assert.Contains("AirTopFlowEPC : Int 0..10 = 8 ", text);
         }
 
         [Fact]
