@@ -195,17 +195,16 @@ namespace Program.Tests.F028
         {
             int result;
             // FrontDetector is an FID, BackDetector a TCD: only the FID has FlameIgnite (and FlameStatus, H2Flow, AirFlow).
-            string text = DriverVerbOutput(DefaultConfiguration(), out result, "preflight FrontDetector.AcqOn; BackDetector.AcqOn");
+            // The FID's utility channel is its air flow, not an air bottom flow.
+            string text = DriverVerbOutput(DefaultConfiguration(), out result, "preflight FrontDetector.AcqOn; BackDetector.AcqOn", "preflight @1 FrontDetector.FlameIgnite");
             string warning = Brimerel.TRACE1110.Properties.Resources.Warning_FlameIgniteMissing;
             Assert.Contains("audit [Warning] FrontDetector: " + warning, text);
             Assert.DoesNotContain("audit [Warning] BackDetector: " + warning, text);
+            Assert.Contains("audit [Warning] FrontDetector: " + Brimerel.TRACE1110.Properties.Resources.Warning_AirFlowSetToOffButFlameIgnite, text);
+            Assert.DoesNotContain(Brimerel.TRACE1110.Properties.Resources.Warning_AirBottomFlowSetToOffButFlameIgnite, text);
             // An FPD has a flame too: the conditions name it as its type prints.
             text = DriverVerbOutput(Edit(c => c.InstalledDetectorConfigs[1].Type = DetectorType.FPD), out result, "preflight BackDetector.AcqOn");
             Assert.Contains("audit [Warning] BackDetector: " + warning, text);
-            // The FID's utility channel is its air flow, not an air bottom flow.
-            text = DriverVerbOutput(DefaultConfiguration(), out result, "preflight @1 FrontDetector.FlameIgnite");
-            Assert.Contains("audit [Warning] FrontDetector: " + Brimerel.TRACE1110.Properties.Resources.Warning_AirFlowSetToOffButFlameIgnite, text);
-            Assert.DoesNotContain(Brimerel.TRACE1110.Properties.Resources.Warning_AirBottomFlowSetToOffButFlameIgnite, text);
         }
 
         [Fact]
