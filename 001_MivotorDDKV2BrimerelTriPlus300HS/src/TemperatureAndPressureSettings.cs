@@ -43,7 +43,7 @@ namespace Mivotor.DDK.V2.Brimerel.TriPlus300HS.Editor
             new EnableController(page.Component, m_PressurizationModeCombobox.Controller)
             {
                 ControlledItems = { m_AuxTimeTextbox },
-                EnableCondition = x => x > 1
+                EnableCondition = x => (int)x > 1
             };
             new EnableController(page.Component, m_PressurizationModeCombobox.Controller)
             {
