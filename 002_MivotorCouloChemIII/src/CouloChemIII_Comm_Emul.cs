@@ -939,7 +939,8 @@ namespace Mivotor.CouloChemIII
 				m_demoStartTime = DateTime.Now;
 				// The file starts with one Int64 DateTime.ToBinary timestamp, which becomes the
 				// reference for all frame timing.
-				m_demoCurrentFrameTime = m_demoFirstFrameTime = DateTime.FromBinary(m_demoReader.ReadInt64());
+				if (m_demoReader != null)
+					m_demoCurrentFrameTime = m_demoFirstFrameTime = DateTime.FromBinary(m_demoReader.ReadInt64());
 				m_demoLoopOffset = new TimeSpan(0);
 				// Set last, inside the lock, so the reader thread never sees a partly initialised
 				// stream.
