@@ -213,9 +213,9 @@ namespace Mivotor.CouloChemIII
             xmlDoc.LoadXml(XML);
             XmlNode modeNode = xmlDoc.SelectSingleNode("Configuration/Driver/Detector/Mode");
             // A missing Mode node counts as high sensitivity. A Mode ending in "(µA)" or "(µC)"
-            // also does: "DC (µA)" gives DC mode with high sensitivity, so the default unit is
-            // NanoAmpere.
-            m_useHighSens = modeNode == null || modeNode.InnerText.EndsWith("(µA)") || modeNode.InnerText.EndsWith("(µC)");
+            // gives low sensitivity: "DC (µA)" gives DC mode with low sensitivity, so the default
+            // unit is MicroAmpere.
+            m_useHighSens = modeNode == null || !(modeNode.InnerText.EndsWith("(µA)") || modeNode.InnerText.EndsWith("(µC)"));
             return (bool)m_useHighSens;
         }
 
