@@ -368,8 +368,8 @@ namespace Mivotor.CouloChemIII {
       m_prop_LastErrorText = Device.CreateProperty( "LastErrorText", Resources.hidLastErrorText, ts_lastErrorText );
       m_prop_LastErrorText.AuditLevel = Symbols.AuditLevel.Serious | Symbols.AuditLevel.Debug;
 
-      // The error code property is limited to 0..255, while ParseError accepts codes up to 5400.
-      ITypeInt ti_lastErrorCode = m_ddk.CreateInt( 0, 255 );
+      // The error code property covers 0..5400, the range of codes ParseError accepts.
+      ITypeInt ti_lastErrorCode = m_ddk.CreateInt( 0, 5400 );
       m_prop_LastErrorCode = Device.CreateProperty( "LastErrorCode", Resources.hidLastErrorCode, ti_lastErrorCode );
       m_prop_LastErrorCode.AuditLevel = Symbols.AuditLevel.Serious | Symbols.AuditLevel.Debug;
     }
