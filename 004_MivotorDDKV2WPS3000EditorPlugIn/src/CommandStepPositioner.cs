@@ -252,8 +252,8 @@ namespace Mivotor.DDK.V2.WPS3000.EditorPlugIn
           m_ScannedPositionIsDefault = true;
           m_IsDefault = true;
           m_ScannedTimeStep = stage.TimeSteps[0]; // 0 is the only allowed index in default step
-          // Exposes the default step's time through Time/TimeInMinutes as well.
-          m_Time = m_ScannedTimeStep.Time;
+          // Time/TimeInMinutes stay empty for a default step, so clearing the flag only removes it.
+          m_Time = null;
           return;
         }
         if (stage.Name == SeparationMethodStage.Timetable.ToString())
