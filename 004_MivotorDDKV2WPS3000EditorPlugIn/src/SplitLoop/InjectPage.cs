@@ -742,9 +742,12 @@ namespace Mivotor.DDK.V2.WPS3000.EditorPlugIn.SplitLoop
             // later tests.
             this.ClearWarning();
 
-            // With bypass off, no proposal is computed and only the limits text is refreshed.
+            // With bypass off, no proposal is computed, the previous results are cleared and the
+            // limits text is refreshed.
             if (!this.IsBypassEnabled)
             {
+                this.m_ProposedBypassTimeSymbolValue.Value = null;
+                this.m_ExclusiveAccessTimeSymbolValue.Value = null;
                 this.m_RangeBypassTime.Text = this.FormatBypassTimeLimits();
                 return;
             }
