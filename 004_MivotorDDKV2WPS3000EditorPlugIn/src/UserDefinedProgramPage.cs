@@ -220,11 +220,13 @@ namespace Mivotor.DDK.V2.WPS3000.EditorPlugIn
             m_SymbolValueErrorProvider.BindSymbolValue(exec.SymbolValue);
 
 			// The expression is read back in user text form. If it parses as Position plus an
-			// offset, the page opens in relative mode; otherwise it opens in fixed mode with the
-			// bound value shown.
+			// offset within the offset control's range, the page opens in relative mode; otherwise
+			// it opens in fixed mode with the bound value shown.
 			string value = exec.ValueExpression.Format(ID.ExpressionFormatOptions.FormatAsUserText);
 			double? offset = ParsePrepVialExpression(value);
-			if (!offset.HasValue)
+			if (!offset.HasValue
+				|| offset.Value < (double)m_NumericUpDownVialOffset.Minimum
+				|| offset.Value > (double)m_NumericUpDownVialOffset.Maximum)
 			{
 				SetPrepVialPositionMode(true);
 				m_ComboBoxPrepVialPos.Text = exec.SymbolValue.BindingValue;
