@@ -75,7 +75,7 @@ namespace TRACE1110ConfigUI
 					m_UpDownMaxTemps[i].DataBindings.Clear();
 					m_BindingSources[i].Clear();
 
-					var auxConfigMod = m_ConfigUi.Config.InstalledAuxTempConfigs[i];
+					var auxConfigMod = m_ConfigUi.Config.InstalledAuxTempConfigs != null && m_ConfigUi.Config.InstalledAuxTempConfigs.Count > i ? m_ConfigUi.Config.InstalledAuxTempConfigs[i] : null;
 					if (auxConfigMod != null)
 					{
 						// Outside debug mode an installed type that is not supported is reset to
@@ -114,7 +114,7 @@ namespace TRACE1110ConfigUI
 					}
 					else
 					{
-						labels[i].Enabled = m_TextBoxNames[i].Enabled = m_UpDownMinTemps[i].Enabled = m_UpDownMaxTemps[i].Enabled = m_ComboBoxHeaterTypes[i].Enabled = true;
+						labels[i].Enabled = m_TextBoxNames[i].Enabled = m_UpDownMinTemps[i].Enabled = m_UpDownMaxTemps[i].Enabled = m_ComboBoxHeaterTypes[i].Enabled = false;
 					}
 				}
 			}
@@ -240,7 +240,7 @@ namespace TRACE1110ConfigUI
 		{
 			base.SetControlLimits();
 
-			if (m_ConfigUi.Config.InstalledAuxTempConfigs[0].TemperatureConfig != null)
+			if (m_InstalledAuxTemperatureTypes[0] != null && m_InstalledAuxTemperatureTypes[0].TemperatureConfig != null)
 			{
 				upDownMaxTemp1.DecimalPlaces = upDownMinTemp1.DecimalPlaces = m_ConfigUi.Config.SupportedAuxTempConfigs[1].TemperatureConfig.Digits;
 				upDownMaxTemp1.Maximum = upDownMinTemp1.Maximum = (decimal)m_ConfigUi.Config.InstalledAuxTempConfigs[0].TemperatureConfig.RangeLabelUpperLimit;
@@ -249,7 +249,7 @@ namespace TRACE1110ConfigUI
 				labelRange1.Text = GetRangeLabel(m_ConfigUi.Config.SupportedAuxTempConfigs[1].TemperatureConfig, m_ConfigUi.Config.SupportedAuxTempConfigs[1].TemperatureConfig.LowerLimit, m_ConfigUi.Config.InstalledAuxTempConfigs[0].TemperatureConfig.RangeLabelUpperLimit);
 			}
 
-			if (m_ConfigUi.Config.InstalledAuxTempConfigs[1].TemperatureConfig != null)
+			if (m_InstalledAuxTemperatureTypes[1] != null && m_InstalledAuxTemperatureTypes[1].TemperatureConfig != null)
 			{
 				upDownMaxTemp2.DecimalPlaces = upDownMinTemp2.DecimalPlaces = m_ConfigUi.Config.SupportedAuxTempConfigs[1].TemperatureConfig.Digits;
 				upDownMaxTemp2.Maximum = upDownMinTemp2.Maximum = (decimal)m_ConfigUi.Config.InstalledAuxTempConfigs[1].TemperatureConfig.RangeLabelUpperLimit;
