@@ -208,6 +208,10 @@ namespace TRACE1110ConfigUI
       // Each control keeps only one entry, and a later call replaces the stored provider.
       if (m_Errors.ContainsKey(control))
       {
+        if (m_Errors[control] != null)
+        {
+          m_Errors[control].Clear();
+        }
         m_Errors[control] = errorProvider;
       }
       else
