@@ -751,6 +751,7 @@ namespace TRACE1110ConfigUI
             EnsurePropertyConfigIsInRange(m_Config.MakeUpFlowConfig, config.MakeUpFlowConfig);
             EnsurePropertyConfigIsInRange(m_Config.FuelFlowConfig, config.FuelFlowConfig);
             EnsurePropertyConfigIsInRange(m_Config.UtilFlowConfig, config.UtilFlowConfig);
+            EnsurePropertyConfigIsInRange(m_Config.AirCellFlowConfig, config.AirCellFlowConfig);
         }
 
         /// <summary>
