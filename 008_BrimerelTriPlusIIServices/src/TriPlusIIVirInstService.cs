@@ -1169,6 +1169,7 @@ namespace Brimerel.TriPlusII.Services
                         if (!start && sequenceInfo.RowNumbers[rowArrayIndex] == m_sampleRow)
                         {
                             start = true;
+                            methodNameInSequenceRow = sequenceInfo.InstrumentMethodFiles[rowArrayIndex];
                         }
 
                         if (!start)
@@ -1483,8 +1484,8 @@ namespace Brimerel.TriPlusII.Services
                         }
                     }
 
-                    // The batch is downloaded only if at least one row matched. The Repetition set
-                    // by a previous prepare is not touched here.
+                    // The batch is downloaded only if at least one row matched. The Repetition is
+                    // set from the groups counted above.
                     if (m_instrument.TriPlusIIVirInstData.SampleInfo.SampleDef.Count > 0)
                     {
                         LogUtility.LogMessage("InstID:" + m_instrument.AppEnvironment.InstID.ToString() + String.Format(" Batch Sequence - StartSampleRow = {0}, Sequence Count = {1}",
@@ -1497,6 +1498,15 @@ namespace Brimerel.TriPlusII.Services
                         else
                         {
                             m_instrument.TriPlusIIVirInstData.SampleInfo.IsExclusive = false;
+                        }
+                        if (methodData.WorkingMode == eWorkingMode.Headspace &&
+                            methodData.IncubationMode == eIncubationMode.BatchSequence)
+                        {
+                            m_instrument.TriPlusIIVirInstData.SampleInfo.Repetition = currentReps;
+                        }
+                        else
+                        {
+                            m_instrument.TriPlusIIVirInstData.SampleInfo.Repetition = 1;
                         }
                         ParameterCollection paramCol = null;
                         for (int sampleIndex = 0; sampleIndex < m_instrument.TriPlusIIVirInstData.SampleInfo.SampleDef.Count; sampleIndex++)
@@ -1557,6 +1567,7 @@ namespace Brimerel.TriPlusII.Services
             catch (Exception exception)
             {
                 LogUtility.LogError(exception);
+                errMsg = exception.Message;
                 return errMsg;
             }
 
@@ -1818,7 +1829,7 @@ namespace Brimerel.TriPlusII.Services
                 LogUtility.LogError(exception);
             }
 
-            return true;
+            return false;
         }
 
         /// <summary>
