@@ -297,7 +297,10 @@ namespace Mivotor.ECD3000RS.Config
                 this.m_BrowseWorker.CancelAsync();
             }
 
-            this.m_ShutdownWorker.RunWorkerAsync();
+            if (!this.m_ShutdownWorker.IsBusy)
+            {
+                this.m_ShutdownWorker.RunWorkerAsync();
+            }
 
             base.OnClosed(e);
         }
