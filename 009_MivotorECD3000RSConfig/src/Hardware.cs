@@ -78,7 +78,7 @@ namespace Mivotor.ECD3000RS.Config
 
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            return m_Address == null ? 0 : StringComparer.CurrentCulture.GetHashCode(m_Address);
         }
     }
 }
