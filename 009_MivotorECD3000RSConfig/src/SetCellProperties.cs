@@ -244,7 +244,7 @@ namespace Mivotor.ECD3000RS.Config
 			string dateString = manufDate.ToString("ddMMMyyyy", CultureInfo.InvariantCulture);
 
 			// Format command string.
-			string cmdStr = String.Format("SYSTEM:CHIPID,{0},{1},{2},{3},{4},{5},{6},{7},{8},{9},{10},{11},{12},{13},{14},{15},{16},{17},{18},{19},{20},{21}\n",
+			string cmdStr = String.Format(CultureInfo.InvariantCulture, "SYSTEM:CHIPID,{0},{1},{2},{3},{4},{5},{6},{7},{8},{9},{10},{11},{12},{13},{14},{15},{16},{17},{18},{19},{20},{21}\n",
 				cellNum, writeMode, serialNum, productNum, cellType, cellModel, cellDescription, dateString, numElectrodes, operatingTime, maxCurrent, 
 				chan1UsageTimeSec, chan2UsageTimeSec, chan3UsageTimeSec, chan4UsageTimeSec, chan1Integration, chan2Integration, chan3Integration, chan4Integration, 
 				cellChangeCount, cellWorkingElectrodeMatl, cellOperatingMode);
@@ -308,7 +308,7 @@ namespace Mivotor.ECD3000RS.Config
 			// Splits on commas and the trailing newline. Field 0 is the command echo, and the chip
 			// data starts at f[4].
 			string[] f = data.Split(fields, 25);
-			if (f.Length > 15) // field 0 is command.
+			if (f.Length > 23) // field 0 is command.
 			{
 				this.txtCellSerialNum.Text = f[4];
 				this.txtCellProductNum.Text = f[5];
@@ -626,10 +626,10 @@ namespace Mivotor.ECD3000RS.Config
 
 			UInt32 cellWorkingElectrodeMatl = 0;
 			if (cboCellWorkingElectrodeMatl != null)
-				cellWorkingElectrodeMatl = (UInt32)cboCellWorkingElectrodeMatl.SelectedIndex;
+				cellWorkingElectrodeMatl = (UInt32)Math.Max(0, cboCellWorkingElectrodeMatl.SelectedIndex);
 
-			// Index 0 is the "unknown" material, and a SelectedIndex of -1 cast to UInt32 is not
-			// 0. Only an explicit "unknown" choice is rejected here.
+			// Index 0 is the "unknown" material. No selection (-1) counts as 0, so both are
+			// rejected here.
 			if (cellWorkingElectrodeMatl == 0)
 			{
 				inputError = true;
@@ -640,7 +640,7 @@ namespace Mivotor.ECD3000RS.Config
 
 			UInt32 cellOperatingMode = 0;
 			if (cboCellOperatingMode != null)
-				cellOperatingMode = (UInt32)cboCellOperatingMode.SelectedIndex;
+				cellOperatingMode = (UInt32)Math.Max(0, cboCellOperatingMode.SelectedIndex);
 
 			if (cellOperatingMode == 0)
 			{
@@ -744,7 +744,9 @@ namespace Mivotor.ECD3000RS.Config
 			if (this.txtCellOperatingTime != null &&
 				this.txtCellOperatingTime.Text != "?" && this.txtCellOperatingTime.Text.Length > 0 && this.txtCellOperatingTime.Text.Length<10)
 			{
-				operatingTimeSec = (int)(double.Parse(this.txtCellOperatingTime.Text) + 0.01);
+				double parsedSec;
+				if (double.TryParse(this.txtCellOperatingTime.Text, out parsedSec))
+					operatingTimeSec = (int)(parsedSec + 0.01);
 			}
 
 			// Seconds to hours, e.g. 7200 shows "(2.00 hrs)".

@@ -217,10 +217,11 @@ namespace Mivotor.ECD3000RS.Shared
 			return (uint)ParseDouble(text);
 		}
 
-		// The dialogs write numbers in the current culture; the chip keeps them as text.
+		// The dialogs write numbers in the invariant culture (a comma separates the fields); the
+		// chip keeps them as text.
 		private static double ParseDouble(string text)
 		{
-			return double.Parse(text, NumberStyles.Float, CultureInfo.CurrentCulture);
+			return double.Parse(text, NumberStyles.Float, CultureInfo.InvariantCulture);
 		}
 	}
 }
