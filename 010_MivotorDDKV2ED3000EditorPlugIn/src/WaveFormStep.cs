@@ -133,7 +133,7 @@ namespace Mivotor.DDK.V2.ED3000.EditorPlugIn
         /// <returns>The hash code</returns>
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            return (m_Time == 0 ? 0.0 : m_Time).GetHashCode() ^ (m_Voltage == 0 ? 0.0 : m_Voltage).GetHashCode();
         }
 
         /// <summary>
