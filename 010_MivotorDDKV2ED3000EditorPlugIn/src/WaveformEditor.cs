@@ -388,6 +388,7 @@ namespace Mivotor.DDK.V2.ED3000.EditorPlugIn
       // When plotting a programmed file
       if (m_ComboBoxWaveform.Text == Resource.NewFile)
       {
+        m_WaveformStepGrid.RowCount++;
         AddRow(m_WaveformStepGrid.RowCount);
         m_TextBoxDescription.Text = string.Empty;
         m_ComboBoxElectrode.Text = ElectrodeType.AgCl.ToString();
@@ -664,6 +665,7 @@ namespace Mivotor.DDK.V2.ED3000.EditorPlugIn
         if (string.IsNullOrEmpty(m_WaveformStepGrid[rowIndex, m_TimeColumn].Text))
         {
           m_WaveformStepGrid.Rows.RemoveRange(rowIndex, rowIndex);
+          rowIndex--;
           continue;
         }
 
@@ -853,6 +855,7 @@ namespace Mivotor.DDK.V2.ED3000.EditorPlugIn
         else // Remove row with an empty time cell
         {
           m_WaveformStepGrid.Rows.RemoveRange(rowIndex, rowIndex);
+          rowIndex--;
         }
       }//for
     }//fun
