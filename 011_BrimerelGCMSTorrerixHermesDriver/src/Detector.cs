@@ -650,12 +650,12 @@ namespace Brimerel.GCMS.Torrerix.Hermes.Driver
                 GetData();
 
             // Baseline runs are never ended from here. For a normal run that is triggered or
-            // acquiring, any status whose GC state is not Off leads to NoMoreData.
+            // acquiring, any status whose GC state is Off leads to NoMoreData.
             if (!IsBaselineMonitor(RunContext))
             {
                 if ((AcquisitionState == AcquisitionState.Triggered) || (AcquisitionState == AcquisitionState.Acquiring))
                 {
-                    if (e.Status.State != GCState.Off)
+                    if (e.Status.State == GCState.Off)
                     {
                         Channel.NoMoreData();
                     }
