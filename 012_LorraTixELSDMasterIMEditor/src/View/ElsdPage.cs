@@ -190,12 +190,11 @@ namespace LorraTix.ELSD.Master.IMEditor.View
             // checked.
             if (!string.IsNullOrEmpty(MaxTempTextBox.Text))
             {
-                // Convert.ToInt32 throws on text that is not a whole number, such as "45.5",
-                // rather than failing validation.
-                int maximumLimit = Convert.ToInt32(MaxTempTextBox.Text);
+                // Values are read as decimals in the current culture, so "45.5" is compared as is.
+                double maximumLimit = Convert.ToDouble(MaxTempTextBox.Text);
                 if (!(string.IsNullOrEmpty(ScTempTextBox.Text)))
                 {
-                    if (Convert.ToInt32(ScTempTextBox.Text) > maximumLimit)
+                    if (Convert.ToDouble(ScTempTextBox.Text) > maximumLimit)
                     {
                         errorMessage = "Spray chamber temperature is set above the limit";
                         return false;
@@ -204,7 +203,7 @@ namespace LorraTix.ELSD.Master.IMEditor.View
 
                 if (!(string.IsNullOrEmpty(DtTempTextBox.Text)))
                 {
-                    if (Convert.ToInt32(DtTempTextBox.Text) > maximumLimit)
+                    if (Convert.ToDouble(DtTempTextBox.Text) > maximumLimit)
                     {
                         errorMessage = "Drift tube temperature is set above the limit";
                         return false;
@@ -213,7 +212,7 @@ namespace LorraTix.ELSD.Master.IMEditor.View
 
                 if (!(string.IsNullOrEmpty(OcTempTextBox.Text)))
                 {
-                    if (Convert.ToInt32(OcTempTextBox.Text) > maximumLimit)
+                    if (Convert.ToDouble(OcTempTextBox.Text) > maximumLimit)
                     {
                         errorMessage = "Optical Chamber temperature is set above the limit";
                         return false;
@@ -224,7 +223,7 @@ namespace LorraTix.ELSD.Master.IMEditor.View
                 // never blocks validation.
                 if (EtTempTextBox.Visible && !(string.IsNullOrEmpty(EtTempTextBox.Text)))
                 {
-                    if (Convert.ToInt32(EtTempTextBox.Text) > maximumLimit)
+                    if (Convert.ToDouble(EtTempTextBox.Text) > maximumLimit)
                     {
                         errorMessage = "Exhaust tube temperature is set above the limit";
                         return false;
