@@ -27,7 +27,7 @@ namespace Mivotor.DDK.V2.Pump3x00.EditorPlugIn
         public static string[] s_SynchronizablePumps = new[]{
             "LPG-3400A", "DGP-3600A", "LPG-3x00", "Mivotor.PumpLPG3X00SD",
             "Mivotor.PumpLPG3X00RS", "Mivotor.PumpDGP3X00SD", "Mivotor.PumpDGP3X00RS",
-            "Mivotor.PumpDGP3X00BM", "Brimerel.PumpLPG3400XRS",
+            "Mivotor.PumpDGP3X00BM", "Mivotor.PumpLPG3X00BM", "Brimerel.PumpLPG3400XRS",
             "Brimerel.Vanquish.QuaternaryPump", "Brimerel.Vanquish.IsocraticPump"
             };
 
