@@ -390,7 +390,7 @@ namespace Mivotor.DDK.V2.Pump3x00.EditorPlugIn.MethodTransfer {
 			// check each pressure limit in the edit method - convert to target unit before testing
 			foreach (IStage stage in editMethod.Stages) {
 				foreach (ITimeStep timeStep in stage.TimeSteps) {
-					if (sourceLowerLimit != null) {
+					if (sourceLowerLimit != null && targetLowerLimit != null && targetLowerLimit.DataType.Range != null) {
 						foreach (ISymbolStep symbolStep in timeStep.SymbolSteps.Where((step) => step.Symbol == sourceLowerLimit)) {
 							if ((symbolStep as IPropertyStep).SymbolValue is INumericSymbolValue sourcePressure) {
 								if (sourcePressure.Value.HasValue) {
