@@ -711,16 +711,17 @@ namespace Mivotor.DDK.V2.DAD3000.EditorPlugIn
         }
 
         /// <summary>
-        /// False when the symbol is not numeric or has no discrete value list.
+        /// False when the symbol is not numeric or the value is not in its discrete value list. Without
+        /// a list every value is legal.
         /// </summary>
         private bool IsInLegalValues(ISymbol symbol, double value)
         {
             bool bIsLegal = false;
             var numProp = symbol as INumericProperty;
-            if (numProp?.DataType.DiscreteValues != null)
+            if (numProp != null)
             {
-                var val = numProp.DataType.DiscreteValues.Find(value);
-                if (val != null)
+                var val = numProp.DataType.DiscreteValues?.Find(value);
+                if (val != null || numProp.DataType.DiscreteValues == null)
                 {
                     bIsLegal = true;
                 }
@@ -744,8 +745,8 @@ namespace Mivotor.DDK.V2.DAD3000.EditorPlugIn
             var numProp = symbol as INumericProperty;
             if (numProp != null)
             {
-                var val = numProp.DataType.DiscreteValues.Find(valueToBeRounded);
-                if (val != null)
+                var val = numProp.DataType.DiscreteValues?.Find(valueToBeRounded);
+                if (val != null || numProp.DataType.DiscreteValues == null)
                 {
                     isLegal = true;
                 }
