@@ -438,11 +438,14 @@ namespace Mivotor.DDK.V2.DAD3000.EditorPlugIn
           if (DcrRecords[i].ResponseTimeBorder > responseTime)
           {
             // ... if the record before it is below the Response Time
-            if (i > 0)
+            int prev = i - 1;
+            while (prev >= 0 && !DcrRecords[prev].ResponseTimeBorder.HasValue)
+              prev--;
+            if (prev >= 0)
             {
-              // A null previous border leads to continue. So in the C table neither the DCR 125
-              // row nor the DCR 100 row after it is returned.
-              if (!(DcrRecords[i - 1].ResponseTimeBorder <= responseTime))
+              // Rows with a null border are passed over when looking for the previous border. So in
+              // the C table the DCR 125 row is never returned, but the DCR 100 row after it is.
+              if (!(DcrRecords[prev].ResponseTimeBorder <= responseTime))
                 continue;
             }
 
