@@ -152,7 +152,8 @@ namespace Mivotor.DDK.V2.DAD3000.EditorPlugIn
             // once, do not pile up duplicate actions.
             m_Page.StoredActions.RemoveAll();
 
-            var setupName = m_SourceMainDevice.Children.FirstOrDefault(symbol => symbol.Name.Equals(@"DriverID", StringComparison.InvariantCulture)).Name;
+            var driverIdProperty = m_SourceMainDevice.Children.FirstOrDefault(symbol => symbol.Name.Equals(@"DriverID", StringComparison.InvariantCulture)) as IStringProperty;
+            var setupName = driverIdProperty != null ? driverIdProperty.Value : string.Empty;
 
             IDevice mainDevice = m_SourceMainDevice;
             IEditMethod editMethod = m_EditMethod;
