@@ -28,6 +28,13 @@ internal class NotificationService : BackgroundService
 
     private async void ProviderDataChanged(object? sender, DataChangeEventArgs e)
     {
-        await _hubContext.Clients.All.SendAsync("SendToAll", new NotificationMessage { Data = e?.DataChangeRecord, Sender = e?.Sender });
+        try
+        {
+            await _hubContext.Clients.All.SendAsync("SendToAll", new NotificationMessage { Data = e?.DataChangeRecord, Sender = e?.Sender });
+        }
+        catch (Exception ex)
+        {
+            _logger.LogError(ex, "Failed to broadcast data change notification.");
+        }
     }
 }
