@@ -49,9 +49,9 @@ namespace Mivotor.Torrerix.DDK.V2.InstrumentMethodEditor.Implementation
             if (deviceSymbol == null)
                 throw new ArgumentNullException("deviceSymbol");
 
-            // Only Baseline children at or above the given audit level become channels. A device
+            // Only Channel children at or above the given audit level become channels. A device
             // with no such children adds nothing.
-            foreach (ISymbol childSymbol in deviceSymbol.ChildrenOfType(SymbolType.Baseline))
+            foreach (ISymbol childSymbol in deviceSymbol.ChildrenOfType(SymbolType.Channel))
             {
                 if (childSymbol.AuditLevel >= minimumAuditLevel)
                     Add(childSymbol);
@@ -64,7 +64,7 @@ namespace Mivotor.Torrerix.DDK.V2.InstrumentMethodEditor.Implementation
                 throw new ArgumentNullException("deviceSymbol");
 
             // Same filter as the overload above, but every channel shares the one component.
-            foreach (ISymbol childSymbol in deviceSymbol.ChildrenOfType(SymbolType.Baseline))
+            foreach (ISymbol childSymbol in deviceSymbol.ChildrenOfType(SymbolType.Channel))
             {
                 if (childSymbol.AuditLevel >= minimumAuditLevel)
                     Add(childSymbol, component);

@@ -59,9 +59,9 @@ namespace Mivotor.Torrerix.DDK.V2.InstrumentMethodEditor.Implementation
             if (deviceSymbol == null)
                 throw new ArgumentNullException("deviceSymbol");
 
-            // Only Baseline children with an audit level at or above the minimum are added. If no
+            // Only Channel children with an audit level at or above the minimum are added. If no
             // child matches, the collection is unchanged.
-            foreach (ISymbol childSymbol in deviceSymbol.ChildrenOfType(SymbolType.Baseline))
+            foreach (ISymbol childSymbol in deviceSymbol.ChildrenOfType(SymbolType.Channel))
             {
                 if (childSymbol.AuditLevel >= minimumAuditLevel)
                     Add(childSymbol);
