@@ -46,9 +46,9 @@ namespace Mivotor.Torrerix.DDK.V2.InstrumentMethodEditor.Implementation
 		/// </summary>
 		public int Count
 		{
-			// Taken from the host collection, so it can be larger than the number of items
-			// reachable by index or enumeration.
-			get { return m_CoParameterCollection.Count; }
+			// Taken from the wrapped list, so it matches the number of items reachable by
+			// index or enumeration.
+			get { return m_StepParameters.Count; }
 		}
 
 		/// <summary>
