@@ -34,9 +34,9 @@ namespace Mivotor.Torrerix.DDK.V2.InstrumentMethodEditor.Implementation.CommonPl
             // Wrapped once, so VirtualMethod always returns this instance, and pump descriptions
             // are built on it.
             m_VirtualMethod = new EditMethod(Adaptee.VirtualMethod, SymbolFactory);
-            // Starts empty. It is filled only when the host reports a "ConsistencyIssues" change,
-            // not from the host's initial issues.
-            m_ConsistencyIssues = new DdkDataBlocks.ConsistencyCheckItem[0];
+            // Filled from the host's current issues, and refreshed when the host reports a
+            // "ConsistencyIssues" change.
+            UpdateConsistencyIssues();
 
             Adaptee.PropertyChanged +=
                 new PropertyChangedEventHandler(OnAdapteePropertyChanged);
