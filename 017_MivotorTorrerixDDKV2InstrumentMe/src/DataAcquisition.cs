@@ -87,9 +87,8 @@ namespace Mivotor.Torrerix.DDK.V2.InstrumentMethodEditor.Implementation
             IHost_Command coCommandOff = (acquisitionOffCommand as Symbol).CoSymbol as IHost_Command;
 
             IHost_ChannelDescription coChannel =
-                m_CoDataAcquisition.CreateChannelDescription(coSymbol, coCommandOn, coCommandOff);
-
-            TypeConversionHelper.GetHostMethodTimeRange(range);
+                m_CoDataAcquisition.CreateChannelDescription(coSymbol, coCommandOn, coCommandOff,
+                                                             TypeConversionHelper.GetHostMethodTimeRange(range));
 
             // The returned description is not added to Channels or Detectors here.
             return new ChannelDescription(m_ComponentFactory, coChannel);

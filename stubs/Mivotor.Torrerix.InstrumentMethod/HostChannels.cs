@@ -31,6 +31,7 @@ namespace Mivotor.Torrerix.InstrumentMethod.Host
         internal HostAcquisitionStepEditor Off { get; private set; }
         internal HostMethod Method { get { return m_Component.EditMethod.HostMethod; } }
         internal HostEditMethod EditMethod { get { return m_Component.EditMethod; } }
+        internal MethodTimeRange TimeRange { get { return m_Channel.AcquisitionTimeRange; } }
 
         public string Name { get { return m_Channel.Name; } }
         public IAcquisitionStepEditor AcquisitionOnEditor { get { return On; } }
@@ -78,7 +79,8 @@ namespace Mivotor.Torrerix.InstrumentMethod.Host
             m_IsOn = isOn;
             Command = command;
             Default = true;
-            m_Time = new NumericPropertySymbolValue(new NumericType(0, 10000, 3, "min", null), true);
+            var range = editor.TimeRange;
+            m_Time = new NumericPropertySymbolValue(new NumericType(range.Valid ? range.From.Minutes : 0, range.Valid ? range.To.Minutes : 10000, 3, "min", null), true);
             m_Time.Value = Step == null ? (double?)null : StepTime.Minutes;
             m_Time.ValueChanged += OnTimeChanged;
         }

@@ -4,6 +4,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Mivotor.Torrerix.Common.DataTypes;
 using Mivotor.Torrerix.Common.Symbols.Interfaces;
 using Mivotor.Torrerix.InstrumentMethod.Interfaces;
 using Ddk = Mivotor.Torrerix.DDK.V2.InstrumentMethodEditor;
@@ -120,6 +121,8 @@ namespace Mivotor.Torrerix.InstrumentMethod.Host
         public ICommand AcquisitionOnCommand { get; private set; }
         public ICommand AcquisitionOffCommand { get; private set; }
         public bool InitialActivated { get; set; }
+        /// <summary>The range the acquisition times may take (not valid: 0 to 10000 minutes).</summary>
+        public MethodTimeRange AcquisitionTimeRange { get; internal set; }
         public event EventHandler OnChannelEditorCreated;
 
         private HostChannelEditor m_Editor;
@@ -212,6 +215,7 @@ namespace Mivotor.Torrerix.InstrumentMethod.Host
 
         public IDetectorCollection Detectors { get; private set; }
         public IAuxiliaryChannelCollection Channels { get; private set; }
+        public IChannelDescription CreateChannelDescription(ISymbol symbol, ICommand on, ICommand off, MethodTimeRange range) { return new HostChannelDescription(symbol, on, off) { AcquisitionTimeRange = range }; }
         public IChannelDescription CreateChannelDescription(ISymbol symbol, ICommand on, ICommand off) { return new HostChannelDescription(symbol, on, off); }
         public IChannelDescription CreateChannelDescription(ISymbol symbol) { return HostChannelDescription.OfChannel(symbol); }
     }

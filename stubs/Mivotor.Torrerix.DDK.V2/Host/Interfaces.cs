@@ -851,6 +851,7 @@ namespace Mivotor.Torrerix.InstrumentMethod.Interfaces
     {
         IDetectorCollection Detectors { get; }
         IAuxiliaryChannelCollection Channels { get; }
+        IChannelDescription CreateChannelDescription(ISymbol symbol, ICommand acquisitionOnCommand, ICommand acquisitionOffCommand, MethodTimeRange range);
         IChannelDescription CreateChannelDescription(ISymbol symbol, ICommand acquisitionOnCommand, ICommand acquisitionOffCommand);
         IChannelDescription CreateChannelDescription(ISymbol symbol);
     }
