@@ -283,7 +283,7 @@ namespace Mivotor.Torrerix.DDK.V2.InstrumentMethodEditor.Implementation
 				m_CoEditMethod.GetOrCreateTimeStepNode(Torrerix.InstrumentMethod.Interfaces.SeparationMethodStage.StartupMin.ToString(),
 													   Torrerix.InstrumentMethod.Interfaces.SeparationMethodStage.ShutdownMin.ToString(),
 													   Torrerix.InstrumentMethod.Interfaces.SeparationMethodStage.StartupMax.ToString(),
-													   Torrerix.InstrumentMethod.Interfaces.SeparationMethodStage.StartupMax.ToString(),
+													   Torrerix.InstrumentMethod.Interfaces.SeparationMethodStage.ShutdownMin.ToString(),
 													   TypeConversionHelper.GetHostMethodTime(time)
 													   );
 
@@ -1146,6 +1146,7 @@ namespace Mivotor.Torrerix.DDK.V2.InstrumentMethodEditor.Implementation
 					m_CoEditMethod.SessionEnterEvent -= new EventHandler<EventArgs>(CoEditMethod_SessionEnterEvent);
 					((INotifyPropertyChanged)m_CoMethod).PropertyChanged -= new PropertyChangedEventHandler(CoMethod_PropertyChanged);
 					m_CoEditMethod.MethodValidationEvent -= coEditMethod_MethodValidationEvent;
+					m_CoEditMethod.MethodSavingEvent -= OnMethodSaving;
 
 					// Only steps still in the preallocated list at this point are disposed here;
 					// the list is emptied on every session enter.
