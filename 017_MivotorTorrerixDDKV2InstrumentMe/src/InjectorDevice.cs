@@ -29,7 +29,7 @@ namespace Mivotor.Torrerix.DDK.V2.InstrumentMethodEditor.Implementation
         private void CoInjectorDevice_OnApplyDeviceSelection(object sender, Torrerix.InstrumentMethod.Interfaces.DeviceSelectionChangeArgs e)
         {
             if (null != OnApplyDeviceSelection)
-                OnApplyDeviceSelection(this, new InjectorSelectionChangeArgs(e.Context)); 
+                OnApplyDeviceSelection(this, new DeviceSelectionChangeArgs(e.Context)); 
         }
         #region IInjectorDevice Implementation
         public event EventHandler<DeviceSelectionChangeArgs> OnApplyDeviceSelection;
