@@ -135,7 +135,9 @@ namespace Mivotor.Torrerix.DDK.V2.InstrumentMethodEditor.Implementation
 			}
 
 			var coGradientSymbol = ((gradientSymbol as Mivotor.Torrerix.DDK.V2.Symbols.Client.Implementation.Symbol).CoSymbol as Mivotor.Torrerix.Common.Symbols.Interfaces.INumericProperty);
-			var coGradientProperty = m_CoPumpSubsystem.CreateGradientProperty(coGradientSymbol, (controllingCurveProperty as CurveProperty).CoCurveProperty);
+			// A null controlling curve gives a gradient without one, as the host allows.
+			var coCurveProperty = controllingCurveProperty == null ? null : (controllingCurveProperty as CurveProperty).CoCurveProperty;
+			var coGradientProperty = m_CoPumpSubsystem.CreateGradientProperty(coGradientSymbol, coCurveProperty);
 			return new GradientProperty(m_EditMethod, coGradientProperty);
 		}
 
