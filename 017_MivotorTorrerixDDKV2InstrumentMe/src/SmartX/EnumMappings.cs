@@ -7,7 +7,7 @@ namespace Mivotor.Torrerix.DDK.V2.InstrumentMethodEditor.Implementation.SmartX
 	{
 		/// <summary>
 		/// Maps DDK categories to host categories by name. A value with no case here, including the
-		/// DDK's SwitchingValve and Unknown, becomes (DeviceCategory)Int32.MaxValue instead of
+		/// DDK's Unknown, becomes (DeviceCategory)Int32.MaxValue instead of
 		/// throwing. Callers should expect that value when a category has not been listed.
 		/// </summary>
 		public static DeviceCategory GetHostDeviceCategory(Mivotor.Torrerix.DDK.V2.InstrumentMethodEditor.SmartX.DeviceCategory deviceCategory)
@@ -21,6 +21,7 @@ namespace Mivotor.Torrerix.DDK.V2.InstrumentMethodEditor.Implementation.SmartX
 				case Mivotor.Torrerix.DDK.V2.InstrumentMethodEditor.SmartX.DeviceCategory.Autosampler: return InstrumentMethod.Interfaces.SmartX.DeviceCategory.Autosampler;
 				case Mivotor.Torrerix.DDK.V2.InstrumentMethodEditor.SmartX.DeviceCategory.AutosamplerCoolingBox: return InstrumentMethod.Interfaces.SmartX.DeviceCategory.AutosamplerCoolingBox;
 				case Mivotor.Torrerix.DDK.V2.InstrumentMethodEditor.SmartX.DeviceCategory.AutosamplerTray: return InstrumentMethod.Interfaces.SmartX.DeviceCategory.AutosamplerTray;
+				case Mivotor.Torrerix.DDK.V2.InstrumentMethodEditor.SmartX.DeviceCategory.SwitchingValve: return InstrumentMethod.Interfaces.SmartX.DeviceCategory.SwitchingValve;
 				case Mivotor.Torrerix.DDK.V2.InstrumentMethodEditor.SmartX.DeviceCategory.DeviceSimulation: return InstrumentMethod.Interfaces.SmartX.DeviceCategory.DeviceSimulation;
 				case Mivotor.Torrerix.DDK.V2.InstrumentMethodEditor.SmartX.DeviceCategory.ContactClosureOutput: return InstrumentMethod.Interfaces.SmartX.DeviceCategory.ContactClosureOutput;
 				case Mivotor.Torrerix.DDK.V2.InstrumentMethodEditor.SmartX.DeviceCategory.ContactClosureInput: return InstrumentMethod.Interfaces.SmartX.DeviceCategory.ContactClosureInput;
@@ -39,8 +40,8 @@ namespace Mivotor.Torrerix.DDK.V2.InstrumentMethodEditor.Implementation.SmartX
 		}
 
 		/// <summary>
-		/// The reverse mapping. It includes a host SwitchingValve case that the method above lacks,
-		/// so the two are not inverses for that value. Every unlisted host value maps to the DDK's
+		/// The reverse mapping. It includes a host SwitchingValve case, as the method above does,
+		/// so the two are inverses for that value. Every unlisted host value maps to the DDK's
 		/// Unknown.
 		/// </summary>
 		public static Mivotor.Torrerix.DDK.V2.InstrumentMethodEditor.SmartX.DeviceCategory GetDDKDeviceCategory(DeviceCategory hostCategory)
