@@ -189,11 +189,14 @@ namespace Mivotor.Torrerix.DDK.V2.InstrumentMethodEditor.Implementation
 				return next;
 
 			IStage stage = NextStage(timeStep.Stage);
-			if (stage == null)
-				return null;
-
-			next = stage.TimeSteps.First();
-			return next;
+			while (stage != null)
+			{
+				next = stage.TimeSteps.FirstOrDefault();
+				if (next != null)
+					return next;
+				stage = NextStage(stage);
+			}
+			return null;
 		}
 
 		public ITimeStep FindStepForNode(ITimeStepNode timeStepNode)
