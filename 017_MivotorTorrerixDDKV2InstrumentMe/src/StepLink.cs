@@ -92,6 +92,7 @@ namespace Mivotor.Torrerix.DDK.V2.InstrumentMethodEditor.Implementation
 
 		void RegisterRemovedNode()
 		{
+			m_ConnectedTimeStep = null;
 			m_ConnectedStep = SymbolStepFactory.CreateStep(m_EditMethod, m_CoNodeLink.ConnectedNode);
 			m_EditMethod.PreallocatedSteps.Add(m_ConnectedStep as SymbolStep);
 		}
@@ -186,7 +187,7 @@ namespace Mivotor.Torrerix.DDK.V2.InstrumentMethodEditor.Implementation
 			else
 			{
 				return String.Format("Symbol={0}; Time={1}; Value={2}", Symbol.Name,
-						m_ConnectedTimeStep.Time, m_ConnectedStep.ToString());
+						m_ConnectedTimeStep != null ? (object)m_ConnectedTimeStep.Time : "None", m_ConnectedStep.ToString());
 			}
 		}
 
