@@ -127,7 +127,7 @@ namespace Mivotor.Torrerix.DDK.V2.InstrumentMethodEditor.Implementation
 		public override string ToString()
 		{
 			return Connected
-					? String.Format("Symbol={0}; Time={1}", m_CoNode.Symbol, m_TimeStep.Time)
+					? String.Format("Symbol={0}; Time={1}", m_CoNode.Symbol, m_TimeStep != null ? (object)m_TimeStep.Time : null)
 					: "Unconnected";
 		}
 
