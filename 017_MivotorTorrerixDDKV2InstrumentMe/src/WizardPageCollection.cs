@@ -41,7 +41,7 @@ namespace Mivotor.Torrerix.DDK.V2.InstrumentMethodEditor.Implementation
     public void Add(IPage page, WizardPageOrder order)
     {
       CoIPage coPage = (page as Page).CoPage;
-      coPage.WizardPageOrder = order;
+      coPage.WizardPageOrder = (CoWizardPageOrder)order;
 
       // Records the adapter together with its host page in the inherited collection.
       Add(page, coPage);
