@@ -357,6 +357,10 @@ namespace Brimerel.Vanquish.VWD
             m_ForcedDisconnect = false;
             // Status handling in OnSendResponse starts over for every connect.
             m_HasReceivedFullStatusPackage = false;
+            if (!testCfg)
+            {
+                m_bGotAllStatusInfoForCfg = false;
+            }
 
             this.DumpWithTime("Vanquish_Driver::Connect()");
 
@@ -1480,8 +1484,6 @@ namespace Brimerel.Vanquish.VWD
                 this.DumpWithTime("Exception during get configuration call");
                 this.DumpWithTime(e.ToString());
 
-                // reset callback value for disconnect with new config check
-                m_onSendReceiveUSBAddress = string.Empty;
                 m_bGotAllStatusInfoForCfg = false;
 
                 //try to build up document anyway
@@ -1494,6 +1496,9 @@ namespace Brimerel.Vanquish.VWD
                     }
                     catch { }
                 }
+
+                // reset callback value for disconnect with new config check
+                m_onSendReceiveUSBAddress = string.Empty;
             }
         }
 
