@@ -1621,9 +1621,9 @@ namespace Brimerel.Vanquish.VWD
 
                 // Value i goes to whatever service channel sits in array slot i. Slots are filled
                 // in the order of enabled channels in CreateChannelItems.
-                if (m_ServiceChannel[i] != null)
+                if (ServiceChannel((int)i) != null)
                 {
-                    m_ServiceChannel[i].StorePoint(frameTimeMilliSeconds, value);
+                    ServiceChannel((int)i).StorePoint(frameTimeMilliSeconds, value);
                 }
             }
         }
