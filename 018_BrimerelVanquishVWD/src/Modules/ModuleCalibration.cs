@@ -526,6 +526,9 @@ namespace Brimerel.Vanquish.VWD.Modules
                   }
                   break;
                }
+            default:
+               BusyStateController.SetBusy(BusyFlag.Grating_CalibrateInProgress, false);
+               break;
          }
       }
       /// <summary>
