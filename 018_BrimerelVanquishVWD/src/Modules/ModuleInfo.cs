@@ -602,10 +602,9 @@ namespace Brimerel.Vanquish.VWD.Modules
 					BusyStateController.SetBusy( BusyFlag.MeasureIntensityInProgress, false );
 					break;
 				case ECommunicationResults.INVALID_RESPONSE:
-					// Unlike the other results, an invalid response leaves the busy flag set, so
-					// further UpdateLampIntensity commands are ignored until a later callback
-					// clears it.
-					BusyStateController.SetBusy( BusyFlag.MeasureIntensityInProgress, true );
+					// Like a timeout, an invalid response clears the busy flag, so later
+					// UpdateLampIntensity commands can start a new measurement.
+					BusyStateController.SetBusy( BusyFlag.MeasureIntensityInProgress, false );
 					break;
 			}
 		}
