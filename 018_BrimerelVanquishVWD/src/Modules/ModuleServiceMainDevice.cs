@@ -1808,7 +1808,7 @@ namespace Brimerel.Vanquish.VWD.Modules
 
         private void OnResponseFirmware(VanquishCommPackage cmd)
         {
-            if (VanquishVWDUtils.RecalculateResultVanquishCommPackage(cmd) != ECommunicationResults.Success)
+            if (VanquishVWDUtils.RecalculateResultVanquishCommPackage(cmd) == ECommunicationResults.Success)
             {
                 m_DDKServiceDevice.AuditMessage(AuditLevel.ImplementorOnly | AuditLevel.ServiceOnly, "Received Firmware=OK");
                 m_prop_Firmware.Property.Update(1);
