@@ -951,7 +951,7 @@ namespace Brimerel.Vanquish.VWD.Modules {
       }
 
       /// <summary>
-      /// Success is audited at eFatal. On error, the reply is decoded against the firmware error
+      /// Success is audited at eModification. On error, the reply is decoded against the firmware error
       /// list and the source module's prefix is put before the message in the failure text.
       /// </summary>
       public void ExceptionLogClearCallback(VanquishCommPackage cmd) {
@@ -959,7 +959,7 @@ namespace Brimerel.Vanquish.VWD.Modules {
             ECommunicationResults result = cmd.Result;
             switch (result) {
                case ECommunicationResults.eSuccess:
-                  m_DDKMainWellnessDevice.AuditMessage(AuditLevel.eFatal, Properties.Resources.Message_ExceptionLogCleared);
+                  m_DDKMainWellnessDevice.AuditMessage(AuditLevel.eModification, Properties.Resources.Message_ExceptionLogCleared);
                   break;
 
                case ECommunicationResults.eError: {
