@@ -129,10 +129,10 @@ namespace Brimerel.Vanquish.VWD
             double? ret = PreconditionValue(doubleProperty);
 
             // collect most recent assignment to behave like a memento for the property:
-            for (int i = 0; i < m_runContext.ProgramSteps.Count - 1; i++)
+            for (int i = 0; i < m_runContext.ProgramSteps.Count; i++)
             {
-                // The bound Count - 1 leaves out the last program step, so an assignment made
-                // there is not reflected. With one step or none, only the precondition value is
+                // Every program step is visited, so an assignment made in the last step is
+                // reflected. With no steps, only the precondition value is
                 // returned.
                 var propertyAssignmentStepMethod = m_runContext.ProgramSteps[i] as IPropertyAssignmentStep;
                 if (propertyAssignmentStepMethod != null && propertyAssignmentStepMethod.Property == doubleProperty)
