@@ -226,8 +226,9 @@ namespace Brimerel.Vanquish.VWD
             }
             else
                 if ((result == ECommunicationResults.Error)
-                && ParseErrorMessage.ParseMessage(cmd.Response, m_CommLink.FirmwareErrorList, out string name, out string errorMessage, out AuditLevel level))
+                && ParseErrorMessage.ParseMessage(cmd.Response, m_CommLink.FirmwareErrorList, out string errorMessage, out string source, out AuditLevel level))
             {
+                m_MyProperty.Device.AuditMessage(level, errorMessage);
             }
             else
             {
