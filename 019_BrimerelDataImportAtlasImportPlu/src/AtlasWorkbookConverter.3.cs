@@ -288,7 +288,7 @@ namespace Brimerel.DataImport.AtlasImportPlugin
                     break;
                 case IntegrationEventType.EVENT_MIN_HT:
                     smartDetection.ParameterName = SmartDetectionParameterName.MinHeight;
-                    smartDetection.ParameterValue.Value = value.FromSecondsToMinutes();
+                    smartDetection.ParameterValue.Value = value;
                     break;
                 // Event types without a smart detection equivalent return null, which AddEvent
                 // skips.
