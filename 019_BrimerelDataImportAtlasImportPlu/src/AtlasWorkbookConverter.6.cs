@@ -56,8 +56,8 @@ namespace Brimerel.DataImport.AtlasImportPlugin
 
 		/// <summary>
 		/// Unlike SetCurveFitType, this switch runs for every curve type, and only the three
-		/// polynomial orders return before the default. Whatever GetCurveFitType stored for any
-		/// other type is overwritten with Linear.
+		/// polynomial orders return before the default. Any other type keeps whatever
+		/// GetCurveFitType stored.
 		/// </summary>
 		private static void SetGroupCurveFitType(CdsCurveFitType curveType, IPeakGroup component)
 		{
@@ -74,7 +74,10 @@ namespace Brimerel.DataImport.AtlasImportPlugin
 					((IPeakIdentification)component).CalibrationType.PolynomOrder.Value = 6d;
 					return;
 				default:
-					((IPeakIdentification)component).CalibrationType.CurveFitType = CurveFitType.Linear;
+					if (((IPeakIdentification)component).CalibrationType.CurveFitType == CurveFitType.Polynomial)
+					{
+						((IPeakIdentification)component).CalibrationType.CurveFitType = CurveFitType.Linear;
+					}
 					return;
 			}
 		}
