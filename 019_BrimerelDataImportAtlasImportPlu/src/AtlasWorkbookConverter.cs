@@ -582,7 +582,7 @@ namespace Brimerel.DataImport.AtlasImportPlugin
 						// Preserve last known standard volume - used later when the calibration data table is imported.
 						if (!this.m_StandardVolumes.ContainsKey(injectionInfo.std_id))
 						{
-							this.m_StandardVolumes[injectionInfo.std_id] = (double)injection.InjectVolume;
+							this.m_StandardVolumes[injectionInfo.std_id] = injectVolume;
 						}
 					}
 
