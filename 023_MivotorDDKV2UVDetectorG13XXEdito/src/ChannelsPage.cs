@@ -68,6 +68,7 @@ namespace Mivotor.DDK.V2.UVDetectorG13XX.EditorPlugIn
 
       InitChannelsGrid();
       Init3DFields();
+      EnableDisable3DFieldParameters();
       InitSlitWidth();
       InitVisibleLamp();
       InitAutoZero();
