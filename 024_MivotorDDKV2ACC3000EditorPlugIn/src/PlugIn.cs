@@ -25,7 +25,7 @@ namespace Mivotor.DDK.V2.ACC3000.EditorPlugIn
       // Create a SamplerGeneralPage to display "wetted material" parameter
       IPage samplerGeneralPage = model.CreatePage(new SamplerGeneralPage(), Properties.Resources.PageCaptionSamplerGeneralSettings, plugIn.Symbol);
       // Create an oven page to control the oven
-      IPage ovenPage = model.CreatePage(new OvenGeneralPage(), Properties.Resources.PageCaptionColumnOven, oven);
+      IPage ovenPage = oven != null ? model.CreatePage(new OvenGeneralPage(), Properties.Resources.PageCaptionColumnOven, oven) : null;
 
       // Add pages to IDeviceModel.WizardPages
       model.WizardPages.Add(samplerGeneralPage, WizardPageOrder.NewMethodCmdButton);
@@ -54,23 +54,35 @@ namespace Mivotor.DDK.V2.ACC3000.EditorPlugIn
       }
 
       // Add pages to IDeviceModel.WizardPages
-      model.WizardPages.Add(ovenPage, WizardPageOrder.Start);
+      if (ovenPage != null)
+      {
+        model.WizardPages.Add(ovenPage, WizardPageOrder.Start);
+      }
 
       // Added last, so the oven tab follows all sampler tabs.
-      earlyEditorView.Pages.Add(ovenPage);
+      if (ovenPage != null)
+      {
+        earlyEditorView.Pages.Add(ovenPage);
+      }
 
       // Add channels
       // Channel symbols are placed directly in the plugIn.Symbol folder.
       plugIn.System.DataAcquisition.Channels.AddChannelsOfDevice(plugIn.Symbol, AuditLevel.User10);
       // Oven channels sit under the oven device rather than plugIn.Symbol, so they need their own
       // registration.
-      plugIn.System.DataAcquisition.Channels.AddChannelsOfDevice(oven, AuditLevel.User10);
+      if (oven != null)
+      {
+        plugIn.System.DataAcquisition.Channels.AddChannelsOfDevice(oven, AuditLevel.User10);
+      }
   
       // Add this sampler to the predicate that is used to determine existance of a sampler
       // (predicate: select from generic device properties where property == symbol name of this sampler)
       plugIn.System.InjectorSubsystem.ReadyForInjectDevices.Add(plugIn.Symbol);
       // Injection also waits until the oven reports ready.
-      plugIn.System.InjectorSubsystem.ReadyForInjectDevices.Add(oven);
+      if (oven != null)
+      {
+        plugIn.System.InjectorSubsystem.ReadyForInjectDevices.Add(oven);
+      }
     }
 
     /// <summary>
