@@ -101,7 +101,12 @@ namespace Brimerel.Vanquish.VFLD.ModuleCommunication
 			bool returnValue = PostTransaction(TransactionObject);
 			// Inside a batch this thread holds the lock the worker needs to dequeue, so waiting
 			// would never return. The transaction is already queued when this throws.
-			if (m_BatchReentrancyCounter != 0)
+			bool insideBatch;
+			lock (TransactionSyncObject)
+			{
+				insideBatch = m_BatchReentrancyCounter != 0;
+			}
+			if (insideBatch)
 			{
 				throw new Exception("Deadlock implemented!");
 			}
