@@ -14,8 +14,8 @@ namespace Brimerel.Vanquish.VFLD.ModuleCommunication
 
 		public BaseTransaction()
 		{
-			// ManualReset: once set, the signal stays set. Nothing shown resets it, so after the
-			// first completion every WaitUntilExecuted returns at once.
+			// ManualReset: once set, the signal stays set until the transaction is sent or posted
+			// again.
 			m_ExecutedSignal = new EventWaitHandle(false, EventResetMode.ManualReset);
 		}
 
@@ -124,6 +124,8 @@ namespace Brimerel.Vanquish.VFLD.ModuleCommunication
 			// SendTransaction always marks the transaction as blocking until executed before it is
 			// queued.
 			m_executionBehaviour.Blocking = BlockingTransactionType.UntilExecuted;
+			m_ExecutedSignal.Reset();
+			m_TransactionStatus = TransactionStatus.Initialized;
 			if (m_Communication == null)
 			{
 				m_Communication = CommunicationManager.GetInstance();
@@ -137,6 +139,7 @@ namespace Brimerel.Vanquish.VFLD.ModuleCommunication
 			{
 				m_Communication = CommunicationManager.GetInstance();
 			}
+			m_ExecutedSignal.Reset();
 			return m_Communication.PostTransaction(this);
 		}
 
