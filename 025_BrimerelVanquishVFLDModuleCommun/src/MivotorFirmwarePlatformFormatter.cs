@@ -199,7 +199,7 @@ namespace Brimerel.Vanquish.VFLD.ModuleCommunication
                 {
                     String[] headerBreakdown = messageText.Split(new char[] { '=' }, 2);
                     messageId = headerBreakdown[0];
-                    bodyText = "=" + headerBreakdown[1];
+                    bodyText = headerBreakdown.Length > 1 ? "=" + headerBreakdown[1] : "";
                 }
 
                 if (String.IsNullOrEmpty(bodyText))
@@ -500,7 +500,7 @@ namespace Brimerel.Vanquish.VFLD.ModuleCommunication
                 {
                     // Entries after the fourth come in pairs, and only the second of each pair is
                     // kept, with its quotes trimmed.
-                    for (int i = 4; i < dissasembled_message.Length; i += 2)
+                    for (int i = 4; i + 1 < dissasembled_message.Length; i += 2)
                     {
                         parameterList.Add(dissasembled_message[i + 1].Trim('"'));
                     }
