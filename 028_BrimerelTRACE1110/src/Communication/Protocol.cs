@@ -912,8 +912,8 @@ namespace Brimerel.TRACE1110.Communication
                             case 2:
                                 int numberOfReadings;
                                 // reply[9] is read only when the buffer is long enough. A shorter
-                                // buffer yields a count of 1, so FindResponseEnd then looks for
-                                // ETX at index 4.
+                                // buffer yields a count of -1, an unknown length, so
+                                // FindResponseEnd waits for more bytes.
                                 if (reply.Length > 9)
                                 {
                                     numberOfReadings = reply[9];
@@ -941,7 +941,7 @@ namespace Brimerel.TRACE1110.Communication
                                 }
                                 else
                                 {
-                                    paramCount = 1;
+                                    paramCount = -1;
                                     DumpToLogFile("Reply to GET ADC DATA does not contain \"Number of readings\" information: {0}", ByteToHex(reply));
                                 }
                                 break;
