@@ -11,7 +11,8 @@ namespace Brimerel.TRACE1110.Communication
 	/// <summary>
 	/// Serial transport for firmware commands. The DataReceived handler collects bytes into
 	/// m_ReadBuffer and passes unsolicited replies to HandleAsyncReply there. Command replies are
-	/// taken off the buffer by the thread that sent the command.
+	/// taken off the buffer by the thread that sent the command, which then passes on any
+	/// unsolicited replies left behind its own.
 	/// </summary>
 	[Localizable(false)]
 	class SerialCommunication :
@@ -103,7 +104,8 @@ namespace Brimerel.TRACE1110.Communication
 		{
 			bool foundAsyncReply = false;
 
-			// Runs on the DataReceived thread with m_ReadBufferMutex already held.
+			// Runs with m_ReadBufferMutex already held, on the DataReceived thread or on the
+			// command thread after it has taken its reply.
 			// LowLevelReadLine takes the same Mutex again, which works because a Mutex can be
 			// re-acquired by the thread that owns it. Each pass removes one complete async reply
 			// from the front of the buffer. The loop ends when no complete reply is left or the
@@ -454,13 +456,15 @@ namespace Brimerel.TRACE1110.Communication
 		/// Takes the first complete reply off the front of the read buffer. FindResponseEnd returns
 		/// the index of the reply's last byte, or a negative value when no complete reply is
 		/// buffered. A result of 5, for example, copies and removes bytes 0 to 5, six bytes in all.
-		/// With wait set, a first miss waits up to 1000 ms for the receive handler and then checks
-		/// once more. Without wait, the two checks run back to back. The reply is an empty array,
+		/// With wait set, a miss waits for the receive handler, checking again after each chunk, for
+		/// up to 1000 ms in all, and then checks once more. Without wait, the two checks run back to
+		/// back. The reply is an empty array,
 		/// never null, when nothing complete is buffered.
 		/// </summary>
 		private void LowLevelReadLine(out byte[] reply, bool wait)
 		{
 			reply = new byte[0];
+			Stopwatch waitTimer = Stopwatch.StartNew();
 			for (int iTry = 0; iTry < 2; iTry++)
 			{
 				m_ReadBufferMutex.WaitOne();
@@ -472,6 +476,10 @@ namespace Brimerel.TRACE1110.Communication
 						reply = m_ReadBuffer.GetRange(0, index + 1).ToArray();
 						m_ReadBuffer.RemoveRange(0, index + 1);
 						m_Driver.DumpWithTime("<R>" + Protocol.ByteToHex(reply));
+						if (wait)
+						{
+							CheckForCompletePackets();
+						}
 						break;
 					}
 				}
@@ -484,9 +492,16 @@ namespace Brimerel.TRACE1110.Communication
 					// This clears any earlier signal, so the wait ends only on a Set raised after
 					// this point. The buffer was checked just before.
 					m_GotLineEvent.Reset();
-					if (!m_GotLineEvent.WaitOne(1000, true))
+					int remaining = Math.Max(0, 1000 - (int)waitTimer.ElapsedMilliseconds);
+					if (!m_GotLineEvent.WaitOne(remaining, true))
 					{
 						Trace.WriteLine("Timeout");
+					}
+					else if (remaining > 0)
+					{
+						// A chunk arrived but may not complete the reply, so check again and
+						// keep waiting for the rest of the time.
+						iTry = -1;
 					}
 				}
 			}
@@ -517,7 +532,8 @@ namespace Brimerel.TRACE1110.Communication
 
 				Trace.WriteLine("ReceivedEvent got line");
 				// This is signalled for any chunk that brought no async reply, whether or not it
-				// completed a line. The reader checks the buffer only once more after waking.
+				// completed a line. The reader checks the buffer again after waking and keeps
+				// waiting while the line is incomplete.
 				m_GotLineEvent.Set();
 			}
 			finally
