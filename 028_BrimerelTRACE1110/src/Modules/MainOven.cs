@@ -215,11 +215,13 @@ namespace Brimerel.TRACE1110.Modules
 			}
 			// A missing oven-ready wait fails semantic checks and sample runs but never manual
 			// execution, and the handler also writes a specific audit message.
-			if (tempRead != null && tempReady != null)
+			// The oven's set point is its Nominal temperature; the symbol table has no SetPoint.
+			IProperty tempNominal = Driver.GetProperty(Device, "Temperature", StandardPropertyID.Nominal);
+			if (tempNominal != null && tempReady != null)
 			{
                 // Requirement: 
                 // WaitForOvenTempReady should be used wit TEMP setpoint.
-                var cc1 = new ControllerSetPointConstraintController(tempReady, tempRead)
+                var cc1 = new ControllerSetPointConstraintController(tempReady, tempNominal)
                 {
                     FailOnManualExecution = false,
                     FailOnSampleExecution = true,
