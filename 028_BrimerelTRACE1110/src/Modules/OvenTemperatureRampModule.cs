@@ -198,7 +198,7 @@ namespace Brimerel.TRACE1110.Modules
             }
 
             // Check if ramp mode is active and we have a valid ramp
-            if (rc.OvenRamp != null && rc.OvenRamp.IsRampConstant() == false)
+            if (rc.RunContext.IsManual == false && rc.OvenRamp != null && rc.OvenRamp.IsRampConstant() == false)
             {
                 // Segment numbers run on across all steps and all their pieces.
                 int currentRampNo = 1;
@@ -259,6 +259,7 @@ namespace Brimerel.TRACE1110.Modules
                         // are sent. The number shown is the last segment number minus one, which
                         // counts the same way as MaxRampNo.
                         m_Owner.AuditMessage(AuditLevel.Error, string.Format(Brimerel.TRACE1110.Properties.ErrorMessages.CannotSendNonConstantOvenTemperatureRamp, currentRampNo + splitIntoConstantTemperatures - 2, m_RampAttributes.MaxRampNo));
+                        break;
                     }
                 }
             }
@@ -266,6 +267,11 @@ namespace Brimerel.TRACE1110.Modules
             {
                 // constant ramps are converting into temperature setpoint commands
                 double? rampConstantValue = rc.GetInitialConstValueFromRamp(rc.OvenRamp);
+                // A manual run gets only the initial value of a non-constant ramp.
+                if (!rampConstantValue.HasValue && rc.RunContext.IsManual && rc.OvenRamp != null && rc.OvenRamp.RampSteps.Count > 0)
+                {
+                    rampConstantValue = rc.OvenRamp.RampSteps[0].TargetValue;
+                }
                 // If neither value is present, no oven instructions are produced.
                 if ( rc.InitialOvenTemperature.HasValue || rampConstantValue.HasValue)
                 {
