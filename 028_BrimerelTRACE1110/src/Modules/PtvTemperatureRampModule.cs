@@ -218,8 +218,7 @@ namespace Brimerel.TRACE1110.Modules
                               PTVInletTemperatureHoldTimeFirmwareLimit) + 1;
                     // Entries are numbered from 1, so the last entry this step would use (rampIdx
                     // + icmds - 1) must not pass MaxRampNo + 1. A step that does not fit is not
-                    // sent at all. An error is logged, and the loop goes on with the next step
-                    // without advancing rampIdx.
+                    // sent at all. An error is logged, and the steps after it are not sent either.
                     if (rampIdx + icmds - 1 <= (m_RampAttributes.MaxRampNo + 1))
                     {
                         for (int j = 1; j <= icmds; j++)
@@ -270,10 +269,13 @@ namespace Brimerel.TRACE1110.Modules
                         }
                     }
                     else
+                    {
                         m_Owner.AuditMessage(AuditLevel.Error,
                                              String.Format(
                                                  ErrorMessages.CannotSendNonConstantPTVTemperatureRamp,
                                                  rampIdx + icmds - 2, m_RampAttributes.MaxRampNo));
+                        break;
+                    }
                 }
             }
             else
@@ -407,7 +409,8 @@ namespace Brimerel.TRACE1110.Modules
         /// <param name="runContext">the runcontext of the sample being prepared</param>
         public void ExecuteRunTimeChecks(IRunContext runContext)
         {
-            m_TemperatureModule.ExecuteRunTimeChecks(runContext);
+            if (null != m_TemperatureModule)
+                m_TemperatureModule.ExecuteRunTimeChecks(runContext);
             // The extra ramp checks only log warnings and do not change the outcome of the
             // module's own checks.
             AdditionalRampChecks(runContext);
@@ -421,7 +424,8 @@ namespace Brimerel.TRACE1110.Modules
         /// <param name="runContext">the runcontext of the sample being prepared</param>
         public void ExecuteSemanticCheck(IRunContext runContext)
         {
-            m_TemperatureModule.ExecuteSemanticCheck(runContext);
+            if (null != m_TemperatureModule)
+                m_TemperatureModule.ExecuteSemanticCheck(runContext);
             AdditionalRampChecks(runContext);
         }
 
