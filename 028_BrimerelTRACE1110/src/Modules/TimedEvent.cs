@@ -106,9 +106,9 @@ namespace Brimerel.TRACE1110.Modules
 			}
 			else if (brc == Broadcast.InjectResponse)
 			{
-				// Start continues from the elapsed time left by the last Reset, which is zero
-				// after a Resume or Step; the timer then polls every 100 ms.
-				m_Sw.Start();
+				// Restart times each run from zero at the inject response; the timer then polls
+				// every 100 ms.
+				m_Sw.Restart();
 				m_Timer.Change(0, 100);
 			}
 		}
@@ -141,7 +141,7 @@ namespace Brimerel.TRACE1110.Modules
 		{
 		    base.ExecuteSemanticCheck(runContext);
 
-            if (runContext.CustomData is TRACERunContext)
+            if (runContext.CustomData is TRACERunContext && runContext.ProgramTime != null)
 			{
 				TimedEventMethod analyzedTimedEventMethod = AnalyzeProgramSteps(
                     runContext, runContext.ProgramTime.Minutes);
