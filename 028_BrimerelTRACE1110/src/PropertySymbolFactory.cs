@@ -825,7 +825,7 @@ namespace Brimerel.TRACE1110
                                     string snapshottedConfigStrValue = GetValueFromConfig(propSymDef.SnapshotFromConfig, index, true, device);
                                     if (snapshottedConfigStrValue != string.Empty)
                                     {
-                                        // This call is outside the try above. A parse exception
+                                        // This call is outside the try above. A cast exception
                                         // from AssignSnapshottedConfigValueToProperty propagates
                                         // to the caller.
                                         if (AssignSnapshottedConfigValueToProperty((IProperty)symbol, snapshottedConfigStrValue, propSymDef.SymbolType))
@@ -990,7 +990,7 @@ namespace Brimerel.TRACE1110
         /// Writes a configuration string into a newly created property. String values are taken as
         /// they are. Double and int values must parse in invariant culture and lie within
         /// DataType.Minimum..Maximum inclusive: with a range of 0 to 10, "5" is accepted and "11"
-        /// is rejected. Parse failures throw FormatException, and the casts throw
+        /// is rejected. Parse failures return false, and the casts throw
         /// InvalidCastException if prop does not match symType.
         /// </summary>
         private bool AssignSnapshottedConfigValueToProperty(IProperty prop, string stringValue, SymbolType symType)
@@ -1006,7 +1006,11 @@ namespace Brimerel.TRACE1110
                         break;
                     case SymbolType.Double:
                         var doubleProp = (IDoubleProperty)prop;
-                        var parsedValue = double.Parse(stringValue, CultureInfo.InvariantCulture);
+                        double parsedValue;
+                        if (!double.TryParse(stringValue, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out parsedValue))
+                        {
+                            break;
+                        }
                         if ((parsedValue >= doubleProp.DataType.Minimum) &&
                             (parsedValue <= doubleProp.DataType.Maximum))
                         {
@@ -1019,7 +1023,11 @@ namespace Brimerel.TRACE1110
                         break;
                     case SymbolType.Int:
                         var intProp = (IIntProperty)prop;
-                        var parsedIntValue = int.Parse(stringValue, CultureInfo.InvariantCulture);
+                        int parsedIntValue;
+                        if (!int.TryParse(stringValue, NumberStyles.Integer, CultureInfo.InvariantCulture, out parsedIntValue))
+                        {
+                            break;
+                        }
                         if (parsedIntValue >= intProp.DataType.Minimum && parsedIntValue <= intProp.DataType.Maximum)
                         {
                             ret = true;
