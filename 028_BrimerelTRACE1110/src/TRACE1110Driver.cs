@@ -2419,11 +2419,11 @@ namespace Brimerel.TRACE1110
                 // that only carries a variable name is valid and sends nothing.
                 if (instrInst.Property != null)
                 {
-                    SendPropertyAndAssignValue(instrInst.Property, instrInst.Value, instrInst.LogValueIfChanged);
+                    retVal &= SendPropertyAndAssignValue(instrInst.Property, instrInst.Value, instrInst.LogValueIfChanged);
                 }
                 else if (instrInst.Device != null && instrInst.SymDef != null)
                 {
-                    SendPropertySymbolValue(instrInst.Device, instrInst.SymDef, instrInst.Value);
+                    retVal &= SendPropertySymbolValue(instrInst.Device, instrInst.SymDef, instrInst.Value);
                 }
                 else if (string.IsNullOrEmpty(instrInst.VariableName))
                 {
