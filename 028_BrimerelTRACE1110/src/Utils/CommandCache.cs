@@ -172,7 +172,7 @@ namespace Brimerel.TRACE1110.Utils
 		}
 
 		/// <summary>
-		/// Only the first property that reaches an instance binds its value parameters. Ramp
+		/// Each property that reaches an instance binds those of its value parameters still unbound. Ramp
 		/// instances are created in the constructor, before any module setup, so they are never
 		/// rebound here.
 		/// </summary>
@@ -184,9 +184,12 @@ namespace Brimerel.TRACE1110.Utils
 			var valueParameters = new List<ValueParameter>();
 			DetermineParamatersForCommand(context, identifyingParameters, valueParameters);
 			CommandInstance instance = commandEntry.GetCreateCommandInstance(identifyingParameters);
-			if (instance.ValueParameters == null && instance.RampSimulation == null)
+			if (instance.RampSimulation == null)
 			{
-				instance.ValueParameters = valueParameters;
+				if (instance.ValueParameters == null)
+				{
+					instance.ValueParameters = valueParameters;
+				}
 				UpdateValueParametersForComand(context, instance);
 			}
 		}
