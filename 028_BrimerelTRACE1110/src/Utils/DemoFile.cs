@@ -183,6 +183,10 @@ namespace Brimerel.TRACE1110.Utils
 				foreach (var c in m_Channels.Keys)
 				{
 					m_Channels[channel] = new ChannelInfo(m_Channels[c]);
+					if (m_Reader != null)
+					{
+						LoadNextPacket(channel);
+					}
 					break;
 				}
 			}
@@ -242,6 +246,7 @@ namespace Brimerel.TRACE1110.Utils
 
 		public void Dispose()
 		{
+			Close();
 		}
 
 		private class ChannelInfo
