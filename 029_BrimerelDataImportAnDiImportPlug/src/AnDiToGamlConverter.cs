@@ -90,6 +90,7 @@ internal class AnDiToGamlConverter
 				fileInfo.Delete();
 			}
 		}
-		return fileInfo;
+		fileInfo.Refresh();
+		return fileInfo.Exists ? fileInfo : null;
 	}
 }
