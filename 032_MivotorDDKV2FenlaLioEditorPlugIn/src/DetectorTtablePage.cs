@@ -64,6 +64,7 @@ namespace Mivotor.DDK.V2.FenlaLio.EditorPlugIn
                 buttonInsertLine.Enabled = false;
                 buttonDeleteLines.Enabled = false;
                 buttonSort.Enabled = false;
+                return;
             }
             else
             {
@@ -150,6 +151,17 @@ namespace Mivotor.DDK.V2.FenlaLio.EditorPlugIn
             if (m_channelDescList.Count > 1)
             {
                 IList<ChannelTimeGridRowValues> rowValueList = m_ChannelTimeGrid.GetRowValues();
+
+                // The old errors are cleared before any comparison so that a value moved
+                // back into its partner's band loses it.
+                foreach (ChannelTimeGridRowValues rowValue in rowValueList)
+                {
+                    INumericSymbolValue wavelength = FindSymbolValue(rowValue, "Wavelength") as INumericSymbolValue;
+                    if (wavelength != null && wavelength.Value != null && wavelength.Value.HasValue)
+                    {
+                        ((ISupportConstraintError)wavelength).ConstraintError.ResetError();
+                    }
+                }
                 foreach (ChannelTimeGridRowValues rowValue in rowValueList)
                 {
                     INumericSymbolValue wavelength1 = FindSymbolValue(rowValue, "Wavelength") as INumericSymbolValue;
@@ -157,11 +169,8 @@ namespace Mivotor.DDK.V2.FenlaLio.EditorPlugIn
                     {
                         if (wavelength1.Value != null)
                         {
-                            // The old error is cleared before the comparison so that a value moved
-                            // back into its partner's band loses it.
                             if (wavelength1.Value.HasValue)
                             {
-                                ((ISupportConstraintError)wavelength1).ConstraintError.ResetError();
 
                                 // Requires exactly two channels, with the row's channel among
                                 // them: index 0 becomes 1 and 1 becomes 0.
