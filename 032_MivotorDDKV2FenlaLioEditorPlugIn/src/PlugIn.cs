@@ -53,10 +53,12 @@ namespace Mivotor.DDK.V2.FenlaLio.EditorPlugIn
 			{
 				CreateColumnOvenPages(plugIn);
 			}
-
-			// This runs for every symbol, including one that matched none of the device checks
-			// above. It adds a view only when a rotary valve C or D exists.
-			CreateMsvTimetablePages(plugIn);
+			else
+			{
+				// This runs only for a symbol that matched none of the device checks above. It
+				// adds a model and view only when a rotary valve C or D exists.
+				CreateMsvTimetablePages(plugIn);
+			}
 		}
 
 		#endregion
@@ -248,7 +250,6 @@ namespace Mivotor.DDK.V2.FenlaLio.EditorPlugIn
 
 		private void CreateMsvTimetablePages(IEditorPlugIn plugIn)
 		{
-			IDeviceModel model = plugIn.DeviceModels.Add(plugIn.Symbol, DeviceIcon.LcSystem);
 			IDevice symbol = plugIn.Symbol as IDevice;
 
 			#region MSVs
@@ -276,6 +277,7 @@ namespace Mivotor.DDK.V2.FenlaLio.EditorPlugIn
 			// Prevent usage of timetable where we have no symbols.
 			if (msvColumns.Count > 0)
 			{
+				IDeviceModel model = plugIn.DeviceModels.Add(plugIn.Symbol, DeviceIcon.LcSystem);
 				IEditorDeviceView view = model.EditorDeviceViews.Add(EditorViewOrder.MSV);
 
 				TimeProgramPage msv = new TimeProgramPage(msvColumns);
