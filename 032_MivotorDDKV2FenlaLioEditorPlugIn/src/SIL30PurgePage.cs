@@ -270,47 +270,47 @@ namespace Mivotor.DDK.V2.FenlaLio.EditorPlugIn {
 			// 32s only decide which of the remaining slots are cleared.
 			if (rinseSequence[0].HasValue && rinseSequence[0].Value == 32) {
 				if (rinseSequence[1].HasValue && rinseSequence[1].Value == 32) {
-					((ISupportConstraintError)((PropertyStepController)m_ComboBoxRinsingSequence2nd.Controller).SymbolValue).ConstraintError.ResetError();
+					((ISupportConstraintError)((PropertyStepController)m_ComboBoxRinsingSequence2nd.Controller).SymbolValue)?.ConstraintError.ResetError();
 				} else {
-					((ISupportConstraintError)((PropertyStepController)m_ComboBoxRinsingSequence2nd.Controller).SymbolValue).ConstraintError.SetError(Properties.Resources.ErrorRinsingSequenceNone);
+					((ISupportConstraintError)((PropertyStepController)m_ComboBoxRinsingSequence2nd.Controller).SymbolValue)?.ConstraintError.SetError(Properties.Resources.ErrorRinsingSequenceNone);
 				}
 				if (rinseSequence[2].HasValue && rinseSequence[2].Value == 32) {
-					((ISupportConstraintError)((PropertyStepController)m_ComboBoxRinsingSequence3rd.Controller).SymbolValue).ConstraintError.ResetError();
+					((ISupportConstraintError)((PropertyStepController)m_ComboBoxRinsingSequence3rd.Controller).SymbolValue)?.ConstraintError.ResetError();
 				} else {
-					((ISupportConstraintError)((PropertyStepController)m_ComboBoxRinsingSequence3rd.Controller).SymbolValue).ConstraintError.SetError(Properties.Resources.ErrorRinsingSequenceNone);
+					((ISupportConstraintError)((PropertyStepController)m_ComboBoxRinsingSequence3rd.Controller).SymbolValue)?.ConstraintError.SetError(Properties.Resources.ErrorRinsingSequenceNone);
 				}
 				if (rinseSequence[3].HasValue && rinseSequence[3].Value == 32) {
-					((ISupportConstraintError)((PropertyStepController)m_ComboBoxRinsingSequence4th.Controller).SymbolValue).ConstraintError.ResetError();
+					((ISupportConstraintError)((PropertyStepController)m_ComboBoxRinsingSequence4th.Controller).SymbolValue)?.ConstraintError.ResetError();
 				} else {
-					((ISupportConstraintError)((PropertyStepController)m_ComboBoxRinsingSequence4th.Controller).SymbolValue).ConstraintError.SetError(Properties.Resources.ErrorRinsingSequenceNone);
+					((ISupportConstraintError)((PropertyStepController)m_ComboBoxRinsingSequence4th.Controller).SymbolValue)?.ConstraintError.SetError(Properties.Resources.ErrorRinsingSequenceNone);
 				}
 				return;
 			} else if (rinseSequence[1].HasValue && rinseSequence[1].Value == 32) {
-				((ISupportConstraintError)((PropertyStepController)m_ComboBoxRinsingSequence2nd.Controller).SymbolValue).ConstraintError.ResetError();
+				((ISupportConstraintError)((PropertyStepController)m_ComboBoxRinsingSequence2nd.Controller).SymbolValue)?.ConstraintError.ResetError();
 				if (rinseSequence[2].HasValue && rinseSequence[2].Value == 32) {
-					((ISupportConstraintError)((PropertyStepController)m_ComboBoxRinsingSequence3rd.Controller).SymbolValue).ConstraintError.ResetError();
+					((ISupportConstraintError)((PropertyStepController)m_ComboBoxRinsingSequence3rd.Controller).SymbolValue)?.ConstraintError.ResetError();
 				} else {
-					((ISupportConstraintError)((PropertyStepController)m_ComboBoxRinsingSequence3rd.Controller).SymbolValue).ConstraintError.SetError(Properties.Resources.ErrorRinsingSequenceNone);
+					((ISupportConstraintError)((PropertyStepController)m_ComboBoxRinsingSequence3rd.Controller).SymbolValue)?.ConstraintError.SetError(Properties.Resources.ErrorRinsingSequenceNone);
 				}
 				if (rinseSequence[3].HasValue && rinseSequence[3].Value == 32) {
-					((ISupportConstraintError)((PropertyStepController)m_ComboBoxRinsingSequence4th.Controller).SymbolValue).ConstraintError.ResetError();
+					((ISupportConstraintError)((PropertyStepController)m_ComboBoxRinsingSequence4th.Controller).SymbolValue)?.ConstraintError.ResetError();
 				} else {
-					((ISupportConstraintError)((PropertyStepController)m_ComboBoxRinsingSequence4th.Controller).SymbolValue).ConstraintError.SetError(Properties.Resources.ErrorRinsingSequenceNone);
+					((ISupportConstraintError)((PropertyStepController)m_ComboBoxRinsingSequence4th.Controller).SymbolValue)?.ConstraintError.SetError(Properties.Resources.ErrorRinsingSequenceNone);
 				}
 				return;
 			} else if (rinseSequence[2].HasValue && rinseSequence[2].Value == 32) {
-				((ISupportConstraintError)((PropertyStepController)m_ComboBoxRinsingSequence2nd.Controller).SymbolValue).ConstraintError.ResetError();
-				((ISupportConstraintError)((PropertyStepController)m_ComboBoxRinsingSequence3rd.Controller).SymbolValue).ConstraintError.ResetError();
+				((ISupportConstraintError)((PropertyStepController)m_ComboBoxRinsingSequence2nd.Controller).SymbolValue)?.ConstraintError.ResetError();
+				((ISupportConstraintError)((PropertyStepController)m_ComboBoxRinsingSequence3rd.Controller).SymbolValue)?.ConstraintError.ResetError();
 				if (rinseSequence[3].HasValue && rinseSequence[3].Value == 32) {
-					((ISupportConstraintError)((PropertyStepController)m_ComboBoxRinsingSequence4th.Controller).SymbolValue).ConstraintError.ResetError();
+					((ISupportConstraintError)((PropertyStepController)m_ComboBoxRinsingSequence4th.Controller).SymbolValue)?.ConstraintError.ResetError();
 				} else {
-					((ISupportConstraintError)((PropertyStepController)m_ComboBoxRinsingSequence4th.Controller).SymbolValue).ConstraintError.SetError(Properties.Resources.ErrorRinsingSequenceNone);
+					((ISupportConstraintError)((PropertyStepController)m_ComboBoxRinsingSequence4th.Controller).SymbolValue)?.ConstraintError.SetError(Properties.Resources.ErrorRinsingSequenceNone);
 				}
 				return;
 			} else {
-				((ISupportConstraintError)((PropertyStepController)m_ComboBoxRinsingSequence2nd.Controller).SymbolValue).ConstraintError.ResetError();
-				((ISupportConstraintError)((PropertyStepController)m_ComboBoxRinsingSequence3rd.Controller).SymbolValue).ConstraintError.ResetError();
-				((ISupportConstraintError)((PropertyStepController)m_ComboBoxRinsingSequence4th.Controller).SymbolValue).ConstraintError.ResetError();
+				((ISupportConstraintError)((PropertyStepController)m_ComboBoxRinsingSequence2nd.Controller).SymbolValue)?.ConstraintError.ResetError();
+				((ISupportConstraintError)((PropertyStepController)m_ComboBoxRinsingSequence3rd.Controller).SymbolValue)?.ConstraintError.ResetError();
+				((ISupportConstraintError)((PropertyStepController)m_ComboBoxRinsingSequence4th.Controller).SymbolValue)?.ConstraintError.ResetError();
 
 			}
 		}
