@@ -40,7 +40,8 @@ namespace Norrato.TOFDS.Instrument
                 dataList = sLimits.Split(new char[] { '|' });
                 double fMax, fMin;
                 // The invariant culture makes "12.5|80" parse the same on any machine locale.
-                if (double.TryParse(dataList[0], NumberStyles.Number, CultureInfo.InvariantCulture, out fMin) &&
+                if (dataList.Length >= 2 &&
+                    double.TryParse(dataList[0], NumberStyles.Number, CultureInfo.InvariantCulture, out fMin) &&
                     double.TryParse(dataList[1], NumberStyles.Number, CultureInfo.InvariantCulture, out fMax))
                 {
                     KeyValuePair<double, double> kvpThis = new KeyValuePair<double, double>(fMin, fMax);
