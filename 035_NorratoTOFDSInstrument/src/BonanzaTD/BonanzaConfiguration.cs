@@ -550,6 +550,12 @@ namespace Norrato.TOFDS.Instrument.BonanzaTD
                                             // Every key in value must already exist in m_modes, or
                                             // this throws KeyNotFoundException.
                                             xmlMode.Attributes.SetNamedItem(xmlClass.OwnerDocument.CreateAttribute("file")).Value = m_modes[sMode].File;
+                                            foreach (var myParam in value[sMode].Parameters)
+                                            {
+                                                XmlNode xmlParam = xmlMode.AppendChild(xmlClass.OwnerDocument.CreateElement("Parameter"));
+                                                xmlParam.Attributes.SetNamedItem(xmlClass.OwnerDocument.CreateAttribute("name")).Value = Convert.ToString(myParam.Key);
+                                                xmlParam.InnerText = Convert.ToString(myParam.Value);
+                                            }
                                         }
                                         // Closing indentation is added only when at least one mode
                                         // was written, so an empty Modes element stays on one
@@ -1634,7 +1640,7 @@ namespace Norrato.TOFDS.Instrument.BonanzaTD
                             {
                                 sKey1 = sKey + "." + xmlModes.Item(j).Attributes.GetNamedItem("name").Value;
                                 myData = xmlModes[j].Attributes.GetNamedItem("file").Value;
-                                if (0 == String.Compare(sKey1, "Unity Direct Mode", true) && 0 != String.Compare(m_options.GetConfigOption("UseUnityDirectMode", ""), "True", true))
+                                if (0 == String.Compare(xmlModes.Item(j).Attributes.GetNamedItem("name").Value, "Unity Direct Mode", true) && 0 != String.Compare(m_options.GetConfigOption("UseUnityDirectMode", ""), "True", true))
                                     myData = "";
                                 // Modes are merged across options by bare mode name. A later
                                 // option with the same name replaces the earlier entry and re-keys
