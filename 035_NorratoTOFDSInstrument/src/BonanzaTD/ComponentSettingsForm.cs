@@ -177,7 +177,7 @@ namespace Norrato.TOFDS.Instrument.BonanzaTD {
                                     if(name.StartsWith("radioHeatedValve")&&((RadioButton)ctrl).Checked)
                                         strSetting=name.Substring(16);
                                 }
-                                else {
+                                else if (!(ctrl is Button)) {
                                     strSetting = ctrl.Text;
                                     bSetting=true;
                                 }
@@ -562,8 +562,8 @@ namespace Norrato.TOFDS.Instrument.BonanzaTD {
                                         // Exact double comparison against the stored factor. Among
                                         // several matching gases the last one wins, unless N2
                                         // matches. N2 locks the choice.
-                                        if (!bGasSelected && factor == Convert.ToDouble(node7.ChildNodes[j].InnerText)) {
-                                            selectedIndex = k;
+                                        if (!bGasSelected && factor != -1 && factor == Convert.ToDouble(node7.ChildNodes[j].InnerText)) {
+                                            selectedIndex = combo.Items.Count - 1;
                                             if (string.Compare(gases[k], "N2") == 0)
                                                 bGasSelected = true; // N2 corrections take priority
                                         }
