@@ -272,7 +272,11 @@ namespace Norrato.TOFDS.Instrument.BonanzaTD
           }
         }
         // Only updated while errors exist.
-        buttonRemoveMFCs.Enabled = (mfccnt > 0);
+        if (InvokeRequired) {
+          this.Invoke(new MethodInvoker(delegate { buttonRemoveMFCs.Enabled = (mfccnt > 0); }));
+        } else {
+          buttonRemoveMFCs.Enabled = (mfccnt > 0);
+        }
       }
 
       //
