@@ -398,7 +398,10 @@ namespace Norrato.TOFDS.Instrument.BonanzaTD
             // Select the first device and allow the combo box event to populate the combo box with
             // calibrations etc. This is to avoid code duplication to populate the device calibration
             // combo box.
-            this.comboBoxInstrumentSelect.SelectedIndex = 0;
+            if (this.comboBoxInstrumentSelect.Items.Count > 0)
+            {
+                this.comboBoxInstrumentSelect.SelectedIndex = 0;
+            }
 
             // Create TabPages for flows - may be more than one tab page for flow since some devices (e.g. TDU) 
             // don't have a heater but do have a flow so a second tab page is needed
