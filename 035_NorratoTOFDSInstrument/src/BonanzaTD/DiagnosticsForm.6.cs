@@ -100,9 +100,9 @@ namespace Norrato.TOFDS.Instrument.BonanzaTD
                         {
                             sTag = sSetting.Substring(idx + 1); // <value>
                             sSetting = sSetting.Substring(0, idx); // <property>
-                            // double.TryParse uses the current culture. A value that does not
+                            // double.TryParse uses the invariant culture. A value that does not
                             // parse counts as 0, which later reads as no error or not busy.
-                            if (!double.TryParse(sTag, out fValue))
+                            if (!double.TryParse(sTag, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out fValue))
                                 fValue = 0;
                         }
 
