@@ -195,6 +195,12 @@ namespace Norrato.TOFDS.Instrument.BonanzaTD
                                     {
                                         Int32.TryParse(nodeValues["numbergases"], out iMax);
                                     }
+                                    // Only "gt" entries the loop below can actually reach are counted.
+                                    int iGasKeys = nodeValues.Keys.Count(k => { int n; return k.StartsWith("gt") && Int32.TryParse(k.Substring(2), out n) && n >= 0 && "gt" + n == k; });
+                                    if (iMax > iGasKeys)
+                                    {
+                                        iMax = iGasKeys;
+                                    }
 
                                     // iIndex walks every index, but only indexes that have a "gt"
                                     // key count towards numbergases. Gaps in the numbering are
