@@ -363,6 +363,7 @@ namespace Norrato.TOFDS.Instrument.BonanzaTD
                         break;
 
                     // Yield to give background threads a chance to call the main thread
+                    System.Windows.Forms.Application.DoEvents();
                     System.Threading.Thread.Sleep(10);
                 }
 
