@@ -1599,7 +1599,16 @@ namespace Norrato.TOFDS.Instrument.BonanzaTD
                                             // fs1=1000 gives a limit of 1000 for code 2.
                                             int j = 0;
                                             int i = 0;
-                                            while (j < numGases)
+                                            int maxGasIndex = -1;
+                                            foreach (string gasKey in gasTable.Keys)
+                                            {
+                                                int gasIdx;
+                                                if (gasKey.StartsWith("gt", StringComparison.Ordinal) && int.TryParse(gasKey.Substring(2), NumberStyles.None, CultureInfo.InvariantCulture, out gasIdx) && gasKey == "gt" + gasIdx && gasIdx > maxGasIndex)
+                                                {
+                                                    maxGasIndex = gasIdx;
+                                                }
+                                            }
+                                            while (j < numGases && i <= maxGasIndex)
                                             {
                                                 if (gasTable.ContainsKey("gt" + i))
                                                 {
@@ -1971,10 +1980,10 @@ namespace Norrato.TOFDS.Instrument.BonanzaTD
                                 sSettingData = sSetting.Substring(nIdx + 1);
                                 sSetting = sSetting.Substring(0, nIdx);
 
-                                // Parsed with the current culture. Unparsable or missing data
+                                // Parsed with the invariant culture. Unparsable or missing data
                                 // leaves value at 0, which counts as the "no error" code for
                                 // ErrorMotor below.
-                                double.TryParse(sSettingData, out value);
+                                double.TryParse(sSettingData, NumberStyles.Float, CultureInfo.InvariantCulture, out value);
                             }
                             //
                             // Check to see if maybe the data passed back didn't have a device and component
