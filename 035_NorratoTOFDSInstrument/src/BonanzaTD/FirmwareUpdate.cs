@@ -455,8 +455,8 @@ namespace Norrato.TOFDS.Instrument.BonanzaTD
          try
          {
          
-            // The row is taken from progressPanel.Tag, set in OnUpdateClick. Exceptions are only
-            // logged, so the completion handler still decides the outcome.
+            // The row is taken from progressPanel.Tag, set in OnUpdateClick. An exception is logged
+            // and marks the flash as failed for the completion handler.
             int nIndex = (int)progressPanel.Tag;
 
             m_methodEngine.FlashFirmware(arrInstrs[nIndex].sName, arrInstrs[nIndex].sFile);
@@ -465,6 +465,7 @@ namespace Norrato.TOFDS.Instrument.BonanzaTD
          {
             FlashFWx = FlashFWxx;
             Tracer.Exception(FlashFWx);
+            m_UpdateFailed = true;
          }
          Tracer.FunctionEpilogue();
       }
