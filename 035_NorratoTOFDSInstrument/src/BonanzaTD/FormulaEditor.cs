@@ -568,7 +568,7 @@ namespace Norrato.TOFDS.Instrument.BonanzaTD
                     // left edge instead.
                     if (textBoxFormula.Width + iOffset < 220)
                     {
-                        iOffset = iOffset - (textBoxFormula.Width - 220);
+                        iOffset = iOffset + (textBoxFormula.Width - 220);
                         textBoxFormula.Width = 220;
                         textBoxFormula.Left += iOffset;
                         treeViewItems.Width += iOffset;
@@ -599,7 +599,7 @@ namespace Norrato.TOFDS.Instrument.BonanzaTD
                     }
                     else
                     {
-                        i -= (treeViewTriggers.Height - 40);
+                        i += (treeViewTriggers.Height - 40);
 
                         treeViewTriggers.Height = 40;
                         treeViewTriggers.Top += i;
@@ -625,7 +625,7 @@ namespace Norrato.TOFDS.Instrument.BonanzaTD
                     }
                     else
                     {
-                        iOffset = iOffset - (textBoxFormula.Width - 220);
+                        iOffset = iOffset + (textBoxFormula.Width - 220);
 
                         textBoxFormula.Width = 220;
                         textBoxFormula.Left += iOffset;
