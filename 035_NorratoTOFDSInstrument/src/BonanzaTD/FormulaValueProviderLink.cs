@@ -50,8 +50,8 @@ namespace Norrato.TOFDS.Instrument.BonanzaTD
     {
         /// <summary>
         /// Increments the use count before returning, so RemoveLink cannot drop the provider while
-        /// a callback is running. Each call must be followed by UnlockManaged, even when this
-        /// returns null for an unmapped handle.
+        /// a callback is running. Each call that returns a provider must be followed by
+        /// UnlockManaged.
         /// </summary>
         private static IFormulaValueProvider GetManaged( IntPtr _unmanaged )
         {
@@ -73,8 +73,7 @@ namespace Norrato.TOFDS.Instrument.BonanzaTD
         }
 
         /// <summary>
-        /// Returns the new count, or -1 when the handle is not mapped. The -1 case is what lets
-        /// callbacks unlock unconditionally after a failed lookup.
+        /// Returns the new count, or -1 when the handle is not mapped.
         /// </summary>
         private static int UnlockManaged( IntPtr _unmanaged )
         {
@@ -200,7 +199,7 @@ namespace Norrato.TOFDS.Instrument.BonanzaTD
             finally
             {
                 // Unlock the managed reference.
-                UnlockManaged( _unmanaged );
+                if( null != managed ) UnlockManaged( _unmanaged );
             }
 
             return sampleId;
@@ -233,7 +232,7 @@ namespace Norrato.TOFDS.Instrument.BonanzaTD
             finally
             {
                 // Unlock the managed reference.
-                UnlockManaged( _unmanaged );
+                if( null != managed ) UnlockManaged( _unmanaged );
             }
 
             return value;
@@ -267,7 +266,7 @@ namespace Norrato.TOFDS.Instrument.BonanzaTD
             finally
             {
                 // Unlock the managed reference.
-                UnlockManaged( _unmanaged );
+                if( null != managed ) UnlockManaged( _unmanaged );
             }
 
             return value;
@@ -298,7 +297,7 @@ namespace Norrato.TOFDS.Instrument.BonanzaTD
             finally
             {
                 // Unlock the managed reference.
-                UnlockManaged( _unmanaged );
+                if( null != managed ) UnlockManaged( _unmanaged );
             }
 
             return isInstalled;
@@ -335,7 +334,7 @@ namespace Norrato.TOFDS.Instrument.BonanzaTD
             finally
             {
                 // Unlock the managed reference.
-                UnlockManaged( _unmanaged );
+                if( null != managed ) UnlockManaged( _unmanaged );
             }
 
             return value;
@@ -368,7 +367,7 @@ namespace Norrato.TOFDS.Instrument.BonanzaTD
             finally
             {
                 // Unlock the managed reference.
-                UnlockManaged( _unmanaged );
+                if( null != managed ) UnlockManaged( _unmanaged );
             }
 
             return value;
@@ -397,7 +396,7 @@ namespace Norrato.TOFDS.Instrument.BonanzaTD
             finally
             {
                 // Unlock the managed reference.
-                UnlockManaged( _unmanaged );
+                if( null != managed ) UnlockManaged( _unmanaged );
             }
         }
 
@@ -420,7 +419,7 @@ namespace Norrato.TOFDS.Instrument.BonanzaTD
             finally
             {
                 // Unlock the managed reference.
-                UnlockManaged( _unmanaged );
+                if( null != managed ) UnlockManaged( _unmanaged );
             }
         }
 
@@ -443,7 +442,7 @@ namespace Norrato.TOFDS.Instrument.BonanzaTD
             finally
             {
                 // Unlock the managed reference.
-                UnlockManaged( _unmanaged );
+                if( null != managed ) UnlockManaged( _unmanaged );
             }
         }
 
@@ -466,7 +465,7 @@ namespace Norrato.TOFDS.Instrument.BonanzaTD
             finally
             {
                 // Unlock the managed reference.
-                UnlockManaged( _unmanaged );
+                if( null != managed ) UnlockManaged( _unmanaged );
             }
         }
 
@@ -489,7 +488,7 @@ namespace Norrato.TOFDS.Instrument.BonanzaTD
             finally
             {
                 // Unlock the managed reference.
-                UnlockManaged( _unmanaged );
+                if( null != managed ) UnlockManaged( _unmanaged );
             }
         }
 
@@ -512,7 +511,7 @@ namespace Norrato.TOFDS.Instrument.BonanzaTD
             finally
             {
                 // Unlock the managed reference.
-                UnlockManaged( _unmanaged );
+                if( null != managed ) UnlockManaged( _unmanaged );
             }
         }
 
@@ -535,7 +534,7 @@ namespace Norrato.TOFDS.Instrument.BonanzaTD
             finally
             {
                 // Unlock the managed reference.
-                UnlockManaged( _unmanaged );
+                if( null != managed ) UnlockManaged( _unmanaged );
             }
         }
         
@@ -558,7 +557,7 @@ namespace Norrato.TOFDS.Instrument.BonanzaTD
             finally
             {
                 // Unlock the managed reference.
-                UnlockManaged(_unmanaged);
+                if( null != managed ) UnlockManaged(_unmanaged);
             }
         }
 
@@ -581,7 +580,7 @@ namespace Norrato.TOFDS.Instrument.BonanzaTD
             finally
             {
                 // Unlock the managed reference.
-                UnlockManaged( _unmanaged );
+                if( null != managed ) UnlockManaged( _unmanaged );
             }
         }
 
@@ -604,7 +603,7 @@ namespace Norrato.TOFDS.Instrument.BonanzaTD
             finally
             {
                 // Unlock the managed reference.
-                UnlockManaged( _unmanaged );
+                if( null != managed ) UnlockManaged( _unmanaged );
             }
         }
 
@@ -627,7 +626,7 @@ namespace Norrato.TOFDS.Instrument.BonanzaTD
             finally
             {
                 // Unlock the managed reference.
-                UnlockManaged( _unmanaged );
+                if( null != managed ) UnlockManaged( _unmanaged );
             }
         }
 
