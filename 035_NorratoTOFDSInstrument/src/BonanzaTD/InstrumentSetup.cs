@@ -873,27 +873,27 @@ namespace Norrato.TOFDS.Instrument.BonanzaTD
             double dTrapHighTempDefault;
 
             //Settings in settings.ini
-            dAuxTempLower = Convert.ToDouble(m_options.MyGetSetting(SETTINGS, AUXTEMP_LOWERLIMIT, "50.0"));
-            dAuxTempUpper = Convert.ToDouble(m_options.MyGetSetting(SETTINGS, AUXTEMP_UPPERLIMIT, "350.0"));
-            dAuxTempDefault = Convert.ToDouble(m_options.MyGetSetting(SETTINGS, AUXTEMP_DEFAULT, "100.0"));
-            dFlowPathTempLower = Convert.ToDouble(m_options.MyGetSetting(SETTINGS, FLOWPATHTEMP_LOWERLIMIT, "50.0"));
-            dFlowPathTempUpper = Convert.ToDouble(m_options.MyGetSetting(SETTINGS, FLOWPATHTEMP_UPPERLIMIT, "200.0"));
-            dFlowPathTempDefault = Convert.ToDouble(m_options.MyGetSetting(SETTINGS, FLOWPATHTEMP_DEFAULT, "120.0"));
-            dLoadUnloadTempLower = Convert.ToDouble(m_options.MyGetSetting(SETTINGS, LOADUNLOADTEMP_LOWERLIMIT, "50.0"));
-            dLoadUnloadTempUpper = Convert.ToDouble(m_options.MyGetSetting(SETTINGS, LOADUNLOADTEMP_UPPERLIMIT, "150.0"));
-            dLoadUnloadTempDefault = Convert.ToDouble(m_options.MyGetSetting(SETTINGS, LOADUNLOADTEMP_DEFAULT, "50.0"));
-            dMinCarrierPressureLower = Convert.ToDouble(m_options.MyGetSetting(SETTINGS, MINCARRIERPRESSURE_LOWERLIMIT, "0.0"));
-            dMinCarrierPressureUpper = Convert.ToDouble(m_options.MyGetSetting(SETTINGS, MINCARRIERPRESSURE_UPPERLIMIT, "65.0"));
-            dMinCarrierPressureDefault = Convert.ToDouble(m_options.MyGetSetting(SETTINGS, MINCARRIERPRESSURE_DEFAULT, "5.0"));
-            dOvenTempLower = Convert.ToDouble(m_options.MyGetSetting(SETTINGS, OVENTEMP_LOWERLIMIT, "35.0"));
-            dOvenTempUpper = Convert.ToDouble(m_options.MyGetSetting(SETTINGS, OVENTEMP_UPPERLIMIT, "375.0"));
-            dOvenTempDefault = Convert.ToDouble(m_options.MyGetSetting(SETTINGS, OVENTEMP_DEFAULT, "250.0"));
-            dTrapLowTempLower = Convert.ToDouble(m_options.MyGetSetting(SETTINGS, TRAPLOWTEMP_LOWERLIMIT, "0.0"));
-            dTrapLowTempUpper = Convert.ToDouble(m_options.MyGetSetting(SETTINGS, TRAPLOWTEMP_UPPERLIMIT, "50.0"));
-            dTrapLowTempDefault = Convert.ToDouble(m_options.MyGetSetting(SETTINGS, TRAPLOWTEMP_DEFAULT, "0.0"));
-            dTrapHighTempLower = Convert.ToDouble(m_options.MyGetSetting(SETTINGS, TRAPHIGHTEMP_LOWERLIMIT, "35.0"));
-            dTrapHighTempUpper = Convert.ToDouble(m_options.MyGetSetting(SETTINGS, TRAPHIGHTEMP_UPPERLIMIT, "400.0"));
-            dTrapHighTempDefault = Convert.ToDouble(m_options.MyGetSetting(SETTINGS, TRAPHIGHTEMP_DEFAULT, "300.0"));
+            dAuxTempLower = Convert.ToDouble(m_options.MyGetSetting(SETTINGS, AUXTEMP_LOWERLIMIT, "50.0"), CultureInfo.InvariantCulture);
+            dAuxTempUpper = Convert.ToDouble(m_options.MyGetSetting(SETTINGS, AUXTEMP_UPPERLIMIT, "350.0"), CultureInfo.InvariantCulture);
+            dAuxTempDefault = Convert.ToDouble(m_options.MyGetSetting(SETTINGS, AUXTEMP_DEFAULT, "100.0"), CultureInfo.InvariantCulture);
+            dFlowPathTempLower = Convert.ToDouble(m_options.MyGetSetting(SETTINGS, FLOWPATHTEMP_LOWERLIMIT, "50.0"), CultureInfo.InvariantCulture);
+            dFlowPathTempUpper = Convert.ToDouble(m_options.MyGetSetting(SETTINGS, FLOWPATHTEMP_UPPERLIMIT, "200.0"), CultureInfo.InvariantCulture);
+            dFlowPathTempDefault = Convert.ToDouble(m_options.MyGetSetting(SETTINGS, FLOWPATHTEMP_DEFAULT, "120.0"), CultureInfo.InvariantCulture);
+            dLoadUnloadTempLower = Convert.ToDouble(m_options.MyGetSetting(SETTINGS, LOADUNLOADTEMP_LOWERLIMIT, "50.0"), CultureInfo.InvariantCulture);
+            dLoadUnloadTempUpper = Convert.ToDouble(m_options.MyGetSetting(SETTINGS, LOADUNLOADTEMP_UPPERLIMIT, "150.0"), CultureInfo.InvariantCulture);
+            dLoadUnloadTempDefault = Convert.ToDouble(m_options.MyGetSetting(SETTINGS, LOADUNLOADTEMP_DEFAULT, "50.0"), CultureInfo.InvariantCulture);
+            dMinCarrierPressureLower = Convert.ToDouble(m_options.MyGetSetting(SETTINGS, MINCARRIERPRESSURE_LOWERLIMIT, "0.0"), CultureInfo.InvariantCulture);
+            dMinCarrierPressureUpper = Convert.ToDouble(m_options.MyGetSetting(SETTINGS, MINCARRIERPRESSURE_UPPERLIMIT, "65.0"), CultureInfo.InvariantCulture);
+            dMinCarrierPressureDefault = Convert.ToDouble(m_options.MyGetSetting(SETTINGS, MINCARRIERPRESSURE_DEFAULT, "5.0"), CultureInfo.InvariantCulture);
+            dOvenTempLower = Convert.ToDouble(m_options.MyGetSetting(SETTINGS, OVENTEMP_LOWERLIMIT, "35.0"), CultureInfo.InvariantCulture);
+            dOvenTempUpper = Convert.ToDouble(m_options.MyGetSetting(SETTINGS, OVENTEMP_UPPERLIMIT, "375.0"), CultureInfo.InvariantCulture);
+            dOvenTempDefault = Convert.ToDouble(m_options.MyGetSetting(SETTINGS, OVENTEMP_DEFAULT, "250.0"), CultureInfo.InvariantCulture);
+            dTrapLowTempLower = Convert.ToDouble(m_options.MyGetSetting(SETTINGS, TRAPLOWTEMP_LOWERLIMIT, "0.0"), CultureInfo.InvariantCulture);
+            dTrapLowTempUpper = Convert.ToDouble(m_options.MyGetSetting(SETTINGS, TRAPLOWTEMP_UPPERLIMIT, "50.0"), CultureInfo.InvariantCulture);
+            dTrapLowTempDefault = Convert.ToDouble(m_options.MyGetSetting(SETTINGS, TRAPLOWTEMP_DEFAULT, "0.0"), CultureInfo.InvariantCulture);
+            dTrapHighTempLower = Convert.ToDouble(m_options.MyGetSetting(SETTINGS, TRAPHIGHTEMP_LOWERLIMIT, "35.0"), CultureInfo.InvariantCulture);
+            dTrapHighTempUpper = Convert.ToDouble(m_options.MyGetSetting(SETTINGS, TRAPHIGHTEMP_UPPERLIMIT, "400.0"), CultureInfo.InvariantCulture);
+            dTrapHighTempDefault = Convert.ToDouble(m_options.MyGetSetting(SETTINGS, TRAPHIGHTEMP_DEFAULT, "300.0"), CultureInfo.InvariantCulture);
 
             grdDefaultLimits.AddRow(Localization.LocalizeString(MsgIds.AuxTemp_Text),
                                     new object[] { Localization.LocalizeString(MsgIds.AuxTemp_Text),
