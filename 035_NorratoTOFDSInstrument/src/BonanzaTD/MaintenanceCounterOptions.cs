@@ -338,7 +338,7 @@ namespace Norrato.TOFDS.Instrument.BonanzaTD
                     String[] sSections = sKey.Split('.');
                     if (sSections.Length == 3)
                     {
-                        if ((m_currentConfig.BaseDevice == sSections[2])
+                        if ((m_currentConfig.BaseDevice == sSections[0])
                             && (String.Compare(sSections[2], "TrapFires", StringComparison.InvariantCultureIgnoreCase) == 0))
                         {
                             if (Int32.TryParse(sValue, out m_TrapFire))
