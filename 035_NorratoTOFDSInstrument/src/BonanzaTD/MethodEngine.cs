@@ -398,6 +398,9 @@ namespace Norrato.TOFDS.Instrument.BonanzaTD {
                 while (!System.Threading.Monitor.TryEnter(lockObj, ENTER_WAIT_TIME_MS) && !mreClosed.WaitOne(0)) {
                 }
                 if (mreClosed.WaitOne(0)) {
+                    if (System.Threading.Monitor.IsEntered(lockObj)) {
+                        System.Threading.Monitor.Exit(lockObj);
+                    }
                     Tracer.Info("Enter failed");
                     return sResult;
                 }
@@ -452,6 +455,9 @@ namespace Norrato.TOFDS.Instrument.BonanzaTD {
                 while (!System.Threading.Monitor.TryEnter(lockObj, ENTER_WAIT_TIME_MS) && !mreClosed.WaitOne(0)) {
                 }
                 if (mreClosed.WaitOne(0)) {
+                    if (System.Threading.Monitor.IsEntered(lockObj)) {
+                        System.Threading.Monitor.Exit(lockObj);
+                    }
                     Tracer.Info("Enter failed");
                     return sResult;
                 }
@@ -526,7 +532,7 @@ namespace Norrato.TOFDS.Instrument.BonanzaTD {
 
                 Device = _device;
                 if (_item.IndexOf("::") >= 0) {
-                    names = _item.Split(new string[] { "::" }, StringSplitOptions.RemoveEmptyEntries);
+                    names = _item.Split(new string[] { "::" }, StringSplitOptions.None);
                     ComponentType = names[0];
                     ComponentName = names[1];
                 }
