@@ -426,12 +426,12 @@ namespace Norrato.TOFDS.Instrument.BonanzaTD {
 				// before the first dot, and the valve number is 1 when none parses.
 				foreach (string key in m_mapFields.Keys) {
 					if (key.EndsWith(".IsHeatedValve")) {
-						int n = key.Length - 10;
+						int n = key.Length - 15;
 						while (n >= 0 && key[n] >= '0' && key[n] <= '9') {
 							n--;
 						}
 						int valve;
-						if (!int.TryParse(key.Substring(n + 1, key.Length - 10 - n), out valve)) {
+						if (!int.TryParse(key.Substring(n + 1, key.Length - 15 - n), out valve)) {
 							valve = 1;
 						}
 						string valveDevice = key.Substring(0, key.IndexOf('.'));
@@ -1006,7 +1006,7 @@ namespace Norrato.TOFDS.Instrument.BonanzaTD {
 							double value;
 							// Values that do not parse as invariant numbers, such as the booleans
 							// stored for HeaterOn, are skipped.
-							if (null != raw && double.TryParse(raw.ToString(), NumberStyles.Number, CultureInfo.InvariantCulture, out value)) {
+							if (null != raw && double.TryParse(Convert.ToString(raw, CultureInfo.InvariantCulture), NumberStyles.Number, CultureInfo.InvariantCulture, out value)) {
 								values.Add(new KeyValuePair<DateTime, double>(entry.Key, value));
 							}
 						}
@@ -2120,7 +2120,7 @@ namespace Norrato.TOFDS.Instrument.BonanzaTD {
 								// Scale and Offset arrive as strings from OnEquipmentEvent. Any
 								// other type, such as float, leaves the value at 0.
 								if (raw is string) {
-									double.TryParse((string)raw, out value);
+									double.TryParse((string)raw, NumberStyles.Float, CultureInfo.InvariantCulture, out value);
 								} else if (raw is int) {
 									value = (int)raw;
 								} else if (raw is double) {
@@ -2158,7 +2158,7 @@ namespace Norrato.TOFDS.Instrument.BonanzaTD {
 					if (parts.Length == 2) {
 						string key = parts[0];
 						double value = 0d;
-						if (m_Calibrations.ContainsKey(key) && double.TryParse(parts[1], out value) && m_Calibrations[key] != value) {
+						if (m_Calibrations.ContainsKey(key) && double.TryParse(parts[1], NumberStyles.Float, CultureInfo.InvariantCulture, out value) && m_Calibrations[key] != value) {
 							if (paused) {
 								m_Calibrations[key] = value;
 								Tracer.InfoFormat("Calibration: {0} updated to {1}", new object[] { key, value });
