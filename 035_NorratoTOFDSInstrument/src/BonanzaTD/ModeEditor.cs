@@ -256,6 +256,7 @@ namespace Norrato.TOFDS.Instrument.BonanzaTD
             get { return m_bDirty; }
             [param: MarshalAs(UnmanagedType.U1)]
             set {
+                bool bWasDirty = m_bDirty;
                 // Clearing always resets every parameter page and the state list, even when
                 // already clean, so their own flags cannot re-raise the editor's flag through
                 // OnParametersDirtyChanged. DirtyChanged fires only on an actual change.
@@ -266,7 +267,7 @@ namespace Norrato.TOFDS.Instrument.BonanzaTD
                     }
                     treeViewDataExplorer.IsDirty = false;
                 }
-                if (m_bDirty != value) {
+                if (m_bDirty != value || bWasDirty != value) {
                     m_bDirty = value;
                     raise_DirtyChanged(this, null);
                 }
@@ -1298,7 +1299,7 @@ namespace Norrato.TOFDS.Instrument.BonanzaTD
 
                     // Check for state or parameters
                     if (paramName == "Conditions" && string.IsNullOrEmpty(pName)) {
-                        ModeData.Instance.UpdateConditionNode(node, pName, sFormula);
+                        ModeData.Instance.UpdateConditionNode(node, str2, sFormula);
                         IsDirty = true;
                     } else if (false == string.IsNullOrEmpty(pName)) {
                         attrNode = node.SelectSingleNode("State/Device[@name ='" + paramName + "']/Component[@name = '" + str2 + "']/" + pName);
@@ -1464,7 +1465,7 @@ namespace Norrato.TOFDS.Instrument.BonanzaTD
                         descriptionDlg.SetPreviousNames(m_PreviousEditors.ToArray());
                         // Whatever the dialog closes with, its EditedBy and Description are used.
                         descriptionDlg.ShowDialog(this);
-                        xml.AppendLine("\t\t<Author>" + descriptionDlg.EditedBy + "</Author>");
+                        xml.AppendLine("\t\t<Author>" + XMLFix(descriptionDlg.EditedBy) + "</Author>");
                         xml.AppendLine("\t\t<Description><![CDATA[" + descriptionDlg.Description + "]]></Description>");
                         attrNode = propertiesNode.SelectSingleNode("Author");
                         if (null == attrNode) {
@@ -1488,7 +1489,7 @@ namespace Norrato.TOFDS.Instrument.BonanzaTD
                     }
                 } else {
                     attrNode = propertiesNode.SelectSingleNode("Author");
-                    xml.AppendLine("\t\t<Author>" + attrNode.InnerText + "</Author>");
+                    xml.AppendLine("\t\t<Author>" + XMLFix(attrNode.InnerText) + "</Author>");
                     attrNode = propertiesNode.SelectSingleNode("Description");
                     xml.AppendLine("\t\t<Description><![CDATA[" + attrNode.InnerText + "]]></Description>");
                 }
@@ -1506,7 +1507,7 @@ namespace Norrato.TOFDS.Instrument.BonanzaTD
                 // Every Modified entry must carry editor, date and ver. A missing one throws, and
                 // the catch returns the text built so far.
                 foreach (XmlNode modifiedNode in propertiesNode.SelectNodes("Modified")) {
-                    xml.AppendLine("\t\t<Modified editor=\"" + modifiedNode.Attributes.GetNamedItem("editor").Value + "\" date=\"" + modifiedNode.Attributes.GetNamedItem("date").Value + "\" ver=\"" + modifiedNode.Attributes.GetNamedItem("ver").Value + "\"><![CDATA[" + modifiedNode.InnerText + "]]></Modified>");
+                    xml.AppendLine("\t\t<Modified editor=\"" + XMLFix(modifiedNode.Attributes.GetNamedItem("editor").Value) + "\" date=\"" + modifiedNode.Attributes.GetNamedItem("date").Value + "\" ver=\"" + modifiedNode.Attributes.GetNamedItem("ver").Value + "\"><![CDATA[" + modifiedNode.InnerText + "]]></Modified>");
                 }
 
                 // int.TryParse leaves 0 for a missing or non-numeric Version. The stored Version
@@ -1543,7 +1544,7 @@ namespace Norrato.TOFDS.Instrument.BonanzaTD
                         attrNode.Attributes.SetNamedItem(m_docMethod.CreateAttribute("editor")).Value = descriptionDlg.EditedBy;
                         attrNode.Attributes.SetNamedItem(m_docMethod.CreateAttribute("date")).Value = now;
                         attrNode.Attributes.SetNamedItem(m_docMethod.CreateAttribute("ver")).Value = (version + 1).ToString();
-                        xml.AppendLine("\t\t<Modified editor=\"" + descriptionDlg.EditedBy + "\" date=\"" + now + "\" ver=\"" + (version + 1).ToString() + "\"><![CDATA[" + descriptionDlg.Description + "]]></Modified>");
+                        xml.AppendLine("\t\t<Modified editor=\"" + XMLFix(descriptionDlg.EditedBy) + "\" date=\"" + now + "\" ver=\"" + (version + 1).ToString() + "\"><![CDATA[" + descriptionDlg.Description + "]]></Modified>");
                     }
                     descriptionDlg.Dispose();
                 }
@@ -1590,7 +1591,7 @@ namespace Norrato.TOFDS.Instrument.BonanzaTD
 
                 // Event names are merged and sorted so the file order does not depend on
                 // dictionary order. A name found among the inputs is written with type "in".
-                if (0 < m_inputEvents.Count + m_outputEvents.Count) {
+                if (null != m_inputEvents && null != m_outputEvents && 0 < m_inputEvents.Count + m_outputEvents.Count) {
                     xml.AppendLine("\t\t<SoftEvents>");
                     eventNames = new List<string>(m_inputEvents.Keys);
                     eventNames.AddRange(m_outputEvents.Keys);
@@ -1636,11 +1637,11 @@ namespace Norrato.TOFDS.Instrument.BonanzaTD
                 for (int iter = 0; iter < items.Length; ++iter) {
                     item = items[iter];
                     if (null != item.Value) {
-                        xml.AppendLine("\t\t<Step name=\"" + item.Caption + "\">");
+                        xml.AppendLine("\t\t<Step name=\"" + XMLFix(item.Caption) + "\">");
                         xml.AppendLine("\t\t\t" + item.Value.InnerXml.Trim());
                         xml.AppendLine("\t\t</Step>");
                     } else {
-                        xml.AppendLine("\t\t<Step name=\"" + item.Caption + "\" />");
+                        xml.AppendLine("\t\t<Step name=\"" + XMLFix(item.Caption) + "\" />");
                     }
                 }
                 xml.AppendLine("\t</Method>");
