@@ -248,9 +248,9 @@ namespace Norrato.TOFDS.Instrument.BonanzaTD
                 // Freshly loaded content starts clean. This is reset after Method is assigned, so
                 // the caption shows no asterisk.
                 modeEditor.IsDirty = false;
+                m_sCurrentFile = sFile;
             }
 
-            m_sCurrentFile = sFile;
             UpdateCaption();
 
             bItemSelected = false;
@@ -267,7 +267,7 @@ namespace Norrato.TOFDS.Instrument.BonanzaTD
 
             // Adding to the configuration is offered only for a file the configuration does not
             // already list.
-            toolStripButtonUpdateConfiguration.Enabled = (!bItemSelected);
+            toolStripButtonUpdateConfiguration.Enabled = (!bItemSelected && !string.IsNullOrEmpty(m_sCurrentFile));
         }
 
         #endregion
@@ -305,6 +305,8 @@ namespace Norrato.TOFDS.Instrument.BonanzaTD
                     m_AdditionalXML = string.Empty;
                     modeEditor.Clear();
                     UpdateCaption();
+                    // An untitled mode has no file to add to the configuration.
+                    toolStripButtonUpdateConfiguration.Enabled = false;
                 }
             }
             catch (Exception Ex)
