@@ -1302,7 +1302,7 @@ namespace Norrato.TOFDS.Instrument.BonanzaTD
 				m = string.Empty;
 				if (requiresH2) 
 				{
-					m = m_methodEngine.DirectExecute("Port:" + m_mapDevicePorts[m_options.ControlledDevices[idxDevice]] + ":" + m_options.ControlledDevices[idxDevice], "CB", false);
+					m = m_methodEngine.DirectExecute("Port:" + m_mapDevicePorts[String.Format("{0}_Port", m_options.ControlledDevices[idxDevice])] + ":" + m_options.ControlledDevices[idxDevice], "CB", false);
 				}
 				dd = new List<string>();
 				if (m.IndexOf("Flow1=1") >= 0) {
