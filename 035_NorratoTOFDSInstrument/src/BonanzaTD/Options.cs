@@ -945,7 +945,7 @@ namespace Norrato.TOFDS.Instrument.BonanzaTD
                 if (0 <= i)
                 {
                     sValue = sValue.Substring(i + 1).Trim();
-                    sValue = sValue.Substring(0, sValue.LastIndexOf('<')).Trim();
+                    sValue = sValue.Substring(0, Math.Max(0, sValue.LastIndexOf('<'))).Trim();
                     bReturn = true;
                 }
             }
@@ -1103,6 +1103,10 @@ namespace Norrato.TOFDS.Instrument.BonanzaTD
 
             while (ExtractXMLNode(sData, sNode, ref sVal))
             {
+                if (string.IsNullOrEmpty(sVal))
+                {
+                    break;
+                }
                 i = sData.IndexOf(sVal);
                 if (0 <= i)
                 {
@@ -3621,7 +3625,7 @@ namespace Norrato.TOFDS.Instrument.BonanzaTD
                         {
                             if (s.Substring(0, s.IndexOf(',')) == sINIField)
                             {
-                                sReturn = s.Substring(0, s.IndexOf(',') + 1);
+                                sReturn = s.Substring(s.IndexOf(',') + 1);
                                 break;
                             }
                         }
