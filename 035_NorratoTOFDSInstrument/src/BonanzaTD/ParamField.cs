@@ -350,14 +350,20 @@ namespace Norrato.TOFDS.Instrument.BonanzaTD
         {
             if (m_sControl != null)
             {
-                m_sParent.Controls.Remove(m_sControl);
+                if (m_sControl.Parent != null)
+                {
+                    m_sControl.Parent.Controls.Remove(m_sControl);
+                }
                 m_sControl.MouseUp -= new MouseEventHandler(OnParamMouseUp);
                 m_sControl = null;
             }
 
             if (m_sControlLabel != null)
             {
-                m_sParent.Controls.Remove(m_sControlLabel);
+                if (m_sControlLabel.Parent != null)
+                {
+                    m_sControlLabel.Parent.Controls.Remove(m_sControlLabel);
+                }
                 m_sControlLabel.MouseUp -= new MouseEventHandler(OnParamMouseUp);
                 m_sControlLabel = null;
             }
@@ -774,7 +780,10 @@ namespace Norrato.TOFDS.Instrument.BonanzaTD
                 if (_parent != null)
                 {
                     DragMode = bDragMode;
-                    m_sType = ValueTypes.None;
+                    if (m_sType == ValueTypes.Frame)
+                    {
+                        m_sType = ValueTypes.None;
+                    }
 
                     Left = iLeft;
                     Top = iTop;
@@ -2651,7 +2660,7 @@ namespace Norrato.TOFDS.Instrument.BonanzaTD
                         i = Default.IndexOf('.');
                         if (-1 < i && spinControl.DecimalPlaces > 0)
                         {
-                            Default = Default.Substring(0, i + spinControl.DecimalPlaces + 1);
+                            Default = (Default + new String('0', spinControl.DecimalPlaces)).Substring(0, i + spinControl.DecimalPlaces + 1);
                         }
                         else if (spinControl.DecimalPlaces > 0)
                         {
