@@ -548,6 +548,7 @@ namespace Norrato.TOFDS.Instrument.BonanzaTD
 
 
                 m_methodEditor = methodeditor;
+                m_options = opt;
 
                 FillComboList(comboBoxParamAlignment, typeof(AlignTypes));
 
@@ -1019,7 +1020,7 @@ namespace Norrato.TOFDS.Instrument.BonanzaTD
                             }
 
                             if (i == iEndWordIndex && !arrExpressionWord[i].StartsWith("fn("))
-                                sCurExpression += arrExpressionWord[i].Substring(iEndPos - iWordPos);
+                                sCurExpression += arrExpressionWord[i].Substring(iEndPos + 1 - iWordPos);
                             else if (i > iEndWordIndex)
                                 sCurExpression += arrExpressionWord[i];
 
