@@ -185,7 +185,7 @@ namespace Norrato.TOFDS.Instrument.BonanzaTD {
 			Exception ex = null;
 			Tracer.FunctionPrologue();
 			// Counts threads that may call Invoke; closing and Dispose wait for it to reach zero.
-			++m_iPendingInvoke;
+			Interlocked.Increment(ref m_iPendingInvoke);
 			try {
 				if (!this.Disposing && this.IsHandleCreated && this.axSchematicDisplay.IsHandleCreated && this.Visible) {
 					this.axSchematicDisplay.Invoke(new InvokedUpdateStatusInvoker(InvokedUpdateStatus), new object[] { objParam });
@@ -196,7 +196,7 @@ namespace Norrato.TOFDS.Instrument.BonanzaTD {
 				// Re-arms the gate so the next "set" event can start a thread, even after a
 				// failure.
 				m_mreAllowThread.Set();
-				--m_iPendingInvoke;
+				Interlocked.Decrement(ref m_iPendingInvoke);
 			}
 			Tracer.FunctionEpilogue();
 		}
@@ -266,7 +266,7 @@ namespace Norrato.TOFDS.Instrument.BonanzaTD {
 			if (bDisposing) {
 				try {
 					// Waits with no time limit for update threads to leave.
-					while (0 < m_iPendingInvoke) { System.Threading.Thread.Sleep(10); }
+					while (0 < m_iPendingInvoke) { Application.DoEvents(); }
 					if (components != null) {
 						components.Dispose();
 					}
