@@ -325,7 +325,7 @@ namespace Norrato.TOFDS.Instrument.BonanzaTD
 
     /// <summary>
     /// Writes the three flow controls back into the stage held in comboBoxSampleStages.Tag; with a
-    /// null Tag nothing is written. A disabled field writes back the zero it shows.
+    /// null Tag nothing is written. A disabled variable keeps its method value.
     /// </summary>
     private void UpdateStoredItem()
     {
@@ -334,6 +334,10 @@ namespace Norrato.TOFDS.Instrument.BonanzaTD
         ListRatioVariableHolder lvh = (ListRatioVariableHolder)comboBoxSampleStages.Tag;
         for (int i = 0; i < lvh.arrVars.Length; ++i)
         {
+          if (!lvh.arrVars[i].Enable)
+          {
+            continue;
+          }
           if (lvh.arrVars[i].FieldType == FieldTypes.TubeTrap)
           {
             decimal val = numericUpDownTrapTubeDesorb.Value;
@@ -378,6 +382,7 @@ namespace Norrato.TOFDS.Instrument.BonanzaTD
 
         // Note: We need to set all numeric controls back to zero whenever we change sample stage.
         // This avoids "rounding" overflows when the precision of the arrVars changes.
+        UpdateStoredItem();
         comboBoxSampleStages.Tag = comboBoxSampleStages.SelectedItem;
 
         numericUpDownTrapTubeDesorb.Value = (decimal)decZero;
@@ -767,6 +772,7 @@ namespace Norrato.TOFDS.Instrument.BonanzaTD
       Tracer.FunctionPrologue();
       try
       {
+        UpdateStoredItem(); // The shown stage's flows go back into its variables
         decimal decGcFlow = this.numericUpDownColumnFlow.Value; // Load the user-entered flow value
         // Written with the current culture, matching the constructor's Convert.ToDecimal. buttonOK
         // has DialogResult OK, so the dialog still closes if this throws.
