@@ -391,7 +391,7 @@ namespace Norrato.TOFDS.Instrument.BonanzaTD
                     changed = true;
                 }
 
-                if (false == changed && this.txtMethod.Text != Convert.ToString(this.m_arrOptions.GetConfigOption(GlobalConfigurableItems.StandbySettings_MethodName.ToString(), METHODNAME)))
+                if (false == changed && this.rdoUseMethodParameters.Checked && this.txtMethod.Text != (Convert.ToString(this.m_arrOptions.GetConfigOption(GlobalConfigurableItems.StandbySettings_MethodName.ToString(), METHODNAME)) ?? string.Empty))
                 {
                     changed = true;
                 }
@@ -635,8 +635,15 @@ namespace Norrato.TOFDS.Instrument.BonanzaTD
                 // The two radio buttons share a container and uncheck each other. If both stored
                 // flags read True, this later assignment wins and the method-parameters option
                 // ends up unchecked.
-                this.rdoUseDedicatedStandbyMethod.Checked = Convert.ToBoolean(this.m_arrOptions.GetConfigOption(GlobalConfigurableItems.StandbySettings_DedicatedStandbyMethod.ToString(), DEDICATEDSTANDBYMETHOD));
-                this.rdoUseDedicatedStandbyMethod.Enabled = true;
+                if (null != this.m_objParamDisplay)
+                {
+                    this.rdoUseDedicatedStandbyMethod.Checked = Convert.ToBoolean(this.m_arrOptions.GetConfigOption(GlobalConfigurableItems.StandbySettings_DedicatedStandbyMethod.ToString(), DEDICATEDSTANDBYMETHOD));
+                    this.rdoUseDedicatedStandbyMethod.Enabled = true;
+                }
+                else
+                {
+                    this.rdoUseMethodParameters.Checked = true;
+                }
                 this.PopulateStandbySettingsPanel(this.rdoUseDedicatedStandbyMethod.Checked, true);
 
 
@@ -1020,7 +1027,7 @@ namespace Norrato.TOFDS.Instrument.BonanzaTD
                 {
                     if(this.txtMethod.Text == null || this.txtMethod.Text == "")
                     {
-                        MessageBox.Show(Localization.LocalizeString(MsgIds.NoMethodSelected), Localization.LocalizeString(MsgIds.TabTitle), MessageBoxButtons.OK, MessageBoxIcon.Hand);
+                        sRetVal = Localization.LocalizeString(MsgIds.NoMethodSelected);
                     }
                 }
                 return sRetVal;
