@@ -69,6 +69,11 @@ namespace Norrato.TOFDS.Instrument.BonanzaTD
       Value = copy.Value;
       OriginalValue = copy.OriginalValue;
       Index = copy.Index;
+
+      Condition = new ConditionFunctionEditCellValue( Caption, Value );
+
+      BuildComponentCommandList();
+      BuildTriggerList();
     }
 
     #endregion
