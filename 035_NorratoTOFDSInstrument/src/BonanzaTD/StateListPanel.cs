@@ -32,7 +32,7 @@ namespace Norrato.TOFDS.Instrument.BonanzaTD
 		private int m_iPrevSel = -1;
 		private bool m_bDirty = false;
 		
-		private List<String>		m_TriggerNames = null;
+		private List<String>		m_TriggerNames = new List<String>();
 		private enum MsgIds
 		{
 			NewStepName
@@ -918,6 +918,7 @@ namespace Norrato.TOFDS.Instrument.BonanzaTD
 					Rectangle rectTemp = e.Bounds;
 					Point point = rectTemp.Location;
 					graphics.DrawImage(bitmap, point);
+					bitmap.Dispose();
 				}
 			}
 			catch (Exception ex)
