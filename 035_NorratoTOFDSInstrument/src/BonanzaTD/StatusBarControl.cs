@@ -1189,15 +1189,15 @@ namespace Norrato.TOFDS.Instrument.BonanzaTD
 						eIcon			= MiStatusBar.StatusBarIcons.Normal;
 
 						KeyValuePair<int, MiStatusBar.StatusBarIcons>		pairM		= mapGroups[sKey];
-						// Finds the group's temperature row. A device at position j in row 0 has
-						// its temperature row at j + iRowOffset, because both lists follow the
-						// same device order. Without a pressure row the first device (j = 1) is
-						// row 2; with one it is row 3.
-						foreach ( KeyValuePair<string, string> pairDS in m_listFields[pairM.Key + iRowOffset] )
+						// Finds the group's device-state entry in row 0 and reads its reported
+						// value from this status update.
+						foreach ( KeyValuePair<string, string> pairDS in m_listFields[0] )
 						{
 							if ( pairDS.Key == sKey + ".." + "DeviceState" )
 							{
-								if ( pairDS.Value != "Ready" )
+								if (   args.StatusMap.ContainsKey( pairDS.Key )
+									&& args.StatusMap[pairDS.Key] != null
+									&& args.StatusMap[pairDS.Key].ToString() != "Ready" )
 								{
 									eIcon	= MiStatusBar.StatusBarIcons.NotReady;
 								}
