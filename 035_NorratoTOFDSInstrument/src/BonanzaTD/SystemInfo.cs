@@ -262,14 +262,14 @@ namespace Norrato.TOFDS.Instrument.BonanzaTD
                 // keeps the UI thread asleep. The wait is therefore capped at 1000 ms in 10 ms
                 // steps. If an invoke is still pending, the form is shown again and the close is
                 // cancelled, so the close can be tried again.
-                while (0 < m_iPendingInvoke)
+                while (0 < Thread.VolatileRead(ref m_iPendingInvoke))
                 {
                     TimeSpan tsRemaining = DateTime.Now - dtExit;
                     if (1000 <= tsRemaining.TotalMilliseconds)
                         break;
                     Thread.Sleep(10);
                 }
-                if (0 < m_iPendingInvoke)
+                if (0 < Thread.VolatileRead(ref m_iPendingInvoke))
                 {
                     Visible = true;
                     e.Cancel = true;
@@ -337,7 +337,7 @@ namespace Norrato.TOFDS.Instrument.BonanzaTD
         {
             Exception X = null;
             Tracer.FunctionPrologue();
-            m_iPendingInvoke++;
+            Interlocked.Increment(ref m_iPendingInvoke);
             try
             {
                 try
@@ -358,7 +358,7 @@ namespace Norrato.TOFDS.Instrument.BonanzaTD
                 // Set in finally so the next event can start a thread even if Invoke threw or was
                 // skipped.
                 m_mreAllowThread.Set();
-                m_iPendingInvoke--;
+                Interlocked.Decrement(ref m_iPendingInvoke);
             }
             Tracer.FunctionEpilogue();
         }
@@ -450,9 +450,9 @@ namespace Norrato.TOFDS.Instrument.BonanzaTD
         private void ReleaseResources()
         {
             //Wait for all invoked calls to end.
-            while (0 < this.m_iPendingInvoke)
+            while (0 < Thread.VolatileRead(ref this.m_iPendingInvoke))
             {
-                Thread.Sleep(10);
+                Application.DoEvents();
             }
             if (this.components != null)
             {
