@@ -373,7 +373,7 @@ namespace Norrato.TOFDS.Instrument.BonanzaTD
                         // SetFlows lookup then finds nothing and the Set flows button is hidden.
                         // When the file did not load, doc is null and the Tag is cleared the same
                         // way.
-                        objTools = doc.FirstChild.SelectSingleNode("Tools");
+                        objTools = doc.DocumentElement.SelectSingleNode("Tools");
                         if (null == objTools) objTools = doc.CreateElement("Tools");
                     }
                   
@@ -978,7 +978,7 @@ namespace Norrato.TOFDS.Instrument.BonanzaTD
                             }
                             else
                             {
-                                m_objData.SetConfigValue("MethodMode", options["OperatingMode"], 1);
+                                m_objData.SetConfigValue("MethodMode", ((ModeListItem)cmbModeList.Items[i]).ModeKey, 1);
                                 foreach (String opts in options.Keys)
                                 {
                                     // Only keys that already have a non-empty value in the method
