@@ -125,9 +125,9 @@ namespace Norrato.TOFDS.Instrument.BonanzaTD
                     m_methodEngine.StatusUpdate += OnStatusUpdateEvent;
                 }
                
-                // When the engine is not open, the control is kept alive without requesting a
-                // status transmission.
-                if(!m_methodEngine.IsOpen)
+                // When there is no engine or it is not open, the control is kept alive without
+                // requesting a status transmission.
+                if(m_methodEngine == null || !m_methodEngine.IsOpen)
                 {
                     leaveLocked=true;
                     return;
@@ -162,7 +162,7 @@ namespace Norrato.TOFDS.Instrument.BonanzaTD
                 // zero.
                 while (m_iPendingInvoke > 0)
                 {
-                    System.Threading.Thread.Sleep(10);
+                    Application.DoEvents();
                 }
                 if (components != null)
                 {
@@ -220,7 +220,7 @@ namespace Norrato.TOFDS.Instrument.BonanzaTD
             Tracer.FunctionPrologue();
 
             // Count pending calls so disposal can wait for them
-            this.m_iPendingInvoke++;
+            System.Threading.Interlocked.Increment(ref this.m_iPendingInvoke);
 
             try
             {
@@ -555,7 +555,7 @@ namespace Norrato.TOFDS.Instrument.BonanzaTD
             }
             finally
             {
-                m_iPendingInvoke--;
+                System.Threading.Interlocked.Decrement(ref m_iPendingInvoke);
             }
 
             Tracer.FunctionEpilogue();
@@ -681,8 +681,8 @@ namespace Norrato.TOFDS.Instrument.BonanzaTD
 
         /// <summary>
         /// A right-click disables menu entries for readings already on any chart, records the
-        /// clicked chart in the menu's Tag and attaches the menu. All four charts must carry a tag,
-        /// otherwise the loop throws and the catch only logs it.
+        /// clicked chart in the menu's Tag and attaches the menu. A chart without a tag matches no
+        /// entry.
         /// </summary>
         private void OnChartMouseDown(object sender, MouseEventArgs e)
         {
@@ -698,13 +698,13 @@ namespace Norrato.TOFDS.Instrument.BonanzaTD
                     {
                         m_contextMenu.Items[i].Enabled = true;
 
-                        if (String.Compare(m_contextMenu.Items[i].Tag.ToString(), chartA.Tag.ToString()) == 0)
+                        if (String.Compare(m_contextMenu.Items[i].Tag.ToString(), Convert.ToString(chartA.Tag)) == 0)
                             m_contextMenu.Items[i].Enabled = false;
-                        if (String.Compare(m_contextMenu.Items[i].Tag.ToString(), chartB.Tag.ToString()) == 0)
+                        if (String.Compare(m_contextMenu.Items[i].Tag.ToString(), Convert.ToString(chartB.Tag)) == 0)
                             m_contextMenu.Items[i].Enabled = false;
-                        if (String.Compare(m_contextMenu.Items[i].Tag.ToString(), chartC.Tag.ToString()) == 0)
+                        if (String.Compare(m_contextMenu.Items[i].Tag.ToString(), Convert.ToString(chartC.Tag)) == 0)
                             m_contextMenu.Items[i].Enabled = false;
-                        if (String.Compare(m_contextMenu.Items[i].Tag.ToString(), chartD.Tag.ToString()) == 0)
+                        if (String.Compare(m_contextMenu.Items[i].Tag.ToString(), Convert.ToString(chartD.Tag)) == 0)
                             m_contextMenu.Items[i].Enabled = false;
 
                         m_contextMenu.Tag = sender;
@@ -833,6 +833,7 @@ namespace Norrato.TOFDS.Instrument.BonanzaTD
             // 
             this.tabStatus.Anchor = System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Bottom
                 | System.Windows.Forms.AnchorStyles.Left | System.Windows.Forms.AnchorStyles.Right;
+            this.tabStatus.Controls.Add(this.tabPageInstant);
             this.tabStatus.Controls.Add(this.tabPageActuals);
             this.tabStatus.Location = new System.Drawing.Point(0, 20);
             this.tabStatus.Name = "tabStatus";
