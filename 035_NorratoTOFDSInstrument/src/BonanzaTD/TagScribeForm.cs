@@ -753,6 +753,11 @@ namespace Norrato.TOFDS.Instrument.BonanzaTD
                                 sResult = "";
                             }
                         }
+                        else
+                        {
+                            sResult = "";
+                            m_tagType = TagType.Unknown;
+                        }
                     }
                     tries--;
                 }
