@@ -144,7 +144,7 @@ namespace Norrato.TOFDS.Instrument.BonanzaTD
             catch (Exception e)
             {
                 err = e;
-                Adsorbent.SelectedIndex = 0;
+                Adsorbent.SelectedIndex = Adsorbent.Items.Count > 0 ? 0 : -1;
                 Tracer.Exception(err);
             }
 
@@ -163,7 +163,7 @@ namespace Norrato.TOFDS.Instrument.BonanzaTD
             catch (Exception e)
             {
                 err = e;
-                TubeStatus.SelectedIndex = 0;
+                TubeStatus.SelectedIndex = TubeStatus.Items.Count > 0 ? 0 : -1;
                 Tracer.Exception(err);
             }
 

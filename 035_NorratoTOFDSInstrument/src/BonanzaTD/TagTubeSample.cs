@@ -186,7 +186,7 @@ namespace Norrato.TOFDS.Instrument.BonanzaTD
 			catch( Exception e1 )
 			{
 				ex = e1;
-				Adsorbent.SelectedIndex = 0;
+				Adsorbent.SelectedIndex = Adsorbent.Items.Count > 0 ? 0 : -1;
 				Tracer.Exception( ex );
 			}
 
@@ -198,7 +198,7 @@ namespace Norrato.TOFDS.Instrument.BonanzaTD
 			catch( Exception e1)
 			{
 				ex2 = e1;
-				TubeStatus.SelectedIndex = 0;
+				TubeStatus.SelectedIndex = TubeStatus.Items.Count > 0 ? 0 : -1;
 				Tracer.Exception( ex2 );
 			}
 
