@@ -116,6 +116,7 @@ namespace Norrato.TOFDS.Instrument.BonanzaTD
         private unsafe void ReleaseTag()
         {
             if (tagObject != null) dll_DestroyTagData(tagObject);
+            tagObject = null;
         }
 
         /// <summary>
