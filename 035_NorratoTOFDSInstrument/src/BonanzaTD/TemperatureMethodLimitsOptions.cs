@@ -629,6 +629,7 @@ namespace Norrato.TOFDS.Instrument.BonanzaTD
                     XmlNode nodeType = null;
 			    	
                 bool bPowerOff = false;
+                Dictionary<string, string> previousLimits = new Dictionary<string, string>();
                 NumericDoubleUpDown nudLower = null;
                 NumericDoubleUpDown nudUpper = null;
     		
@@ -640,12 +641,14 @@ namespace Norrato.TOFDS.Instrument.BonanzaTD
                     if(item.HasLower)
 				    {
                         nudLower = (NumericDoubleUpDown)(groupBoxInstrument.Controls["nudLower" + item.Name]);
+				        previousLimits[(string)nudLower.Tag] = m_options.GetConfigOption( (string)nudLower.Tag, item.LowerDefault.ToString() );
 				        m_options.SetConfigOption( (string)nudLower.Tag, nudLower.Value.ToString() );
 				    }
 
                     if(item.HasUpper)
 				    {
                         nudUpper = (NumericDoubleUpDown)(groupBoxInstrument.Controls["nudUpper" + item.Name]);
+				        previousLimits[(string)nudUpper.Tag] = m_options.GetConfigOption( (string)nudUpper.Tag, item.UpperDefault.ToString() );
 				        m_options.SetConfigOption( (string)nudUpper.Tag, nudUpper.Value.ToString() );
 				    }
 		        }
@@ -751,6 +754,11 @@ namespace Norrato.TOFDS.Instrument.BonanzaTD
 			        {
                         Object[] sAvailabel = new Object[0];
 				        Localization.LocalizeMsgBox(this.FindForm(), (Enum)MsgIds.StandbyExceedsLimits, sAvailabel);
+
+				        foreach(KeyValuePair<string, string> previous in previousLimits)
+				        {
+					        m_options.SetConfigOption( previous.Key, previous.Value );
+				        }
 				
 				        foreach(LimitData item4 in m_limits)
 				        {
