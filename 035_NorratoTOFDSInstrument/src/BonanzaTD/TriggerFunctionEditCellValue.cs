@@ -98,10 +98,14 @@ namespace Norrato.TOFDS.Instrument.BonanzaTD
 
                 if (value.Contains(formulaIdentifier))
                 {
-                    // The text must hold "; " after "f(x) = ". The formula is taken up to the
+                    // Without "; " after "f(x) = ", the formula runs to the end of the text. The formula is taken up to the
                     // first "; " in the whole text, so a formula containing "; " is cut there.
                     i = value.IndexOf(formulaIdentifier) + formulaIdentifier.Length;
                     int j = value.IndexOf(formulaEnd);
+                    if (j < i)
+                    {
+                        j = value.Length;
+                    }
                     Formula = value.Substring(i, j - i);
 
 
