@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Xml;
 using Norrato.TOFDS.TracerUtils;
 using System.Collections;
+using System.Security;
 
 namespace Norrato.TOFDS.Instrument.BonanzaTD
 {
@@ -172,7 +173,8 @@ namespace Norrato.TOFDS.Instrument.BonanzaTD
                     if (null != _node2)
                     {
                         _string = _node2.Value;
-                        if (!string.IsNullOrEmpty(_string) && !m_mapItems.ContainsKey(_string)) m_mapItems.Add(_string, new Dictionary<string, string>());
+                        if (string.IsNullOrEmpty(_string)) continue;
+                        if (!m_mapItems.ContainsKey(_string)) m_mapItems.Add(_string, new Dictionary<string, string>());
                         try
                         {
                             enumerator2 = node.SelectNodes("Item").GetEnumerator();
@@ -278,21 +280,21 @@ namespace Norrato.TOFDS.Instrument.BonanzaTD
             // default instead of staying empty.
             if (!string.IsNullOrEmpty(m_TriggerLogPath))
             {
-                _string += "  <TriggerLogPath>" + this.m_TriggerLogPath + "</TriggerLogPath>\r\n";
+                _string += "  <TriggerLogPath>" + SecurityElement.Escape(this.m_TriggerLogPath) + "</TriggerLogPath>\r\n";
             }
             if (!string.IsNullOrEmpty(m_DeviceLogPath))
             {
-                _string += "  <DeviceLogPath>" + this.m_DeviceLogPath + "</DeviceLogPath>\r\n";
+                _string += "  <DeviceLogPath>" + SecurityElement.Escape(this.m_DeviceLogPath) + "</DeviceLogPath>\r\n";
             }
             if (!string.IsNullOrEmpty(m_SystemLogPath))
             {
-                _string += "  <SystemLogPath>" + this.m_SystemLogPath + "</SystemLogPath>\r\n";
+                _string += "  <SystemLogPath>" + SecurityElement.Escape(this.m_SystemLogPath) + "</SystemLogPath>\r\n";
             }
             // A null or empty expiry is written as "Never", so it does not survive a round trip as
             // empty.
             if (!string.IsNullOrEmpty(m_LogExpiryDays))
             {
-                _string += "  <LogExpiryDays>" + this.m_LogExpiryDays + "</LogExpiryDays>\r\n";
+                _string += "  <LogExpiryDays>" + SecurityElement.Escape(this.m_LogExpiryDays) + "</LogExpiryDays>\r\n";
             }
             else
             {
@@ -333,11 +335,11 @@ namespace Norrato.TOFDS.Instrument.BonanzaTD
                     m_mapItems[v].Add("LowerMinimumCarrierPressure", "0");
                 if (!m_mapItems[v].ContainsKey("UpperMinimumCarrierPressure"))
                     m_mapItems[v].Add("UpperMinimumCarrierPressure", "50");
-                _string += "  <Section name=\"" + v + "\">\r\n";
+                _string += "  <Section name=\"" + SecurityElement.Escape(v) + "\">\r\n";
                 foreach (string _loopVarS2 in this.m_mapItems[v].Keys)
                 {
                     v2 = _loopVarS2;
-                    _string += "    <Item name=\"" + v2 + "\">" + m_mapItems[v][v2] + "</Item>\r\n";
+                    _string += "    <Item name=\"" + SecurityElement.Escape(v2) + "\">" + SecurityElement.Escape(m_mapItems[v][v2]) + "</Item>\r\n";
                 }
                 _string += "  </Section>\r\n";
             }
