@@ -359,7 +359,7 @@ namespace Norrato.TOFDS.Instrument
                         tmpStatus = "Idle";
                         if (!string.IsNullOrEmpty(m_queueStatus))
                         {
-                            tmpStatus = string.IsNullOrEmpty(m_methodEngine.StatusMessage) ? m_queueStatus : m_methodEngine.StatusMessage;
+                            tmpStatus = (m_methodEngine == null || string.IsNullOrEmpty(m_methodEngine.StatusMessage)) ? m_queueStatus : m_methodEngine.StatusMessage;
 
                             if (string.Compare("Direct Control", tmpStatus, true) == 0)
                             {
@@ -393,14 +393,14 @@ namespace Norrato.TOFDS.Instrument
                             }
                         }
 
-                        result1 = this.m_methodEngine.LastInstrumentErrorMessage;
+                        result1 = this.m_methodEngine != null ? this.m_methodEngine.LastInstrumentErrorMessage : null;
                         if (!string.IsNullOrEmpty(result1))
                         {
                             tmpStatus+="\r\n"+result1;
                         }
                         else
                         {
-                            result1 = this.m_methodEngine.LastErrorMessage;
+                            result1 = this.m_methodEngine != null ? this.m_methodEngine.LastErrorMessage : null;
                             if (!string.IsNullOrEmpty(result1))
                             {
                                 tmpStatus+="\r\n"+result1;
