@@ -365,9 +365,8 @@ namespace Norrato.TOFDS.Instrument
                                 sDescription = string.Empty;
                                 // save the method to the definition element
                                 objArchive = new BinaryWriter(new MemoryStream());
-                                // SaveMethod catches its own exceptions, so this catch rarely
-                                // fires. The archive then holds whatever was written before the
-                                // failure.
+                                // SaveMethod passes its exceptions on, so this catch fires when
+                                // saving fails and the mode is then left out of the list.
                                 SaveMethod(objVD, objArchive, ref sDescription);
                                 // The written length is taken before the position is rewound, so
                                 // ReadBytes copies exactly the serialized method.
@@ -656,8 +655,8 @@ namespace Norrato.TOFDS.Instrument
                 // allowed dependencies, migrate fields and migrate field values, each preceded by
                 // its count.
                 archive.Write((short)5);
-                // BinaryWriter throws on a null string. The catch at the end then leaves the
-                // archive cut off at that field.
+                // BinaryWriter throws on a null string. The catch at the end then passes the
+                // exception on to the caller.
                 archive.Write(obj.Name);
                 archive.Write(obj.sFile);
                 archive.Write(obj.mapParameters.Count);
@@ -721,6 +720,7 @@ namespace Norrato.TOFDS.Instrument
             catch (Exception)
             {
                 // saving went wrong
+                throw;
             }
         }
     }
