@@ -238,7 +238,7 @@ namespace Norrato.TOFDS.Instrument
                             }
                             else
                             {
-                                sValue = mapParameters[sVar];
+                                sValue = FixXML(mapParameters[sVar]);
                             }
 
                             xml = string.Concat(xml, "      <Param name=\"", sVar, "\">", sValue, "</Param>\r\n");
@@ -399,11 +399,13 @@ namespace Norrato.TOFDS.Instrument
                     {
                         Tracer.Info("methodConfig = nullptr");
                         error = true;
+                        return state;
                     }
                     if (null != methodConfig && null == methodConfig.Modes)
                     {
                         Tracer.Info("methodConfig->Modes = nullptr");
                         error = true;
+                        return state;
                     }
                     if (string.IsNullOrEmpty(sMethodMode))
                     {
