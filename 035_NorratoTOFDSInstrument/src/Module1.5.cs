@@ -492,7 +492,7 @@ internal partial class Module1
 				{
 					temperature = temperature + 120;
 				}
-				else if (abs(temperature - *(int*)((nint)heater + 12)) > 1000)
+				else
 				{
 					temperature = temperature + 200;
 				}
