@@ -365,9 +365,10 @@ namespace Norrato.TOFDS.Instrument
                     if (typeof(CheckBox).IsInstanceOfType(_ctrl))
                     {
                         // This stops at the first box that differs from the stored state.
-                        if (this.m_mapReporting.ContainsKey(_ctrl.Text))
+                        string _sField = (_ctrl.Tag as string) ?? _ctrl.Text;
+                        if (this.m_mapReporting.ContainsKey(_sField))
                         {
-                            if (((CheckBox)_ctrl).Checked != this.m_mapReporting[_ctrl.Text])
+                            if (((CheckBox)_ctrl).Checked != this.m_mapReporting[_sField])
                             {
                                 _changed = true;
                                 break;
