@@ -359,7 +359,7 @@ namespace Norrato.TOFDS.Instrument {
 			this.numericUpDownSamplingStartTime.Size = new System.Drawing.Size(74, 32);
 			this.numericUpDownSamplingStartTime.TabIndex = 4;
 			this.numericUpDownSamplingStartTime.TextAlign = System.Windows.Forms.HorizontalAlignment.Left;
-			this.numericUpDownSamplingStartTime.Value = 100d;
+			this.numericUpDownSamplingStartTime.Value = 0d;
 			// 
 			// labelSamplingInterval
 			// 
