@@ -78,9 +78,13 @@ namespace Brimerel.Adapt.Specification.Contracts.SerializationHelper
 	}
             catch (Exception e)
             {
-                // Replaces any schema messages with the exception text. result keeps whatever was
-                // set before the try.
-                errorMessage = new List<string> { e.Message };
+                // Adds the exception text to any schema messages and marks the document invalid.
+                if (errorMessage == null)
+                {
+                    errorMessage = new List<string>();
+                }
+                errorMessage.Add(e.Message);
+                result = false;
             }
 
             validationErros = errorMessage;
