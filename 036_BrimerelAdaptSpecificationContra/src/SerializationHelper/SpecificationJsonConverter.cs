@@ -13,7 +13,18 @@ namespace Brimerel.Adapt.Specification.Contracts.SerializationHelper
     {
         public static readonly SpecificationJsonConverter Singleton = new SpecificationJsonConverter();
 
-        public override bool CanWrite => true;
+        [ThreadStatic]
+        private static bool skipNextWrite;
+
+        public override bool CanWrite
+        {
+            get
+            {
+                if (!skipNextWrite) return true;
+                skipNextWrite = false;
+                return false;
+            }
+        }
 
         public override bool CanConvert(Type objectType)
         {
@@ -90,6 +101,21 @@ namespace Brimerel.Adapt.Specification.Contracts.SerializationHelper
 	    /// </summary>
 	    public override void WriteJson(JsonWriter writer, object value, JsonSerializer serializer)
 	    {
+		    if (!(value is String))
+		    {
+			    // Specification objects are written with the default contract.
+			    skipNextWrite = true;
+			    try
+			    {
+				    serializer.Serialize(writer, value);
+			    }
+			    finally
+			    {
+				    skipNextWrite = false;
+			    }
+			    return;
+		    }
+
 		    String objectString = (String)value;
 		
 		    if (!string.IsNullOrEmpty(objectString))
