@@ -756,9 +756,9 @@ namespace Brimerel.GCMS.GC.Inst
 
                 Trace.WriteLine(extraMessage);
 
-                string extraFileName = @"C:\GCBase_Extra_{0}.txt";
+                string extraFileName = "GCBase_Extra_{0}.txt";
                 DateTime now = DateTime.Now;
-                using (StreamWriter writer = File.CreateText(string.Format(extraFileName, now.ToString("yyyy-MM-dd.HH-mm-ss.fff"))))
+                using (StreamWriter writer = File.CreateText(Path.Combine(Path.GetTempPath(), string.Format(extraFileName, now.ToString("yyyy-MM-dd.HH-mm-ss.fff")))))
                 {
                     for (int k = 0; k < garbage.Length; k++)
                     {
