@@ -208,7 +208,7 @@ namespace Brimerel.GCMS.Hermes.Inst
 			if (location != InletLocation.Sample && location != InletLocation.SplitSplitless)
 				return false;
 
-			Column_ColumnEvalLeakCheckCtrl param = new Column_ColumnEvalLeakCheckCtrl(location, Column_ColumnEvalLeakCheckCtrl.Command.StopColumnEval);
+			Column_ColumnEvalLeakCheckCtrl param = new Column_ColumnEvalLeakCheckCtrl(location, Column_ColumnEvalLeakCheckCtrl.Command.StopLeakCheck);
 			return SendParams(param);
 		}
 
