@@ -353,6 +353,10 @@ namespace Brimerel.GCMS.Hermes.Inst
                             {
                                 detEvt = null;
                             }
+                            else
+                            {
+                                detEvt.On = eventsValueParams[i].Enable;
+                            }
                             break;
                         case EventsMethod.DetectorEvent.ActionType.Enable:
                             if ((detEvt.Detector != DetectorType.DualInjectorQMS) && (detEvt.Detector != DetectorType.Deprecated39))
