@@ -122,6 +122,11 @@ namespace Brimerel.GCMS.GC
 		ValveOvenTemperature1Setpoint = 115,
 		ValveOvenTemperature2 = 116,
 		ValveOvenTemperature2Setpoint = 117,
+		AuxValveFlow1 = 118,
+		AuxValveFlow2 = 119,
+		AuxValveOvenTemperature1 = 120,
+		AuxValveOvenTemperature2 = 121,
+		EventAuxValveOven1 = 122,
 	}
 
 	/// <summary>The module address of a device in the GC's device list.</summary>

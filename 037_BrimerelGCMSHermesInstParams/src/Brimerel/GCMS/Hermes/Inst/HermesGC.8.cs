@@ -131,7 +131,7 @@ namespace Brimerel.GCMS.Hermes.Inst
 				if (statusBytes.AuxCarrier3) lstStatus.Add(WaitStatus.AuxCarrier3);
 				if (statusBytes.AuxCarrier4) lstStatus.Add(WaitStatus.AuxCarrier4);
 				if (statusBytes.AuxCarrier5) lstStatus.Add(WaitStatus.AuxCarrier5);
-				if (statusBytes.AuxCarrier3) lstStatus.Add(WaitStatus.AuxCarrier6);
+				if (statusBytes.AuxCarrier6) lstStatus.Add(WaitStatus.AuxCarrier6);
 
 				// The last four are gating conditions rather than zone readings: ready inhibit,
 				// equilibration time, prep-run events and ready delay.
@@ -333,11 +333,11 @@ namespace Brimerel.GCMS.Hermes.Inst
 			new RunLogCodeInfo(RunLogCode.ValveFlow2, RunLogCodeType.Flow),
 			new RunLogCodeInfo(RunLogCode.EventValveOven1, RunLogCodeType.Event),
 			new RunLogCodeInfo(RunLogCode.EventValveOven2, RunLogCodeType.Event),
-			new RunLogCodeInfo(RunLogCode.ValveOvenTemperature1, RunLogCodeType.Temperature),
-			new RunLogCodeInfo(RunLogCode.ValveOvenTemperature2, RunLogCodeType.Temperature),
-			new RunLogCodeInfo(RunLogCode.ValveFlow1, RunLogCodeType.Flow),
-			new RunLogCodeInfo(RunLogCode.ValveFlow2, RunLogCodeType.Flow),
-			new RunLogCodeInfo(RunLogCode.EventValveOven1, RunLogCodeType.Event),
+			new RunLogCodeInfo(RunLogCode.AuxValveOvenTemperature1, RunLogCodeType.Temperature),
+			new RunLogCodeInfo(RunLogCode.AuxValveOvenTemperature2, RunLogCodeType.Temperature),
+			new RunLogCodeInfo(RunLogCode.AuxValveFlow1, RunLogCodeType.Flow),
+			new RunLogCodeInfo(RunLogCode.AuxValveFlow2, RunLogCodeType.Flow),
+			new RunLogCodeInfo(RunLogCode.EventAuxValveOven1, RunLogCodeType.Event),
 			new RunLogCodeInfo(RunLogCode.EventAuxValveOven2, RunLogCodeType.Event),
 			new RunLogCodeInfo(RunLogCode.Transfer1Temperature, RunLogCodeType.Temperature),
 			new RunLogCodeInfo(RunLogCode.Transfer1Pressure, RunLogCodeType.Pressure),
