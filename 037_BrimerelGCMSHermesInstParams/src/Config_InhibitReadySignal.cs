@@ -11,7 +11,7 @@ namespace Brimerel.GCMS.Hermes.Inst.Params
       /// Constructor.
       /// </summary>
       public Config_InhibitReadySignal() : 
-         base(GroupID.Config_MainFront, ParamID.InletMethod_PTV_EvapPressure)
+         base(GroupID.Config_MainFront, ParamID.Config_InhibitReadySignal)
       {}
 
       /// <summary>
