@@ -11,7 +11,7 @@ namespace Brimerel.GCMS.Hermes.Inst.Params
       /// Constructor.
       /// </summary>
       public Config_MakeupGasType(Location loc) : 
-         base(loc, GroupID.Config_MainFront, ParamID.Main_RunTime)
+         base(loc, GroupID.Config_MainFront, ParamID.Config_MakeupGasType)
       {}
 
       /// <summary>
