@@ -11,7 +11,7 @@ namespace Brimerel.GCMS.Hermes.Inst.Params
       /// Constructor
       /// </summary>
       public Config_ManufactureDate() : 
-         base(GroupID.Config_MainFront, ParamID.FID_Gas3_FlowSet)
+         base(GroupID.Config_MainFront, ParamID.Config_ManufactureDate)
       {
       }
    }
