@@ -220,7 +220,7 @@ namespace Brimerel.GCMS.Hermes.Inst.Params
                return Value - 64;
             }
             // Back codes subtract 72 to give the line.
-            if (Value >= 72 && Value < 79)
+            if (Value >= 72 && Value < 80)
             {
                return Value - 72;
             }
@@ -242,7 +242,7 @@ namespace Brimerel.GCMS.Hermes.Inst.Params
             {
                return ValveType.Front;
             }
-            if (Value >= 72 && Value < 79)
+            if (Value >= 72 && Value < 80)
             {
                return ValveType.Back;
             }
