@@ -180,17 +180,34 @@ namespace Mivotor.Pump4000Driver
 
         private void m_prop_manufactDate_OnPreflightSetProperty(SetPropertyEventArgs args)
         {
+            bool abort = false;
             // Zero in the backing field, not the property text, means the date is unset.
             if (manufacturerDate != 0)
             {
                 var err = String.Format(Resources.Err_Column_Primary_AlreadySet, args.Property.Name);
                 m_owner.AuditMessage(AuditLevel.UserError, err);
+                abort = true;
+            }
+            else
+            {
+                string info_firstCause;
+                if (m_canUpdate != null && !m_canUpdate(ChipCardStructID.Primary, ChipCardStructVersion.Version0, out info_firstCause))
+                {
+                    var err = String.Format(Resources.Err_Pf_Cannot_Write_Read_ChipcardInfo_F, info_firstCause);
+                    m_owner.AuditMessage(AuditLevel.UserError, err);
+                    abort = true;
+                }
             }
             var valueSet = args as SetStringPropertyEventArgs;
             DateTime dt;
             if (!DateTime.TryParse(valueSet.NewValue, out dt))
             {
                 m_owner.AuditMessage(AuditLevel.UserError, String.Format(Resources.PF_Error_CantSetTime, valueSet.NewValue));
+                abort = true;
+            }
+            if (!abort)
+            {
+                OnPreflightCheckCardStatus(args);
             }
         }
 
