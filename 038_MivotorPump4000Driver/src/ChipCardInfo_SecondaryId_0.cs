@@ -341,10 +341,10 @@ namespace Mivotor.Pump4000Driver
 
 		public virtual void SetContent(byte[] data, UInt32 offset)
 		{
-			// Needs more than offset + Size bytes. Null or shorter data counts as an empty card,
+			// Needs offset + Size bytes. Null or shorter data counts as an empty card,
 			// and fields and properties keep their values. Size is virtual, so a derived layout
 			// raises this bound.
-			if ((data == null) || (data.Length <= Size + offset))		// card was empty
+			if ((data == null) || (data.Length < Size + offset))		// card was empty
 				return;
 
 			// The counter sits three bytes before offset, in the same byte ToByteArray bumps.

@@ -55,7 +55,7 @@ namespace Mivotor.Pump4000Driver
 		#region SetContent (byte[] data, uint offset)
 		public override void SetContent(byte[] data, uint offset)
 		{
-			if ((m_version == ChipCardStructVersion.Version1) && (data != null) && (data.Length > Size + offset))
+			if ((m_version == ChipCardStructVersion.Version1) && (data != null) && (data.Length >= Size + offset))
 			{
 				maxFlow = ToFloat(data, offset + 176);
 				capacity = ToUInt16(data, offset + 180);
