@@ -14,6 +14,8 @@ namespace Mivotor.Pump4000Driver
     {
         private bool bSentUninitializedWarning = false;
         private bool bInSendNewPoint = false;
+        private bool m_acqFinished = false;
+        private readonly object m_acqTimerLock = new object();
 
         #region member
 
@@ -345,6 +347,10 @@ namespace Mivotor.Pump4000Driver
             // Per-acquisition state is reset here, so the warning and the point counter start
             // fresh for each run.
             bInSendNewPoint = false;
+            lock (m_acqTimerLock)
+            {
+                m_acqFinished = false;
+            }
             bSentUninitializedWarning = false;
             m_last_acqOn_RT = e.RetentionTime;
             m_timeAcqOn = System.DateTime.Now;
@@ -386,9 +392,9 @@ namespace Mivotor.Pump4000Driver
                         m_AverageSum = m_AverageSum + m_currentValue.Value;
                         m_AverageNum++;
                         m_prop_Average.Update((double)m_AverageSum / (double)m_AverageNum);
-                        // The retention time advances 10 units per point and is derived from the
-                        // number of points already sent.
-                        m_chl.UpdateData((m_noPointsSend - 1) * 10, new int[] { m_currentValue.Value });
+                        // No point is skipped: each point follows the previous one by one time
+                        // step, so the first lies at the start of the acquisition.
+                        m_chl.UpdateData(0, new int[] { m_currentValue.Value });
                         m_noPointsSend++;
                     }
                 }
@@ -398,7 +404,6 @@ namespace Mivotor.Pump4000Driver
                             String.Format(Properties.Resources.NoDebugDataYet_F, m_valueToMonitor));
                     // This is sent once per acquisition, because the flag is reset in
                     // On_AcquisitionOn. Ticks keep running afterwards.
-                    m_chl.NoMoreData();
                     bSentUninitializedWarning = true;
                 }
             }
@@ -406,7 +411,13 @@ namespace Mivotor.Pump4000Driver
             bInSendNewPoint = false;
             // The timer is re-armed after the catch, so a failing tick does not stop the
             // acquisition; only On_DataFinished disables it.
-            acqTimer.Enabled = true;
+            lock (m_acqTimerLock)
+            {
+                if (!m_acqFinished)
+                {
+                    acqTimer.Enabled = true;
+                }
+            }
         }
 
         private void On_AcquisitionOff(CommandEventArgs e)
@@ -417,7 +428,11 @@ namespace Mivotor.Pump4000Driver
         private void On_DataFinished(DataFinishedEventArgs e)
         {
             m_Driver.DumpWithTime("[{0:s}]: Received ceizeAcq, Number of points: {1:d}", Channel.Name, m_noPointsSend);
-            acqTimer.Enabled = false;
+            lock (m_acqTimerLock)
+            {
+                m_acqFinished = true;
+                acqTimer.Enabled = false;
+            }
         }
 
 
