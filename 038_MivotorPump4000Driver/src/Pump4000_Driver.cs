@@ -732,6 +732,8 @@ namespace Mivotor.Pump4000Driver {
                if( atNode != null && !string.IsNullOrEmpty( atNode.InnerText )) {
                   // trigger pump to connect to new selected device, and get config info..
                   m_onSendReceiveUSBAddress = atNode.InnerText;
+               } else {
+                  m_onSendReceiveUSBAddress = Cfg.USBAddress;
                }
                //must be valid when OnSendResponse is triggered.
                if( m_comm == null || Main == null || String.Compare( m_onSendReceiveUSBAddress, Cfg.USBAddress ) != 0 ) {
@@ -1294,11 +1296,12 @@ namespace Mivotor.Pump4000Driver {
       /// </summary>
       void PerformConfigurationBuildUp( object stateInfo ) {
          Thread.Sleep(1000);
+         bool isConnected = false;
          try {
             // parameter needs to be outputDoc
             XmlDocument outDoc = stateInfo as XmlDocument;
             //store isConnect status  
-            bool isConnected = (m_comm != null);
+            isConnected = (m_comm != null);
             if( isConnected ) {
                MyDisconnect( false );
             }
@@ -1331,14 +1334,22 @@ namespace Mivotor.Pump4000Driver {
             // document is still written, with Error=true.
             DumpWithTime( "Exception during get configuration call");
             DumpWithTime( ex.ToString() );
-            m_onSendReceiveUSBAddress = string.Empty;
+            bool answerPending = !String.IsNullOrEmpty( m_onSendReceiveUSBAddress );
             m_bGotAllStatusInfoForCfg = false;
             // nevertheless inform client about configuration build-up process finished (independent on outcome)
             XmlDocument outDoc = stateInfo as XmlDocument;
-            if( outDoc != null ) {
+            if( answerPending && outDoc != null ) {
                try {
                   BuildActConfigurationDocument( outDoc );
                } catch {
+               }
+            }
+            m_onSendReceiveUSBAddress = string.Empty;
+            if( isConnected && answerPending ) {
+               try {
+                  MyConnect( false, false );
+               } catch( Exception reEx ) {
+                  DumpWithTime( reEx.ToString() );
                }
             }
          }
