@@ -306,7 +306,10 @@ namespace Mivotor.Pump4000Driver
             // Otherwise every write is refused until a later read succeeds.
             if (CurrentChipcardStatus == ChipcardStatus.Ok && m_bOvenDoorOpen == false)
             {
-                m_bValidChipCardInformation = TaskUpdateAllChipcardInformation();
+                lock (m_cbWaitObject)
+                {
+                    m_bValidChipCardInformation = TaskUpdateAllChipcardInformation();
+                }
             }
             else
             {
@@ -804,9 +807,12 @@ namespace Mivotor.Pump4000Driver
         /// </summary>
         private void UpdateChipcardInformationThreadFunc(Object dummy)
         {
-            m_bValidChipCardInformation = TaskUpdateAllChipcardInformation();
-            // Runs on a thread pool thread and clears the write-error latch after each read pass.
-            m_bHaveIssuedWriteError = false;
+            lock (m_cbWaitObject)
+            {
+                m_bValidChipCardInformation = TaskUpdateAllChipcardInformation();
+                // Runs on a thread pool thread and clears the write-error latch after each read pass.
+                m_bHaveIssuedWriteError = false;
+            }
         }
 
         /// <summary>
@@ -1241,6 +1247,7 @@ namespace Mivotor.Pump4000Driver
                 m_DDKDevice.AuditMessage(AuditLevel.Abort, "Dumping Chip card failed");
                 m_bAbortDump = true;
             }  
+            m_bReadyForNextRead = true;
         }
 
         void reinitChipcardCmd_OnCommand(CommandEventArgs args)
