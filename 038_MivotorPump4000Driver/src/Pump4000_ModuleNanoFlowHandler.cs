@@ -2080,7 +2080,7 @@ namespace Mivotor.Pump4000Driver
                         // to decide we need to consider how long the purge has run
                         if ((m_flowModeBeforeHold == FlowModeEnums.Purge) && (m_prop_PurgeTime != null) && m_prop_PurgeTime.Property.Value.HasValue)
                         {
-                            if ((DateTime.Now - m_latestPurgeStart).TotalSeconds <= (m_prop_PurgeTime.Property.Value.Value))
+                            if ((DateTime.Now - m_latestPurgeStart).TotalMinutes <= (m_prop_PurgeTime.Property.Value.Value))
                             {
                                 this.TaskSetFlowMode(FlowModeEnums.Purge);
                             }
