@@ -126,6 +126,9 @@ namespace Mivotor.Pump4000Driver
 
             //query driver configuration for created device children
             string strDevice = Cfg.DeviceParameter("OvenDevice", "Device Name", "ColumnOven");
+            // An empty name takes the default as well: the columns, valves and leak sensors are
+            // all created on this device.
+            if (string.IsNullOrEmpty(strDevice)) strDevice = "ColumnOven";
 
             if (!string.IsNullOrEmpty(strDevice))
             {
@@ -214,10 +217,10 @@ namespace Mivotor.Pump4000Driver
             }
 
             // Init sets the displayed valve state to Undefined, so this reads back Undefined
-            // unless a status packet has already replaced it. Load is used only when the property
-            // holds no value at all.
-            m_nominalToggleState = m_prop_ValveToggleState.Property.Value;
-            if (!m_nominalToggleState.HasValue)
+            // unless a status packet has already replaced it. Load is used when the property
+            // holds no value or Undefined.
+            m_nominalToggleState = m_prop_ValveToggleState?.Property.Value;
+            if (!m_nominalToggleState.HasValue || m_nominalToggleState == (int)InjectValveState.Undefined)
             {
                 m_nominalToggleState = (int)InjectValveState.Load;
             }
