@@ -653,7 +653,7 @@ namespace Mivotor.Pump4000Driver
             {
                 foreach (string lutEntry in m_currentListOfSolvents)
                 {
-                    string oldName = lutEntry.Replace("\"", "");
+                    string oldName = (lutEntry ?? "").Replace("\"", "");
                     oldName = oldName.Replace("\\", "");
 
                     // Case-sensitive match against the 1-based slot number. Reusing the name in
