@@ -366,14 +366,14 @@ namespace Mivotor.Pump4000Driver
                     if (m_prop_overrideRearSealDry != null)
                     {
                         // While a sequence is running, or when the override is Enabled (1), the
-                        // message goes out at error level. Otherwise it goes out at warning level.
+                        // message goes out at warning level. Otherwise it goes out at error level.
                         if (m_batchIsRunning || (m_prop_overrideRearSealDry.Value.HasValue && m_prop_overrideRearSealDry.Value.Value == 1))
                         {
-                            DDKDevice.AuditMessage(AuditLevel.eError, Resources.Warning_DryRearSealWashingSystem);
+                            DDKDevice.AuditMessage(AuditLevel.eWarning, Resources.Warning_DryRearSealWashingSystem);
                         }
                         else
                         {
-                            DDKDevice.AuditMessage(AuditLevel.eWarning, Resources.Error_DryRearSealWashingSystem);
+                            DDKDevice.AuditMessage(AuditLevel.eError, Resources.Error_DryRearSealWashingSystem);
                         }
                     }
                 }
@@ -382,8 +382,8 @@ namespace Mivotor.Pump4000Driver
 
         private void MainDDKDevice_OnSequenceStart(SequencePreflightEventArgs args)
         {
-            // This flag is true from sequence start to sequence end, and it raises the dry wash
-            // message to error level.
+            // This flag is true from sequence start to sequence end, and it lowers the dry wash
+            // message to warning level.
             m_batchIsRunning = true;
         }
 
