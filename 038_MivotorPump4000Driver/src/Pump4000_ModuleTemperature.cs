@@ -109,7 +109,7 @@ namespace Mivotor.Pump4000Driver
          m_Driver = driver;
          m_DDKDevice = owner;
 
-         m_prop_tempCtrl = new Pump4000_ParameterInt(DDK, m_DDKDevice, "TempCtrl", Resources.HID_TempCtrl, 0, 1, typeof(BoolEnums));
+         m_prop_tempCtrl = new Pump4000_ParameterInt(DDK, m_DDKDevice, m_deviceNamePrefix + "TempCtrl", Resources.HID_TempCtrl, 0, 1, typeof(BoolEnums));
          if (m_prop_tempCtrl != null)
          {
             m_prop_tempCtrl.InitSymbol(m_Driver, m_InternalOwnerName + ".TempCtrlOn", AuditLevel.Medium | AuditLevel.Make, false);
