@@ -191,9 +191,12 @@ namespace Mivotor.Pump4000Driver
           this.m_ModuleQueue.Enqueue((IPump4000_Module) this.m_mod_ValveChange);
         }
       }
-      this.m_cmd_CatchHead = this.m_wellnessDevice.CreateCommand(string.Format("{0:s}ValveCatchHead", (object) this.m_positionName), Resources.HID_CmdCatchHead);
-      this.m_cmd_CatchHead.OnCommand += new CommandEventHandler(this.m_cmd_CatchHead_OnCommand);
-      this.m_cmd_CatchHead.OnPreflightCommand += new CommandEventHandler(this.m_cmd_CatchHead_OnPreflightCommand);
+      if (this.m_wellnessDevice != null)
+      {
+        this.m_cmd_CatchHead = this.m_wellnessDevice.CreateCommand(string.Format("{0:s}ValveCatchHead", (object) this.m_positionName), Resources.HID_CmdCatchHead);
+        this.m_cmd_CatchHead.OnCommand += new CommandEventHandler(this.m_cmd_CatchHead_OnCommand);
+        this.m_cmd_CatchHead.OnPreflightCommand += new CommandEventHandler(this.m_cmd_CatchHead_OnPreflightCommand);
+      }
       // The valve type property exists only when a service device is supplied. Connect skips the
       // type comparison without it.
       if (this.m_serviceDevice == null)
@@ -462,8 +465,8 @@ namespace Mivotor.Pump4000Driver
           this.m_prop_ValvePosition.Update(new int?((int) byte.MaxValue));
           return;
         }
-        // Every other result ends with a generic error and the value 126. Only ErrorOccurred also
-        // logs the parsed device message and clears the pending flag.
+        // Every other result ends with a generic error and the value 126 and clears the pending
+        // flag. Only ErrorOccurred also logs the parsed device message.
         if (cmd.Result == ECommunicationResults.ErrorOccurred)
         {
           string errTxt;
@@ -471,8 +474,8 @@ namespace Mivotor.Pump4000Driver
           AuditLevel errTypeText;
           if (ParseErrorMessage.ParseMessage(cmd.Response, this.m_Driver.ErrorCodesManager, out errTxt, out srcAssignment, out errTypeText))
             this.m_owner.AuditMessage(errTypeText, errTxt);
-          this.m_valveSwitchPending = false;
         }
+        this.m_valveSwitchPending = false;
         this.m_owner.AuditMessage(AuditLevel.Error, string.Format(Resources.CouldNotSetParameter, (object) string.Format("Valve{0:s}", (object) this.m_positionName)));
         this.m_prop_ValvePosition.Update(new int?(126));
       }
