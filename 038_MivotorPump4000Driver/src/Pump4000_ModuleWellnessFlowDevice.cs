@@ -151,7 +151,7 @@ namespace Mivotor.Pump4000Driver
                 performanceCfg.type = CmHelpers.PredPerfCounterType.ctIncTime;
 
                 ITypeDouble limitWorkloadSizeMixerFrit = DDK.CreateDouble(0, 100000, 3);        // ml
-                limitWorkloadSizeMixerFrit.Unit = unitConv.PhysUnitName(CmHelpers.UnitConversion.PhysUnitEnum.puTime);
+                limitWorkloadSizeMixerFrit.Unit = unitConv.PhysUnitName(CmHelpers.UnitConversion.PhysUnitEnum.physMilliLiter);
 
                 m_mixerFritStruct = new Pump4000_ModuleLimitStruct(m_MainDevice,
                                                                     performanceCfg,
