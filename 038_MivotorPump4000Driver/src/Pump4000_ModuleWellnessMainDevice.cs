@@ -124,10 +124,10 @@ namespace Mivotor.Pump4000Driver
                 m_prop_PowerOnTime.InitSymbol(m_Driver, "<T>Timer.System",
                     1, Torrerix.Symbols.AuditLevel.SystemRead, true);
                 m_ParameterQueue.Enqueue(m_prop_PowerOnTime);
-                // PowerOnTime gets a different interval format from the other two timers, although
+                // PowerOnTime gets the same interval format as the other two timers, since
                 // all three use the hour unit.
                 CmHelpers.AttachCMPredPerformanceAttributes.AddIntervalFormatAttribute(m_prop_PowerOnTime.Property,
-                    CmHelpers.EIntervalFormat.MillisecondsToSeconds);
+                    CmHelpers.EIntervalFormat.Days);
             }
             // When Is670OrLess is true, no Qualification or Service struct is created. The module
             // queue then holds only the rear seal wash tube struct.
