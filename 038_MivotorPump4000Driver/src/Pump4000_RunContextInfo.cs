@@ -130,7 +130,7 @@ namespace Mivotor.Pump4000Driver
             {
                 // The current property value is used only during a ready check. Otherwise, a
                 // property absent from the program gives null.
-                if (prop.Value != null && m_runC.IsReadyCheck)
+                if (prop.Value != null && m_runC != null && m_runC.IsReadyCheck)
                     // Initial Pump Values must be set in RunContext in PreflightCurrentInstrumentConfiguration.
                     // The values are evaluated in the Readycheck of the InjectedRunContext
                 {
@@ -195,7 +195,7 @@ namespace Mivotor.Pump4000Driver
             {
                 // The current value is used only during a ready check; otherwise the result is
                 // null.
-                if (prop.Value != null && m_runC.IsReadyCheck)
+                if (prop.Value != null && m_runC != null && m_runC.IsReadyCheck)
                     // Initial Pump Values must be set in RunContext in PreflightCurrentInstrumentConfiguration.
                     // The values are evaluated in the Readycheck of the InjectedRunContext
                 {
