@@ -79,6 +79,11 @@ namespace Brimerel.Torrerix.Adapt.Signature
         {
             s_Log.Debug("GetDeclarationSignaturePerRootModule enter");
             // On failure the caller gets null. The error is logged only when it is non-empty.
+            if (m_SignatureManager == null)
+            {
+                s_Log.Debug("GetDeclarationSignaturePerRootModule leave (m_SignatureManager == null)");
+                return null;
+            }
             if (m_SignatureManager.TryGetDeclarationSignaturePerRootModule(
                 declarationSignatureRequests,
                 out IList<DeclarationSignatureRootModuleReply> declarationSignature, out string error))
