@@ -48,10 +48,10 @@ namespace Brimerel.Torrerix.Adapt.Signature.Generators
                     m_DriverIdOrModelNo);
             }
 
-            // More than one adapt:Signature node throws. The Single below throws unless the
-            // signature has exactly one DeclarationSignatureItem facet.
+            // More than one adapt:Signature node throws. The SingleOrDefault below throws if the
+            // signature has more than one DeclarationSignatureItem facet.
             var signature = m_DeclarationTemplate.Graph.SingleOrDefault(g => g.Type == "adapt:Signature") as global::Brimerel.Adapt.Signature.Contracts.Signature.Signature;
-            var declarationSignatureItem = signature?.Facet.OfType<DeclarationSignatureItem>().Single();
+            var declarationSignatureItem = signature?.Facet.OfType<DeclarationSignatureItem>().SingleOrDefault();
             if (declarationSignatureItem?.DeclarationOf == null || !declarationSignatureItem.DeclarationOf.Any())
             {
                 return (
@@ -80,7 +80,7 @@ namespace Brimerel.Torrerix.Adapt.Signature.Generators
                         m_DriverIdOrModelNo);
                 }
 
-                deviceMacros = GetTargetDeviceMacros(targetDevice, macros);
+                deviceMacros = GetTargetDeviceMacros(targetDevice, macros ?? new Dictionary<string, string>());
                 // Replaced after use so the match and macro settings do not stay in the template
                 // that is returned.
                 signature.AdditionalData = new JObject();
