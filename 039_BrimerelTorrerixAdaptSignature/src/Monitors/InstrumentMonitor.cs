@@ -230,7 +230,7 @@ namespace Brimerel.Torrerix.Adapt.Signature.Monitors
                             // An exception from here on is logged and the packet still proceeds,
                             // with the root module already resolved and empty macros.
                             var macros = additionalData.Property("macros")?.Value.ToObject<IDictionary<string, string>>();
-                            macroMatches = GetTargetDeviceMacros(rootModule, macros);
+                            macroMatches = GetTargetDeviceMacros(rootModule, macros ?? new Dictionary<string, string>());
                         }
                         catch (Exception e)
                         {
@@ -391,10 +391,10 @@ namespace Brimerel.Torrerix.Adapt.Signature.Monitors
                     switch (observationItem.Payload.Type)
                     {
                         case SignatureEnum.DiscriminatorDataType.JsonValue:
-                            s_Log.Info("Creating a scalar type observation monitor for " + device.Name);
+                            s_Log.Info("Creating a scalar type observation monitor for " + device?.Name);
                             return new ScalarObservationMonitor(observationItem, Instrument, device, deviceMacros);
                         case SignatureEnum.DiscriminatorDataType.Aggregation when dataType == "aggregation":
-                            s_Log.Info("Creating an aggregation type observation monitor for " + device.Name);
+                            s_Log.Info("Creating an aggregation type observation monitor for " + device?.Name);
                             return new AggregationObservationMonitor(observationItem, Instrument, device, deviceMacros);
                     }
                 }
@@ -404,7 +404,7 @@ namespace Brimerel.Torrerix.Adapt.Signature.Monitors
                 s_Log.Error(e);
             }
 
-            s_Log.Error("Failed to create an observation monitor for " + device.Name);
+            s_Log.Error("Failed to create an observation monitor for " + device?.Name);
 
             return null;
         }
@@ -415,7 +415,7 @@ namespace Brimerel.Torrerix.Adapt.Signature.Monitors
             {
                 try
                 {
-                    s_Log.Info("Creating a setting monitor for " + device.Name);
+                    s_Log.Info("Creating a setting monitor for " + device?.Name);
                     return new SettingMonitor(settingItem, Instrument, device, deviceMacros);
                 }
                 catch (Exception e)
@@ -424,7 +424,7 @@ namespace Brimerel.Torrerix.Adapt.Signature.Monitors
                 }
             }
 
-            s_Log.Error("Failed to create a setting monitor for " + device.Name);
+            s_Log.Error("Failed to create a setting monitor for " + device?.Name);
 
             return null;
         }
