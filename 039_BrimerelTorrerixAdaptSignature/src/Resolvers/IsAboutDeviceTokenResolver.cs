@@ -44,7 +44,7 @@ namespace Brimerel.Torrerix.Adapt.Signature.Resolvers
             }
 
             var isAboutDeviceResolver = new IsAboutDeviceTokenResolver(isAboutDevicePath, parentDevice);
-            var resolver = new Resolver(isAboutDeviceResolver);
+            var resolver = new Resolver(new ITokenResolver[] { isAboutDeviceResolver });
             resolver.Resolve(signatureItem);
         }
 
