@@ -218,7 +218,7 @@ namespace Brimerel.Torrerix.Adapt.Signature.Resolvers
 						// constructor throw.
 						return new Uri(newUriStr);
 					}
-					break;
+					return uriValue;
 				}
 				default:
 				{
