@@ -37,6 +37,7 @@ namespace Brimerel.Torrerix.Adapt.Signature.SignatureProvider
         private bool m_DisposedValue;
         // Cache declaration signature packet to avoid publishing duplicate empty declarations
         private SignaturePacket m_CachedDeclarationSignaturePacket = new SignaturePacket() { Context = new List<object>(), Graph = new List<ISignatureContent>() };
+        private readonly Dictionary<Tuple<string, string>, SignaturePacket> m_CachedDeclarationPerRootModule = new Dictionary<Tuple<string, string>, SignaturePacket>();
         private readonly AdaptSignature m_AdaptSignature;
 
         #endregion
@@ -167,15 +168,18 @@ namespace Brimerel.Torrerix.Adapt.Signature.SignatureProvider
 
             //Remove signaturePacket if nothing changed.
             var signaturePacketList = new List<SignaturePacketWithId>();
-            // IsNewDeclaration replaces the cache on every packet it accepts. With several root
-            // modules, each packet is therefore compared with the previously accepted packet, not
-            // with the last publish.
+            // Each root module's packet is compared with the last packet accepted for that same
+            // root module.
+            lock (m_CachedDeclarationPerRootModule)
             foreach (var signaturePacketWithId in signaturePacketsWithId)
             {
+                var key = Tuple.Create(signaturePacketWithId.InstrumentName, signaturePacketWithId.RootModuleName);
+                m_CachedDeclarationSignaturePacket = m_CachedDeclarationPerRootModule.TryGetValue(key, out var cached) ? cached : new SignaturePacket() { Context = new List<object>(), Graph = new List<ISignatureContent>() };
                 if (IsNewDeclaration(signaturePacketWithId.Signature))
                 {
                     signaturePacketList.Add(signaturePacketWithId);
                 }
+                m_CachedDeclarationPerRootModule[key] = m_CachedDeclarationSignaturePacket;
             }
             if (!signaturePacketList.Any())  // Nothing changed.
                 return;
