@@ -152,11 +152,11 @@ namespace Brimerel.Torrerix.Adapt.Signature.Triggers
             // Sample variance divides by count - 1. For values 2, 4, 6: the mean is 4, squared
             // deviations sum to 8, variance is 8/2 = 4 and standard deviation is 2.
             double var = m_Values.Sum(value => Math.Pow(value - mean, 2)) / (count - 1);
-            if (signatureData.Variance != null)
+            if (signatureData.Variance != null && count > 1)
             {
                 aggregationValue.Variance = var;
             }
-            if (signatureData.StandardDeviation != null)
+            if (signatureData.StandardDeviation != null && count > 1)
             {
                 aggregationValue.StandardDeviation = Math.Sqrt(var);
             }
