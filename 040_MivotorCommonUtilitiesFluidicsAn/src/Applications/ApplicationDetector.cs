@@ -162,6 +162,7 @@ namespace Mivotor.Common.Utilities.FluidicsAnalyzer.Applications
             }
             IFlowUnit analyticalPump = null;
             IFlowUnit reconditioningPump = null;
+            analyzer.SetValveStates(valveStateTuple);
             if (analyzer.HasPathBetween(flowUnits[0].OutPort, samplerValve))
             {
                 analyticalPump = flowUnits[0];
