@@ -40,9 +40,9 @@ namespace Mivotor.Common.Utilities.FluidicsAnalyzer
         m_Ports.Add(new CompositionPort(this, nComposition));
       }
 
-      // A missing volume becomes 0 rather than null, unlike Detector. A path through a flow unit
-      // therefore always has a known volume for this section.
-      Volume = flowUnitNode.Attributes["volume"] == null ? 0 : FluidicDescription.ParseValue(flowUnitNode.Attributes["volume"], PhysicalUnits.Unit.MICROLITER);
+      // A missing volume becomes null, like Detector. A path through a flow unit without a volume
+      // therefore has an unknown volume for this section.
+      Volume = flowUnitNode.Attributes["volume"] == null ? (double?)null : FluidicDescription.ParseValue(flowUnitNode.Attributes["volume"], PhysicalUnits.Unit.MICROLITER);
     }
 
     ///<summary>
