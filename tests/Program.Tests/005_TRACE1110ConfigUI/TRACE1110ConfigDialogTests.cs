@@ -337,6 +337,27 @@ namespace Program.Tests.F005
         }
 
         [Fact]
+        public void AConfigurationWithOneAuxHeaterShowsTheSecondDisabled()
+        {
+            string configuration = DefaultConfiguration(c => c.InstalledAuxTempConfigs.RemoveAt(1));
+            var dialog = new ConfigurationDialog();
+            dialog.Configuration = configuration;
+            bool enabled = true;
+
+            // The driver itself starts with two heaters only, so it answers from the default.
+            Show(dialog, new Exchange(DefaultConfiguration()), new List<string>(),
+                d =>
+                {
+                    var tabs = (TabControl)d.Controls.Find("tabControl", true).Single();
+                    tabs.SelectedTab = tabs.TabPages["tabPageHeaters"];
+                    enabled = d.Controls.Find("textBoxName2", true).Single().Enabled;
+                },
+                d => Click(d, "buttonCancel"));
+
+            Assert.False(enabled);
+        }
+
+        [Fact]
         public void AConfigurationThePlugInRefusesEndsTheConfigVerbOnOneLine()
         {
             string file = Path.GetTempFileName();
