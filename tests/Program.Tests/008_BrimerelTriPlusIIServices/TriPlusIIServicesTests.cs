@@ -235,6 +235,29 @@ namespace Program.Tests.F008
         }
 
         [Fact]
+        public void PrepareForRun3_HeadspaceBatchFromALaterRowGroupsItsRepetitions()
+        {
+            using (Rig rig = new Rig())
+            {
+                TriPlusIIMethodData method = Rig.Method(eWorkingMode.Headspace, "Incubate 60\nAspirate sampleVolume\nInject");
+                method.IncubationMode = eIncubationMode.BatchSequence;
+                byte[] data = MethodUtility.Serialize(method);
+                SequenceInfo sequence = new SequenceInfo();
+                sequence.AddRow(1, "first", data, "1", 1, false);
+                foreach (string vial in new[] { "2", "2", "3", "3" })
+                {
+                    sequence.AddRow(sequence.RowNumbers.Count + 1, "b", data, vial, 1, false);
+                }
+
+                int overlapped = 0;
+                Assert.Equal("", rig.Tp.PrepareForRun3(data, sequence, 2, "2", 1, false, ref overlapped, true));
+                SampleInfo info = rig.Manager.TriPlusIIVirInstData.SampleInfo;
+                Assert.Equal(new[] { "Tray1:2", "Tray1:3" }, info.SampleDef.SampleValueList.Select(s => s.VialID));
+                Assert.Equal(2, info.Repetition);
+            }
+        }
+
+        [Fact]
         public void DownloadMethod_ScriptsAndMethodEditorData()
         {
             using (Rig rig = new Rig())
