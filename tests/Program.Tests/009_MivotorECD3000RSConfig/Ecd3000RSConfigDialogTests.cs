@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Reflection;
 using System.Resources;
@@ -244,6 +245,37 @@ namespace Program.Tests.F009
             Assert.Equal(new object[] { "88880001", "SimulatorRS", 4u, "simulator", 8 },
                 new object[] { slot1.SerialNumber, slot1.CellModel, slot1.CellTypeCode, slot1.CellDescription, (int)slot1.WorkingElectrodeMatl });
             Assert.Equal(new[] { TopicId.GENERAL_EditChipDataForECD }, HelpManager.Requests.Skip(count).ToArray());
+        }
+
+        [Fact]
+        public void SetCellPropertiesWritesADecimalCommaAsOneField()
+        {
+            Ecd3000RSConfigLink link = Link();
+            List<string> messages = new List<string>();
+            CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                SetCellProperties program = new SetCellProperties(Chips(link), 0x15, link, 1, new HelpManager());
+                Show(program, messages, DialogResult.OK, When(() => true, () =>
+                {
+                    C<CheckBox>(program, "chkManufMode").Checked = true;
+                    C<RadioButton>(program, "radioCell2").Checked = true;
+                    C<Button>(program, "btn6310RS").PerformClick();
+                    C<TextBox>(program, "txtCellSerialNum").Text = "2024/0117";
+                    C<TextBox>(program, "txtChan1Integration").Text = "1,5";
+                    C<Button>(program, "btnSetThisCell").PerformClick();
+                    C<Button>(program, "bu_OK").PerformClick();
+                }));
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = culture;
+            }
+            // The preset's own write refuses the blank chip's empty serial number.
+            Assert.Equal(2, messages.Count);
+            Assert.StartsWith("Chip successfully programmed.", messages[1]);
+            Assert.Equal(1.5, new ECD3000RS_IdChip(Record(link, 2)).ChanIntegration[0]);
         }
 
         [Fact]
