@@ -168,6 +168,7 @@ namespace Program.Tests.F011
 			Assert.InRange(fid.DataCount, 10, 40);
 			Assert.All(fid.RawData(), v => Assert.InRange(v, 2000, 53000));   // pA in steps of the signal factor
 			Assert.True(fid.RawData().Max() > 40000);                          // the peak 2 s into the run
+			Assert.False(fid.NoMoreDataReported);                              // the GC runs: the acquisition goes on
 			Assert.Null(m_ddk.RunCommand("FID.AcqOff", new string[0]));
 		}
 
