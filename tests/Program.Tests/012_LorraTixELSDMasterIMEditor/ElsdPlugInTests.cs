@@ -146,6 +146,18 @@ namespace Program.Tests.F012
         }
 
         [Fact]
+        public void DecimalTemperatureAboveTheLimitFailsValidation()
+        {
+            using (var editor = new ElsdEditor())
+            {
+                editor.Control<PropertyStepTextBox>("MaxTempTextBox").Text = "80";
+                // Above the symbol's range, the box refuses the text and leaves it as typed.
+                editor.Control<PropertyStepTextBox>("ScTempTextBox").Text = (130.5).ToString(System.Globalization.CultureInfo.CurrentCulture);
+                Assert.Equal("Spray chamber temperature is set above the limit", editor.Session.LeavePage(editor.Page));
+            }
+        }
+
+        [Fact]
         public void LeavingTheWizardPageKeepsOneAutozeroWhileTheFirstChannelIsActive()
         {
             using (var editor = new ElsdEditor(EditMode.Wizard))
