@@ -89,6 +89,19 @@ namespace Program.Tests.F017
         }
 
         [Fact]
+        public void NextTimeStepSkipsAStageWithoutTimeSteps()
+        {
+            using (var editor = new AsiEditor().Open())
+            {
+                IStageCollection stages = Component(editor).EditMethod.Stages;
+                stages.GetStage(SeparationMethodStage.Equilibration, true);
+                editor.Session.Method.Stages.Single(s => s.Definition.Name == "Equilibration").TimeSteps.Single().Remove();
+                ITimeStep initial = stages.GetStage(SeparationMethodStage.Initial).TimeSteps.Last();
+                Assert.Same(stages.GetStage(SeparationMethodStage.Separation).TimeSteps[0], stages.NextTimeStep(initial));
+            }
+        }
+
+        [Fact]
         public void ValidationMessagesOfPlugInsReachTheHostAndCanForbidSaving()
         {
             using (var editor = new AsiEditor().Open())
