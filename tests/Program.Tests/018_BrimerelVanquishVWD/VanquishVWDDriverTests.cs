@@ -119,6 +119,29 @@ namespace Program.Tests.F018
         }
 
         [Fact]
+        public void FirmwareOkOfTheStatusPackageSetsTheServiceFlag()
+        {
+            using (Server server = new Server(Config()))
+            {
+                Assert.True(server.WaitUntil(() => server.Int("UV_Service.FirmwareOK") == 1));
+            }
+        }
+
+        [Fact]
+        public void DebugFrameFillsTheOneServiceChannel()
+        {
+            string service = "<Channel ID='service_1' Name='Service_1' Enabled='true' Type='SERVICE' Factor='1' Digits='0' Unit='counts' />";
+            using (Server server = new Server(Config(extraChannels: service)))
+            {
+                byte[] payload = new byte[44];
+                payload[2] = 1;
+                payload[3] = 0x2C;
+                // eleven values, one service channel: the other ten values have no channel
+                Assert.Null(Record.Exception(() => server.Driver.MainDevice.ParseDBG(1000, payload, 0)));
+            }
+        }
+
+        [Fact]
         public void AcquisitionReplaysTheDemoFile()
         {
             using (Server server = new Server(Config()))

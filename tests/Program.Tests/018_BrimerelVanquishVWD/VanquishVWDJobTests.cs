@@ -37,6 +37,17 @@ namespace Program.Tests.F018
         }
 
         [Fact]
+        public void ExceptionLogClearedIsNoFatalMessage()
+        {
+            using (Server server = new Server(Config()))
+            {
+                server.Ok(server.Ddk.RunCommand("UV_Wellness.ExceptionLogClear", new string[0]));
+                Assert.True(server.WaitUntil(() => server.Audited("Exception log cleared")));
+                Assert.DoesNotContain(server.Ddk.AuditTrail, a => a.Level == Mivotor.Torrerix.Symbols.AuditLevel.Abort);
+            }
+        }
+
+        [Fact]
         public void DiagnosticsTestRunsAndCanBeAborted()
         {
             using (Server server = new Server(Config()))
