@@ -51,6 +51,16 @@ namespace Program.Tests.F023
         }
 
         [Fact]
+        public void ThreeDFieldStartsDisabledWhileItsChannelIsOff()
+        {
+            using (var editor = new UvEditor().Open())
+            {
+                Assert.False((bool)editor.Grid.Rows[2].Cells[1].Value);
+                Assert.False(editor.Control<TextBox>("m_TextBox3DMinWavelength").Enabled);
+            }
+        }
+
+        [Fact]
         public void ThreeDFieldFollowsItsChannelAndKeepsMinimumBelowMaximum()
         {
             using (var editor = new UvEditor().Open())
