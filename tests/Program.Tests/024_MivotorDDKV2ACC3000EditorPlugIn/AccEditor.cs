@@ -30,7 +30,7 @@ namespace Program.Tests.F024
             "<NumericProperty Name='UpperLimit' Min='4' Max='90' Digits='1' Unit='°C'/></Struct>" +
             "<NumericProperty Name='ReadyTempDelta' Min='0.1' Max='5' Digits='1' Unit='°C'/>";
 
-        public static string Symbols(bool sampleTemperature)
+        public static string Symbols(bool sampleTemperature, bool oven = true)
         {
             return "<SymbolTable Name='Instrument'><Device Name='Pump' DriverID='Test.Pump'><NumericProperty Name='Flow' Min='0' Max='10' Digits='3'/></Device>" +
                 "<Device Name='Sampler' DriverID='" + (sampleTemperature ? "ACC-3000T" : "ACC-3000") + "'>" +
@@ -42,13 +42,13 @@ namespace Program.Tests.F024
                 (sampleTemperature ? Temperature : "") +
                 "<Channel Name='Sampler_Pressure' AuditLevel='-10'/><Channel Name='Sampler_Service' AuditLevel='-20'/>" +
                 "<Device Name='Tray'><NumericProperty Name='Positions' Min='1' Max='120' Digits='0'/></Device>" +
-                "<Device Name='ColumnOven'>" + Temperature + "<NumericProperty Name='EquilibrationTime' Min='0' Max='60' Digits='1' Unit='min'/>" +
-                "<Channel Name='ColumnOven_Temp'/></Device></Device></SymbolTable>";
+                (oven ? "<Device Name='ColumnOven'>" + Temperature + "<NumericProperty Name='EquilibrationTime' Min='0' Max='60' Digits='1' Unit='min'/>" +
+                "<Channel Name='ColumnOven_Temp'/></Device>" : "") + "</Device></SymbolTable>";
         }
 
-        public AccEditor(EditMode mode = EditMode.StandardMode, bool sampleTemperature = true)
+        public AccEditor(EditMode mode = EditMode.StandardMode, bool sampleTemperature = true, bool oven = true)
         {
-            Session = new EditorSession(new EditorRuntime(), HostSymbolTable.Parse(Symbols(sampleTemperature)), mode);
+            Session = new EditorSession(new EditorRuntime(), HostSymbolTable.Parse(Symbols(sampleTemperature, oven)), mode);
             Session.LoadPlugIn(typeof(PumpPlugIn).FullName + ", " + typeof(PumpPlugIn).Assembly.FullName, "Test.Pump");
             Session.LoadPlugIn(typeof(PlugIn).FullName + ", " + typeof(PlugIn).Assembly.FullName, sampleTemperature ? "ACC-3000T" : "ACC-3000");
             Session.OpenSession();

@@ -29,6 +29,16 @@ namespace Program.Tests.F024
         }
 
         [Fact]
+        public void SamplerWithoutOvenGetsNoOvenPage()
+        {
+            using (var editor = new AccEditor(oven: false))
+            {
+                Assert.Equal(new[] { "Sampler Settings", "Inject Options", "Sample Temperature" }, editor.Pages.Select(p => p.Caption));
+                Assert.Equal(new[] { "Sampler" }, editor.Session.System.Injectors.ReadyDevices.Select(d => d.Symbol.Name));
+            }
+        }
+
+        [Fact]
         public void InjectOptionsWriteStepsAndSelectThePump()
         {
             using (var editor = new AccEditor())
