@@ -163,6 +163,20 @@ namespace Program.Tests.F025
         }
 
         [Fact]
+        public void ReplyWithoutSeparatorIsInvalidAndAnUnpairedErrorParameterIsLeftOut()
+        {
+            var formatter = new MivotorFirmwarePlatformFormatter { Previous = CommunicationManager.GetInstance() };
+            lock (s_events) s_events.Clear();
+
+            formatter.MessageReceived("Pump", null);
+            formatter.MessageReceived("0031~Pump=!Pump,2,17,\"Flow too high\",Max,\"5\",Unit", null);
+
+            Assert.Single(Events(Communication.AuditMessage), e => e.Name == "InvalidMessageFormat");
+            var failure = ((ModuleStatus)Events(Communication.TransactionFailed).Single().AdditionalData).GetObjectData("");
+            Assert.Equal(new List<string> { "5" }, failure["Parameters"]);
+        }
+
+        [Fact]
         public void QueueRunsTransactionsOnTheWorkerAndHonoursBatchesAndDisconnects()
         {
             CommunicationManager manager = CommunicationManager.GetInstance();
@@ -237,6 +251,11 @@ namespace Program.Tests.F025
                 Assert.Equal(TransactionStatus.ExecutionSuccess, log.TransactionStatus);
                 Assert.Contains(Events(Communication.ErrorLog), e => e.MessageId == log.MessageId
                     && Convert.ToInt32(((ModuleStatus)e.AdditionalData).GetObjectData("")["ErrorCode"]) == 2);
+
+                // the same transaction sent again waits for its new answer
+                new CommunicationTransaction("Sensitivity", CommunicationTransactionType.SetModuleStatus, Status<SensitivityStatus>(7)).SendTransaction();
+                get.SendTransaction();
+                Assert.Equal(7, Convert.ToInt32(get.Value.GetObjectData("")["Value"]));
             }
             finally
             {
