@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Threading;
@@ -149,6 +150,16 @@ namespace Program.Tests.F028
         }
 
         [Fact]
+        public void APartlyReceivedAdcDataReplyStaysBufferedUntilItIsComplete()
+        {
+            var protocol = new Brimerel.TRACE1110.Communication.Protocol(new TRACE1110Driver());
+            // The first 6 bytes of a GET ADC DATA reply (code 3, status 0): its length is not known yet.
+            var buffer = new List<byte> { 0x2A, 0x03, 0x00, 0x01, 0x00, 0x05 };
+            Assert.Equal(-1, protocol.FindResponseEnd(ref buffer));
+            Assert.Equal(6, buffer.Count);
+        }
+
+        [Fact]
         public void MethodChecksPassOneMethodAndRefuseAnother()
         {
             var ddk = new Ddk(new TRACE1110Driver());
@@ -164,6 +175,18 @@ namespace Program.Tests.F028
             var messages = ddk.AuditTrail.Skip(before).ToList();
             Assert.Contains(messages, a => a.Level == AuditLevel.Warning && a.Text.Contains("Data_Collection_Rate"));
             Assert.Contains(messages, a => a.Level == AuditLevel.Error && a.Text.Contains("Pressure.Nominal cannot be set at a negative time"));
+        }
+
+        [Fact]
+        public void AnOvenSetPointWithTheOvenReadyWaitOffIsRefused()
+        {
+            var ddk = new Ddk(new TRACE1110Driver());
+            ddk.InitDriver(DefaultConfiguration());
+            string error;
+            int before = ddk.AuditTrail.Count;
+            ddk.Preflight(false, new[] { "GC.Temperature.Nominal=100", "GC.WaitForOvenTempReady=0" }, out error);
+            Assert.Contains(ddk.AuditTrail.Skip(before), a => a.Level == AuditLevel.Error
+                && a.Text == Brimerel.TRACE1110.Properties.Resources.Warning_WaitForOvenTempReadyMissing);
         }
 
         [Fact]
@@ -362,6 +385,30 @@ namespace Program.Tests.F028
             string output = DriverVerbOutput(Edit(c => c.InstalledDetectorConfigs[1].ModuleName = c.InstalledDetectorConfigs[0].ModuleName), out result);
             Assert.Equal(1, result);
             Assert.Equal("error: a device FrontDetector exists already", output.Trim().Split('\n').Last().Trim());
+        }
+
+        [Fact]
+        public void ADemoFileReplaysAChannelItDidNotRecord()
+        {
+            string file = Path.GetTempFileName();
+            try
+            {
+                using (var writer = new Brimerel.TRACE1110.Utils.DemoFile(file))
+                {
+                    writer.InitWriter(new byte[] { 1 }, new short[] { 10 });
+                    writer.WriteData(1, new byte[] { 5, 0, 0, 6, 0, 0 });
+                }
+                using (var reader = new Brimerel.TRACE1110.Utils.DemoFile(file))
+                {
+                    reader.InitDemoAcquisition();
+                    Assert.Equal(TimeSpan.FromSeconds(0.2), reader.NextPacketDue(2));
+                    Assert.Equal(new byte[] { 5, 0, 0, 6, 0, 0 }, reader.ReadData(2));
+                }
+            }
+            finally
+            {
+                File.Delete(file);
+            }
         }
     }
 }
