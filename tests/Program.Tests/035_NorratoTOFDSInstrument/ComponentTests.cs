@@ -53,5 +53,39 @@ namespace Program.Tests.F035
                 Assert.Equal("<xml></xml>", dlg.Configuration);
             }
         }
+
+        private static DialogResult ConfirmSettings(XmlDocument doc)
+        {
+            Timer t = new Timer { Interval = 100 };
+            t.Tick += (s, a) =>
+            {
+                Form f = Application.OpenForms.OfType<ComponentSettingsForm>().FirstOrDefault();
+                if (f == null) return;
+                t.Stop();
+                Find<Button>(f, "buttonOK").PerformClick();
+            };
+            t.Start();
+            DialogResult dr = ComponentSettingsForm.ShowDialog(null, null, "", doc.DocumentElement, null, "Unity", BonanzaTDInstrument.OPT_BASE, false, "", false);
+            t.Stop();
+            return dr;
+        }
+
+        [Fact]
+        public void MultiportValveKeepsItsPositionOnOk()
+        {
+            XmlDocument doc = new XmlDocument();
+            doc.LoadXml("<Component name=\"Valve2\"><Type>Valve</Type><Paired>0</Paired><Ports>5</Ports><ValvePos fwc=\"1\">3</ValvePos></Component>");
+            Assert.Equal(DialogResult.OK, ConfirmSettings(doc));
+            Assert.Equal("3", doc.SelectSingleNode("//ValvePos").InnerText);
+        }
+
+        [Fact]
+        public void GasCorrectionSelectsTheStoredGasAfterAnUnknownOne()
+        {
+            XmlDocument doc = new XmlDocument();
+            doc.LoadXml("<Component name=\"MFC1\"><Type>MassFlowController</Type><Limits gas=\"Xe\" min=\"0\" max=\"50\" /><Limits gas=\"He\" min=\"0\" max=\"80\" /><GasCorrection fwc=\"1\">1.415</GasCorrection></Component>");
+            Assert.Equal(DialogResult.OK, ConfirmSettings(doc));
+            Assert.Equal("1.4150", doc.SelectSingleNode("//GasCorrection").InnerText);
+        }
     }
 }

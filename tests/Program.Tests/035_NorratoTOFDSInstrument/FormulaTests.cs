@@ -43,6 +43,15 @@ namespace Program.Tests.F035
         }
 
         [Fact]
+        public void TriggerTakesAFormulaTypedWithoutItsSeparator()
+        {
+            System.Type type = typeof(FormulaInterpreter).Assembly.GetType("Norrato.TOFDS.Instrument.BonanzaTD.TriggerFunctionEditCellValue");
+            object trigger = System.Activator.CreateInstance(type, new object[] { null, "Desorb", "Exit" });
+            type.GetProperty("Value").SetValue(trigger, "f(x) = {StateClock} >= 2", null);
+            Assert.Equal("{StateClock} >= 2", type.GetField("Formula").GetValue(trigger));
+        }
+
+        [Fact]
         public void RunsTriggerActionsInOrder()
         {
             Provider p = new Provider();

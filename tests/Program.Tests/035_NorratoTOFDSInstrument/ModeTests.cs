@@ -86,5 +86,14 @@ namespace Program.Tests.F035
                 Assert.Equal(1, states());
             }
         }
+
+        [Fact]
+        public void UntitledModeCannotBeAddedToTheConfiguration()
+        {
+            using (RegistryKey key = Registry.CurrentUser.CreateSubKey(@"Software\Norrato International\TOFDS\Settings"))
+                key.SetValue("MRUBonanzaMode", Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".xml"));
+            using (ModeEditorForm form = new ModeEditorForm(BonanzaTDInstrument.OPT_BASE))
+                Assert.False(Field<ToolStripButton>(form, "toolStripButtonUpdateConfiguration").Enabled);
+        }
     }
 }

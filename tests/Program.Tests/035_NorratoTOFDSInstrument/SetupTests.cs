@@ -29,6 +29,30 @@ namespace Program.Tests.F035
         }
 
         [Fact]
+        public void ConnectionSetupKeepsAnAmpersandInALogPath()
+        {
+            NewInstrumentSetup setup = (NewInstrumentSetup)BonanzaTDInstrument.InstrumentConnectionSetup(null, "<xml><SystemLogPath>C:\\Logs\\R&amp;D</SystemLogPath></xml>", new List<string>());
+            System.Xml.XmlDocument saved = new System.Xml.XmlDocument();
+            saved.LoadXml(setup.ToXml());
+            Assert.Equal("C:\\Logs\\R&D", saved.DocumentElement.SelectSingleNode("SystemLogPath").InnerText);
+        }
+
+        [Fact]
+        public void StatusDigestSummarisesTheStatusBlock()
+        {
+            Dictionary<string, object> fields = new Dictionary<string, object>();
+            fields["Unity..DeviceState"] = "Ready";
+            fields["QueueStatus"] = "Run [Desorb]";
+            MemoryStream block = new MemoryStream();
+            BinaryFormatter bf = new BinaryFormatter();
+            bf.Serialize(block, new StatusUpdateEventArgs(fields, DPAStatus.Running));
+            bf.Serialize(block, "no error");
+            string config = ((NewInstrumentSetup)BonanzaTDInstrument.InstrumentConnectionSetup(null, "<xml/>", new List<string>())).ToXml();
+            BonanzaTDInstrument.TDStatusDigest digest = new BonanzaTDInstrument.TDStatusDigest(config, block.ToArray());
+            Assert.StartsWith("Run [Desorb]", digest.SummaryString.Single());
+        }
+
+        [Fact]
         public void StatusDigestDecodesTheStatusBlock()
         {
             Dictionary<string, object> fields = new Dictionary<string, object>();

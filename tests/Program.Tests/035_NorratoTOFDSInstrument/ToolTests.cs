@@ -68,6 +68,23 @@ namespace Program.Tests.F035
         }
 
         [Fact]
+        public void SplitRatioCalculatorKeepsTheEditedFlows()
+        {
+            SplitRatioCalculator.RatioVariable[] desorb = new[] { new SplitRatioCalculator.RatioVariable("Trap", "TrapFlow", 2, true, SplitRatioCalculator.FieldTypes.TubeTrap) };
+            SplitRatioCalculator.RatioVariable[] purge = new[] { new SplitRatioCalculator.RatioVariable("Trap", "PurgeFlow", 5, true, SplitRatioCalculator.FieldTypes.TubeTrap) };
+            using (SplitRatioCalculator calc = new SplitRatioCalculator(new List<KeyValuePair<string, SplitRatioCalculator.RatioVariable[]>> { new KeyValuePair<string, SplitRatioCalculator.RatioVariable[]>("Desorb", desorb), new KeyValuePair<string, SplitRatioCalculator.RatioVariable[]>("Purge", purge) }, false, 1.5, new Provider(), true))
+            {
+                NumericUpDown trap = Field<NumericUpDown>(calc, "numericUpDownTrapTubeDesorb");
+                trap.Value = 3;
+                Field<ComboBox>(calc, "comboBoxSampleStages").SelectedIndex = 1;
+                Assert.Equal(3, desorb[0].Value);
+                trap.Value = 7;
+                typeof(SplitRatioCalculator).GetMethod("OnOkClick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(calc, new object[] { null, EventArgs.Empty });
+                Assert.Equal(7, purge[0].Value);
+            }
+        }
+
+        [Fact]
         public void SchematicShowsTheStatesTheEngineReports()
         {
             KeyValuePair<MethodEngineWrapper, SimulatedTD> e = Td.OpenEngine();
@@ -82,6 +99,23 @@ namespace Program.Tests.F035
                 Assert.True(Td.WaitUntil(() => { Application.DoEvents(); return display.getState().Contains("<ValvePos>1</ValvePos>"); }));
             }
             e.Key.Close();
+        }
+
+        [Fact]
+        public void ModeEditorSavesAStepNameWithAnAmpersand()
+        {
+            string file = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".xml");
+            File.WriteAllText(file, File.ReadAllText(Path.Combine(Preferences.ApplicationFolder, "Modes", "Standard.xml")).Replace("<Step name=\"Desorb\">", "<Step name=\"Desorb &amp; cool\">"));
+            using (RegistryKey key = Registry.CurrentUser.CreateSubKey(@"Software\Norrato International\TOFDS\Settings"))
+                key.SetValue("MRUBonanzaMode", file);
+            using (ModeEditorForm form = new ModeEditorForm(Norrato.TOFDS.Instrument.BonanzaTDInstrument.OPT_BASE))
+            {
+                File.Delete(file);
+                Field<ToolStripButton>(form, "toolStripButtonSave").PerformClick();
+            }
+            XmlDocument saved = new XmlDocument();
+            saved.Load(file);
+            Assert.NotNull(saved.SelectSingleNode("//Step[@name='Desorb & cool']"));
         }
     }
 }
