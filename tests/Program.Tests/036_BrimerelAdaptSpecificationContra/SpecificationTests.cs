@@ -122,5 +122,15 @@ namespace Program.Tests.F036
             Assert.Contains("\"http://www.w3.org/2002/07/owl#Ontology\"", text);
             Assert.Equal(Parse().Graph.Select(x => x.GetType()), Parse(text).Graph.Select(x => x.GetType()));
         }
+
+        [Fact]
+        public void SpecificationsAreWrittenWithTheReadConverterRegistered()
+        {
+            var settings = new JsonSerializerSettings { Converters = { SpecificationJsonConverter.Singleton, new Newtonsoft.Json.Converters.StringEnumConverter() } };
+            var text = JsonConvert.SerializeObject(Parse(), settings);
+
+            Assert.Contains("\"http://www.w3.org/2002/07/owl#Ontology\"", text);
+            Assert.Equal(Parse().Graph.Select(x => x.GetType()), Parse(text).Graph.Select(x => x.GetType()));
+        }
     }
 }
