@@ -219,6 +219,21 @@ namespace Program.Tests.F038
         }
 
         [Fact]
+        public void ConfigurationQueryOfAnAbsentPumpReconnectsTheDriver()
+        {
+            using (Pump4000Server server = Pump4000Server.Hpg())
+            {
+                // no pump at that address: the answer says so and the demo pump is connected again
+                XmlDocument config = new XmlDocument();
+                config.LoadXml(server.Ddk.SendReceive("<GetConfig><USBAdress>other-pump</USBAdress></GetConfig>"));
+                Assert.Equal("true", config.SelectSingleNode("GetConfig/Error").InnerText);
+                Assert.True(server.WaitUntil(() => server.Ready("PumpModule") == 1, 15), server.Audit);
+                server.Ok(server.Ddk.WriteProperty("Pump.Flow", "1"));
+                Assert.True(server.WaitUntil(() => server.Dbl("Pump.FlowValue") == 1.0), server.Audit);
+            }
+        }
+
+        [Fact]
         public void FirmwareFileTagsAreRead()
         {
             string file = Path.Combine(Path.GetTempPath(), "h38_PUMP3X00RS.hex");

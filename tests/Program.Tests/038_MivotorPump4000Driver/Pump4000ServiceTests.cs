@@ -42,6 +42,25 @@ namespace Program.Tests.F038
         }
 
         [Fact]
+        public void DryRearSealWashIsAnErrorUnlessTheUserAllowsIt()
+        {
+            using (Pump4000Server server = Pump4000Server.Hpg("HPG3X00RS_Full.xml"))
+            {
+                server.Ok(server.Ddk.RunCommand("PumpModule_Service._SendCommand", new[] { "CommandString=RearSealWashStatus=0" }));
+                Assert.True(server.WaitUntil(() => server.Int("PumpModule.RearSealWashStatus") == 0), server.Audit);
+                int before = server.Ddk.AuditTrail.Count;
+                server.Ddk.BatchPreflight(new List<IRunContext> { Method(server, "@0 Pump.Flow=1", "@1 Pump.Flow=0") });
+                Assert.Contains(server.Ddk.AuditTrail.Skip(before), a => a.Level == AuditLevel.Error && a.Text.Contains("rear seal wash"));
+                // with the override the dry wash is only a warning
+                server.Ok(server.Ddk.WriteProperty("PumpModule.OverrideRearSealDry", "1"));
+                before = server.Ddk.AuditTrail.Count;
+                server.Ddk.BatchPreflight(new List<IRunContext> { Method(server, "@0 Pump.Flow=1", "@1 Pump.Flow=0") });
+                Assert.Contains(server.Ddk.AuditTrail.Skip(before), a => a.Level == AuditLevel.Warning && a.Text.Contains("dry rear seal wash"));
+                Assert.DoesNotContain(server.Ddk.AuditTrail.Skip(before), a => a.Level == AuditLevel.Error);
+            }
+        }
+
+        [Fact]
         public void DiagnosticTestsRunInTheDiagnosticMode()
         {
             using (Pump4000Server server = Pump4000Server.Hpg("HPG3X00RS_Full.xml"))
@@ -134,6 +153,16 @@ namespace Program.Tests.F038
         }
 
         [Fact]
+        public void FirstStartRunSwitchesTheInjectValveToInject()
+        {
+            using (Pump4000Server server = Pump4000Server.Ncs())
+            {
+                server.Ddk.Broadcast(Broadcast.StartRun);
+                Assert.True(server.WaitUntil(() => server.Int("ColumnOven.ValveToggleState") == 1), server.Audit);
+            }
+        }
+
+        [Fact]
         public void RelaysInputsAndPortsForOtherDrivers()
         {
             string configuration = Pump4000Server.Configuration("HPG3X00RS_Full.xml").Replace("DebugMode=\"false\"", "DebugMode=\"true\"");
@@ -163,6 +192,25 @@ namespace Program.Tests.F038
 
                 server.Ddk.DisconnectDriver();
                 Assert.Empty(purge.AllocatedBy);
+            }
+        }
+
+        [Fact]
+        public void DebugChannelSendsItsPointsOneStepApartFromTheStart()
+        {
+            // a debug channel showing the pump's pressure status at 10 Hz
+            string configuration = Pump4000Server.Configuration("HPG3X00RS_Full.xml").Replace("</Pump4000Configuration>",
+                "<Block Name=\"debug_1\"><Parameter Name=\"Name\">Pump_Debug</Parameter><Parameter Name=\"Monitor\">Flow1.Pressure</Parameter></Block></Pump4000Configuration>");
+            using (Pump4000Server server = new Pump4000Server(new PumpHPG3X00RSDriverWithConfiguration(configuration)))
+            {
+                server.Ok(server.Ddk.WriteProperty("Pump.Flow", "1"));
+                server.Ok(server.Ddk.RunCommand("Pump_Debug.AcqOn", new string[0]));
+                Channel debug = (Channel)server.Ddk.FindDevice("Pump_Debug");
+                Assert.True(server.WaitUntil(() => debug.DataCount >= 5), server.Audit);
+                IList<KeyValuePair<double, double>> points = debug.LastPoints(debug.DataCount);
+                Assert.Equal(0.0, points[0].Key, 6);
+                Assert.Equal(0.1, points[1].Key - points[0].Key, 6);
+                Assert.Equal(0.1, points[4].Key - points[3].Key, 6);
             }
         }
 
