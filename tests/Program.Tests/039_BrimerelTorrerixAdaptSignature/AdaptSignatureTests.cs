@@ -167,6 +167,17 @@ namespace Program.Tests.F039
         }
 
         [Fact]
+        public void AnswersNoDeclarationsWithoutInstruments()
+        {
+            TorrerixAccess.InstrumentsFile = m_InstrumentsFile + ".none";
+            m_Library = AdaptSignatureLibrary.LoadIAdaptSignature();
+            Assert.Null(m_Library.GetDeclarationSignaturePerRootModule(new List<DeclarationSignatureRootModuleRequest>
+            {
+                new DeclarationSignatureRootModuleRequest { RequestId = "r1", InstrumentName = m_Name, RootModuleName = "Pump" }
+            }));
+        }
+
+        [Fact]
         public void AggregatesAValueOverItsInterval()
         {
             var lc = Start("1", false);
