@@ -228,5 +228,18 @@ namespace Program.Tests.F040
             Assert.Null(detector.DetectApplication(neither, ApplicationName.InverseGradient));
             Assert.Throws<FluidicsAnalyzerException>(() => detector.DetectApplication(neither, "tandem"));
         }
+
+        [Fact]
+        public void DetectsTandemWhosePumpReachesTheSamplerThroughTheSwitchingValve()
+        {
+            // P1 reaches the inject valve, and P2 its column, only in the switching valve's state A.
+            var switched = Tandem.Replace("to='Inject.P'", "to='Switch.1'").Replace("from='Inject.C' to='Switch.1'", "from='Inject.C' to='Col1.In'")
+                .Replace("from='Switch.3' to='Col1.In'", "from='Switch.3' to='Inject.P'");
+
+            var tandem = (TandemInfo)ApplicationDetectorFactory.GetApplicationDetector()
+                .DetectApplication(new FluidicDescription(new[] { switched }), ApplicationName.Tandem);
+            Assert.Equal("P1", tandem.AnalyticalPumpFlowUnit.Name);
+            Assert.Equal("P2", tandem.ReconditioningPumpFlowUnit.Name);
+        }
     }
 }
