@@ -80,10 +80,10 @@ namespace Program.Tests.F002
             {
                 Assert.True(full.Visible("ECD.GuardCellPotential") && full.Visible("ECD.TempCtrl") && full.Visible("ECD_2.Potential"));
                 Assert.False(full.Visible("ECD_1.E1_PulseWidth"));
-                Assert.Equal("nA", full.Channel("ECD_1").SignalType.Unit);
+                Assert.Equal("µA", full.Channel("ECD_1").SignalType.Unit);
                 Assert.False(basic.Visible("ECD.GuardCellPotential") || basic.Visible("ECD.TempCtrl") || basic.Visible("ECD.SecondCell"));
                 Assert.Null(basic.Ddk.FindDevice("ECD_2"));
-                Assert.Equal("µA", basic.Channel("ECD_1").SignalType.Unit);
+                Assert.Equal("nA", basic.Channel("ECD_1").SignalType.Unit);
                 Assert.Null(basic.Ddk.FindDevice("Relay_4"));
                 Assert.True(pulse.Visible("ECD_1.E1_PulseWidth") && pulse.Visible("ECD.TempCtrl"));
                 Assert.False(pulse.Visible("ECD_1.Potential") || pulse.Visible("ECD.GuardCell") || pulse.Visible("ECD.PostCellCleanDuration"));
@@ -175,8 +175,8 @@ namespace Program.Tests.F002
                 server.Ok(server.Ddk.RunCommand("ECD_1.AcqOn", new string[0]));
                 Assert.True(server.WaitUntil(() => server.Channel("ECD_1").DataCount >= 10));
                 Assert.Equal(1, server.Int("ECD.AcqState"));
-                // the demo file starts at 0.002 µA, shown in nA (high sensitivity)
-                Assert.Equal(2.0, server.Channel("ECD_1").LastPoints(int.MaxValue)[0].Value, 3);
+                // the demo file starts at 0.002 µA, shown in µA (low sensitivity)
+                Assert.Equal(0.002, server.Channel("ECD_1").LastPoints(int.MaxValue)[0].Value, 6);
                 server.Ok(server.Ddk.WriteProperty("ECD.Data_Collection_Rate", "20"));
                 Assert.Equal(10, server.Dbl("ECD.Data_Collection_Rate"));
                 Assert.True(server.Audited(R.warn_CannotChangeDCR));
