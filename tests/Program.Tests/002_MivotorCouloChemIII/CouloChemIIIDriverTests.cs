@@ -35,7 +35,7 @@ namespace Program.Tests.F002
                     $"<Input id='Input{i}'><Enabled>True</Enabled><Name>Input_{i}</Name></Input>"));
                 Ddk.InitDriver("<Configuration><Driver><General><Connection><Address>" + address + "</Address><SerialNumber>S1</SerialNumber></Connection>" +
                     "<VirtualMode><State>" + (address == "" ? "read" : "off") + "</State><FileName>" +
-                    System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, demo) + "</FileName></VirtualMode></General>" +
+                    (demo == "" ? "" : System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, demo)) + "</FileName></VirtualMode></General>" +
                     $"<Detector id='Detector'><Name>ECD</Name><Mode>{mode}</Mode><GuardCell>{guard}</GuardCell><SecondCell>{second}</SecondCell>" +
                     $"<ThermalOrganizer>{thermal}</ThermalOrganizer></Detector><Signals>{signals}</Signals><Relays>{relays}</Relays>" +
                     $"<Inputs>{inputs}</Inputs></Driver></Configuration>");
@@ -185,6 +185,19 @@ namespace Program.Tests.F002
                 int count = server.Channel("ECD_1").DataCount;
                 Thread.Sleep(300);
                 Assert.Equal(count, server.Channel("ECD_1").DataCount);
+            }
+        }
+
+        [Fact]
+        public void AcquisitionWithoutADemoFileKeepsTheDetectorConnected()
+        {
+            using (Server server = new Server(thermal: false, demo: ""))
+            {
+                server.Ok(server.Ddk.RunCommand("ECD_1.AcqOn", new string[0]));
+                Assert.True(server.WaitUntil(() => server.Int("ECD.AcqState") == 1));
+                Thread.Sleep(300);
+                Assert.False(server.Ddk.DisconnectRequested);
+                Assert.Equal(0, server.Channel("ECD_1").DataCount);
             }
         }
 
