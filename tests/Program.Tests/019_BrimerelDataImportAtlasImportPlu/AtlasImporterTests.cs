@@ -116,6 +116,19 @@ namespace Program.Tests.F019
         }
 
         [Fact]
+        public void GroupKeepsItsCurveFitAndMinimumHeightIsNotScaled()
+        {
+            // A calibrated group with a quadratic fit, and a minimum height of 600 from 60 s on.
+            string workbook = CopyOfPlain((name, text) => name == "assay.calc.mth" ? text + "ASSAY,Impurities,,CM_GROUP,0,Quadratic,Calibrated,0,\n"
+                : name == "assay.vtie.mth" ? text + "ASSAY,1,60,EVENT_MIN_HT,EVENT_ON,600\n" : text);
+
+            IProcessingMethod method = Assert.Single(Import(workbook, out _).ProcessingMethods);
+
+            Assert.Equal(CurveFitType.Quadratic, ((IPeakIdentification)method.PeakGroups.Single(g => g.Name.Value == "Impurities")).CalibrationType.CurveFitType);
+            Assert.Contains(method.SmartDetection.SmartDetectionSettings, s => s.ParameterName == SmartDetectionParameterName.MinHeight && s.RetentionTime.Value == 1 && s.ParameterValue.Value == 600);
+        }
+
+        [Fact]
         public void SnapshotsOfOneMethodAreAttachedUnderTheirSampleAndInjection()
         {
             string workbook = CopyOfPlain((name, text) => text);
