@@ -172,6 +172,34 @@ namespace Program.Tests.F014
         }
 
         [Fact]
+        public void SourceWithoutDriverIdChildIsTransferred()
+        {
+            string source = Path.GetTempFileName();
+            File.WriteAllLines(source, File.ReadAllLines(SymbolsFile("Mivotor.DAD3000.xml")).Where(l => !l.Contains("Name=\"DriverID\"")));
+            string method = File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data", "014_MivotorDDKV2DAD3000EditorPlugIn", "DAD3000Source.txt"));
+            var output = new StringWriter();
+            int result = TorrerixHost.TransferVerb.Transfer(typeof(PlugIn).Assembly.Location, SymbolsFile("Brimerel.Vanquish.DAD.xml"), source, method, output);
+            File.Delete(source);
+            Assert.Equal(0, result);
+            Assert.Contains("Action: Set DAD.SlitWidth to 2.", output.ToString());
+        }
+
+        [Fact]
+        public void CTypeTableGivesThePeakWidthOfDcr100AfterTheRowWithoutBorders()
+        {
+            // A DCR range up to 125 Hz selects the C table.
+            string symbols = File.ReadAllText(SymbolsFile("Brimerel.Vanquish.DAD.xml")).Replace("Max=\"250\"", "Max=\"125\"");
+            var session = new EditorSession(new EditorRuntime(), HostSymbolTable.Parse(symbols), EditMode.StandardMode);
+            session.LoadPlugIn(typeof(PlugIn).FullName + ", " + typeof(PlugIn).Assembly.FullName, "Brimerel.Vanquish.DAD");
+            HostPage page = session.EditorPages.First();
+            session.OpenSession();
+            session.ShowPage(page);
+            object calculator = typeof(ChannelsPageVDAD).GetField("m_DcrCalculator", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(page.Control);
+            // DCR 100 Hz with response time 0.05 s is the row after the DCR 125 row, whose borders are empty.
+            Assert.Equal(0.005.ToString("N3"), calculator.GetType().GetMethod("GetPeakWidthFromDcrAndResponseTime").Invoke(calculator, new object[] { 100.0, 0.05 }));
+        }
+
+        [Fact]
         public void CreateModeAddsAndRemovesTheInitialAutozeroWithChannelActivation()
         {
             var session = new EditorSession(new EditorRuntime(), HostSymbolTable.Load(SymbolsFile("Brimerel.Vanquish.DAD.xml")), EditMode.Create);
