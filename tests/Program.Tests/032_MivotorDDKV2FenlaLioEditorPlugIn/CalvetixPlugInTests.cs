@@ -59,8 +59,8 @@ namespace Program.Tests.F032
         {
             EditorSession session = Edit("Mivotor.Calvetix.LC10A");
             Assert.Equal("Pump", session.System.PumpSubsystem.Pumps.Cast<HostPumpDescription>().Single().DeviceSymbol.Path);
-            // Each device gets its own model and, as the code does, an (empty) LC system model.
-            Assert.Equal(new[] { "Pump", "Sampler", "UV", "ColumnOven", "System" }, session.DeviceModels.Select(m => m.Symbol.Name).Distinct());
+            // One model per device; the LC system model only for the device with rotary valves.
+            Assert.Equal(new[] { "Pump", "Sampler", "UV", "ColumnOven", "System" }, session.DeviceModels.Select(m => m.Symbol.Name));
             Assert.Equal(new[] { "Instrument Properties", "Pump", "Selected Solvent", "Autosampler", "Column Oven", "Column Oven Valves [MSV]", "Valve", "Detector", "Detector" },
                 session.WizardPages.Select(p => p.Caption));
             HostDetector uv = (HostDetector)session.System.DataAcquisition.Detectors.Single();
@@ -168,6 +168,15 @@ namespace Program.Tests.F032
             Assert.Equal("The rinsing sequence \"none\" needs a solvent parameter", error.ErrorText);
             slot("m_ComboBoxRinsingSequence2nd").SymbolValue.Value = 32;
             Assert.False(error.HasError);
+        }
+
+        [Fact]
+        public void UvTimeTableEditsNothingWithoutActiveChannels()
+        {
+            EditorSession session = Edit("Mivotor.Calvetix.LC10A", EditMode.StandardMode, "InstrumentSetupMethod");
+            HostPage page = session.WizardPages.Last(p => p.Caption == "Detector");
+            session.ShowPage(page);
+            Assert.False(Find<Button>(page, "buttonAppendLine").Enabled);
         }
 
         [Fact]
