@@ -266,6 +266,42 @@ namespace Program.Tests.F010
         }
 
         [Fact]
+        public void ARowWithoutTimeIsDroppedAndTheRowAfterItStillCounts()
+        {
+            GridControl grid;
+            using (var editor = NewEditor(out grid))
+            using (var boxes = new MessageBoxes(editor))
+            {
+                string name = "Test " + Guid.NewGuid().ToString("N").Substring(0, 8);
+                Field<ComboBox>(editor, "m_ComboBoxWaveform").Text = name;
+                Type(grid, new[] { "0", "0.1", "On", "Step", "On" }, new[] { "", "0.1", "Off", "Step", "Off" }, new[] { "0.2", "0.1", "Off", "Step", "Off" });
+                grid[2, 1].CellValue = null;
+                Click(editor, "OnApplyButtonClick");
+                Assert.Equal(2, grid.RowCount);
+                Assert.Equal(0.2, double.Parse(grid[2, 1].Text), 4);
+
+                // Save: the time after an emptied row is still checked against the maximum (2 s).
+                Type(grid, new[] { "0", "0.1", "On", "Step", "On" }, new[] { "", "0.1", "Off", "Step", "Off" }, new[] { "2.5", "0.1", "Off", "Step", "Off" });
+                Click(editor, "OnSaveWaveformClick");
+                Assert.False(File.Exists(new WaveformHelper(PlugInFolder, 0).GetCustomWaveformPath(name)));
+                Assert.Contains(boxes.Texts, t => t.Contains("Time must be between"));
+            }
+        }
+
+        [Fact]
+        public void NewFileStartsWithOneDefaultRowUnderTheHeader()
+        {
+            GridControl grid;
+            using (var editor = NewEditor(out grid))
+            {
+                Field<ComboBox>(editor, "m_ComboBoxWaveform").SelectedItem = "<New File>";
+                Assert.Equal(1, grid.RowCount);
+                Assert.Equal(new[] { "Gain Regions", "Integration Regions" }, new[] { grid[0, 3].Text, grid[0, 5].Text });
+                Assert.Equal(0.0, grid[1, 1].CellValue);
+            }
+        }
+
+        [Fact]
         public void ChosenWaveformBecomesWaveformStepsAtItsRetention()
         {
             using (var editor = new EdEditor())
