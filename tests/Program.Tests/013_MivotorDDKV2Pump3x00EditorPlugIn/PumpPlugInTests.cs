@@ -151,6 +151,17 @@ namespace Program.Tests.F013
         }
 
         [Fact]
+        public void ATargetWithoutLowerPressureLimitStillTakesTheUpperLimit()
+        {
+            int result;
+            string output = Transfer(null, "Mivotor.PumpLPG3X00RS.xml", "LPGSource.txt", out result,
+                File.ReadAllText(SymbolsFile("Brimerel.Vanquish.QuaternaryPump.xml")).Replace("<NumericProperty Name=\"LowerLimit\" Min=\"0\" Max=\"1000\" Digits=\"0\" Unit=\"bar\" />", string.Empty));
+            Assert.Equal(0, result);
+            Assert.Contains("    Pump.Pump1.Pressure.UpperLimit = 1000 bar", output);
+            Assert.DoesNotContain("LowerLimit = ", output.Substring(output.IndexOf("Instrument method", StringComparison.Ordinal)));
+        }
+
+        [Fact]
         public void DualTargetOffersTheOtherPumpAndWarns()
         {
             int result;
