@@ -116,6 +116,19 @@ namespace Program.Tests.F004
         }
 
         [Fact]
+        public void SimulationRunWithBypassUntickedWritesNoValveToLoad()
+        {
+            using (var editor = new WpsEditor(Split, EditMode.SimulationRun))
+            {
+                var page = Bypass(editor);
+                WpsEditor.Control<CheckBox>(page, "m_CheckBoxBypass").Checked = false;
+                Assert.Null(editor.Session.LeavePage(page));
+                Assert.DoesNotContain(editor.Steps("Separation"), s => s.Contains("InjectValveToLoad"));
+                Assert.Equal(new[] { "Sampler.LoopWashFactor = 2.0" }, editor.Steps("FlowPath"));
+            }
+        }
+
+        [Fact]
         public void RealTimeRefusesABypassTimeBelowTheMinimum()
         {
             using (var editor = new WpsEditor(Split, EditMode.RealTime))
@@ -214,6 +227,24 @@ namespace Program.Tests.F004
             }
         }
     
+        [Fact]
+        public void APrepVialOffsetBeyondTheOffsetBoxOpensInFixedMode()
+        {
+            using (var editor = new WpsEditor(Split))
+            {
+                var page = editor.Show("User-Defined Program");
+                using (new Answer("Yes"))
+                    editor.Session.LeavePage(page);
+                editor.Session.Method.Stages.Single(s => s.Definition.Name == "Misc").TimeSteps
+                    .SelectMany(t => t.Children.OfType<PropertyStepNode>()).Single().ValueExpression.ValueAsConstantString = "Position+200";
+                editor.Show("User-Defined Program");
+                Assert.True(WpsEditor.Control<RadioButton>(page, "m_ButtonFixedPosition").Checked);
+                using (new Answer("Yes"))
+                    Assert.Null(editor.Session.LeavePage(page));
+                Assert.Equal(new[] { "Sampler.PrepVial = Position+200" }, editor.Steps("Misc"));
+            }
+        }
+
         [Fact]
         public void NoInjectMarkerAndLeavingTheUserProgramWithUdpStepsAsk()
         {
