@@ -266,7 +266,7 @@ namespace Norrato.TOFDS.Instrument.BonanzaTD {
 			if (bDisposing) {
 				try {
 					// Waits with no time limit for update threads to leave.
-					while (0 < m_iPendingInvoke) { Application.DoEvents(); }
+					while (0 < m_iPendingInvoke) { Application.DoEvents(); System.Threading.Thread.Sleep(10); }
 					if (components != null) {
 						components.Dispose();
 					}

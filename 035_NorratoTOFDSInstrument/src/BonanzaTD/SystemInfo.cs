@@ -453,6 +453,7 @@ namespace Norrato.TOFDS.Instrument.BonanzaTD
             while (0 < Thread.VolatileRead(ref this.m_iPendingInvoke))
             {
                 Application.DoEvents();
+                Thread.Sleep(10);
             }
             if (this.components != null)
             {

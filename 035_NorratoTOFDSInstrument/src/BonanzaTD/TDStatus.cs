@@ -163,6 +163,7 @@ namespace Norrato.TOFDS.Instrument.BonanzaTD
                 while (m_iPendingInvoke > 0)
                 {
                     Application.DoEvents();
+                    System.Threading.Thread.Sleep(10);
                 }
                 if (components != null)
                 {
