@@ -621,7 +621,7 @@ namespace Mivotor.Common.Utilities.FluidicsAnalyzer
       // (either localized or not localized) and somewhere a localized symbol of the unit. The localized
       // symbol will currently be ignored. If it's not present everywhere we still assume that the 
       // unit localized name will be the second attribute part. 
-      string[] attributeParts = valueAttribute.InnerText.Split(new char[] { ' ' });
+      string[] attributeParts = valueAttribute.InnerText.Split(new char[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
 
       // No parse expression = no results
       if (attributeParts.Length == 0)
@@ -633,7 +633,7 @@ namespace Mivotor.Common.Utilities.FluidicsAnalyzer
       // no result generated if the numerical part is an integer or malformed
       double result;
       // AllowDecimalPoint with the invariant culture accepts "12" and "12.5". It rejects "-1",
-      // "1e3", "1,5" and surrounding whitespace, which all give null.
+      // "1e3" and "1,5", which all give null (spaces are already split off).
       if (!Double.TryParse(attributeParts[0], NumberStyles.AllowDecimalPoint, CultureInfo.InvariantCulture, out result))
       {
         return null;
