@@ -391,18 +391,20 @@ namespace Mivotor.Common.Utilities.FluidicsAnalyzer
         string path = basisPath + string.Format("Property[@Name='{0}']/@Value", p.PropertyName);
         XPathItem item = navigator.SelectSingleNode(path);
         double volume;
+        bool volumeRead = false;
         // InvariantCulture makes "12.5" parse the same on every system locale. A missing or
         // unparsable value leaves any previously stored volume in place.
         if (item != null && double.TryParse(item.Value, NumberStyles.Any, CultureInfo.InvariantCulture, out volume))
         {
           this.SetPlungerDynamicVolume(plunger, volume);
+          volumeRead = true;
         }
 
-        // The unit is read separately and applied to whatever volume is now stored. For example,
+        // The unit is read separately and applied only to a volume just read from the table. For example,
         // if the unit names milliliters, a stored 0.05 becomes 50.
         path = basisPath + string.Format("Property[@Name='{0}']/@Unit", p.PropertyName);
         item = navigator.SelectSingleNode(path);
-        if (item != null)
+        if (item != null && volumeRead)
         {
           double currentVolume = this.GetPlungerDynamicVolume(plunger);
           // The non-localized unit name is tried first, and the localized name only as a fallback.
