@@ -176,16 +176,17 @@ namespace Norrato.TOFDS.UserInterface
                 {
                     XmlNode categoryNode;
                     XmlNode node;
+                    bool categoryVisible = true;
                     //Refresh category visible
                     if ( ( categoryNode = theDocument.FirstChild.SelectSingleNode( "Category[@name = " + XPathLiteral( control.Controls["lblCategory"].Text ) + "]" ) ) != null )
                     {
                         if ( ( node = categoryNode.Attributes.GetNamedItem( "visible" ) ) != null )
                         {
-                            control.Visible = node.Value != "0";
+                            categoryVisible = node.Value != "0";
                         }
                     }
                     int controlWidth = 0;
-                    if ( control.Visible )
+                    if ( categoryVisible )
                     {
                         //Refresh item visible
                         foreach ( ToolStripItem item in ( (ToolStrip)control.Controls["toolStripHolder"].Controls[0] ).Items )
