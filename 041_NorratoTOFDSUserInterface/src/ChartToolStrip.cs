@@ -376,7 +376,7 @@ namespace Norrato.TOFDS.UserInterface
             for ( int iButton = 0 ; iButton < MAXIMUM_ADDITIONAL_FLAVOURS ; ++iButton )
             {
                 m_ChartFlavourButtons[iButton]              = new ToolStripButton();
-                m_ChartFlavourButtons[iButton].Visible      = true;
+                m_ChartFlavourButtons[iButton].Visible      = false;
                 m_ChartFlavourButtons[iButton].Alignment    = ToolStripItemAlignment.Right;
                 m_ChartFlavourButtons[iButton].ToolTipText  = "Additional Chart " + iButton;
                 m_ChartFlavourButtons[iButton].Image        = Resources.ShowSpectrum;
