@@ -98,7 +98,7 @@ namespace Norrato.TOFDS.UserInterface
                 // divide by zero. Example: Value 45, Maximum 50 gives 0.9.
                 double    Percentage = m_Value / ( Math.Max( 1, m_Maximum ) + 0.0d );
                 Color     clrPercentage = Color.Black;
-                Rectangle r = new Rectangle( e.ClipRectangle.Left, e.ClipRectangle.Top, e.ClipRectangle.Width, e.ClipRectangle.Height );
+                Rectangle r = new Rectangle( this.ClientRectangle.Left, this.ClientRectangle.Top, this.ClientRectangle.Width, this.ClientRectangle.Height );
 
                 // The last entry whose key is below the percentage wins, so keys must be in
                 // ascending order. The test is strictly greater: at exactly 0 percent no entry
@@ -112,7 +112,7 @@ namespace Norrato.TOFDS.UserInterface
 
                 // Calculate area for drawing the progress.
                
-                int    width = (int) ( Percentage * e.ClipRectangle.Width );
+                int    width = (int) ( Percentage * r.Width );
 
                 Rectangle r1 = new Rectangle( r.Left, r.Top, width, r.Height );
                 Rectangle r2 = new Rectangle( width, r.Top + 1, r.Width - width - 1, r.Height - 2 );
