@@ -104,7 +104,8 @@ namespace Norrato.TOFDS.UserInterface
                     // Stops at whichever is shorter, so a stored value with too few or too many
                     // entries still loads.
                     for ( int i = 0; i < displayIndex.Length && i < DataGrid.ColumnCount; ++i )
-                        DataGrid.Columns[i].DisplayIndex = Convert.ToInt32( displayIndex[i] );
+                        if ( Convert.ToInt32( displayIndex[i] ) < DataGrid.ColumnCount )
+                            DataGrid.Columns[i].DisplayIndex = Convert.ToInt32( displayIndex[i] );
                 }
             }
         }
