@@ -196,9 +196,10 @@ namespace Norrato.TOFDS.UserInterface.DataGridViewControls
 
             if (dataGrid.CurrentCell != null)
             {
-                // Precondition: the current cell's value is a FunctionEditCellValue. A null value
-                // throws when ReadOnly is read, and any other type fails the cast.
-                if (((FunctionEditCellValue)dataGrid.CurrentCell.Value).ReadOnly)
+                // Precondition: the current cell's value is a FunctionEditCellValue or null. A null
+                // value has no formula to write to, so it is treated as read-only; any other type
+                // fails the cast.
+                if (dataGrid.CurrentCell.Value == null || ((FunctionEditCellValue)dataGrid.CurrentCell.Value).ReadOnly)
                 {
                     _e.Cancel = true;
                 }
