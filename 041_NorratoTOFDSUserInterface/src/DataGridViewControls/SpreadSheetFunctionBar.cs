@@ -368,5 +368,18 @@ namespace Norrato.TOFDS.UserInterface.DataGridViewControls
             toolTip.SetToolTip(buttonUndo, UndoRedo.Instance.UndoHint);
             toolTip.SetToolTip(buttonRedo, UndoRedo.Instance.RedoHint);
         }
+
+        /// <summary>
+        /// Releases the subscription to the shared undo history when the bar is disposed.
+        /// </summary>
+        /// <param name="disposing">true when called from Dispose</param>
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing)
+            {
+                UndoRedo.Instance.UndoRedoChanged -= new EventHandler(OnUndoRedoChanged);
+            }
+            base.Dispose(disposing);
+        }
     }
 }
