@@ -86,15 +86,15 @@ namespace Norrato.TOFDS.UserInterface
 
                         for ( int i = 0; i < iRows; ++i )
                         {
-                            // Every column is checked, so each NewComboBoxCell in the row gets
-                            // this list, not only the cells in this column.
+                            // Only the NewComboBoxCell in this column gets this list, not the
+                            // cells of other columns.
                             for ( int j = 0; j < DataGridView.ColumnCount; ++j )
                             {
                                 // SharedRow reads the row without unsharing it, so large grids
                                 // keep their shared rows.
                                 comboCell = rows.SharedRow( i ).Cells[j];
 
-                                if ( comboCell is NewComboBoxCell )
+                                if ( j == Index && comboCell is NewComboBoxCell )
                                 {
                                     ( ( NewComboBoxCell )comboCell ).Items = value;
                                 }
@@ -114,7 +114,7 @@ namespace Norrato.TOFDS.UserInterface
             set
             {
                 // Cells are updated only when the style actually changes. Like Items, it reaches
-                // every NewComboBoxCell in each row.
+                // only the NewComboBoxCell of this column in each row.
                 if(style != value)
                 {
                     // Remember the value.
@@ -138,7 +138,7 @@ namespace Norrato.TOFDS.UserInterface
                             {
                                 comboCell = rows.SharedRow( i ).Cells[j];
 
-                                if ( comboCell is NewComboBoxCell )
+                                if ( j == Index && comboCell is NewComboBoxCell )
                                 {
                                     ( ( NewComboBoxCell )comboCell ).DropDownStyle = value;
                                 }
