@@ -851,7 +851,7 @@ namespace Norrato.TOFDS.UserInterface
 										if (typeof(double).IsInstanceOfType(cellValue))
 										{
 											double dg = Math.Round(double.Parse( cellValue.ToString()), iDecPlaces);
-											line.Append(dg.ToString());
+											line.Append(dg.ToString(System.Globalization.CultureInfo.InvariantCulture));
 										}
 										else
 										{
