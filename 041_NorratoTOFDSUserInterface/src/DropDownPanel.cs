@@ -152,8 +152,9 @@ namespace Norrato.TOFDS.UserInterface
                     // Close raises FormClosing, whose handler moves DDPanel back into this control
                     // and clears m_frmNewContainer. That happens before Dispose, so the form's
                     // disposal does not take the panel with it.
-                    m_frmNewContainer.Close();
-					m_frmNewContainer.Dispose();
+                    Form frmContainer = m_frmNewContainer;
+                    frmContainer.Close();
+					frmContainer.Dispose();
                     m_frmNewContainer = null;
                 }
             }
