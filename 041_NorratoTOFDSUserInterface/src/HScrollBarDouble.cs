@@ -61,14 +61,17 @@ namespace Norrato.TOFDS.UserInterface
 			set 
 			{
 				m_min = value;
-				// Position is value over span. For example, Min 0, Max 10 and Value 2.5 give 65535
+				// Position is the offset from Min over span. For example, Min 0, Max 10 and Value 2.5 give 65535
 				// * 0.25 = 16383.
-				m_iLastValue = (int)((double)65535 * (m_value / (m_max - m_min)));
+				m_iLastValue = (int)((double)65535 * ((m_value - m_min) / (m_max - m_min)));
 				// Clamped because base.Value throws ArgumentOutOfRangeException outside 0 to
 				// 65535.
 				base.Value = m_iLastValue < base.Minimum? base.Minimum : m_iLastValue > base.Maximum? base.Maximum : m_iLastValue;
-				base.LargeChange = (int)((double)65535 * (m_largechange / (m_max - m_min)));
-				base.SmallChange = (int)((double)65535 * (m_smallchange / (m_max - m_min)));
+				if (m_max > m_min)
+				{
+					LargeChange = m_largechange;
+					SmallChange = m_smallchange;
+				}
 			}
 		}
 
@@ -79,10 +82,13 @@ namespace Norrato.TOFDS.UserInterface
 			set 
 			{
 				m_max = value;
-				m_iLastValue = (int)((double)65535 * (m_value / (m_max - m_min)));
+				m_iLastValue = (int)((double)65535 * ((m_value - m_min) / (m_max - m_min)));
 				base.Value = m_iLastValue < base.Minimum? base.Minimum : m_iLastValue > base.Maximum? base.Maximum : m_iLastValue;
-				base.LargeChange = (int)((double)65535 * (m_largechange / (m_max - m_min)));
-				base.SmallChange = (int)((double)65535 * (m_smallchange / (m_max - m_min)));
+				if (m_max > m_min)
+				{
+					LargeChange = m_largechange;
+					SmallChange = m_smallchange;
+				}
 			}
 		}
 		public new double Value
@@ -91,7 +97,7 @@ namespace Norrato.TOFDS.UserInterface
 			set 
 			{
 				m_value = value;
-				m_iLastValue = (int)((double)65535 * (m_value / (m_max - m_min)));
+				m_iLastValue = (int)((double)65535 * ((m_value - m_min) / (m_max - m_min)));
 				base.Value = m_iLastValue < base.Minimum? base.Minimum : m_iLastValue > base.Maximum? base.Maximum : m_iLastValue;
 			}
 		}
@@ -210,8 +216,8 @@ namespace Norrato.TOFDS.UserInterface
 							break;
 						case ScrollEventType.ThumbPosition:
 						case ScrollEventType.ThumbTrack:
-							// For example, NewValue 32767 with a span of 10 gives about 5.0.
-							Value = e.NewValue * (m_max - m_min) / 65535;
+							// For example, NewValue 32767 with Min 0 and a span of 10 gives about 5.0.
+							Value = m_min + e.NewValue * (m_max - m_min) / 65535;
 							break;
 					}
 
