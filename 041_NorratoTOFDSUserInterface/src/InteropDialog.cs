@@ -186,7 +186,7 @@ namespace Norrato.TOFDS.UserInterface
 										Convert.ToDouble(sValue);		// Exception thrown if invalid
 										break;
 									case "Int16":
-										val = Convert.ToUInt64(sValue);
+										val = unchecked((UInt64)Convert.ToInt64(sValue));
 										if ((Int64)val > Int16.MaxValue)
 										{
 											throw (new Exception("Value exceeds maximum " + Int16.MaxValue.ToString()));
@@ -195,13 +195,13 @@ namespace Norrato.TOFDS.UserInterface
 										{
 											throw (new Exception("Value exceeds minimum " + Int16.MinValue.ToString()));
 										}
-										else if (val.ToString() != sValue)
+										else if (((Int64)val).ToString() != sValue)
 										{
 											throw(new Exception("Value not valid"));
 										}
 										break;
 									case "Int32":
-										val = Convert.ToUInt64(sValue);
+										val = unchecked((UInt64)Convert.ToInt64(sValue));
 										if ((Int64)val > Int32.MaxValue)
 										{
 											throw (new Exception("Value exceeds maximum " + Int32.MaxValue.ToString()));
@@ -210,14 +210,14 @@ namespace Norrato.TOFDS.UserInterface
 										{
 											throw (new Exception("Value exceeds minimum " + Int32.MinValue.ToString()));
 										}
-										else if (val.ToString() != sValue)
+										else if (((Int64)val).ToString() != sValue)
 										{
 											throw(new Exception("Value not valid"));
 										}
 										break;
 									case "Int64":
-										val = Convert.ToUInt64(sValue);
-										if (val.ToString() != sValue)
+										val = unchecked((UInt64)Convert.ToInt64(sValue));
+										if (((Int64)val).ToString() != sValue)
 										{
 											throw (new Exception("Value not valid"));
 										}
