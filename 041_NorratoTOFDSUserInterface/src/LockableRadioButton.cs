@@ -236,8 +236,8 @@ namespace Norrato.TOFDS.UserInterface
         // an empty string is stored.
         foreach (Control c in Parent.Controls)
         {
-          //if the sibling control is a radio button, is not myself and is checked
-          if (typeof(LockableRadioButton).IsInstanceOfType(c) && c != this &&
+          //if the sibling control is a radio button (myself included) and is checked
+          if (typeof(LockableRadioButton).IsInstanceOfType(c) &&
             ((LockableRadioButton)c).Checked)
           {
             //the checked peer and only the checked peer can issue the associated value
