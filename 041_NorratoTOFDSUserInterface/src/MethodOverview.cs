@@ -86,10 +86,12 @@ namespace Norrato.TOFDS.UserInterface
         //     Clears the method overview.
         public void Clear()
         {
-            // Clears the list directly rather than through RemoveItem, so ItemRemoved is not
-            // raised and the removed items keep their parent link; their panels are detached by
-            // Controls.Clear instead.
-            m_base.Children.Clear();
+            // Each top-level item goes through RemoveItem, so its events are unwired from the
+            // root and OnItemRemoved detaches and disposes the panels of its whole subtree.
+            foreach (Item child in m_base.Children.ToArray())
+            {
+                m_base.RemoveItem(child);
+            }
             Controls.Clear();
 
             ArrangeControls();
