@@ -505,7 +505,8 @@ namespace Norrato.TOFDS
                         else if (action.StartsWith("Goto:"))
                         {
                             // 5 is the length of "Goto:"; the rest is the target page name.
-                            GotoPage(action.Substring(5));
+                            m_CurrentPage = action.Substring(5);
+                            GotoPage(m_CurrentPage);
                         }
                         else
                         {
