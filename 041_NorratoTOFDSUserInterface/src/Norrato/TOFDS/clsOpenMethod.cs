@@ -186,6 +186,17 @@ namespace Norrato.TOFDS
           lblMethodsLabel.Text = sMethodsLabel;
           Text = sTitle;
 
+          List<KeyValuePair<Guid, string>> lstItems = new List<KeyValuePair<Guid, string>>();
+          foreach (object objItem in arrMethods)
+          {
+            if (objItem is KeyValuePair<Guid, string>)
+              lstItems.Add((KeyValuePair<Guid, string>)objItem);
+            else
+              lstItems.Add(new KeyValuePair<Guid, string>(Guid.Empty, Convert.ToString(objItem)));
+          }
+          m_arrMethodsList = lstItems.ToArray();
+          PopulateMethodsList();
+
           if (bShowSortOptions)
           {
             lblMethodSort.Visible = true;
@@ -217,10 +228,10 @@ namespace Norrato.TOFDS
 
       m_objSeqEngine = null;
 
-      btnOk.Click -= new EventHandler(btnOk_Click);
-      btnCancel.Click -= new EventHandler(btnCancel_Click);
-      lstMethods.Click -= new EventHandler(this.OnLstMethodsClicked);
-      cmbSortMethodNames.SelectedIndexChanged -= new EventHandler(cmbSortMethodNames_SelectedIndexChanged);
+      if (btnOk != null) btnOk.Click -= new EventHandler(btnOk_Click);
+      if (btnCancel != null) btnCancel.Click -= new EventHandler(btnCancel_Click);
+      if (lstMethods != null) lstMethods.Click -= new EventHandler(this.OnLstMethodsClicked);
+      if (cmbSortMethodNames != null) cmbSortMethodNames.SelectedIndexChanged -= new EventHandler(cmbSortMethodNames_SelectedIndexChanged);
     }
 
     #endregion
