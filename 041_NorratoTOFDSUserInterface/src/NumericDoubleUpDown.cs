@@ -324,7 +324,7 @@ namespace Norrato.TOFDS.UserInterface
 			if (Double.TryParse(m_txtNumEntry.Text, out value))
 				Value = value;
 			else
-				throw new System.FormatException();
+				Value = m_dValue;
 
 			base.OnLostFocus(e);
 		}
