@@ -243,13 +243,14 @@ namespace Norrato.TOFDS.UserInterface
     /// </summary>
     public void Load()
     {
+      List<PeakExpression> loaded = null;
       try
       {
         if (System.IO.File.Exists(filePath))
         {
-          // The list is cleared only when the file exists; a missing file keeps the previous
+          // The list is replaced only when the file exists; a missing file keeps the previous
           // contents. If parsing fails after this point, the list stays empty or partly filled.
-          expressionList.Clear();
+          loaded = new List<PeakExpression>();
           System.Xml.XmlDocument m_config = new System.Xml.XmlDocument();
           // No external DTDs or entities are fetched while loading.
           m_config.XmlResolver = null;
@@ -311,11 +312,11 @@ namespace Norrato.TOFDS.UserInterface
               if (that_group_type != null)
                 exp.GroupType = (Norrato.TOFDS.GlobalObject.PeakGrouping)Convert.ToInt32(that_group_type.InnerText);
               #endregion
-              expressionList.Add(exp);
+              loaded.Add(exp);
             }
           }
           //now re-sort list
-          expressionList.Sort(PeakExpression.Compare);
+          loaded.Sort(PeakExpression.Compare);
         }
       }
       catch (Exception ex)
@@ -326,6 +327,12 @@ namespace Norrato.TOFDS.UserInterface
           System.Windows.Forms.MessageBoxIcon.Error);
         //if the config file is old (without this section) just ignore
         Norrato.TOFDS.TracerUtils.Tracer.Exception(ex);
+      }
+      finally
+      {
+        // The new list is filled privately and then published in one reference assignment.
+        if (loaded != null)
+          expressionList = loaded;
       }
     }
     
