@@ -501,6 +501,15 @@ namespace Norrato.TOFDS.UserInterface
                         }
                     }
 
+                    if (null == icdsCC)
+                    {
+                        m_ISTDProxy = null;
+                        m_guidISTDPeak = paramId;
+                        m_bShowIStd = m_ddpInternalStd.Visible = false;
+                        OnDropDownPanelCheckedChanged(m_ddpInternalStd, null);
+                        return;
+                    }
+
                     // Get the peak result from the first stored quant function of the chart.
                     CalibParam calP_Validation = null;
                     
@@ -590,7 +599,7 @@ namespace Norrato.TOFDS.UserInterface
                         // A semi-quant standard gets the semi-quant title and any other type gets
                         // the internal standard title. Both are formatted with the found peak's
                         // name.
-                        m_ddpInternalStd.Text = Localization.LocalizeString(type == Calibration_CompoundType.Semi_quant ? MsgIds.SemiQuantTitle : MsgIds.ISTDTitle, piQuant.name);
+                        m_ddpInternalStd.Text = Localization.LocalizeString(type == Calibration_CompoundType.Semi_quant ? MsgIds.SemiQuantTitle : MsgIds.ISTDTitle, (null != piQuant) ? piQuant.name : iMPI.CompoundName);
                         m_bShowIStd = m_ddpInternalStd.Visible = true;
                     }
                     else
@@ -730,9 +739,9 @@ namespace Norrato.TOFDS.UserInterface
                 // Get Ident Param from Ident Method to retrieve RT and RT window.  Use the Compound Name from the Peak.
                 IdentMethodParamInfo iMPI = (IdentMethodParamInfo)m_ident.GetConfigValue("IdentificationParameter", calP.IdentParamId, (int)UIContexts.UIC_METHOD);
                 // When no identity is given, one is built from the identification parameter. Both
-                // retention windows get the same value, and rt and paramrt both take RTx. Only an
-                // identity built here is kept in m_rcpIdent; one passed in by the caller is not
-                // remembered.
+                // retention windows get the same value, and rt and paramrt both take RTx. The
+                // identity used, whether passed in by the caller or built here, is kept in
+                // m_rcpIdent.
                 if (null == ident)
                 {
                     ident = new PeakIdentity();
@@ -743,8 +752,8 @@ namespace Norrato.TOFDS.UserInterface
                     ident.qualifiers = (Ion[])m_ident.GetConfigValue("Qualifiers", new object(), (int)UIContexts.UIC_METHOD);
                     ident.paramid = calP.IdentParamId;
                     ident.paramrt = iMPI.RTx;
-                    m_rcpIdent = ident;
                 }
+                m_rcpIdent = ident;
 
                 // Set Analyte dropdown.
                 m_ddpAnalyte.Text = Localization.LocalizeString(MsgIds.AnalyteTitle, (null == ident) ? iMPI.CompoundName : ident.name);
