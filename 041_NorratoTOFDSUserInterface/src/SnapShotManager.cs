@@ -91,7 +91,7 @@ namespace Norrato.TOFDS.UserInterface
             foreach (var dataSource in _dataSources)
             {
                 // Generate a new Id for this file
-                SnapShotResultFile ssrf = new SnapShotResultFile() { Name = dataSource.FileName, Id = Guid.NewGuid() };
+                SnapShotResultFile ssrf = new SnapShotResultFile() { Name = dataSource != null ? dataSource.FileName : null, Id = Guid.NewGuid() };
 
                 // The data source receives the new Id, which later locates its result file for
                 // deletion.
