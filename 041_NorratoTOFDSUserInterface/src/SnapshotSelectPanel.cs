@@ -212,23 +212,23 @@ namespace Norrato.TOFDS.UserInterface
                             SnapShotData _snapshot = (e.Node.Tag as SnapShotData);
                             String _RtfBuffer = "";
                             // Color 1 (blue, underlined) is used for the captions and color 2
-                            // (black) for the values. The field values are inserted into the RTF
-                            // as they are.
+                            // (black) for the values. The field values are escaped before they are
+                            // inserted into the RTF.
                             _RtfBuffer += @"{\rtf1\ansi\ansicpg1252\deff0\deflang2057{\fonttbl{\f0\fnil\fcharset0 Arial Unicode MS;}}";
                             _RtfBuffer += @"{\colortbl ;\red0\green0\blue255;\red0\green0\blue0;\red255\green0\blue0;\red0\green128\blue128;}";
-                            _RtfBuffer += @"{\*\generator TOF-DS;}\viewkind4\uc1\pard\cf1\lang1033\ul\fs18 " + Localization.LocalizeString(MsgIds.InfoName) + @"\cf2\ulnone  " + _snapshot.Name + @"\par";
+                            _RtfBuffer += @"{\*\generator TOF-DS;}\viewkind4\uc1\pard\cf1\lang1033\ul\fs18 " + Localization.LocalizeString(MsgIds.InfoName) + @"\cf2\ulnone  " + EscapeRtf(_snapshot.Name) + @"\par";
                             _RtfBuffer += @"\cf1\ul " + Localization.LocalizeString(MsgIds.InfoFileNames) + @"\cf2\ulnone\par";
                             foreach( SnapShotResultFile _file in _snapshot.Files)
                             {
                                 // Only the bare file name is listed; the folder and extension are
                                 // dropped.
-                                _RtfBuffer += @"\tab " + System.IO.Path.GetFileNameWithoutExtension(_file.Name) + @"\par";
+                                _RtfBuffer += @"\tab " + EscapeRtf(System.IO.Path.GetFileNameWithoutExtension(_file.Name)) + @"\par";
                             }
                                                         
-                            _RtfBuffer += @"\cf1\ul " + Localization.LocalizeString(MsgIds.InfoDate) + @"\cf2\ulnone  " + _snapshot.ModifiedDate.ToLongDateString() + " " + _snapshot.ModifiedDate.ToShortTimeString() + @"\par";
-                            _RtfBuffer += @"\cf1\ul " + Localization.LocalizeString(MsgIds.InfoAuthor) + @"\cf2\ulnone  " + _snapshot.Author + @"\par";
-                            _RtfBuffer += @"\cf1\ul " + Localization.LocalizeString(MsgIds.InfoCompany) + @"\cf2\ulnone  " + _snapshot.Company + @"\par";
-                            _RtfBuffer += @"\cf1\ul " + Localization.LocalizeString(MsgIds.InfoComments) + @"\cf2\ulnone  " + _snapshot.Comments + @"\par";
+                            _RtfBuffer += @"\cf1\ul " + Localization.LocalizeString(MsgIds.InfoDate) + @"\cf2\ulnone  " + EscapeRtf(_snapshot.ModifiedDate.ToLongDateString() + " " + _snapshot.ModifiedDate.ToShortTimeString()) + @"\par";
+                            _RtfBuffer += @"\cf1\ul " + Localization.LocalizeString(MsgIds.InfoAuthor) + @"\cf2\ulnone  " + EscapeRtf(_snapshot.Author) + @"\par";
+                            _RtfBuffer += @"\cf1\ul " + Localization.LocalizeString(MsgIds.InfoCompany) + @"\cf2\ulnone  " + EscapeRtf(_snapshot.Company) + @"\par";
+                            _RtfBuffer += @"\cf1\ul " + Localization.LocalizeString(MsgIds.InfoComments) + @"\cf2\ulnone  " + EscapeRtf(_snapshot.Comments) + @"\par";
                             _RtfBuffer += @"\pard\sa200\sl276\slmult1\cf0\lang9\f1\fs22\par";
                             _RtfBuffer += @"}";
                             
@@ -243,6 +243,31 @@ namespace Norrato.TOFDS.UserInterface
             }
         }
 
+        private static string EscapeRtf(string _text)
+        {
+            if (_text == null)
+            {
+                return "";
+            }
+            System.Text.StringBuilder _sb = new System.Text.StringBuilder();
+            foreach (char _c in _text)
+            {
+                if (_c == '\\' || _c == '{' || _c == '}')
+                {
+                    _sb.Append('\\').Append(_c);
+                }
+                else if (_c > 127)
+                {
+                    _sb.Append(@"\u").Append((int)(short)_c).Append('?');
+                }
+                else
+                {
+                    _sb.Append(_c);
+                }
+            }
+            return _sb.ToString();
+        }
+
         private void OnDeleteSnapShot(object sender, EventArgs e)
         {
             try
@@ -255,8 +280,13 @@ namespace Norrato.TOFDS.UserInterface
                         TreeNode _node = (TreeNode)_menuItem.Tag;
                         if (_node.Tag != null && _node.Tag is SnapShotData)
                         {
-                            // The tree node itself is left in place here.
-                            SnapShotManager.DeleteSnapshot(_node.Tag as SnapShotData);
+                            // The snapshot's node is removed from both groups once it is deleted.
+                            SnapShotData _deleted = _node.Tag as SnapShotData;
+                            SnapShotManager.DeleteSnapshot(_deleted);
+                            foreach (TreeNode _group in treeViewDataExplorer.Nodes)
+                                for (int i = _group.Nodes.Count - 1; i >= 0; i--)
+                                    if (_group.Nodes[i].Tag is SnapShotData && ((SnapShotData)_group.Nodes[i].Tag).Name == _deleted.Name)
+                                        _group.Nodes[i].Remove();
                         }
                     }
                 }
