@@ -108,12 +108,14 @@ namespace Norrato.TOFDS.UserInterface
                 return m_objFields;
             }
             set {
-                // Handlers are detached from the controls inside each old field, matching the
+                // Handlers are detached from each old field and the controls inside it, matching the
                 // wiring at the end of this setter.
                 foreach (Control p in Controls)
                 {
+                    p.Click -= OnPanelClick;
                     foreach (Control ctrl in p.Controls)
                     {
+                        ctrl.Click -= OnPanelClick;
                         ctrl.Click -= OnChildClick;
                     }
                 }
