@@ -193,6 +193,7 @@ namespace Norrato.TOFDS.UserInterface
         if (destTn != null)
         {
           List<ToolStripItem> toolStripItems = AllDescendants(tn.tsiNode);
+          toolStripItems.Insert(0, tn.tsiNode);
 
           tn.tsiParent.listChildren.Remove(tn);
 
