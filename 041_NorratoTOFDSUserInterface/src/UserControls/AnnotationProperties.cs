@@ -442,6 +442,7 @@ namespace Norrato.TOFDS.UserInterface.UserControls
             try
             {
                 checkBoxOpenEnded.Checked = !checkBoxOpenEnded.Checked;
+                OnOpenEndedClick(checkBoxOpenEnded, e);
             }
             catch (Exception ex)
             {
@@ -470,6 +471,7 @@ namespace Norrato.TOFDS.UserInterface.UserControls
             try
             {
                 checkBoxSolvent.Checked = !checkBoxSolvent.Checked;
+                OnSolventClick(checkBoxSolvent, e);
             }
             catch (Exception ex)
             {
