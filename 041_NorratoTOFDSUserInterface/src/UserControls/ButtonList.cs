@@ -121,6 +121,8 @@ namespace Norrato.TOFDS.UserInterface.UserControls
                 {
                     this.ItemCheckedChanged(this.m_objSelected.Value, null);
                 }
+
+                this.FillItems();
             }
 
             get
@@ -221,6 +223,7 @@ namespace Norrato.TOFDS.UserInterface.UserControls
                 }
             }
 
+            this.vScrollBar.Maximum = this.m_arrItems.Count;
             this.FillItems();
         }
 
@@ -284,6 +287,13 @@ namespace Norrato.TOFDS.UserInterface.UserControls
             {
                 this.Invoke(new MethodInvoker(this.FillItems));
                 return;
+            }
+
+            int iMaxTop = Math.Max(0, this.vScrollBar.Maximum - this.vScrollBar.LargeChange + 1);
+            if (this.m_iTopItem > iMaxTop)
+            {
+                this.m_iTopItem = iMaxTop;
+                this.vScrollBar.Value = iMaxTop;
             }
 
             // Scroll bar visibility must match whether the items overflow the control. If they
@@ -361,7 +371,7 @@ namespace Norrato.TOFDS.UserInterface.UserControls
 
             // Focus moves to the scroll bar when the focused item has no visible button, so a
             // hidden button never keeps focus.
-            if (!bFocusFound)
+            if (!bFocusFound && this.ContainsFocus)
             {
                 this.vScrollBar.Select();
             }
