@@ -724,7 +724,7 @@ namespace Norrato.TOFDS.UserInterface.UserControls
 						    else if (this.m_ZoomX.Count == 0)
 						    {
 							    this.m_rfZoomWindow.X = this.m_rfDataWindow.Left;
-							    this.m_rfZoomWindow.Width = (float)(this.m_rfDataWindow.Width * 1.1);
+							    this.m_rfZoomWindow.Width = (float)this.m_rfDataWindow.Width;
 						    }
 						    else if (this.m_ZoomY.Count == 0)
 						    {
@@ -1688,9 +1688,11 @@ namespace Norrato.TOFDS.UserInterface.UserControls
 										    // Points are joined in X order, with ties broken by Y.
 										    ValueList.Sort(new Comparison<KeyValuePair<PointF, HotspotData>>(ComparePoints));
 										    Point ptCurrent = this.TransformDataPoint(dClippedZoomWidth, dClippedZoomHeight, m_rectChart, ValueList[0].Key);
+										    ptCurrent = new Point(ptCurrent.X - ptTransData.X, ptCurrent.Y + ptTransData.Y);
 										    for (i = 1; i < ValueList.Count; i++)
 										    {
 											    Point ptTransCurrent = this.TransformDataPoint(dClippedZoomWidth, dClippedZoomHeight, m_rectChart, ValueList[i].Key);
+											    ptTransCurrent = new Point(ptTransCurrent.X - ptTransData.X, ptTransCurrent.Y + ptTransData.Y);
 											    DrawLine(backBufferPaint.Graphics, Pens.Black, ptCurrent, ptTransCurrent);
 											    ptCurrent = ptTransCurrent;
 										    }
@@ -2216,7 +2218,7 @@ namespace Norrato.TOFDS.UserInterface.UserControls
 		    this.chartHScrollBar.Size = new System.Drawing.Size(80, 0x11);
 		    this.chartHScrollBar.TabIndex = 0;
 		    this.chartHScrollBar.Visible = false;
-		    this.chartHScrollBar.Visible = false;
+		    this.chartHScrollBar.Enabled = false;
 		    this.chartHScrollBar.ValueChanged += new System.EventHandler(this.OnHScrollBarValueChanged);
 		    this.chartHScrollBar.Scroll += new System.Windows.Forms.ScrollEventHandler(this.OnHScrollBarScroll);
 	    }
