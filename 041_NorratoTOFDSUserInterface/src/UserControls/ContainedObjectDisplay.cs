@@ -335,6 +335,8 @@ namespace Norrato.TOFDS.UserInterface.UserControls
                         // Remove "line number" column
                         if (dataGridViewGroupHeadings.Columns.Count > 0)
                             dataGridViewGroupHeadings.Columns.RemoveAt(0);
+                        if (dataGridViewSampleHeadings.Columns.Count > 0)
+                            dataGridViewSampleHeadings.Columns.RemoveAt(0);
 
                         foreach (KeyValuePair<DataGridView, Control> kvp in m_sampleGrids)
                         {
@@ -1519,6 +1521,7 @@ namespace Norrato.TOFDS.UserInterface.UserControls
                                     blockWidth[dataGridViewGroupHeadings.Columns[iCol].Tag.ToString()]) /
                                     blockNewWidth[dataGridViewGroupHeadings.Columns[iCol].Tag.ToString()];
                                 extraWidth = blockMinWidth[dataGridViewGroupHeadings.Columns[iCol].Tag.ToString()] -
+                                    blockWidth[dataGridViewGroupHeadings.Columns[iCol].Tag.ToString()] -
                                     (newWidth * blockNewWidth[dataGridViewGroupHeadings.Columns[iCol].Tag.ToString()]);
                             }
                         }
@@ -1537,6 +1540,7 @@ namespace Norrato.TOFDS.UserInterface.UserControls
                                     if (first == true)
                                     {
                                         colW += extraWidth;
+                                        first = false;
                                     }
                                     dataGridViewSampleHeadings.Columns[i].MinimumWidth = colW;
                                     dataGridViewSampleHeadings.Columns[i].Width = colW;
@@ -1732,8 +1736,9 @@ namespace Norrato.TOFDS.UserInterface.UserControls
             {
                 bool bCancelOut = false;
 
-                // Don't bother with column 0 or non-numeric columns
-                if (e.ColumnIndex > 0 && (m_Columns[e.ColumnIndex - 1].TypeCode & DisplayFieldType.Numeric) != 0)
+                // Don't bother with the line number column or non-numeric columns
+                int iField = e.ColumnIndex - (m_bLineNumbers == true ? 1 : 0);
+                if (iField >= 0 && (m_Columns[iField].TypeCode & DisplayFieldType.Numeric) != 0)
                 {
                     double val;
 
@@ -1754,7 +1759,7 @@ namespace Norrato.TOFDS.UserInterface.UserControls
                         }
                         else
                         {
-                            if ((m_Columns[e.ColumnIndex - 1].TypeCode & DisplayFieldType.Integer) == DisplayFieldType.Integer)
+                            if ((m_Columns[iField].TypeCode & DisplayFieldType.Integer) == DisplayFieldType.Integer)
                             {
                                 int iTemp;
                                 if (int.TryParse(sVal, out iTemp) == false)
@@ -1772,12 +1777,12 @@ namespace Norrato.TOFDS.UserInterface.UserControls
                             }
                         }
 
-                        if (bCancelOut == false && m_Columns[e.ColumnIndex - 1].ValidateMinMaxValues)
+                        if (bCancelOut == false && m_Columns[iField].ValidateMinMaxValues)
                         {
-                            double min = m_Columns[e.ColumnIndex - 1].Min;
-                            double max = m_Columns[e.ColumnIndex - 1].Max;
+                            double min = m_Columns[iField].Min;
+                            double max = m_Columns[iField].Max;
 
-                            if (m_Columns[e.ColumnIndex - 1].Validator != null)
+                            if (m_Columns[iField].Validator != null)
                             {
                                 KeyValuePair<double, double> minMax = new KeyValuePair<double, double>(0, 0);
                                 try
@@ -1798,7 +1803,7 @@ namespace Norrato.TOFDS.UserInterface.UserControls
                                                 oneSampleAllFormats[key] = v.ToString();
                                         }
                                     }
-                                    minMax = m_Columns[e.ColumnIndex - 1].Validator.ValidationLimits(m_Columns[e.ColumnIndex - 1].ValidatorData, oneSampleAllFormats);
+                                    minMax = m_Columns[iField].Validator.ValidationLimits(m_Columns[iField].ValidatorData, oneSampleAllFormats);
 
                                 }
                                 catch (Exception)
@@ -1848,7 +1853,7 @@ namespace Norrato.TOFDS.UserInterface.UserControls
                         }
                     }
                 }
-                else if (e.ColumnIndex > 0 && (m_Columns[e.ColumnIndex - 1].TypeCode & DisplayFieldType.TimeInterval) != 0 &&
+                else if (iField >= 0 && (m_Columns[iField].TypeCode & DisplayFieldType.TimeInterval) != 0 &&
                     ((DataGridView)sender).Rows[e.RowIndex].Cells[e.ColumnIndex].Value != null)
                 {
                     DateTime dt;
@@ -2435,7 +2440,7 @@ namespace Norrato.TOFDS.UserInterface.UserControls
                                                 kvp.Key.CellValueChanged += new DataGridViewCellEventHandler(this.OnCellValueChanged);
                                                 kvp.Key.Rows[iRow].Cells[iColIndex].Value = fillValue;
                                             }
-                                            else if (kvp.Key.Rows[iRow].ReadOnly == false)
+                                            else if (kvp.Key.Rows[iRow].ReadOnly == false && kvp.Key.Rows[iRow].Cells[iColIndex].ReadOnly == false)
                                                 kvp.Key.Rows[iRow].Cells[iColIndex].Value = fillValue;
                                         }
                                     }
@@ -3269,7 +3274,7 @@ namespace Norrato.TOFDS.UserInterface.UserControls
                             {
                                 kvp.Key.CellValueChanged -= new DataGridViewCellEventHandler(OnCellValueChanged);
                                 // Need to update all the remaining row numbers
-                                for (int j = i; j < (kvp.Key.Rows.Count + (kvp.Key.AllowUserToAddRows == true ? 1 : 0)); j++)
+                                for (int j = i; j < kvp.Key.Rows.Count; j++)
                                 {
                                     kvp.Key.Rows[j].Cells[0].Value = j + 1;
                                     kvp.Key.Rows[j].Cells[0].Tag = j + 1;
