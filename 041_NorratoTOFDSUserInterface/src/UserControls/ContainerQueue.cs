@@ -642,8 +642,8 @@ namespace Norrato.TOFDS.UserInterface.UserControls
         {
             try {
             OnContextMenuCopyClicked(sender, e);
-            while (m_buttonList.Items.Length > 0) {
-                ((ToolStripMenuItem) sender).Tag = m_buttonList.Items[0].Value;
+            foreach (KeyValuePair<string, object> kvItem in m_buttonList.Items.ToArray()) {
+                ((ToolStripMenuItem) sender).Owner.Tag = kvItem.Value;
                 OnContextMenuDeleteSeqClicked(sender, e);
                 }
             }
@@ -802,8 +802,8 @@ namespace Norrato.TOFDS.UserInterface.UserControls
             if (DeleteContainers != null) {
                 ToolStrip menu = ((ToolStripMenuItem) sender).Owner;
 
-                CheckBox cbxObject = (CheckBox) menu.Tag;
-                DeleteContainers(this, new ContainerEventArgs(cbxObject.Tag, false, null));
+                object objToDelete = menu.Tag;
+                DeleteContainers(this, new ContainerEventArgs(objToDelete, false, null));
                 }
             }
             catch(Exception exc) {
