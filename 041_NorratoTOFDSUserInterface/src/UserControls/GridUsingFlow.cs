@@ -616,8 +616,8 @@ namespace Norrato.TOFDS.UserInterface.UserControls
             set {
                 if (m_bReadOnly != value) {
                     m_bReadOnly = value;
-                    foreach (Control c in this.Controls) {
-                        if (c.Name.StartsWith("Cell_")) {
+                    foreach (Control c in this.flowLayoutPanelGrid.Controls.Cast<Control>().SelectMany(p => p.Controls.Cast<Control>())) {
+                        if (c.Name.StartsWith("Cell_") || c.Name.StartsWith("CellAlt_") || c.Name.StartsWith("Text_")) {
                             c.Enabled = !m_bReadOnly;
                         }
                     }
@@ -674,7 +674,7 @@ namespace Norrato.TOFDS.UserInterface.UserControls
         /// <returns>The row added</returns>
         public GridRow InsertRow(int iIndexToInsertTo, object[] objValues) {
             if (this.InvokeRequired) {
-                return (GridRow)this.Invoke(new AddRowDelegate(AddRow), new object[] { iIndexToInsertTo, objValues });
+                return (GridRow)this.Invoke(new Func<int, object[], GridRow>(InsertRow), new object[] { iIndexToInsertTo, objValues });
             } else {
                 // Rows must be keyed by the ints 0 to n-1, as UpdateRowIndex leaves them. Keys
                 // below the insert point stay, the new row takes iIndexToInsertTo, and every later
@@ -831,6 +831,7 @@ namespace Norrato.TOFDS.UserInterface.UserControls
         public void ClearRows() {
             m_listRowData.Clear();
             m_indexRowData.Clear();
+            m_iTopRow = 0;
             // The controls are copied out first because the collection cannot be disposed while it
             // is being enumerated. Slots come back only through OnGridUsingFlowResize.
             List<Control> listControl = new List<Control>();
@@ -1549,7 +1550,7 @@ namespace Norrato.TOFDS.UserInterface.UserControls
                     for (int i = flowLayoutPanelGrid.Controls.Count; i < iVisibleRows; i++) {
                         this.AddControlRow();
                     }
-                    for (int i = iVisibleRows; i < flowLayoutPanelGrid.Controls.Count; i++) {
+                    for (int i = flowLayoutPanelGrid.Controls.Count - 1; i >= iVisibleRows; i--) {
                         this.RemoveControlRowAt(i);
                     }
                     // FillGrid runs before FitGrid so the cells carry the data-row names and
@@ -1809,7 +1810,7 @@ namespace Norrato.TOFDS.UserInterface.UserControls
                         this.flowLayoutPanelGrid.Top = 0;
                     }
                     if (this.vScrollBar.Minimum <= 0 && this.vScrollBar.Maximum >= 0) {
-                        this.vScrollBar.Value = 0;
+                        this.vScrollBar.Value = Math.Min(m_iTopRow, this.vScrollBar.Maximum);
                     }
                 } else if (!bVScroll) {
                     this.flowLayoutPanelGrid.Top = 0;
@@ -1876,14 +1877,15 @@ namespace Norrato.TOFDS.UserInterface.UserControls
                     this.panelHeader.Controls[i].Left = left;
                     this.panelHeader.Controls[i].Width = arrColWidths[i] + (i == m_iFillCol ? cellFill : (m_iFillCol == -1 && m_arrHeaders.Length > 0) ? cellFill / m_arrHeaders.Length : 0);
                     for (int j = 0; j < flowLayoutPanelGrid.Controls.Count; j++) {
+                        int iRow = m_iTopRow + j;
                         for (int jj = 0; jj < 3; jj++) {
                             Control col = null;
-                            if (jj == 0 && flowLayoutPanelGrid.Controls[j].Controls.ContainsKey("Cell_" + j.ToString() + "_" + i.ToString())) {
-                                col = flowLayoutPanelGrid.Controls[j].Controls["Cell_" + j.ToString() + "_" + i.ToString()];
-                            } else if (jj == 1 && flowLayoutPanelGrid.Controls[j].Controls.ContainsKey("CellAlt_" + j.ToString() + "_" + i.ToString())) {
-                                col = flowLayoutPanelGrid.Controls[j].Controls["CellAlt_" + j.ToString() + "_" + i.ToString()];
-                            } else if (jj == 2 && flowLayoutPanelGrid.Controls[j].Controls.ContainsKey("Text_" + j.ToString() + "_" + i.ToString())) {
-                                col = flowLayoutPanelGrid.Controls[j].Controls["Text_" + j.ToString() + "_" + i.ToString()];
+                            if (jj == 0 && flowLayoutPanelGrid.Controls[j].Controls.ContainsKey("Cell_" + iRow.ToString() + "_" + i.ToString())) {
+                                col = flowLayoutPanelGrid.Controls[j].Controls["Cell_" + iRow.ToString() + "_" + i.ToString()];
+                            } else if (jj == 1 && flowLayoutPanelGrid.Controls[j].Controls.ContainsKey("CellAlt_" + iRow.ToString() + "_" + i.ToString())) {
+                                col = flowLayoutPanelGrid.Controls[j].Controls["CellAlt_" + iRow.ToString() + "_" + i.ToString()];
+                            } else if (jj == 2 && flowLayoutPanelGrid.Controls[j].Controls.ContainsKey("Text_" + iRow.ToString() + "_" + i.ToString())) {
+                                col = flowLayoutPanelGrid.Controls[j].Controls["Text_" + iRow.ToString() + "_" + i.ToString()];
                             }
                             if (col != null) {
                                 // Vertical offsets inside a slot are 0 for a Label, 2 for a Button
