@@ -174,6 +174,10 @@ namespace Norrato.TOFDS.UserInterface.UserControls
 
 			logFile += "\n";
 
+			// File times are compared in UTC, so the local-day bounds are converted to match.
+			actualDateFrom = actualDateFrom.ToUniversalTime();
+			actualDateTo = actualDateTo.ToUniversalTime();
+
 			try
 			{
 				if( Directory.Exists( Preferences.AppDataPath( sLogDirName ) ) == true )
