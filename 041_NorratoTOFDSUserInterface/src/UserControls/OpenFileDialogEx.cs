@@ -320,7 +320,7 @@ namespace Norrato.TOFDS.UserInterface.UserControls
 
                 // Compute borders
                 int deltaW = ((rectWindow.Width - rectClient.Width) / 2) + rectWindow.left;
-                int deltaH = (rectWindow.Height - deltaW);
+                int deltaH = (rectWindow.Height - rectClient.Height) - ((rectWindow.Width - rectClient.Width) / 2) + rectWindow.top;
 
                 // Entries whose uidAlignWith was not found among the dialog's controls are skipped
                 // without notice.
