@@ -103,7 +103,7 @@ namespace Norrato.TOFDS.UserInterface.UserControls
             {
                 // A non-finite value is replaced by 0 at the same timestamp, so the point keeps
                 // its place on the time axis.
-                m_data = new List<KeyValuePair<DateTime, double>>();
+                m_data.Clear();
                 if (data != null)
                 {
                     //Graph is unable to plot data which has NaN or Infinity. Therefore setting it to zero.
