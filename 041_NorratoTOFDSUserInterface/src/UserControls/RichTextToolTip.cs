@@ -13,6 +13,7 @@ namespace Norrato.TOFDS.UserInterface.UserControls
     public class RichTextToolTip : ToolTip, IDisposable
     {
         private RichTextToolTipData m_ToolTipInformation;
+        private readonly RichTextToolTipData m_DefaultInformation;
 
         public RichTextToolTipData ToolTipInformation
         {
@@ -29,7 +30,7 @@ namespace Norrato.TOFDS.UserInterface.UserControls
         public RichTextToolTip()
             : base()
         {
-            m_ToolTipInformation = new RichTextToolTipData();
+            m_ToolTipInformation = m_DefaultInformation = new RichTextToolTipData();
             // OwnerDraw is needed for the Draw event to be raised; ShowAlways shows the tip even
             // when the owning form is inactive.
             OwnerDraw = true;
@@ -44,7 +45,7 @@ namespace Norrato.TOFDS.UserInterface.UserControls
         public RichTextToolTip(System.ComponentModel.IContainer _container)
             : base(_container)
         {
-            m_ToolTipInformation = new RichTextToolTipData();
+            m_ToolTipInformation = m_DefaultInformation = new RichTextToolTipData();
             OwnerDraw = true;
             ShowAlways = true;
             Draw += new DrawToolTipEventHandler(RichTextToolTip_Draw);
@@ -55,11 +56,11 @@ namespace Norrato.TOFDS.UserInterface.UserControls
         /// </summary>
         ~RichTextToolTip()
         {
-            // Runs on the finalizer thread. It empties the data object, which may also be held by
-            // a caller that passed it to Show.
+            // Runs on the finalizer thread. It empties only the tooltip's own data object, never
+            // one a caller passed to Show.
             Draw -= new DrawToolTipEventHandler(RichTextToolTip_Draw);
             Popup -= new PopupEventHandler(RichTextToolTip_Popup);
-            m_ToolTipInformation.Dispose();
+            m_DefaultInformation.Dispose();
         }
         /// <summary>
         /// Extended version of the show routine passes in on the data.
@@ -69,7 +70,7 @@ namespace Norrato.TOFDS.UserInterface.UserControls
         public void Show(RichTextToolTipData _toolTipData, IWin32Window _window)
         {
             // The caller's object is kept, not copied. Later changes to it show on the next draw,
-            // and a later plain-text Show calls Reset on it, clearing its strings.
+            // and a later plain-text Show switches back to the tooltip's own data object.
             m_ToolTipInformation = _toolTipData;
             // AllText gives the base tooltip plain text to size and show. Popup replaces that size
             // only when Width and Height are both set.
@@ -121,6 +122,7 @@ namespace Norrato.TOFDS.UserInterface.UserControls
         {
             // Reset empties the draw strings so Draw falls back to plain text, and the zero size
             // keeps the size measured from the text.
+            m_ToolTipInformation = m_DefaultInformation;
             m_ToolTipInformation.Reset();
             base.Show(_toolTip, _window);
         }
@@ -132,6 +134,7 @@ namespace Norrato.TOFDS.UserInterface.UserControls
         /// <param name="_duration">Duration the ToolTip will be displayed.</param>
         public new void Show(string _toolTip, IWin32Window _window, int _duration)
         {
+            m_ToolTipInformation = m_DefaultInformation;
             m_ToolTipInformation.Reset();
             base.Show(_toolTip, _window, _duration);
         }
@@ -144,6 +147,7 @@ namespace Norrato.TOFDS.UserInterface.UserControls
         /// <param name="_y">Y coordinate of the display position.</param>
         public new void Show(string _toolTip, IWin32Window _windows, int _x, int _y)
         {
+            m_ToolTipInformation = m_DefaultInformation;
             m_ToolTipInformation.Reset();
             base.Show(_toolTip, _windows, _x, _y);
         }
@@ -157,6 +161,7 @@ namespace Norrato.TOFDS.UserInterface.UserControls
         /// <param name="_duration">Duration the ToolTip will be displayed.</param>
         public new void Show(string _toolTip, IWin32Window _window, int _x, int _y, int _duration)
         {
+            m_ToolTipInformation = m_DefaultInformation;
             m_ToolTipInformation.Reset();
             base.Show(_toolTip, _window, _x, _y, _duration);
         }
