@@ -690,7 +690,7 @@ namespace Norrato.TOFDS.UserInterface.UserControls
                         {
                             foreach(Control ctl in Controls)
                             {
-                                if(ctl.Tag == isd)
+                                if(ctl.Tag == isd && digester == isd)
                                 {
                                     if(ctl.Name == "lblSumm1")
                                     {
