@@ -182,6 +182,8 @@ namespace Norrato.TOFDS.UserInterface.UserControls
                                         type = 3;
                                     }
 
+                                    VertexPoint lineStart = m_roiCurrentSelection.Path[index];
+                                    VertexPoint lineEnd = m_roiCurrentSelection.Path[nextIndex];
                                     // Create new roi list and update roi selecteds
                                     m_meshContainedPoints.Clear();
                                     // The clear above must follow the quad building, since the
@@ -215,7 +217,7 @@ namespace Norrato.TOFDS.UserInterface.UserControls
                                         // The new region holding both ends of the dragged line
                                         // becomes the selection, so the rest of the drag moves its
                                         // edge at path index type.
-                                        if (roi.Path.Contains(m_roiCurrentSelection.Path[index]) && roi.Path.Contains(m_roiCurrentSelection.Path[nextIndex]))
+                                        if (roi.Path.Contains(lineStart) && roi.Path.Contains(lineEnd))
                                         {
                                             m_roiCurrentSelection = roi;
                                             m_annLineIndex = type;
