@@ -408,19 +408,20 @@ namespace Norrato.TOFDS.UserInterface.UserControls
 						}
 
 						DrawChartCaptions(blackBackground, ref maxTextSize, ref chartBounds, _chartGraphics, stackedChartIndexes);
-						if (ShowZoomMap)
+						if (ShowZoomMap && _zoomOverviewGraphics != null)
 						{
+							margin = 15;
 							for (int index = 0; index < m_arrPointSets.Count; index++)
 							{
 								if (stackedChartIndexes.Contains(index) && m_displayMode == ChartDisplayModes.Normal && m_arrPointSets[index].chartFlavour.bInvert)
 								{
-									int top = m_arrPointSets[index].iChartTop + m_arrPointSets[index].iChartHeight - margin;
+									int top = _zoomOverviewBounds.Top + _zoomOverviewBounds.Height - margin;
 									margin += 15;
-									DrawInvertedChartCaptions(blackBackground, ref maxTextSize, ref _zoomOverviewBounds, _chartGraphics, index, top);
+									DrawInvertedChartCaptions(blackBackground, ref maxTextSize, ref _zoomOverviewBounds, _zoomOverviewGraphics, index, top);
 								}
 							}
 
-							DrawChartCaptions(blackBackground, ref maxTextSize, ref _zoomOverviewBounds, _chartGraphics, stackedChartIndexes);
+							DrawChartCaptions(blackBackground, ref maxTextSize, ref _zoomOverviewBounds, _zoomOverviewGraphics, stackedChartIndexes);
 						}
 					}
 				}
