@@ -284,11 +284,13 @@ namespace Norrato.TOFDS.UserInterface.UserControls
                                                         Retention1tR = posX,
                                                         Retention2tR = 0.0
                                                     };
-                                                    ChartData zedData = this.m_arrPointSets[this.m_iCurrentPointSet].dataSource.GetChartData(psGetInfo, ref sourceId);
-                                                    int nearest = zedData.FindNearest(posY);
-                                                    if ((nearest >= 0) && (nearest < zedData.Count))
+                                                    using (ChartData zedData = this.m_arrPointSets[this.m_iCurrentPointSet].dataSource.GetChartData(psGetInfo, ref sourceId))
                                                     {
-                                                        posY = zedData.XData(nearest);
+                                                        int nearest = zedData.FindNearest(posY);
+                                                        if ((nearest >= 0) && (nearest < zedData.Count))
+                                                        {
+                                                            posY = zedData.XData(nearest);
+                                                        }
                                                     }
                                                 }
                                             }
