@@ -96,7 +96,7 @@ namespace Norrato.TOFDS.UserInterface.UserControls
                         MarkupText.TruncateMarkup(g, furniture.sTitle, Font, 1000, true, out szString);
                         if (!m_bDragDrop)
                         {
-                            g.DrawOutlinedString(furniture.sTitle, Font, bBlackBack ? Brushes.White : Brushes.Black, bBlackBack ? Brushes.Black : Brushes.White, new PointF(rCanvas.Left - (rCanvas.Width - szString.Width) / 2, ptStart.Y - (szString.Height - 2)), 0);
+                            g.DrawOutlinedString(furniture.sTitle, Font, bBlackBack ? Brushes.White : Brushes.Black, bBlackBack ? Brushes.Black : Brushes.White, new PointF(rCanvas.Left + (rCanvas.Width - szString.Width) / 2, ptStart.Y - (szString.Height - 2)), 0);
                         }
                     }
                     else
