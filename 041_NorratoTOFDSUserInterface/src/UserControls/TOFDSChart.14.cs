@@ -824,11 +824,14 @@ namespace Norrato.TOFDS.UserInterface.UserControls
                                     break;
                                 case RetentionTimeUnits.MODULATIONS:
                                     // Modulations divide by the current set's ModulationPeriod, so
-                                    // a valid current set is required here. Phase and period are
+                                    // they apply only with a valid current set. Phase and period are
                                     // not rescaled in this case.
-                                    fLeft /= (float)m_arrPointSets[m_iCurrentPointSet].gcxgcChart.ModulationPeriod;
-                                    fRight /= (float)m_arrPointSets[m_iCurrentPointSet].gcxgcChart.ModulationPeriod;
-                                    dRectValue /= m_arrPointSets[m_iCurrentPointSet].gcxgcChart.ModulationPeriod;
+                                    if (m_iCurrentPointSet >= 0 && m_iCurrentPointSet < m_arrPointSets.Count)
+                                    {
+                                        fLeft /= (float)m_arrPointSets[m_iCurrentPointSet].gcxgcChart.ModulationPeriod;
+                                        fRight /= (float)m_arrPointSets[m_iCurrentPointSet].gcxgcChart.ModulationPeriod;
+                                        dRectValue /= m_arrPointSets[m_iCurrentPointSet].gcxgcChart.ModulationPeriod;
+                                    }
                                     break;
                                 default:
                                     break;
