@@ -328,7 +328,11 @@ namespace Norrato.TOFDS.UserInterface.UserControls
 											break;
 									}
 
-									Image copyImage = Image.FromStream(ms);
+									Image copyImage;
+									using (Image streamImage = Image.FromStream(ms))
+									{
+										copyImage = new Bitmap(streamImage);
+									}
 									image.Dispose();
 									image = copyImage;
 								}
@@ -368,6 +372,7 @@ namespace Norrato.TOFDS.UserInterface.UserControls
 			{
 				// Reset on every press; only a left press on the zoom frame sets them again.
 				m_bMoveZoomRectangle = false;
+				m_bMoveH2TZoomRectangle = false;
 				m_zoomSizeType = SizeType.None;
 
 				#region calculate offset  and scale
