@@ -318,13 +318,13 @@ namespace Norrato.TOFDS.UserInterface.UserControls
                     {
                         var old = ps.gcxgcChart;
                         ps.gcxgcChart = gcSett;
-                        if (old != null)
+                        if (old != null && old != gcSett)
                         {
                             old.SettingsChanged -= OnGCxGCSettingsChanged;
                             old.Clear();
                             old = null;
                         }
-                        if (gcSett != null)
+                        if (gcSett != null && gcSett != old)
                         {
                             gcSett.SettingsChanged += OnGCxGCSettingsChanged;
                         }
