@@ -357,7 +357,7 @@ namespace Norrato.TOFDS.UserInterface.UserControls
 
                                     if (listPath != null)
                                     {
-                                        listPath.Add(new Point(rCanvas.Left + (int)Math.Round((_pointSet.chartFlavour.AdjustX(peakXArr[0]) - rfZoom.X) / fRtPerPxlX, 0), rCanvas.Top + (int)Math.Round((_pointSet.chartFlavour.AdjustY(peakXArr[0], _dblNormalizeMax, dMaxChart, m_scaleType) - fZoomTop) / fRtPerPxlY)));
+                                        listPath.Add(new Point(rCanvas.Left + (int)Math.Round((_pointSet.chartFlavour.AdjustX(peakXArr[0]) - rfZoom.X) / fRtPerPxlX, 0), rCanvas.Top + (int)Math.Round((_pointSet.chartFlavour.AdjustY(peakYArr[0], _dblNormalizeMax, dMaxChart, m_scaleType) - fZoomTop) / fRtPerPxlY)));
                                     }
 
                                     // Point is a struct, so DrawSegmentLines moves only its own
