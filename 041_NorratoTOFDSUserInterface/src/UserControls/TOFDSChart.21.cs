@@ -936,7 +936,7 @@ namespace Norrato.TOFDS.UserInterface.UserControls
 
 						// only update the ratio if going from -ve to +ve.... otherwise our cursor begins "drifting"
 						// relative to the mouse
-						m_rfZoomWindow.X += xRatio * (xDelta * (m_rfZoomWindow.Height / 10));
+						m_rfZoomWindow.Y += xRatio * (xDelta * (m_rfZoomWindow.Height / 10));
 
 						if (m_rfZoomWindow.Y < m_rfZoomWindow.Top)
 							m_rfZoomWindow.Y = m_rfZoomWindow.Top;
