@@ -191,7 +191,7 @@ namespace Norrato.TOFDS.UserInterface.UserControls
                                 newPaths[newPaths.Count - 1].Add(conn);
                                 continue;
                             }
-                            if ((currentWayPoint < _wayPoints.Length) || _includeLast)
+                            if ((currentWayPoint < _wayPoints.Length - 1) || _includeLast)
                             {
                                 newPaths[newPaths.Count - 1].Add(conn);
                             }
@@ -215,8 +215,8 @@ namespace Norrato.TOFDS.UserInterface.UserControls
         /// <summary>
         /// Breadth-first route from _startPoint to _endPoint over shared region edges. Vertices
         /// already on m_meshPath are excluded, except _endPoint itself, so the new route does not
-        /// cut across the current mesh path. The loop repeats until some path steps onto _endPoint,
-        /// and _endPoint is appended only when _includeLast is set.
+        /// cut across the current mesh path. The loop repeats until some path steps onto _endPoint
+        /// or no path remains, and _endPoint is appended only when _includeLast is set.
         /// </summary>
         private List<VertexPoint> ShortestPath(VertexPoint _startPoint, VertexPoint _endPoint, bool _includeLast)
         {
@@ -287,7 +287,7 @@ namespace Norrato.TOFDS.UserInterface.UserControls
             arrPaths = new List<List<VertexPoint>>();
             arrPaths.Add(new List<VertexPoint>(new VertexPoint[] { _startPoint }));
             newPathIndex = -1;
-            while (newPathIndex < 0)
+            while (newPathIndex < 0 && arrPaths.Count > 0)
             {
                 newPaths = new List<List<VertexPoint>>();
                 foreach (List<VertexPoint> lstPaths in arrPaths)
@@ -331,7 +331,7 @@ namespace Norrato.TOFDS.UserInterface.UserControls
             }
             // newPathIndex points at the path that just reached _endPoint, which is the last one
             // added before the break.
-            return arrPaths[newPathIndex];
+            return newPathIndex >= 0 ? arrPaths[newPathIndex] : new List<VertexPoint>();
         }
 
         /// <summary>
@@ -618,6 +618,7 @@ namespace Norrato.TOFDS.UserInterface.UserControls
                             // The selected region draws them solid instead.
                             if (hi2.BorderStyle != DashStyle.Custom)
                             {
+                                Point[] borderPts = pointPath;
                                 if (hi2.OpenEnded)
                                 {
                                     // The last two vertices of an open-ended path are dropped
@@ -625,13 +626,13 @@ namespace Norrato.TOFDS.UserInterface.UserControls
                                     List<Point> ptsWithoutArrowPts = new List<Point>(pointPath);
                                     ptsWithoutArrowPts.RemoveAt(ptsWithoutArrowPts.Count - 1);
                                     ptsWithoutArrowPts.RemoveAt(ptsWithoutArrowPts.Count - 1);
-                                    pointPath = ptsWithoutArrowPts.ToArray();
+                                    borderPts = ptsWithoutArrowPts.ToArray();
                                 }
                                 // Only consecutive points are joined; no segment runs from the
                                 // last point back to the first.
-                                for (int i = 1; i < pointPath.Length; i++)
+                                for (int i = 1; i < borderPts.Length; i++)
                                 {
-                                    DrawLine(go, pn, pointPath[i - 1], pointPath[i]);
+                                    DrawLine(go, pn, borderPts[i - 1], borderPts[i]);
                                 }
                             }
 
