@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Drawing.Drawing2D;
+using System.Globalization;
 using System.Threading;
 using System.Timers;
 using System.Windows.Forms;
@@ -545,8 +546,8 @@ namespace Norrato.TOFDS.UserInterface.UserControls
         /// </summary>
         private string AnnNorm(VertexPoint ap)
         {
-            return (ap.X / m_rfDataWindow.Width).ToString("0.#########") + ", "
-              + (ap.Y / CurrentGCxGCSettings.ModulationPeriod).ToString("0.#########");
+            return (ap.X / m_rfDataWindow.Width).ToString("0.#########", CultureInfo.InvariantCulture) + ", "
+              + (ap.Y / CurrentGCxGCSettings.ModulationPeriod).ToString("0.#########", CultureInfo.InvariantCulture);
         }
 
         /// <summary>
@@ -558,9 +559,9 @@ namespace Norrato.TOFDS.UserInterface.UserControls
         {
             var p = s.Split(',');
             double x;
-            double.TryParse(p[0], out x);
+            double.TryParse(p[0], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out x);
             double y;
-            double.TryParse(p[1], out y);
+            double.TryParse(p[1], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out y);
             x *= m_rfDataWindow.Width;
             y *= CurrentGCxGCSettings.ModulationPeriod;
             return new VertexPoint((float)x, (float)y);
