@@ -604,7 +604,7 @@ namespace Norrato.TOFDS.UserInterface.UserControls
                                         // Empty data resets the selection to 0. A zed index past
                                         // the end clamps to the last point. A negative index
                                         // leaves the selection unchanged.
-                                        if (m_arrPointSets[i].chartData.Count == 0)
+                                        if (m_arrPointSets[i].chartData == null || m_arrPointSets[i].chartData.Count == 0)
                                         {
                                             m_arrPointSets[i].dZedSelectedX = 0;
                                             m_arrPointSets[i].SelectedYPercent = 0;
