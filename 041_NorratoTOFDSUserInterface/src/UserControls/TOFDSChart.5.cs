@@ -594,7 +594,7 @@ namespace Norrato.TOFDS.UserInterface.UserControls
 
                         if ((iNear >= 0) && (iLen > 0))
                         {
-                            tsData.cdOutline = cdGCxGC.Extract(iNear > 0 ? (iNear - 1) : 0, iLen);
+                            tsData.cdOutline = cdGCxGC.Extract(iNear, iLen);
 
                             // Two zero-height points at the end and start X close the outline back
                             // to the baseline.
