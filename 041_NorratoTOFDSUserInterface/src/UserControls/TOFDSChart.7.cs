@@ -387,7 +387,7 @@ namespace Norrato.TOFDS.UserInterface.UserControls
                     g.FillRectangle(Brushes.Black, new Rectangle(0, 0, iWidth, iHeight));
                 }
             }
-            else
+            else if (null != bmp)
             {
                 Bitmap newBmp = new Bitmap(iWidth, iHeight);
 
