@@ -350,7 +350,7 @@ namespace Norrato.TOFDS.UserInterface.UserControls
                         else if (m_scaleType == ScaleType.Normalized)
                         {
                             fStartY = (float)((dblNormalizeMax > 0) ? fStartY * 100 / dblNormalizeMax : 0);
-                            fScaleY = (float)(((dblNormalizeMax > 0) ? rfZoom.Bottom * 100 / dblNormalizeMax : 0) / rCanvas.Height);
+                            fScaleY = (float)((((dblNormalizeMax > 0) ? rfZoom.Bottom * 100 / dblNormalizeMax : 0) - fStartY) / rCanvas.Height);
                         }
 
                         iReturn = iEnd - iStart;
@@ -454,7 +454,7 @@ namespace Norrato.TOFDS.UserInterface.UserControls
                     else if (m_scaleType == ScaleType.Normalized)
                     {
                         fStartY = (float)((dblNormalizeMax > 0) ? fStartY * 100 / dblNormalizeMax : 0);
-                        fScaleY = (float)(((dblNormalizeMax > 0) ? rfZoomIn.Bottom * 100 / dblNormalizeMax : 0) / rCanvasIn.Height);
+                        fScaleY = (float)((((dblNormalizeMax > 0) ? rfZoomIn.Bottom * 100 / dblNormalizeMax : 0) - fStartY) / rCanvasIn.Height);
                     }
 
                     // Setup clip region
