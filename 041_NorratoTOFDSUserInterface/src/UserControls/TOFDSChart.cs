@@ -354,7 +354,7 @@ namespace Norrato.TOFDS.UserInterface.UserControls
                 {
                     AxisType axistype = AxisType.None;
                     if (m_arrPointSets != null 
-                        && m_arrPointSets.Count > 0 && m_iCurrentPointSet < m_arrPointSets.Count)
+                        && m_arrPointSets.Count > 0 && m_iCurrentPointSet >= 0 && m_iCurrentPointSet < m_arrPointSets.Count)
                     {
                         string sAxis = m_arrPointSets[m_iCurrentPointSet].dataSource.GetXAxisCaption
                             (m_arrPointSets[m_iCurrentPointSet].chartFlavour.iId, GetChartType.ChartTypeDetector2D);
@@ -378,7 +378,7 @@ namespace Norrato.TOFDS.UserInterface.UserControls
                 {
                     string sAxisCaption = string.Empty;
                     if (m_arrPointSets != null
-                        && m_arrPointSets.Count > 0 && m_iCurrentPointSet < m_arrPointSets.Count)
+                        && m_arrPointSets.Count > 0 && m_iCurrentPointSet >= 0 && m_iCurrentPointSet < m_arrPointSets.Count)
                     {
                         sAxisCaption = m_arrPointSets[m_iCurrentPointSet].dataSource.GetXAxisCaption
                             (m_arrPointSets[m_iCurrentPointSet].chartFlavour.iId, GetChartType.ChartTypeDetector2D);
@@ -1169,7 +1169,7 @@ namespace Norrato.TOFDS.UserInterface.UserControls
                 }
                 m_roiAllBounds = roiAnnotations;
                 // The undo file is written only when the current set has no file index entries.
-                if (m_iCurrentPointSet < m_arrPointSets.Count && m_arrPointSets[m_iCurrentPointSet].arrFileIndex.Count == 0)
+                if (m_iCurrentPointSet >= 0 && m_iCurrentPointSet < m_arrPointSets.Count && m_arrPointSets[m_iCurrentPointSet].arrFileIndex.Count == 0)
                 {
                     UpdateUndoFile();
                 }
