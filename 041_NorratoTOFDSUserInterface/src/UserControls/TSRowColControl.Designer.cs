@@ -53,8 +53,8 @@ namespace Norrato.TOFDS.UserInterface.UserControls
             set
             {
                 Items[(int)RowColumnToolStripItem.NumberOfRows].Enabled =
-                    Items[(int)RowColumnToolStripItem.AddRowsWithIncrement].Enabled =
-                    Items[(int)RowColumnToolStripItem.FillColumn].Enabled = value;
+                    Items["ToolsAddRowsInc"].Enabled =
+                    Items["ToolsFillCol"].Enabled = value;
             }
         }
         public bool EnableUndo { set { Items[(int)RowColumnToolStripItem.Undo].Enabled = value; } }
