@@ -204,9 +204,9 @@ namespace Norrato.TOFDS.UserInterface.UserControls
         protected virtual void OnPaintControl(object _sender, PaintEventArgs _eventArgs)
         {
             Brush backgroundBrush = new SolidBrush(BackColor);
-            // Draws with the label's own BackColor and Font; the clip rectangle also sets the
+            // Draws with the label's own BackColor and Font; the item's own area sets the
             // drawing origin.
-            DrawLabel(_eventArgs.Graphics, _eventArgs.ClipRectangle, backgroundBrush, Font);
+            DrawLabel(_eventArgs.Graphics, new Rectangle(Point.Empty, Size), backgroundBrush, Font);
         }
         /// <summary>
         /// Contructor.
