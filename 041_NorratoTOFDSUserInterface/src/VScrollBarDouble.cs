@@ -49,13 +49,13 @@ namespace Norrato.TOFDS.UserInterface
 			set 
 			{
 				m_min = value;
-				// Raw position = 65535 * Value / (Maximum - Minimum). For example, Value 1 in a
-				// span of 4 gives 16383.
-				m_iLastValue = (int)((double)65535 * (m_value / (m_max - m_min)));
+				// Raw position = 65535 * (Value - Minimum) / (Maximum - Minimum). For example, Value 1
+				// above Minimum in a span of 4 gives 16383.
+				m_iLastValue = (int)((double)65535 * ((m_value - m_min) / (m_max - m_min)));
 				// base.Value throws outside its range, so the result is clamped first.
 				base.Value = m_iLastValue < base.Minimum? base.Minimum : m_iLastValue > base.Maximum? base.Maximum : m_iLastValue;
-				base.LargeChange = (int)((double)65535 * (m_largechange / (m_max - m_min)));
-				base.SmallChange = (int)((double)65535 * (m_smallchange / (m_max - m_min)));
+				base.LargeChange = (m_max - m_min) <= 0 ? 0 : (int)((double)65535 * (m_largechange / (m_max - m_min)));
+				base.SmallChange = (m_max - m_min) <= 0 ? 0 : (int)((double)65535 * (m_smallchange / (m_max - m_min)));
 			}
 		}
 		public new double Maximum
@@ -64,10 +64,10 @@ namespace Norrato.TOFDS.UserInterface
 			set 
 			{
 				m_max = value;
-				m_iLastValue = (int)((double)65535 * (m_value / (m_max - m_min)));
+				m_iLastValue = (int)((double)65535 * ((m_value - m_min) / (m_max - m_min)));
 				base.Value = m_iLastValue < base.Minimum? base.Minimum : m_iLastValue > base.Maximum? base.Maximum : m_iLastValue;
-				base.LargeChange = (int)((double)65535 * (m_largechange / (m_max - m_min)));
-				base.SmallChange = (int)((double)65535 * (m_smallchange / (m_max - m_min)));
+				base.LargeChange = (m_max - m_min) <= 0 ? 0 : (int)((double)65535 * (m_largechange / (m_max - m_min)));
+				base.SmallChange = (m_max - m_min) <= 0 ? 0 : (int)((double)65535 * (m_smallchange / (m_max - m_min)));
 			}
 		}
 		public new double Value
@@ -76,7 +76,7 @@ namespace Norrato.TOFDS.UserInterface
 			set 
 			{
 				m_value = value;
-				m_iLastValue = (int)((double)65535 * (m_value / (m_max - m_min)));
+				m_iLastValue = (int)((double)65535 * ((m_value - m_min) / (m_max - m_min)));
 				base.Value = m_iLastValue < base.Minimum? base.Minimum : m_iLastValue > base.Maximum? base.Maximum : m_iLastValue;
 			}
 		}
@@ -191,8 +191,8 @@ namespace Norrato.TOFDS.UserInterface
 						case ScrollEventType.ThumbPosition:
 						case ScrollEventType.ThumbTrack:
 							// Scales the thumb position back to a double. For example, 65535 with
-							// a span of 4 gives 4.0.
-							Value = e.NewValue * (m_max - m_min) / 65535;
+							// a span of 4 gives Minimum + 4.0.
+							Value = m_min + e.NewValue * (m_max - m_min) / 65535;
 							break;
 					}
 
