@@ -16,6 +16,8 @@ namespace Norrato.TOFDS.UserInterface.Visualization
     public ImageUpdateEventArgs(IChartDataSource cd, int iFlavour, int w, int h, System.Drawing.RectangleF r)
     {
       Response = null;
+      DataSource = cd;
+      Flavour = iFlavour;
       Width = w;
       Height = h;
       ZoomRect = r;
