@@ -266,6 +266,18 @@ namespace Brimerel.Automation.Motion.Devices.UpgradeLogic
                         failed = true;
                         return;
                     }
+
+                    if (!string.IsNullOrEmpty(currentModuleConfig.FileSystemImageFile))
+                    {
+                        string imageFile = Path.Combine(AssetPath, currentModuleConfig.FileSystemImageFile);
+
+                        if (!File.Exists(imageFile))
+                        {
+                            failureReason = "Cannot find required file \"" + imageFile + "\".";
+                            failed = true;
+                            return;
+                        }
+                    }
                 }
 
                 int channelsUpgraded = 0;
@@ -351,7 +363,7 @@ namespace Brimerel.Automation.Motion.Devices.UpgradeLogic
                             // Both channels are moved off their configured addresses before the
                             // image is sent. The same fixed addresses are used afterwards to move
                             // them back.
-                            module.SettingSet("address", currentModuleConfig.ModuleDefaultAddress);
+                            module.SettingSet("address", 126);
                         
                             if (isDualChannel)
                             {
@@ -382,7 +394,7 @@ namespace Brimerel.Automation.Motion.Devices.UpgradeLogic
 
                             if (isDualChannel)
                             {
-                                module.Address = currentModuleConfig.ModuleDefaultAddress + 1;
+                                module.Address = 127;
                                 module.SettingSet("address", currentModuleConfig.Channels[1].Address);
                             }
 
@@ -550,6 +562,9 @@ namespace Brimerel.Automation.Motion.Devices.UpgradeLogic
             stepDescription = ("Initialising...");
             failed = false;
             likelyCorrupted = false;
+            complete = false;
+            cancelled = false;
+            failureReason = null;
             Cancel = false;
 
             Thread thread = new Thread(UpgradeTask);
