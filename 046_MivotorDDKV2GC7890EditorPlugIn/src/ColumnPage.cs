@@ -514,7 +514,7 @@ namespace Mivotor.DDK.V2.GC7890.EditorPlugIn
 
 				foreach (var controller in controllerArray)
 				{
-					if (controller.EditorComponent.IsActive != false)
+					if (controller != null && controller.EditorComponent.IsActive != false)
 					{
 						// Only controllers that are not marked inactive and carry a binding value
 						// have their step moved to stage 0.
