@@ -611,7 +611,7 @@ namespace Mivotor.DDK.V2.GC7890.EditorPlugIn
         {
             get
             {
-                  return this.m_Detector.Symbol as IDevice;
+                  return this.m_Detector != null ? this.m_Detector.Symbol as IDevice : this.m_Channel as IDevice;
 
             }
         }
