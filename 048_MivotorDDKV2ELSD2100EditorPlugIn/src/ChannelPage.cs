@@ -31,6 +31,7 @@ namespace Mivotor.DDK.V2.ELSD2100.EditorPlugIn
     private IConstraintError m_AcqOffConstraintError;
     private DataAcquisitionComponent m_DataAcquisitionComponent;
     private bool m_NeedToDisplayError;
+    private bool m_DefaultsApplied;
 
     public ChannelPage(IDetector detector)
     {
@@ -136,13 +137,17 @@ namespace Mivotor.DDK.V2.ELSD2100.EditorPlugIn
       // methods keep their stored values.
       if (m_EditorMethod.Mode == EditMode.Create)
       {
-        (teboNebulizerTemperature.Controller.SymbolValue as INumericSymbolValue).Value = DefaultTemperature;
-        (teboEvaporatorTemperature.Controller.SymbolValue as INumericSymbolValue).Value = DefaultTemperature;
+        if (!m_DefaultsApplied)
+        {
+          (teboNebulizerTemperature.Controller.SymbolValue as INumericSymbolValue).Value = DefaultTemperature;
+          (teboEvaporatorTemperature.Controller.SymbolValue as INumericSymbolValue).Value = DefaultTemperature;
+        }
         CreateAutozeroCommand();
-        if (m_StandbyStep != null)
+        if (m_StandbyStep != null && !m_DefaultsApplied)
         {
           (m_StandbyStep.PropertySymbolValue as INumericSymbolValue).Value = 0;
         }
+        m_DefaultsApplied = true;
       }
 
       HandleConstraintError(!CheckAcqOffTimeValid());
@@ -150,7 +155,7 @@ namespace Mivotor.DDK.V2.ELSD2100.EditorPlugIn
 
     private void Component_PageValidationEvent(object sender, PageValidationArgs e)
     {
-      if (!CheckAcqOffTimeValid() && m_EditorMethod.Mode == EditMode.Create)
+      if (!CheckAcqOffTimeValid())
       {
         e.Fail(Resources.InvalidAcqTime, teboAcqOff);        
         HandleConstraintError(true);
