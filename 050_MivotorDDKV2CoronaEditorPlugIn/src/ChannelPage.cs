@@ -207,7 +207,8 @@ namespace Mivotor.DDK.V2.Corona.EditorPlugIn
                 // the page.
                 m_DcrController.EditorComponent.Enabled = false;
                 coboDcr.Enabled = false;
-                m_FilterController.EditorComponent.Enabled = false;
+                if (m_FilterController != null)
+                    m_FilterController.EditorComponent.Enabled = false;
                 coboFilter.Enabled = false;
                 if (m_IsUltraRS)
                 {
