@@ -105,7 +105,7 @@ namespace Mivotor.DDK.V2.Corona.EditorPlugIn
             m_Data_Collection_Rate = Initial(m_SourceMainDevice, "Data_Collection_Rate");
             // The gain range lives on the first child device that has a GainRange property. If
             // there is none, it stays null.
-            var detectorChannel = m_SourceMainDevice.Children.FirstOrDefault(s => s.Child("GainRange") != null);
+            var detectorChannel = m_SourceMainDevice == null ? null : m_SourceMainDevice.Children.FirstOrDefault(s => s.Child("GainRange") != null);
             if (detectorChannel != null)
             {
                 m_GainRange = Initial(detectorChannel, "GainRange");
