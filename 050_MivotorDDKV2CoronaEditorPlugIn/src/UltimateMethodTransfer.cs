@@ -434,12 +434,12 @@ namespace Mivotor.DDK.V2.Corona.EditorPlugIn
             if (foundStep == null)
             {
                 foundStep = component.CreateStep(dataCollectionRateProp) as IPropertyStep;
-                (foundStep.SymbolValue as INumericSymbolValue).Value = Double.Parse(parameter[0]);
+                (foundStep.SymbolValue as INumericSymbolValue).Value = Double.Parse(parameter[0], CultureInfo.InvariantCulture);
                 firstStageTimeStep.SymbolSteps.Add(foundStep);
             }
             else
             {
-                (foundStep.SymbolValue as INumericSymbolValue).Value = Double.Parse(parameter[0]);
+                (foundStep.SymbolValue as INumericSymbolValue).Value = Double.Parse(parameter[0], CultureInfo.InvariantCulture);
             }
             return true;
         }
