@@ -248,11 +248,11 @@ namespace Mivotor.DDK.V2.Corona.EditorPlugIn
       if (prev == null)
       {
         prev = component.CreateStep (dataCollectionRateProp) as IPropertyStep;
-        (prev.SymbolValue as INumericSymbolValue).Value = double.Parse (parameter[0]);
+        (prev.SymbolValue as INumericSymbolValue).Value = double.Parse (parameter[0], CultureInfo.InvariantCulture);
         stage.SymbolSteps.Add (prev);
       }
       else
-        (prev.SymbolValue as INumericSymbolValue).Value = double.Parse (parameter[0]);
+        (prev.SymbolValue as INumericSymbolValue).Value = double.Parse (parameter[0], CultureInfo.InvariantCulture);
       return true;
     }
   }
