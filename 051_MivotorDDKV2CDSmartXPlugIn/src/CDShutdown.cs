@@ -95,13 +95,15 @@ namespace Mivotor.DDK.V2.CD.SmartXPlugIn
         {
             // Keeps the setpoint node's enabled state in step with the category, so the
             // temperature is editable only while the category is selected.
-            m_TemperatureActualNode.Enabled = m_Category.Selected;
+            if (m_TemperatureActualNode != null)
+                m_TemperatureActualNode.Enabled = m_Category.Selected;
         }
 
         private void OnStandbySelectedChanged(object sender, EventArgs e)
         {
             // Same rule as for shutdown, applied to the standby tree.
-            m_StandbyTemperatureActualNode.Enabled = m_StandbyCategory.Selected;
+            if (m_StandbyTemperatureActualNode != null)
+                m_StandbyTemperatureActualNode.Enabled = m_StandbyCategory.Selected;
         }
 
         private void AddShutdownTask(ISmartXPropertyNode node)
