@@ -715,7 +715,8 @@ namespace Brimerel.Torrerix.Sii.Implementation
 				}
 				else
 				{
-					m_CmSdk.GetUnitConverter().TryConvert( injection.Volume.Unit, sendUnit, injection.Volume.Value, out convertedVolume );
+					if( !m_CmSdk.GetUnitConverter().TryConvert( injection.Volume.Unit, sendUnit, injection.Volume.Value, out convertedVolume ) )
+						throw new SiiControlException( string.Format( "Volume unit '{0}' could not be converted to '{1}'.", injection.Volume.Unit, sendUnit ) );
 					//Incomlete unit implementation need to round see GC-13959
 					convertedVolume = Math.Round( convertedVolume, precision );
 				}
@@ -725,7 +726,8 @@ namespace Brimerel.Torrerix.Sii.Implementation
 				//not supported feature
 				//Torrerix does change injection volume unit in case that user change e.g. flow from mL/min back to uL/min
 				// Will be supported when the flow is available over the SDK API
-				m_CmSdk.GetUnitConverter().TryConvert( injection.Volume.Unit, sdkInjectionVolumeUnit, injection.Volume.Value, out convertedVolume );
+				if( !m_CmSdk.GetUnitConverter().TryConvert( injection.Volume.Unit, sdkInjectionVolumeUnit, injection.Volume.Value, out convertedVolume ) )
+					throw new SiiControlException( string.Format( "Volume unit '{0}' could not be converted to '{1}'.", injection.Volume.Unit, sdkInjectionVolumeUnit ) );
 			}
 			return convertedVolume;
 		}
