@@ -221,7 +221,14 @@ namespace Brimerel.Torrerix.Sii.Implementation
 					Util.PushLog4NetContext(m_Config);
 					if (InstrumentControllerConnection.IsConnected(m_SdkInstrument))
 					{
-						UnSubscribeFromInstrumentCallback();
+						try
+						{
+							UnSubscribeFromInstrumentCallback();
+						}
+						catch (CommunicationObjectFaultedException)
+						{
+							s_Logger.Warn("UnSubscribeFromInstrumentCallback failed. But disconnecting anyhow.");
+						}
 					}
 					if (null != m_SdkInstrument)
 					{
