@@ -114,9 +114,9 @@ namespace Brimerel.Torrerix.Sii.Implementation
 
                 Uri injectionUri = null;
                 string replicateId = string.Empty;
-                if (properties.Injection != null)
+                if (!string.IsNullOrEmpty(properties.Injection))
                 {
-                    // This throws UriFormatException for an empty, relative or malformed string.
+                    // This throws UriFormatException for a relative or malformed string.
                     // Because the argument is built before the switch, such an Injection value
                     // also fails SmartX and diagnostic events, which never use it.
                     injectionUri = new Uri(properties.Injection);
