@@ -64,8 +64,10 @@ namespace Brimerel.Torrerix.Sii.Implementation
                                 object messageParameter = requestMessage.Parameters[i];
                                 // A method parameter of type object accepts any message parameter,
                                 // but int[] against int is rejected. A null message parameter
-                                // throws here on GetType.
-                                if (!parameterInfo.ParameterType.IsAssignableFrom(messageParameter.GetType()))
+                                // is accepted unless the parameter type is a non-nullable value type.
+                                if (messageParameter == null
+                                    ? (parameterInfo.ParameterType.IsValueType && Nullable.GetUnderlyingType(parameterInfo.ParameterType) == null)
+                                    : !parameterInfo.ParameterType.IsAssignableFrom(messageParameter.GetType()))
                                     throw new Exception(string.Format(Resource.ERR_IncompatibleParameterType, parameterInfo, messageParameter));
                                 ++i;
                             }
