@@ -46,9 +46,10 @@ namespace Brimerel.Torrerix.Sii.Implementation
             SleepAfterInstrumentQueueIdle = new TimeSpan(0, 0, 0);
             TunnelTimeout = new TimeSpan(0, 1, 30);
             MaxRetryTakeControl = 5;
+            ConvertInjectVolume = true;
 
-            // A missing file only logs a warning. ConvertInjectVolume is not assigned on that
-            // path, so it stays false. Once the file has been read, a missing or invalid key
+            // A missing file only logs a warning. ConvertInjectVolume keeps its default of true
+            // on that path. Once the file has been read, a missing or invalid key also
             // yields true.
             if (System.IO.File.Exists(configFilePath))
             {
