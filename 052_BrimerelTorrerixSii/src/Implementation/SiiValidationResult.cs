@@ -28,12 +28,13 @@ namespace Brimerel.Torrerix.Sii.Implementation
         }
 
         /// <summary>
-        /// Null results count as valid and leave Items unassigned. Only Error or Fatal items make
+        /// Null results count as valid with an empty Items list. Only Error or Fatal items make
         /// the result invalid; other levels do not.
         /// </summary>
         internal SiiValidationResult(IReadyCheckResults checkResults)
         {
             IsValid = true;
+            Items = new List<IReadyCheckResultItem>();
             if (checkResults != null)
             {
                 Items = checkResults.Items;
