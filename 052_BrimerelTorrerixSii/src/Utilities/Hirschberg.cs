@@ -80,7 +80,7 @@ namespace Brimerel.Torrerix.Sii.Utilities
             }
             for (int i = p2 - 1; i >= p1; i--)
             {
-                F[i % 2, q2] = F[(i + 1) % 2, q2] + 1;
+                F[i % 2, q2] = 0;
                 for (int j = q2 - 1; j >= q1; j--)
                 {
                     T o = list1[i];
