@@ -644,10 +644,11 @@ namespace Mivotor.DDK.V2.VFLD.EditorPlugIn
                 return;
             }
             if (m_ScanFilterWheelWavelength != null && m_StartExcitationWlControl != null 
-                && m_ScanOffsetWlControl != null)
+                && m_ScanOffsetWlControl != null
+                && !ConditionChecker.CheckScanFilterWheelLimitations(m_ScanFilterWheelWavelength,
+                    m_StartExcitationWlControl.GetSymbolValue(), m_ScanOffsetWlControl.GetSymbolValue()))
             {
-                ConditionChecker.CheckScanFilterWheelLimitations(m_ScanFilterWheelWavelength,
-                    m_StartExcitationWlControl.GetSymbolValue(), m_ScanOffsetWlControl.GetSymbolValue());  
+                return;
             }
             ResetErrorsAndWarnings();
             if (m_StartExcitationWlControl != null && m_EndExcitationWlControl != null && 
