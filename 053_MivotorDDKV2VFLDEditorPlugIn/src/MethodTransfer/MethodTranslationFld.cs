@@ -169,7 +169,7 @@ namespace Mivotor.DDK.V2.VFLD.EditorPlugIn.MethodTransfer
                 // the first such device found on the target.
                 if (flDevices.Count > 0 && source.Name == flDevices[0].Name)
                 {
-                    return m_targetFLFieldDevice.Path;
+                    return m_targetFLFieldDevice != null ? m_targetFLFieldDevice.Path : string.Empty;
                 }
 
                 List<Channel> emissionChannels = GetSourceEmissionChannels(sourceMainDevice, editMethod, false);
