@@ -318,10 +318,9 @@ public class TimetablePage : System.Windows.Forms.UserControl, IInitPage
                 }
             }
         }
-        // The checks are chained with &&, so each later check runs only when every earlier
-        // condition holds; the filter-wheel check needs all of them, including both availability
-        // flags.
-        if (ConditionChecker.CheckEmWavelengthMinimum(m_EmCursor, m_FilterWheelAvailable) && ConditionChecker.CheckDifferenceExEmWavelength(m_ExCursor, m_EmCursor, showErrorsForFields: true) && m_Is2ndPmtAvailable && ConditionChecker.CheckPmtLimitations(m_EmCursor, m_PmtCursor) && m_FilterWheelAvailable)
+        // The checks are chained with && and stop at the first that fails, as on the channel page;
+        // the PMT check runs only with a second PMT, the filter-wheel check only with a filter wheel.
+        if (ConditionChecker.CheckEmWavelengthMinimum(m_EmCursor, m_FilterWheelAvailable) && ConditionChecker.CheckDifferenceExEmWavelength(m_ExCursor, m_EmCursor, showErrorsForFields: true) && (!m_Is2ndPmtAvailable || ConditionChecker.CheckPmtLimitations(m_EmCursor, m_PmtCursor)) && m_FilterWheelAvailable)
         {
             ConditionChecker.CheckFilterWheelLimitations(m_FilterWheelCursor, m_EmCursor, showErrorsForFields: true);
         }
