@@ -273,15 +273,11 @@ namespace BrimerelFisher.Foundation.Acquisition
 							Vial = acquisitionSample.Vial
 						};
 
-						// Empty texts are dropped, so positions are not kept. For example, texts
-						// ["a", "", "c"] go out as ["a", "c"], and Create puts "c" back in slot 1
-						// rather than slot 2.
+						// Null or empty texts are sent as empty strings rather than dropped, so
+						// every text keeps its position.
 						foreach(var text in acquisitionSample.UserText)
 						{
-							if(!string.IsNullOrEmpty(text))
-							{
-								dataContractAcquisitionSample.UserText.Add(text);
-							}
+							dataContractAcquisitionSample.UserText.Add(!string.IsNullOrEmpty(text) ? text : string.Empty);
 						}
 						dataContractAcquisitionSamples.Add(dataContractAcquisitionSample);
 					}
