@@ -307,6 +307,21 @@ namespace BrimerelFisher.Foundation.Acquisition
                     }
                 }
             }
+            catch (MessageQueueException)
+            {
+            }
+            catch (ObjectDisposedException)
+            {
+            }
+            catch (InvalidOperationException)
+            {
+            }
+            catch (FormatException)
+            {
+            }
+            catch (ArgumentNullException)
+            {
+            }
             finally
             {
                 if (_isSubscribed)
@@ -324,7 +339,10 @@ namespace BrimerelFisher.Foundation.Acquisition
                 {
                     RegisteredConnections.Remove(connectionId);
                 }
-                RegistrationAcknowledgement[connectionId].Set();
+                if (isSuccess)
+                {
+                    RegistrationAcknowledgement[connectionId].Set();
+                }
             }
         }
 
