@@ -68,7 +68,7 @@ namespace BrimerelFisher.Foundation.Acquisition
                 {
                     eventQueue.SetPermissions(
                         identity.ToString(),
-                        MessageQueueAccessRights.GenericRead | MessageQueueAccessRights.GenericWrite | MessageQueueAccessRights.DeleteQueue,
+                        MessageQueueAccessRights.GenericWrite,
                         AccessControlEntryType.Allow);
                 }
 
