@@ -180,7 +180,7 @@ namespace BrimerelFisher.Foundation.Acquisition
         /// <returns>true if two objects are equal, false otherwise</returns>
         public static bool operator ==(PeerType x, PeerType y)
         {
-            return x.Equals(y);
+            return object.Equals(x, y);
         }
 
         /// <summary>
@@ -191,7 +191,7 @@ namespace BrimerelFisher.Foundation.Acquisition
         /// <returns>true if two objects are not equal, false otherwise</returns>
         public static bool operator !=(PeerType x, PeerType y)
         {
-            return !x.Equals(y);
+            return !object.Equals(x, y);
         }
 
         /// <summary>
@@ -200,7 +200,7 @@ namespace BrimerelFisher.Foundation.Acquisition
         /// <returns>the hash code</returns>
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            return _current.GetHashCode() ^ _entityId.GetHashCode();
         }
 
         /// <summary>
@@ -210,6 +210,11 @@ namespace BrimerelFisher.Foundation.Acquisition
         /// <returns>true if two objects are equal, false otherwise</returns>
         public override bool Equals(object obj)
         {
+            if (!(obj is PeerType))
+            {
+                return false;
+            }
+
             bool ret = 0 == _current.CompareTo(((PeerType)obj)._current);
             if (ret && _current == Entity._current)
             {
