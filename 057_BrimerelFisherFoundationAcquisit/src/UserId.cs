@@ -23,17 +23,6 @@ namespace BrimerelFisher.Foundation.Acquisition
 		}
 
 		/// <summary>
-		/// Ends an impersonation that is still active when the object is collected.
-		/// </summary>
-		~UserId()
-		{
-			if (IsImpersonating)
-			{
-				Undo();
-			}
-		}
-
-		/// <summary>
 		/// Starts impersonating the user. Returns true if impersonation was started.
 		/// </summary>
 		public bool Impersonate()
