@@ -5,6 +5,7 @@ using System.Linq;
 using System.Windows.Forms;
 using System.Xml;
 using Norrato.TOFDS.GlobalObject;
+using Norrato.TOFDS.UserInterface;
 using Norrato.TOFDS.UserInterface.UserControls;
 using Xunit;
 
@@ -137,6 +138,30 @@ namespace Program.Tests.F041
                 Assert.True(zooms.Count > n);
                 Assert.Equal(data.Width, zooms[zooms.Count - 1].Width, 3);
             }
+        }
+
+        [Fact]
+        public void ScrollBarsMapTheirRangeAndEndAtTheLastZoomWindow()
+        {
+            // Minimum set before Maximum passes through an empty range, which must not throw.
+            HScrollBarDouble bar = new HScrollBarDouble() { LargeChange = 2 };
+            VScrollBarDouble vbar = new VScrollBarDouble() { LargeChange = 2 };
+            bar.Minimum = 10;
+            vbar.Minimum = 10;
+            bar.Maximum = 20;
+            bar.Value = 15;
+            ScrollBar raw = bar;
+            Assert.Equal(32767, raw.Value);
+            Ui.Call(bar, "OnScroll", bar, new ScrollEventArgs(ScrollEventType.ThumbTrack, 32767, 16383));
+            Assert.Equal(12.5, bar.Value, 3);
+
+            // As the chart sets it: a window of 20 at the end of 100 data puts the thumb at its end.
+            HScrollBarDouble chartBar = new HScrollBarDouble();
+            chartBar.Maximum = 100;
+            chartBar.LargeChange = 20;
+            chartBar.Value = 80;
+            raw = chartBar;
+            Assert.InRange(raw.Value, raw.Maximum - raw.LargeChange - 1, raw.Maximum - raw.LargeChange + 1);
         }
 
         [Fact]

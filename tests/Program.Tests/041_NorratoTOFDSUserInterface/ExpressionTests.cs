@@ -84,6 +84,35 @@ namespace Program.Tests.F041
         }
 
         [Fact]
+        public void ChartToolbarOffersNoAdditionalChartButtonsBeforeItHasCharts()
+        {
+            ChartToolStrip strip = new ChartToolStrip();
+            using (Form form = Ui.Host(strip, 700, 80))
+            {
+                // A button without its chart would throw when clicked.
+                foreach (ToolStripButton button in strip.Items.OfType<ToolStripButton>().Where(b => b.Available && b.ToolTipText.StartsWith("Additional Chart")).ToList())
+                    button.PerformClick();
+            }
+        }
+
+        [Fact]
+        public void ToolbarCategoryShowsAnItemAddedAfterItsOnlyItemWasHidden()
+        {
+            CategorizedToolbar toolbar = new CategorizedToolbar() { Name = "Toolbar" + Guid.NewGuid().ToString("N") };
+            UserManager.SetUserConfigValue("CustomToolbar_" + toolbar.Name, "<Category name=\"Zoom\"><Item name=\"Zoom in\" visible=\"0\" /></Category>");
+            using (Form form = Ui.Host(toolbar, 400, 80))
+            {
+                toolbar.Add("Zoom", new ToolStripButton("In") { ToolTipText = "Zoom in" });
+                Control category = toolbar.Controls["Zoom"];
+                Assert.False(category.Visible);
+                ToolStripButton zoomOut = new ToolStripButton("Out") { ToolTipText = "Zoom out" };
+                toolbar.Add("Zoom", zoomOut);
+                Assert.True(category.Visible);
+                Assert.True(zoomOut.Visible);
+            }
+        }
+
+        [Fact]
         public void AnnotationStyleAndSubPeakMenusListEachEntryOnce()
         {
             ChartToolStrip strip = new ChartToolStrip() { PeakData = true, AnnotationData = true };

@@ -63,6 +63,43 @@ namespace Program.Tests.F041
                 Assert.Equal(open, panel.Height);
             }
         }
+
+        [Fact]
+        public void DropDownPanelFloatsInItsOwnWindowAndDocksAgain()
+        {
+            DropDownPanel panel = new DropDownPanel() { Text = "Analyte", Size = new System.Drawing.Size(200, 150), AllowUndock = true };
+            using (Form form = new Form() { Size = new System.Drawing.Size(300, 300) })
+            {
+                form.Controls.Add(panel);
+                form.Show();
+                panel.IsUndocked = true;
+                Assert.True(panel.IsUndocked);
+                Assert.NotSame(panel, panel.Panel.Parent);
+                panel.IsUndocked = false;
+                Assert.False(panel.IsUndocked);
+                Assert.Same(panel, panel.Panel.Parent);
+            }
+        }
+
+        [Fact]
+        public void EachComboColumnKeepsItsOwnChoices()
+        {
+            DataGridView view = new DataGridView() { AllowUserToAddRows = false };
+            DataGridViewNewCombBoxColumn units = new DataGridViewNewCombBoxColumn(), gases = new DataGridViewNewCombBoxColumn();
+            view.Columns.Add(units);
+            view.Columns.Add(gases);
+            using (Form form = Ui.Host(view, 300, 200))
+            {
+                view.Rows.Add(2);
+                units.Items = new List<object> { "mL/min", "L/min" };
+                gases.Items = new List<object> { "Helium", "Hydrogen" };
+                gases.DropDownStyle = ComboBoxStyle.DropDownList;
+                units.DropDownStyle = ComboBoxStyle.DropDown;
+                NewComboBoxCell cell = (NewComboBoxCell)view.Rows[1].Cells[0];
+                Assert.Equal(new object[] { "mL/min", "L/min" }, cell.Items);
+                Assert.Equal(ComboBoxStyle.DropDownList, ((NewComboBoxCell)view.Rows[1].Cells[1]).DropDownStyle);
+            }
+        }
     }
 }
 

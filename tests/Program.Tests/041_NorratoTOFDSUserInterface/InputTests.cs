@@ -38,6 +38,20 @@ namespace Program.Tests.F041
         }
 
         [Fact]
+        public void CheckedRadioButtonStoresItsValue()
+        {
+            Panel group = new Panel();
+            LockableRadioButton split = new LockableRadioButton() { Key = "InletMode", AssociatedValue = "Split" };
+            LockableRadioButton splitless = new LockableRadioButton() { Key = "InletMode", AssociatedValue = "Splitless" };
+            group.Controls.Add(split);
+            group.Controls.Add(splitless);
+            splitless.Checked = true;
+            VolatileData method = new VolatileData();
+            Assert.True(splitless.TransferValueTo(method));
+            Assert.Equal("Splitless", method.GetConfigValue("InletMode", "", 1));
+        }
+
+        [Fact]
         public void NumericDoubleUpDownClampsAndReportsValuesOutsideItsLimits()
         {
             NumericDoubleUpDown nud = new NumericDoubleUpDown() { Minimum = 0.5, Maximum = 10, DecimalPlaces = 2 };

@@ -93,6 +93,20 @@ namespace Program.Tests.F041
                 Assert.Equal(0, sheet.Rebuilds);
             }
         }
+
+        [Fact]
+        public void EmptyFormulaCellIsNotEdited()
+        {
+            Sheet sheet = new Sheet();
+            using (Form form = Ui.Host(sheet, 400, 300))
+            {
+                sheet.PopulateGrid(new[] { "{Oven}+10" }, 0);
+                sheet.Grid.Columns.Add(new FunctionEditColumn() { Name = "Next" });
+                sheet.Grid.CurrentCell = sheet.Grid.Rows[0].Cells[1];
+                Assert.False(sheet.Grid.BeginEdit(true));
+                Assert.Null(sheet.Grid.Rows[0].Cells[1].Value);
+            }
+        }
     }
 }
 
