@@ -44,6 +44,24 @@ namespace Program.Tests.F041
         }
 
         [Fact]
+        public void LabelsBesideTheOpenEndedAndSolventBoxesSetTheRegionsFlags()
+        {
+            Ui.NewAppData();
+            RegionOfInterest region = new RegionOfInterest(null) { Name = "Decane" };
+            using (AnnotationProperties properties = new AnnotationProperties())
+            {
+                properties.Annotation = region;
+                int completed = 0;
+                properties.AnnotationChangeComplete += (s, e) => completed++;
+                Ui.Call(Ui.Find<Label>(properties, "labelOpenEnded"), "OnClick", EventArgs.Empty);
+                Ui.Call(Ui.Find<Label>(properties, "labelSolvent"), "OnClick", EventArgs.Empty);
+                Assert.True(region.OpenEnded);
+                Assert.True(region.IsSolvent);
+                Assert.Equal(2, completed);
+            }
+        }
+
+        [Fact]
         public void RegionIsHitMovedAndTheMoveUndoneAndRedone()
         {
             Form form;

@@ -38,6 +38,32 @@ namespace Program.Tests.F041
         }
 
         [Fact]
+        public void WizardGoesBackToThePageTheInstrumentAsksForAfterTheUserMovedOn()
+        {
+            QueryUserEventArgs args = new QueryUserEventArgs()
+            {
+                Caption = "Tool change",
+                Text = "<WizardPage Name='Fit'><Caption>Fit the tool</Caption><Button Text='Check'>Goto:Check</Button></WizardPage>" +
+                       "<WizardPage Name='Check'><Caption>Checking the tool</Caption><Button Text='Done'>Done</Button></WizardPage>"
+            };
+            using (QueryUser query = new QueryUser(args))
+            {
+                query.Show();
+                Application.DoEvents();
+                Label page = Ui.Find<Label>(query, "LabelPageDescription");
+                Assert.Equal("Fit the tool", page.Text);
+                foreach (Control c in Ui.Find<Panel>(query, "PanelButtonArray").Controls)
+                    if (c is Button && c.Text == "Check")
+                        ((Button)c).PerformClick();
+                Assert.Equal("Checking the tool", page.Text);
+
+                // The instrument finds the tool missing and sends the user back to the first page.
+                query.UpdateArguments(new QueryUserEventArgs("<CurrentPage>Fit</CurrentPage>"));
+                Assert.Equal("Fit the tool", page.Text);
+            }
+        }
+
+        [Fact]
         public void InteropDialogKeepsItsParametersAndChecksTheDllsExports()
         {
             using (InteropDialog dialog = new InteropDialog())

@@ -36,6 +36,30 @@ namespace Program.Tests.F041
         }
 
         [Fact]
+        public void SnapshotDetailsShowBracesAndADeletedSnapshotLeavesBothLists()
+        {
+            Ui.NewAppData();
+            SnapShotData data = new SnapShotData() { Name = "Run 43", Author = "Lab {2}", Comments = @"C:\runs" };
+            SnapShotManager.SaveSnapshot(new List<IChartDataSource> { new SyntheticSource() }, data);
+
+            using (OpenSnapshotDialog dialog = new OpenSnapshotDialog())
+            {
+                TreeView tree = Ui.Find<TreeView>(dialog, "treeViewDataExplorer");
+                Control panel = tree.Parent.Parent;
+                Ui.Call(panel, "OnTreeViewNodeMouseClick", tree, new TreeNodeMouseClickEventArgs(tree.Nodes[1], MouseButtons.Left, 1, 0, 0));
+                TreeNode byDate = tree.Nodes[0].Nodes[0];
+                Ui.Call(panel, "OnTreeViewNodeMouseClick", tree, new TreeNodeMouseClickEventArgs(byDate, MouseButtons.Left, 1, 0, 0));
+                string details = ((RichTextBox)Ui.Field(panel, "snapshotDetails")).Text;
+                Assert.Contains("Lab {2}", details);
+                Assert.Contains(@"C:\runs", details);
+
+                Ui.Call(panel, "OnDeleteSnapShot", byDate.ContextMenuStrip.Items[0], EventArgs.Empty);
+                Assert.Empty(tree.Nodes[0].Nodes);
+                Assert.Empty(tree.Nodes[1].Nodes);
+            }
+        }
+
+        [Fact]
         public void LogFoldersOfTheChosenDaysAreZipped()
         {
             string appData = Ui.NewAppData();

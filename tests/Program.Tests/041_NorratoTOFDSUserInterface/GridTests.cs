@@ -106,6 +106,7 @@ namespace Program.Tests.F041
 namespace Program.Tests.F041
 {
     using System.Drawing;
+    using System.Linq;
     using Norrato.TOFDS.UserInterface.UserControls;
 
     /// <summary>A sequence and its samples, as the queue shows them.</summary>
@@ -149,6 +150,23 @@ namespace Program.Tests.F041
                 copied = null;
                 queue.Drop(new object[] { "text" }, DragDropEffects.Copy, queue.PointToScreen(new Point(10, 40)));
                 Assert.Null(copied);
+            }
+        }
+
+        [Fact]
+        public void ButtonListScrolledToTheEndShowsTheShorterListItIsGivenNext()
+        {
+            ButtonList list = new ButtonList();
+            using (Form form = Ui.Host(list, 200, 200))
+            {
+                list.Items = Enumerable.Range(0, 20).Select(i => new KeyValuePair<string, object>("Sequence " + i, i)).ToArray();
+                VScrollBar bar = (VScrollBar)Ui.Field(list, "vScrollBar");
+                bar.Value = bar.Maximum - bar.LargeChange + 1;
+                Ui.Call(list, "OnScroll", bar, new ScrollEventArgs(ScrollEventType.EndScroll, bar.Value));
+
+                list.Items = Enumerable.Range(0, 8).Select(i => new KeyValuePair<string, object>("Sequence " + i, i)).ToArray();
+                Assert.Equal(Ui.Find<CheckBox>(list, "Button0").Tag, list.FirstVisibleItem);
+                Assert.True(Ui.Find<CheckBox>(list, "Button0").Visible);
             }
         }
     }

@@ -65,6 +65,18 @@ namespace Program.Tests.F041
         }
 
         [Fact]
+        public void NumericDoubleUpDownKeepsItsValueWhenPastedTextIsNoNumber()
+        {
+            NumericDoubleUpDown nud = new NumericDoubleUpDown() { Minimum = 0, Maximum = 10, DecimalPlaces = 2 };
+            nud.Value = 3.25;
+            TextBox entry = (TextBox)Ui.Field(nud, "m_txtNumEntry");
+            entry.Text = "3.2x";
+            Ui.Call(nud, "OnLostFocus", entry, EventArgs.Empty);
+            Assert.Equal(3.25, nud.Value);
+            Assert.Equal(3.25.ToString("0.00"), entry.Text);
+        }
+
+        [Fact]
         public void MultiLineTextKeepsItsLines()
         {
             using (MultiLineTextForm form = new MultiLineTextForm("first line\r\nsecond line"))
