@@ -62,6 +62,22 @@ namespace Program.Tests.F041
         }
 
         [Fact]
+        public void AnnotationTipKeepsItsTextAfterAPlainTip()
+        {
+            RichTextToolTipData note = new RichTextToolTipData(120, 20);
+            note.AddDrawString(0, 0, SystemFonts.DefaultFont, Color.Black, "Peak 1");
+            using (Form form = Ui.Host(new Panel(), 300, 200))
+            using (RichTextToolTip tips = new RichTextToolTip())
+            {
+                tips.Show(note, form, 10, 10, 3000);
+                tips.Show("Event value", form, 10, 10, 3000);
+                Application.DoEvents();
+                Assert.Single(note.DrawStrings);
+                Assert.Equal(120, note.Width);
+            }
+        }
+
+        [Fact]
         public void RegionIsHitMovedAndTheMoveUndoneAndRedone()
         {
             Form form;

@@ -53,6 +53,27 @@ namespace Program.Tests.F041
         }
 
         [Fact]
+        public void SecondInstrumentsDigestIsStackedBelowTheFirst()
+        {
+            StatusDigest digest = new StatusDigest();
+            using (Form form = Ui.Host(digest, 500, 300))
+            {
+                OvenDigest first = new OvenDigest(), second = new OvenDigest();
+                digest.AddDigest(first);
+                digest.AddDigest(second);
+                second.Raise();
+                Application.DoEvents();
+                Application.DoEvents();
+                Control secondReady = null;
+                foreach (Control c in digest.Controls)
+                    if (c.Name == "lblBool" && c.Tag == second)
+                        secondReady = c;
+                Assert.True(secondReady.Top > 0, "second digest's row stacked below the first");
+                Assert.True(Ui.Find<Control>(digest, "gridActuals").Top >= secondReady.Bottom, "grid below the digests");
+            }
+        }
+
+        [Fact]
         public void StatusBarFieldsShowTheirRows()
         {
             // The bar sizes its own window to its fields, so the fields come first.
