@@ -125,6 +125,62 @@ namespace Program.Tests.F041
                 Assert.Equal(after, Saved(chart));
             }
         }
+
+        /// <summary>A heatmap chart with the given stencil loaded.</summary>
+        private static TOFDSChart StencilChart(string stencil, out Form form)
+        {
+            TOFDSChart chart = ChartTests.Show(new TOFDSChart(), out form);
+            SyntheticSource source = new SyntheticSource();
+            chart.AddPointSource(source, source.GetChartFlavours()[0], new TOFDSChart.GCxGCSettings() { ModulationPeriod = 0.1f, CutInterval = 0.1f });
+            chart.DisplayMode = TOFDSChart.ChartDisplayModes.Heatmap;
+            Application.DoEvents();
+            XmlDocument doc = new XmlDocument();
+            doc.LoadXml(stencil);
+            chart.LoadAnnotations(doc.DocumentElement);
+            return chart;
+        }
+
+        private const string Square = "<Border colour=\"FF000000\" fill=\"0\" style=\"0\" width=\"1\" /><Text vertical=\"0\"></Text>";
+
+        [Fact]
+        public void StencilKeepsItsPointsUnderACommaCulture()
+        {
+            CultureInfo culture = System.Threading.Thread.CurrentThread.CurrentCulture;
+            System.Threading.Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                Form form;
+                TOFDSChart chart = StencilChart("<File><Stencil><Points><Point id=\"1\">0.3, 0.2</Point><Point id=\"2\">0.5, 0.2</Point>" +
+                    "<Point id=\"3\">0.5, 0.6</Point></Points><ROI name=\"Region 1\" style=\"3\">" + Square + "<Points>1,2,3</Points></ROI></Stencil></File>", out form);
+                using (form)
+                {
+                    Assert.Equal("Region 1 0.3, 0.2", Saved(chart));
+                }
+            }
+            finally
+            {
+                System.Threading.Thread.CurrentThread.CurrentCulture = culture;
+            }
+        }
+
+        [Fact]
+        public void RouteBetweenUnconnectedRegionsEndsEmpty()
+        {
+            Form form;
+            TOFDSChart chart = StencilChart("<File><Stencil><Points>" +
+                "<Point id=\"1\">0.1, 0.2</Point><Point id=\"2\">0.2, 0.2</Point><Point id=\"3\">0.2, 0.6</Point><Point id=\"4\">0.1, 0.6</Point>" +
+                "<Point id=\"5\">0.6, 0.2</Point><Point id=\"6\">0.7, 0.2</Point><Point id=\"7\">0.7, 0.6</Point><Point id=\"8\">0.6, 0.6</Point></Points>" +
+                "<ROI name=\"A\" style=\"3\">" + Square + "<Points>1,2,3,4</Points></ROI><ROI name=\"B\" style=\"3\">" + Square + "<Points>5,6,7,8</Points></ROI></Stencil></File>", out form);
+            using (form)
+            {
+                List<RegionOfInterest> rois = (List<RegionOfInterest>)Ui.Field(chart, "m_roiAllBounds");
+                System.Reflection.MethodInfo shortest = typeof(TOFDSChart).GetMethod("ShortestPath", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic,
+                    null, new Type[] { typeof(VertexPoint), typeof(VertexPoint), typeof(bool) }, null);
+                System.Threading.Tasks.Task<object> route = System.Threading.Tasks.Task.Run(() => shortest.Invoke(chart, new object[] { rois[0].Path[0], rois[1].Path[0], false }));
+                Assert.True(route.Wait(5000), "route search ends");
+                Assert.Empty((List<VertexPoint>)route.Result);
+            }
+        }
     }
 }
 

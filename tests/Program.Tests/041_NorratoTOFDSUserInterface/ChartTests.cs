@@ -116,6 +116,19 @@ namespace Program.Tests.F041
         }
 
         [Fact]
+        public void HeatmapBitmapOfNoSizeIsNone()
+        {
+            Form form;
+            TOFDSChart chart = Show(new TOFDSChart(), out form);
+            using (form)
+            {
+                SyntheticSource source = new SyntheticSource();
+                chart.AddPointSource(source, source.GetChartFlavours()[0], new TOFDSChart.GCxGCSettings() { ModulationPeriod = 0.1f, CutInterval = 0.1f });
+                Assert.Null(chart.CreateHeatmapBitmap(source, 0, 0, 0, chart.DataWindow));
+            }
+        }
+
+        [Fact]
         public void ZoomIsClampedToTheDataAndRaisesZoomChanged()
         {
             Form form;
