@@ -13,8 +13,8 @@ namespace Brimerel.Automation.Motion.Devices.UpgradeLogic
     {
         private string moduleType;
         /// <summary>
-        /// Before loader programming, the first channel is moved to this address. In the image
-        /// path, a second channel is addressed at this value plus one after the burn.
+        /// Before loader programming, the first channel is moved to this address. The image path
+        /// uses the fixed addresses 126 and 127 instead.
         /// </summary>
         private uint moduleDefaultAddress;
         /// <summary>
