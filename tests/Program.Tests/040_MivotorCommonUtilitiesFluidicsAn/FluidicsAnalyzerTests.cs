@@ -86,6 +86,14 @@ namespace Program.Tests.F040
         }
 
         [Fact]
+        public void ReadsAValueWhoseUnitFollowsTwoSpaces()
+        {
+            // "\d*\.?\d+( .+)?" allows more than one space before the unit.
+            var d = new FluidicDescription(new[] { TopologyXml().Replace("volume=\"0.01 [ml]\"", "volume=\"0.01  [ml]\"") });
+            Assert.Equal(10, d.Capillaries.Single(c => c.Name == "PumpToSampler").Volume.Value, 9);
+        }
+
+        [Fact]
         public void EmbeddedSchemasDescribeTheTopologyForm()
         {
             var topology = XDocument.Parse(TopologyXml());
@@ -164,6 +172,19 @@ namespace Program.Tests.F040
             // A position that is neither a state nor an enum value of the property.
             var wrong = SymbolTable(Device("Sampler", Property("InjectValve", "7")));
             Assert.Throws<FluidicsAnalyzerException>(() => analyzer.SetCurrentState(wrong));
+        }
+
+        [Fact]
+        public void KeepsTheSyringeVolumeWhenTheTableHoldsOnlyItsUnit()
+        {
+            var d = Topology();
+            var analyzer = new FluidicsAnalyzer(d);
+            analyzer.SetCurrentState(SymbolTable(Device("Sampler", Property("SyringeVolume", "0.02", new XAttribute("Unit", "ml")))));
+            Assert.Equal(20, analyzer.GetPlungerDynamicVolume(d.Plungers.Single()), 9);
+
+            // No value yet: the 20 µl stay, they are not taken as ml again.
+            analyzer.SetCurrentState(SymbolTable(Device("Sampler", Property("SyringeVolume", "", new XAttribute("Unit", "ml")))));
+            Assert.Equal(20, analyzer.GetPlungerDynamicVolume(d.Plungers.Single()), 9);
         }
 
         const string Tandem = @"<Fluidics><Driver name='S'><Objects>
