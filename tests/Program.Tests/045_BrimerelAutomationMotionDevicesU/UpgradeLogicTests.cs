@@ -150,6 +150,26 @@ namespace Program.Tests.F045
         }
 
         [Fact]
+        public void ReportsAMissingFileSystemImageBeforeWriting()
+        {
+            File.Delete(Path.Combine(m_assets, "io-fs.bin"));
+            Upgrader upgrader = Run(new Upgrader(m_assets, m_config, m_bus, false), false);
+            Assert.True(upgrader.Failed && !upgrader.LikelyCorrupted);
+            Assert.Equal("Cannot find required file \"" + Path.Combine(m_assets, "io-fs.bin") + "\".", upgrader.FailureReason);
+            Assert.Equal(9, m_mover.Minor);
+        }
+
+        [Fact]
+        public void MovesAnImageModuleWhoseDefaultAddressIsNot126()
+        {
+            m_config.Modules[0].ModuleDefaultAddress = 40;
+            Upgrader upgrader = Run(new Upgrader(m_assets, m_config, m_bus, false), false);
+            Assert.True(upgrader.Complete, upgrader.FailureReason);
+            Assert.Equal(1, m_mover.Minor);
+            Assert.Equal(new UInt64[] { 10, 11, 20 }, new[] { m_mover.Channels[0].Address, m_mover.Channels[1].Address, m_io.Channels[0].Address });
+        }
+
+        [Fact]
         public void CancelStopsBeforeAnythingIsWritten()
         {
             Upgrader upgrader = Run(new Upgrader(m_assets, m_config, m_bus, true), true);
@@ -157,6 +177,19 @@ namespace Program.Tests.F045
             Assert.Equal(new UInt64[] { 10, 11, 20 }, new[] { m_mover.Channels[0].Address, m_mover.Channels[1].Address, m_io.Channels[0].Address });
             Assert.Equal(new[] { 1f, 100f }, new[] { m_mover.Channels[0]["gain"], m_io.Channels[0]["speed"] });
             Assert.Equal(9, m_mover.Minor);
+        }
+
+        [Fact]
+        public void StartsAgainAfterACancel()
+        {
+            m_mover.Major = 2;
+            m_mover.Minor = 1;
+            Upgrader upgrader = Run(new Upgrader(m_assets, m_config, m_bus, false), true);
+            Assert.True(upgrader.Cancelled);
+
+            Run(upgrader, false);
+            Assert.True(upgrader.Complete && !upgrader.Cancelled, upgrader.FailureReason);
+            Assert.Equal(250f, m_io.Channels[0]["speed"]);
         }
 
         [Fact]
