@@ -83,6 +83,13 @@ namespace Program.Tests.F048
                 Assert.Equal(new[] { "ELSD.NebulizerTemperature.Nominal = 25.0 °C", "ELSD.EvaporatorTemperature.Nominal = 25.0 °C" }, editor.Steps("Initial"));
                 Assert.Equal("25.0", editor.Control<PropertyStepTextBox>("teboEvaporatorTemperature").Text);
                 Assert.Equal(new[] { "ELSD.Autozero" }, editor.Steps("Prepare"));
+
+                // Coming back to the page keeps what the user entered.
+                editor.Control<PropertyStepTextBox>("teboEvaporatorTemperature").Text = "40";
+                Assert.Null(editor.Session.LeavePage(editor.Page));
+                editor.Session.ShowPage(editor.Page);
+                Assert.Equal("40.0", editor.Control<PropertyStepTextBox>("teboEvaporatorTemperature").Text);
+                Assert.Contains("ELSD.EvaporatorTemperature.Nominal = 40.0 °C", editor.Steps("Initial"));
             }
             using (var editor = new ElsdEditor().Open())
             {
@@ -110,7 +117,7 @@ namespace Program.Tests.F048
             {
                 editor.Control<CheckBox>("checkBoChannelActive").Checked = true;
                 editor.Control<TextBox>("teboAcqOff").Text = "20000";
-                Assert.Null(editor.Session.LeavePage(editor.Page));
+                Assert.Equal("The acquisition off time must not be later than 10000 min.", editor.Session.LeavePage(editor.Page));
                 Assert.Equal(Color.MistyRose, editor.Control<TextBox>("teboAcqOff").BackColor);
             }
         }
