@@ -102,6 +102,20 @@ namespace Program.Tests.F050
         }
 
         [Fact]
+        public void ACoronaWithoutADetectorChannelOpensItsPageWithTheAcquisitionFieldsOff()
+        {
+            string symbols = System.Text.RegularExpressions.Regex.Replace(File.ReadAllText(SymbolsFile("Mivotor.Corona.xml")), "<Channel .*</Channel>", "",
+                System.Text.RegularExpressions.RegexOptions.Singleline);
+            var session = new EditorSession(new EditorRuntime(), HostSymbolTable.Parse(symbols), EditMode.StandardMode);
+            session.LoadPlugIn(typeof(PlugIn).FullName + ", " + typeof(PlugIn).Assembly.FullName, "Mivotor.Corona");
+            HostPage page = session.EditorPages.First();
+            session.OpenSession();
+            session.ShowPage(page);
+            Assert.False(Find<ComboBox>(page.Control, "coboDcr").Enabled);
+            Assert.False(Find<Control>(page.Control, "teboPowerFunction").Enabled);
+        }
+
+        [Fact]
         public void PeakWidthGivesRecommendedRateAndFilterWrittenAndLockedWhenUsedAndRefusesBadWidths()
         {
             EditorSession session = Edit("Brimerel.Vanquish.CAD.xml", "Brimerel.Vanquish.CAD", EditMode.MethodView);
