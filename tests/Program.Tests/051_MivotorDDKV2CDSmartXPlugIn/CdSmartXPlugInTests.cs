@@ -9,7 +9,7 @@ namespace Program.Tests.F051
     /// <summary>The conductivity detector SmartX plug-in's jobs as the Smart Startup/Shutdown host runs them.</summary>
     public class CdSmartXPlugInTests
     {
-        private static SmartXHost Load(string driverId = "CD-5000")
+        private static SmartXHost Load(string driverId = "CD-5000", bool heater = true)
         {
             string symbols = "<SymbolTable Name='Instrument'><Command Name='Wait'><StringParameter Name='Condition'/></Command>" +
                 "<Device Name='D' Type='general' DriverID='" + driverId + "'><Property Name='Data_Collection_Rate' Min='1' Max='100' Digits='1' Unit='Hz'/>" +
@@ -17,10 +17,10 @@ namespace Program.Tests.F051
                 "<Command Name='Autozero'/><Device Name='Cell'><Struct Name='Noise'><Property Name='UpperLimit' Min='0' Max='10' Digits='3' Unit='nS'/></Struct>" +
                 "<Struct Name='Drift'><Property Name='UpperLimit' Min='0' Max='1000' Digits='1' Unit='nS/min'/></Struct><Property Name='Equilibration' Min='0' Max='1'/>" +
                 "<Command Name='AcqOn'/><Command Name='AcqOff'/><Command Name='StartEquilibration'/></Device>" +
-                "<Device Name='Heater'><Property Name='TemperatureSet' Min='15' Max='60' Digits='1' Unit='°C'/><Property Name='Mode' Min='0' Max='1' Digits='0'/>" +
-                "<Property Name='ReadyTempDelta' Min='0' Max='5' Digits='1' Unit='°C'/><Property Name='TemperatureState' Min='0' Max='1'/></Device></Device>" +
-                "<BaseMethod><PropertyStep Symbol='D.Data_Collection_Rate' Value='5'/><PropertyStep Symbol='D.Heater.Mode' Value='1'/>" +
-                "<PropertyStep Symbol='D.Heater.TemperatureSet' Value='35'/><PropertyStep Symbol='D.CellControl' Value='1'/><PropertyStep Symbol='D.Voltage' Value='5'/></BaseMethod></SymbolTable>";
+                (heater ? "<Device Name='Heater'><Property Name='TemperatureSet' Min='15' Max='60' Digits='1' Unit='°C'/><Property Name='Mode' Min='0' Max='1' Digits='0'/>" +
+                "<Property Name='ReadyTempDelta' Min='0' Max='5' Digits='1' Unit='°C'/><Property Name='TemperatureState' Min='0' Max='1'/></Device>" : "") + "</Device>" +
+                "<BaseMethod><PropertyStep Symbol='D.Data_Collection_Rate' Value='5'/>" + (heater ? "<PropertyStep Symbol='D.Heater.Mode' Value='1'/>" +
+                "<PropertyStep Symbol='D.Heater.TemperatureSet' Value='35'/>" : "") + "<PropertyStep Symbol='D.CellControl' Value='1'/><PropertyStep Symbol='D.Voltage' Value='5'/></BaseMethod></SymbolTable>";
             return new SmartXHost(typeof(Mivotor.DDK.V2.CD.SmartXPlugIn.PlugIn), symbols, driverId);
         }
 
@@ -93,6 +93,13 @@ namespace Program.Tests.F051
             host.Session.SetSetting("Standby/D/Use=on");
             Assert.Equal(new[] { "D.Heater.TemperatureSet = 35.0 °C" }, host.Steps(SmartXType.Standby, "PreLampOff"));
             Assert.Empty(host.Stages(SmartXType.Shutdown));
+
+            // A detector without a cell heater: choosing the category sets nothing.
+            host = Load(heater: false);
+            host.Session.SetSetting("Shutdown/D/Use=on");
+            host.Session.SetSetting("Standby/D/Use=on");
+            Assert.Empty(host.Stages(SmartXType.Shutdown));
+            Assert.Empty(host.Stages(SmartXType.Standby));
         }
 
         [Fact]
