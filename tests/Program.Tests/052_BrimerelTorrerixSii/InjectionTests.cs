@@ -42,6 +42,43 @@ namespace Program.Tests.F052
         }
 
         [Fact]
+        public void Synchronize_MovingTheFirstInjectionToTheEnd_KeepsTheOthersInPlace()
+        {
+            using (var lab = new SiiLab())
+            {
+                var control = lab.Control;
+                control.InitializeInjectionCollection(null);
+                control.AddAndCacheMethod(SiiLab.Method("Run"), "Run");
+                ISiiInjection a = Create(control, "RA1"), b = Create(control, "RA2"), c = Create(control, "RA3");
+                control.Injections.AddRange(new[] { a, b, c });
+
+                control.Injections.Synchronize(new[] { b, c, Create(control, "RA1") });
+
+                Assert.Equal(new[] { "RA2", "RA3", "RA1" }, control.Injections.Select(injection => injection.Position));
+                Assert.Equal(new[] { "RA2", "RA3", "RA1" }, lab.LC1.TransientInjections.Select(injection => injection.Position));
+                Assert.Equal(control.Injections.Select(injection => injection.Id), lab.LC1.TransientInjections.Select(injection => injection.ReplicateId));
+                control.FinalizeInjectionCollection();
+            }
+        }
+
+        [Fact]
+        public void Add_AVolumeInAUnitTheSdkCannotConvert_IsRefusedInsteadOfSentUnconverted()
+        {
+            using (var lab = new SiiLab())
+            {
+                var control = lab.Control;
+                control.InitializeInjectionCollection(null);
+                control.AddAndCacheMethod(SiiLab.Method("Run"), "Run");
+
+                var e = Assert.Throws<SiiControlException>(() => control.Injections.Add(Create(control, "RA1", 5.0, "ml")));
+                Assert.Equal("Volume unit 'ml' could not be converted to 'µL'.", e.Message);
+                Assert.Empty(control.Injections);
+                Assert.Empty(lab.LC1.TransientInjections);
+                control.FinalizeInjectionCollection();
+            }
+        }
+
+        [Fact]
         public void InjectionList_RunsTwoInjections_WithStatusesFollowingTheQueue()
         {
             using (var lab = new SiiLab())

@@ -52,6 +52,19 @@ namespace Program.Tests.F052
         }
 
         [Fact]
+        public void InstrumentCallback_ReportsSmartXStates_WhenTheEventCarriesAnEmptyInjection()
+        {
+            var callback = new InstrumentCallback();
+            var states = new ConcurrentQueue<InjectionCollectionState>();
+            callback.SmartXStatusChanged += states.Enqueue;
+
+            callback.OnEventOccurred(new Mivotor.Torrerix.Instruments.Server.EventProperties { Name = "NewQueueStateExecutingSmartStartup", Instrument = "LC1", Injection = string.Empty });
+            callback.OnEventOccurred(new Mivotor.Torrerix.Instruments.Server.EventProperties { Name = "NewQueueStateIdle", Instrument = "LC1", Injection = string.Empty, AdditionalData = "ExecutingSmartStartup" });
+
+            Assert.Equal("SmartStartupRunning SmartStartupFinished", string.Join(" ", states));
+        }
+
+        [Fact]
         public void Diagnostic_ReportsStartAndResultOfTheInstrumentsTests()
         {
             using (var lab = new SiiLab())
