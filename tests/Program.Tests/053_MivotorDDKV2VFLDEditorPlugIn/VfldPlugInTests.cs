@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Text.RegularExpressions;
 using System.Windows.Forms;
 using Mivotor.DDK.V2.VFLD.EditorPlugIn;
 using Mivotor.Torrerix.DDK.V2.InstrumentMethodEditor.Components;
@@ -25,9 +26,9 @@ namespace Program.Tests.F053
             return Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Symbols", name);
         }
 
-        private static EditorSession Edit(EditMode mode, string method = null)
+        private static EditorSession Edit(EditMode mode, string method = null, HostSymbolTable symbols = null)
         {
-            HostSymbolTable symbols = HostSymbolTable.Load(SymbolsFile("Brimerel.Vanquish.FLD.xml"));
+            symbols = symbols ?? HostSymbolTable.Load(SymbolsFile("Brimerel.Vanquish.FLD.xml"));
             var session = method == null ? new EditorSession(new EditorRuntime(), symbols, mode)
                 : new EditorSession(new EditorRuntime(), symbols, mode, TorrerixHost.TransferVerb.ParseMethod(method, symbols));
             session.LoadPlugIn(typeof(PlugIn).FullName + ", " + typeof(PlugIn).Assembly.FullName, "Brimerel.Vanquish.FLD");
@@ -256,6 +257,43 @@ namespace Program.Tests.F053
             Assert.Equal(new[] { "0.500", "1.000" }, table.Grid.Rows.Cast<DataGridViewRow>().Select(r => (string)r.Cells[0].Value));
         }
 
+        private static ChannelTimeGridControl TimetableWithTwoRows(EditorSession session)
+        {
+            HostPage page = session.WizardPages.Single(), timetable = session.EditorPages.Last();
+            session.OpenSession();
+            session.ShowPage(page);
+            Find<RadioButton>(page.Control, "m_rabuAdvanced2D").Checked = true;
+            var grid = Find<ChannelGridControl>(page.Control, "m_channelGridControl");
+            grid.EnterValue("Emission_1.ExWavelength", "300");
+            grid.EnterValue("Emission_1.EmWavelength", "400");
+            Assert.Null(session.LeavePage(page));
+            session.ShowPage(timetable);
+            for (int i = 0; i < 2; i++)
+                typeof(TimetablePage).GetMethod("buAppendLine_Click", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(timetable.Control, new object[] { null, EventArgs.Empty });
+            return Find<ChannelTimeGridControl>(timetable.Control, "m_ChannelTimeGridControl");
+        }
+
+        private static string RowError(ChannelTimeGridControl table, int row, string property)
+        {
+            var value = (Mivotor.Torrerix.DDK.V2.Symbols.ISupportConstraintError)table.GetRowValues()[row].Values.Single(v => v.Symbol.Name == property);
+            return value.ConstraintError.HasError ? value.ConstraintError.ErrorText : null;
+        }
+
+        [Fact]
+        public void TimetableChecksTheFilterWheelWithoutASecondPmtAndKeepsThePmtErrorWithOne()
+        {
+            // A detector with filter wheel but no second PMT: the 340 nm filter asks for an emission of 430 nm or more.
+            HostSymbolTable noPmt = HostSymbolTable.Parse(Regex.Replace(File.ReadAllText(SymbolsFile("Brimerel.Vanquish.FLD.xml")),
+                "<NumericProperty Name=\"PMT\".*?</NumericProperty>", string.Empty, RegexOptions.Singleline));
+            ChannelTimeGridControl table = TimetableWithTwoRows(Edit(EditMode.Instrument, symbols: noPmt));
+            table.Grid.Rows[1].Cells["FilterWheel"].Value = "2";
+            Assert.Contains("((400-340)/2)", RowError(table, 1, "FilterWheel"));
+            // With a second PMT, an emission PMT1 cannot take stays marked although the filter wheel fits.
+            table = TimetableWithTwoRows(Edit(EditMode.Instrument));
+            table.Grid.Rows[1].Cells["EmWavelength"].Value = "700";
+            Assert.Equal("This Em wavelength is not allowed for PMT1.", RowError(table, 1, "EmWavelength"));
+        }
+
         [Theory]
         [InlineData(EditMode.Instrument, "Stage InitialConditions (Initial Settings)\n  Initial\n    FLD.PeakWidth = 0.1 min\nStage Separation (Run)\n",
             "Stage InitialConditions (Initial Settings)\n  Initial\n    FLD.AutoZero\n    FLD.PeakWidth = 0.100 min\n", "Stage PreAcquisition (Pre-Acquisition)\n  Initial\n    FLD.BaselineBehavior = Clear\n")]
@@ -302,6 +340,25 @@ namespace Program.Tests.F053
                 "    FLD.ScanFilterWheel = 340 nm",
             })
                 Assert.Contains(line, text);
+        }
+
+        [Fact]
+        public void TransferToATargetWithoutFieldDeviceLeavesTheSourceFieldWithoutTarget()
+        {
+            string target = Path.GetTempFileName();
+            try
+            {
+                File.WriteAllText(target, Regex.Replace(File.ReadAllText(SymbolsFile("Brimerel.Vanquish.FLD.xml")),
+                    "<Device Name=\"3DFIELD\">.*?</Device>", string.Empty, RegexOptions.Singleline));
+                var output = new StringWriter();
+                Assert.Equal(0, TorrerixHost.TransferVerb.Transfer(typeof(PlugIn).Assembly.Location, target,
+                    SymbolsFile("Mivotor.FLD3000.xml"), File.ReadAllText(DataFile("FLD3000Source.txt")), output));
+                Assert.Contains("Target of FLD3000.3DFIELD: none", output.ToString());
+            }
+            finally
+            {
+                File.Delete(target);
+            }
         }
 
         [Fact]
