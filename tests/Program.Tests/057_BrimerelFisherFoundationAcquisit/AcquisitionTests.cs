@@ -52,7 +52,7 @@ namespace Program.Tests.F057
             Assert.Equal(new object[] { original.Id, "S1", "A:1", 2.5, SampleType.Standard },
                 new object[] { sample.Id, sample.SampleName, sample.Vial, sample.InjectionVolume, sample.SampleType });
             Assert.Null(sample.Barcode);   // written but not read back
-            Assert.Equal(new[] { "a", "c", "" }, sample.UserText.Take(3));   // empty texts dropped, positions not kept
+            Assert.Equal(new[] { "a", "", "c" }, sample.UserText.Take(3));   // empty texts keep their positions
 
             Assert.Null(AcquisitionSequence.Create(""));
         }
@@ -164,6 +164,8 @@ namespace Program.Tests.F057
             Assert.True(lc == PeerType.GetPeerType(new Guid(lc.StringRepresentation)));
             Assert.Null(PeerType.GetPeerType("Nothing"));
             Assert.Null(PeerType.GetPeerType(Guid.NewGuid()));
+            Assert.True(PeerType.GetPeerType("Nothing") == null && lc != null && !lc.Equals(null));
+            Assert.Single(new[] { lc, PeerType.LcDevice, PeerType.GetPeerType("LcDevice") }.Distinct());
             Assert.Equal("OtherDevice", new PeerType(Guid.Empty).FriendlyName);
 
             Assert.Equal(new[] { "GcDevice", "All" }, PeerType.ConvertFromFriendlyNames(new[] { "GcDevice", "bogus", "All" }).Select(p => p.FriendlyName));
