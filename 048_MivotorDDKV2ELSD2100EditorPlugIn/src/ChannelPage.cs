@@ -133,21 +133,21 @@ namespace Mivotor.DDK.V2.ELSD2100.EditorPlugIn
 
     private void PageEnterEvent(object sender, PageEnterArgs e)
     {
-      // New methods start with both temperatures at 25.0 and the Standby value at 0; edited
-      // methods keep their stored values.
+      // New methods start with both temperatures at 25.0 and the Standby value at 0, set on the
+      // first entry only; edited methods keep their stored values.
       if (m_EditorMethod.Mode == EditMode.Create)
       {
         if (!m_DefaultsApplied)
         {
           (teboNebulizerTemperature.Controller.SymbolValue as INumericSymbolValue).Value = DefaultTemperature;
           (teboEvaporatorTemperature.Controller.SymbolValue as INumericSymbolValue).Value = DefaultTemperature;
+          if (m_StandbyStep != null)
+          {
+            (m_StandbyStep.PropertySymbolValue as INumericSymbolValue).Value = 0;
+          }
+          m_DefaultsApplied = true;
         }
         CreateAutozeroCommand();
-        if (m_StandbyStep != null && !m_DefaultsApplied)
-        {
-          (m_StandbyStep.PropertySymbolValue as INumericSymbolValue).Value = 0;
-        }
-        m_DefaultsApplied = true;
       }
 
       HandleConstraintError(!CheckAcqOffTimeValid());
