@@ -57,11 +57,8 @@ namespace Mivotor.DDK.V2.ACC3000.EditorPlugIn
       if (ovenPage != null)
       {
         model.WizardPages.Add(ovenPage, WizardPageOrder.Start);
-      }
 
-      // Added last, so the oven tab follows all sampler tabs.
-      if (ovenPage != null)
-      {
+        // Added last, so the oven tab follows all sampler tabs.
         earlyEditorView.Pages.Add(ovenPage);
       }
 
